@@ -1,0 +1,13 @@
+public enum CameraBehavior
+{
+	/// <summary>
+	/// NotSet is 0, so an unassigned CameraBehavior reads as NotSet.
+	/// </summary>
+	NotSet,
+    RequirementsNotMet,
+    EditorMouse,
+    AndroidCompass,
+    AndroidGyro,
+    AndroidGyroCompass,
+	IOSGyro
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class FacebookLoginPanelButtons : MonoBehaviour
+{
+	// Methods
+	void LoginButton()
+	{
+	}
+
+	void NotNowButton()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no fields of its own, so only the type marks it.
+/// </summary>
+public class MegaClipItem : PowerupItem
+{
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+using Holoville.HOTween;
+using Holoville.HOTween.Core;
+
+/// <summary>
+/// Has empty Start and Update and does nothing.
+/// </summary>
+public class MissionScreenAnimator : MonoBehaviour
+{
+	private void Start()
+	{
+	}
+	
+	private void Update()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PrefabLink : MonoBehaviour
+{
+	public GameObject prefab;
+
+	public Mesh mesh;
+}

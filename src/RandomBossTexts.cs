@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class RandomBossTexts : ScriptableObject
+{
+	public string[] texts;
+}

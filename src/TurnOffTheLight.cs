@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// Destroys this object after destroyTime seconds once the eventNameOff event fires; zero destroys
+/// it at the end of the frame.
+/// </summary>
+public class TurnOffTheLight : MonoBehaviour
+{
+	public float destroyTime;
+
+	public string eventNameOff = "LightOff";
+
+	private void Awake()
+	{
+		RegisterEvents();
+	}
+
+	private void Start()
+	{
+	}
+
+	private void RegisterEvents()
+	{
+		EvtDelegate evtDelegate = TurnOff;
+		EvtBase<EvtDelegate>.Register(eventNameOff, evtDelegate);
+	}
+
+	private void UnregisterEvents()
+	{
+		EvtDelegate evtDelegate = TurnOff;
+		EvtBase<EvtDelegate>.Unregister(eventNameOff, evtDelegate);
+	}
+
+	private void TurnOff()
+	{
+		Object.Destroy(base.gameObject, destroyTime);
+	}
+
+	private void OnDestroy()
+	{
+		UnregisterEvents();
+	}
+}

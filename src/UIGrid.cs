@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour.
+/// </summary>
+public class UIgrid : MonoBehaviour {
+
+
+	void Start () {
+	}
+	
+	void Update () {
+	}
+
+
+}

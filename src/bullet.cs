@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it holds no behaviour.
+/// </summary>
+public class Bullet : MonoBehaviour 
+{
+}

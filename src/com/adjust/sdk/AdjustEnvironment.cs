@@ -1,0 +1,11 @@
+namespace com.adjust.sdk
+{
+    public enum AdjustEnvironment
+    {
+        /// <summary>
+        /// Sandbox is 0, so an unset environment is Sandbox.
+        /// </summary>
+        Sandbox,
+        Production
+    }
+}
