@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityHelpers;
 
 public class AboutButton : MonoBehaviour {

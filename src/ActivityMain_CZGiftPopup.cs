@@ -2,7 +2,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityHelpers;
-using TAP;
 
 /// <summary>
 /// Paid gift pack popup. Ownership is stored under "CZ_gift_flag"; once set, the pack shows as

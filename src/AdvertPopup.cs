@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using UnityHelpers;
-using TAP;
-using com.amazon.device.ads;
 
 /// <summary>
 /// Overlay shown while an ad plays. It hides itself when the ad reports success or failure.

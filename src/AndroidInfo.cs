@@ -1,5 +1,4 @@
 using UnityEngine;
-using Universal;
 
 public class AndroidInfo : MonoBehaviour
 {

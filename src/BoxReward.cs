@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using UnityHelpers;
+using Action = System.Action;
 
 [Serializable]
 public class BoxReward 

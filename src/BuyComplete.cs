@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityHelpers;
-using UnityEngine.Assertions;
-using UnityEngine.Assertions.Comparers;
 
 public class BuyComplete : MonoBehaviour
 {

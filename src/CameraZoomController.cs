@@ -1,4 +1,3 @@
-using TypeDefinitions;
 using UnityEngine;
 
 [RequireComponent(typeof(Camera))]

@@ -82,7 +82,7 @@ public class ChallengeMissionSet : ScriptableObject
 	        UnlockWeapons(boss);
 	        UnlockWeapons(survival);
 
-			Evt<bool, bool>.Dispatch(TopControl.SHOW_BOTTOM, false);
+			Evt<bool, bool>.Dispatch(TopControl.SHOW_BOTTOM, false, true);
 	    }
 
 	    private void UnlockWeapons(List<ChallengeMission> missions)

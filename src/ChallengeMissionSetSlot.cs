@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityHelpers;
-using UnityExtensionMethods;
 
 /// <summary>
 /// One slot per world: shows main progress, lock state and the survival/boss buttons, and publishes

@@ -1,11 +1,8 @@
 using System.IO;
 using AssetBundles;
-using Mechanics;
 using System.Collections.Generic;
-using UnityExtensionMethods;
 using UnityEngine;
 using UnityHelpers;
-using TriggerReactionExtensions;
 
 /// <summary>
 /// Shows one mission's briefing data and wires the play button to either start the level or offer a

@@ -1,4 +1,3 @@
-using EdgeOfTime;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityHelpers;
@@ -87,7 +86,7 @@ public class ChallengeTrialWeapon : MonoBehaviour {
             ChallengeBalance.instance.LoadChallenge(mission, missionSet);
 
             if (ScoreManager.Instance != null) {
-                ScoreManager.Instance.Reset(resetSessionPower: false);
+                ScoreManager.Instance.Reset(false);
             }
 
             UserPreferences.SelectedCheckpointName = mission.checkpointName;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// Plays a rising sequence of coin clips while coins are collected within three seconds of each

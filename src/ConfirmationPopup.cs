@@ -1,5 +1,6 @@
 using Galnovia.AnimEngine;
 using UnityEngine;
+using UnityHelpers;
 using System.Collections;
 
 public class ConfirmationPopup : AbstractPopup

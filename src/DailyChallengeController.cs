@@ -4,6 +4,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityHelpers;
+using Action = System.Action;
 /// <summary>
 /// Static store for energy, weapon upgrade delivery, ad-refill resets and login days, all persisted
 /// in ObscuredPrefs.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
+using UnityHelpers;
 
 public class DailyRewardPopup : AbstractPopup
 {

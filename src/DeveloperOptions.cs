@@ -1,6 +1,5 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using DG.Tweening;
 
 /// <summary>
 /// Unlocks developer options after a button combo on the credits screen and stores the flag through

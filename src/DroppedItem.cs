@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// A pickup that shows a hologram, blinks faster and faster until it hides itself, and grants its

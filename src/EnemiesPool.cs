@@ -85,7 +85,7 @@ public class EnemiesPool : MonoSingleton<EnemiesPool>
 			{
 				foreach (Spawn spawn in pp.enemyWave.spawns)
 				{
-					if (spawn.spawnType == SpawnType.Single)
+					if (spawn.spawnType == SpawnType.Enemy)
 					{
 						if (wavePrefabsCount.ContainsKey(spawn.prefab.gameObject))
 						{

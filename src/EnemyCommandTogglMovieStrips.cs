@@ -7,7 +7,7 @@ public class EnemyCommandTogglMovieStrips : EnemyCommand
     /// <summary>
     /// Static, so the open or closed state is shared by every instance and persists across enemies.
     /// </summary>
-    static bool toggle = false;
+    protected static bool toggle = false;
     public static string CommandName()
     {
         return "ToggleMovieStrips";

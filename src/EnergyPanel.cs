@@ -1,5 +1,6 @@
 using Galnovia.AnimEngine;
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// Shows energy as one icon per point with full, caution and empty variants, plus a refill

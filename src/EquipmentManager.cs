@@ -5,7 +5,6 @@ using UnityEngine;
 
 using UnityHelpers;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Decals;
 
 /// <summary>
 /// Class for managing summary and weapon and their upgrading.

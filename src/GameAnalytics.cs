@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityHelpers;
+using Action = System.Action;
 using com.adjust.sdk;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using DeveloperSettings; 
+using UnityHelpers;
 
 
 /// <summary>

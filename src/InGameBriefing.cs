@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using UnityHelpers;
-using Holoville.HOTween.Plugins;
-using UI;
 
 using Random = UnityEngine.Random;
 

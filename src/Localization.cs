@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ArabicSupport;
 using JsonFx.Json;
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// Merges the JSON translations into NGUI's Localization table, adding languages and keys as

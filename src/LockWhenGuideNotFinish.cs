@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// Hides a menu item's lock and enables its collider only once the main menu guide has passed

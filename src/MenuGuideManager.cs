@@ -78,13 +78,13 @@ public class MenuGuideManager : UnityHelpers.MonoSingleton<MenuGuideManager> {
         // All three handlers listen to the same event. Each one filters on the node name and its
         // own unlock condition, so several can start on one "harborIn".
         if (!GuideFinish_WeapinUpgrade())
-            Evt.Register("UIMapShowNodeAfterIntro", StartGuide_WeaponUpgrade);
+            Evt.Register<string>("UIMapShowNodeAfterIntro", StartGuide_WeaponUpgrade);
 
         if (!GuideFinish_MissionSet())
-            Evt.Register("UIMapShowNodeAfterIntro", StartGuide_MissionSet);
+            Evt.Register<string>("UIMapShowNodeAfterIntro", StartGuide_MissionSet);
 
         if (!GuideFinish_MissionSetSurvival())
-            Evt.Register("UIMapShowNodeAfterIntro", StartGuide_MissionSetSurvival);
+            Evt.Register<string>("UIMapShowNodeAfterIntro", StartGuide_MissionSetSurvival);
     }
 
     /// <summary>
@@ -93,9 +93,9 @@ public class MenuGuideManager : UnityHelpers.MonoSingleton<MenuGuideManager> {
     /// </summary>
     void OnDisable()
     {
-        Evt.Unregister("UIMapShowNodeAfterIntro", StartGuide_WeaponUpgrade);
-        Evt.Unregister("UIMapShowNodeAfterIntro", StartGuide_MissionSet);
-        Evt.Unregister("UIMapShowNodeAfterIntro", StartGuide_MissionSetSurvival);
+        Evt.Unregister<string>("UIMapShowNodeAfterIntro", StartGuide_WeaponUpgrade);
+        Evt.Unregister<string>("UIMapShowNodeAfterIntro", StartGuide_MissionSet);
+        Evt.Unregister<string>("UIMapShowNodeAfterIntro", StartGuide_MissionSetSurvival);
     }
 
     /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 /// <summary>
 /// Has empty Start and Update and does nothing.

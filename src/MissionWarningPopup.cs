@@ -4,7 +4,6 @@ using System.IO;
 using EvtType = System.String;
 using UnityHelpers;
 using Galnovia.AnimEngine;
-using TMPro;
 
 /// <summary>
 /// Warns before a mission that the secondary weapon power is below the mission's recommended power.

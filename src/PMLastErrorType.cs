@@ -7,5 +7,6 @@ public enum PMLastErrorType
 {
 	Connection,
 	ReceiptVerification,
-	Cancelled
+	Cancelled,
+	Unknown
 }

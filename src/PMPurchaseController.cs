@@ -21,6 +21,7 @@ public class PMPurchaseController : MonoBehaviour, ICoroutable {
         revive,
         oneKeyFullUpgrade,
         czGift,
+        Weapons,
     };
 
     public List<PMProductInfo> Products;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityHelpers;
 
-using AI;
 
 /// <summary>
 /// Mission summary panel. Awake adds the mission XP and saves rewards at once; the animation
@@ -99,7 +98,7 @@ public class PanelLevelSummary : MonoBehaviour
         }
 
 		// Mission type
-		if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.surival)
+		if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.survival)
 		{
 			nextLevelText.SetKey(Localization.Get("backbutton", true));
 		}
@@ -139,7 +138,7 @@ public class PanelLevelSummary : MonoBehaviour
 
 		// Replayed missions get no reward popups unless they are survival missions; the same
 		// condition controls saving.
-		if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.surival || !missionHasFinished)
+		if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.survival || !missionHasFinished)
 		{
 			RanksDefinition ranksCsv = PersistentAssets.instance.ranks;
 			bool showRewards = false;
@@ -278,7 +277,7 @@ public class PanelLevelSummary : MonoBehaviour
 	{
 		// This must match the condition in CheckRankUpPopup, so the rewards that are saved are the
 		// ones that are shown.
-		if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.surival || !ChallengeBalance.instance.currentMission.HasAlreadyFinishedMission)
+		if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.survival || !ChallengeBalance.instance.currentMission.HasAlreadyFinishedMission)
 		{
 			RanksDefinition ranksCsv = PersistentAssets.instance.ranks;
 			int newRank = ranksCsv.GetRank(UserPreferences.XpCount);
@@ -307,7 +306,7 @@ public class PanelLevelSummary : MonoBehaviour
 				AbstractSingletonPopup<RewardsController>.instance.SaveUnlockRewardData( ChallengeBalance.instance.currentMission.unlockGunReward );
 			}
 			
-			if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.surival )
+			if(ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.survival )
 			{
 				ChallengeBalance.instance.currentSet.UpdateSurvivalMissionFinishedCounter();
 			}
@@ -315,7 +314,7 @@ public class PanelLevelSummary : MonoBehaviour
 		
 		// The main reward is paid only if the main task is done, or always for survival; && binds
 		// tighter than ||.
-		mainReward = (ChallengeBalance.instance.mainTask!=null && ChallengeBalance.instance.mainTask.IsDone() || ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.surival) ? ChallengeBalance.instance.currentMission.GetExpectedReward() : 0;
+		mainReward = (ChallengeBalance.instance.mainTask!=null && ChallengeBalance.instance.mainTask.IsDone() || ChallengeBalance.instance.currentMission.missionType == ChallengeMission.Type.survival) ? ChallengeBalance.instance.currentMission.GetExpectedReward() : 0;
 		// The bonus is the headshot bonus times the headshot kills from the last results, cut down
 		// to an integer.
 		bonusReward = (int)(DailyChallengeController.headshotBonus * ScoreManager.lastResults["HeadshotKillCount"]);

@@ -1270,11 +1270,11 @@ public class PlayerManager : MonoSingleton<PlayerManager>
         {
             if (ChallengeBalance.instance.balanceGlobal != null)
             {
-                return ChallengeBalance.instance.balanceGlobal.Get<float>("spawnTimeModifier", 0f);
+                return ChallengeBalance.instance.balanceGlobal.Get("spawnTimeModifier", 0f);
             }
             else
             {
-                return balance == null ? 0f : balance.Get<float>("spawnTimeModifier", 0f);
+                return balance == null ? 0f : balance.Get("spawnTimeModifier", 0f);
             }
         }
     }
@@ -1284,11 +1284,11 @@ public class PlayerManager : MonoSingleton<PlayerManager>
         {
             if (ChallengeBalance.instance.balanceGlobal != null)
             {
-                return ChallengeBalance.instance.balanceGlobal.Get<float>("majorSpeedMultiplier", 1f);
+                return ChallengeBalance.instance.balanceGlobal.Get("majorSpeedMultiplier", 1f);
             }
             else
             {
-                return balance == null ? 1f : balance.Get<float>("majorSpeedMultiplier", 1f);
+                return balance == null ? 1f : balance.Get("majorSpeedMultiplier", 1f);
             }
         }
     }

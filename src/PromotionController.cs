@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityHelpers;
+using Action = System.Action;
 
 /// <summary>
 /// The top banner shows the first active IAP promo. Otherwise it shows a rewarded-video offer when

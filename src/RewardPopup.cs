@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValriTro;
 using UnityHelpers;
 
 public class RewardPopup : MonoBehaviour

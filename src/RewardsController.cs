@@ -3,6 +3,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityHelpers;
+using Action = System.Action;
 
 /// <summary>
 /// Popup that shows up to three box rewards (left, middle, right) and plays queued reward screens

@@ -6,4 +6,5 @@ public enum ShootingMode
 	constantly,
 	series,
 	seriesWithTaunt,
+	alwaysOn,
 }

@@ -7,6 +7,6 @@ public class ShowMysteryBoxAtStart : MonoBehaviour
 {
 	void Start()
 	{
-		Evt<System.Action>.Dispatch("showMysteryBox");
+		Evt<System.Action>.Dispatch("showMysteryBox", null);
 	}
 }

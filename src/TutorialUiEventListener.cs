@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// Plays tutorial hint animations on this object's Animator in response to global Evt events; which

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// Popup shown on unlocking a new world; its children are toggled directly instead of animated, so

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// Places upgrade tooltips on whichever back, buy-upgrade or instant-delivery button is active.
@@ -160,7 +161,7 @@ public class UpgradesTooltipsManager : MonoBehaviour
     /// </summary>
     void RemoveListeners()
     {
-        Evt.Unregister(EventId.UserUpgradeItem.ToString(), OnUserUpgradeItem);
+        Evt.Unregister<GearItem, string, GearItemUpgrade, int>(EventId.UserUpgradeItem.ToString(), OnUserUpgradeItem);
         RemoveActivityListeners(backButtons, OnBackButtonEnable);
         RemoveActivityListeners(buyUpgradeButtons, OnBuyUpgradeButtonEnable);
         RemoveActivityListeners(instantDeliveryButtons, OnInstantDeliveryButtonEnable);
@@ -176,7 +177,7 @@ public class UpgradesTooltipsManager : MonoBehaviour
         {
             MenuTutorialStep.Instance.HideAll();
             ResetButtons();
-            Evt.Register(EventId.UserUpgradeItem.ToString(), OnUserUpgradeItem);
+            Evt.Register<GearItem, string, GearItemUpgrade, int>(EventId.UserUpgradeItem.ToString(), OnUserUpgradeItem);
             AddActivityListeners(backButtons, ref _activeBackBtn, OnBackButtonEnable);
             AddActivityListeners(buyUpgradeButtons, ref _activeBuyUpgradeBtn, OnBuyUpgradeButtonEnable);
             AddActivityListeners(instantDeliveryButtons, ref _activeInstantDeliveryBtn, OnInstantDeliveryButtonEnable);

@@ -1,5 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
+using UnityHelpers;
 using Object = UnityEngine.Object;
 
 public class WeaponStatsPanel : MonoBehaviour

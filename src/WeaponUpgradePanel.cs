@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Internal;
 
 /// <summary>
 /// Shows the weapon stored by ShowWeapon and rebuilds on every enable.

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityHelpers;
+using Action = System.Action;
 
 namespace Galnovia.AnimEngine
 {

@@ -1,0 +1,7 @@
+/// <summary>
+/// Event names as an enum; ToString() gives the name that Evt dispatches.
+/// </summary>
+public enum EventId
+{
+	UserUpgradeItem
+}

@@ -1,0 +1,42 @@
+/// <summary>
+/// Tags that DDebug puts in front of a message to tell which part of the game logged it.
+/// </summary>
+public enum LogTags
+{
+	Unspecified,
+	ALL,
+	AI,
+	Analytics,
+	ANIMATIONS,
+	AntiCheat,
+	AssetBundles,
+	CAMERA_CONTROLLER,
+	CHALLENGE,
+	COMPONENT,
+	DELTA_DNA,
+	DEVELOPER,
+	Enemy,
+	EquipmentManager,
+	Exceptions,
+	GuiStuff,
+	HOSTAGE,
+	INITIALIZATION,
+	InjectableObject,
+	ITEMS,
+	MONETIZATION,
+	muzzleFlash,
+	NETWORK,
+	PERSISTENT,
+	PICK_UP,
+	Quality,
+	SOLDIER,
+	Store,
+	Sys,
+	Tutorial,
+	UI,
+	UI_SCREEN,
+	Upgrades,
+	USER_PURCHASE,
+	WEAPON,
+	WEAPONS
+}

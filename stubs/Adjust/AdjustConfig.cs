@@ -1,0 +1,7 @@
+// Stand-in for the Adjust SDK: AdjustConfig, no members (analytics are dropped).
+namespace com.adjust.sdk
+{
+	public class AdjustConfig
+	{
+	}
+}

@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine: Debug (logs to the console) and the Application log event types.
+using System;
+
+namespace UnityEngine
+{
+	public enum LogType
+	{
+		Error = 0,
+		Assert = 1,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild
+		{
+			get { return true; }
+		}
+
+		static void Write(LogType type, string message, string stackTrace)
+		{
+			string line;
+			switch (type)
+			{
+				case LogType.Warning:
+					line = "Warning: " + message;
+					break;
+				case LogType.Error:
+				case LogType.Assert:
+					line = "Error: " + message;
+					break;
+				case LogType.Exception:
+					line = "Exception: " + message;
+					break;
+				default:
+					line = message;
+					break;
+			}
+			Console.WriteLine(line);
+			Application.RaiseLog(message, stackTrace, type);
+		}
+
+		static string Text(object message)
+		{
+			return message == null ? "Null" : message.ToString();
+		}
+
+		public static void Log(object message) { Write(LogType.Log, Text(message), ""); }
+		public static void Log(object message, Object context) { Write(LogType.Log, Text(message), ""); }
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
+		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
+		public static void LogWarning(object message) { Write(LogType.Warning, Text(message), ""); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message), ""); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), ""); }
+		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), ""); }
+		public static void LogError(object message) { Write(LogType.Error, Text(message), ""); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, Text(message), ""); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
+		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
+
+		public static void LogException(Exception exception)
+		{
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			LogException(exception);
+		}
+
+		public static void Assert(bool condition)
+		{
+			if (!condition)
+				Write(LogType.Assert, "Assertion failed", Environment.StackTrace);
+		}
+
+		public static void Assert(bool condition, object message)
+		{
+			if (!condition)
+				Write(LogType.Assert, Text(message), Environment.StackTrace);
+		}
+
+		public static void Assert(bool condition, string message)
+		{
+			if (!condition)
+				Write(LogType.Assert, message, Environment.StackTrace);
+		}
+
+		public static void AssertFormat(bool condition, string format, params object[] args)
+		{
+			if (!condition)
+				Write(LogType.Assert, string.Format(format, args), Environment.StackTrace);
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void Break() { }
+	}
+}

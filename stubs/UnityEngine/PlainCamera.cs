@@ -1,0 +1,237 @@
+// Stand-in for the Unity engine: Camera (state plus projection math), Light and Projector (state only).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum CameraClearFlags
+	{
+		Skybox = 1,
+		Color = 2,
+		SolidColor = 2,
+		Depth = 3,
+		Nothing = 4
+	}
+
+	public enum LightType
+	{
+		Spot = 0,
+		Directional = 1,
+		Point = 2,
+		Area = 3
+	}
+
+	public enum LightShadows
+	{
+		None = 0,
+		Hard = 1,
+		Soft = 2
+	}
+
+	public class Camera : Behaviour
+	{
+		public float fieldOfView = 60f;
+		public float nearClipPlane = 0.3f;
+		public float farClipPlane = 1000f;
+		public bool orthographic;
+		public float orthographicSize = 5f;
+		public float depth;
+		public int cullingMask = -1;
+		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public Color backgroundColor = new Color(0.192156866f, 0.3019608f, 0.4745098f, 0f);
+		public Rect rect = new Rect(0f, 0f, 1f, 1f);
+		public Shader replacementShader;
+		public string replacementTag;
+		public int eventMask = -1;
+		public bool useOcclusionCulling = true;
+		float m_Aspect = -1f;
+
+		/// The first enabled camera tagged "MainCamera" on an active object.
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in allCameras)
+				{
+					if (c.gameObject != null && c.gameObject.tag == "MainCamera")
+						return c;
+				}
+				return null;
+			}
+		}
+
+		/// Enabled cameras on active objects.
+		public static Camera[] allCameras
+		{
+			get
+			{
+				List<Camera> list = new List<Camera>();
+				foreach (Camera c in FindObjectsOfType<Camera>())
+				{
+					if (c != null && c.enabled && c.gameObject != null && c.gameObject.activeInHierarchy)
+						list.Add(c);
+				}
+				return list.ToArray();
+			}
+		}
+
+		public static int allCamerasCount { get { return allCameras.Length; } }
+
+		public float aspect
+		{
+			get
+			{
+				if (m_Aspect > 0f) return m_Aspect;
+				int h = pixelHeight;
+				return h > 0 ? (float)pixelWidth / h : 1f;
+			}
+			set { m_Aspect = value; }
+		}
+
+		public void ResetAspect() { m_Aspect = -1f; }
+
+		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
+		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
+		public Rect pixelRect
+		{
+			get { return new Rect(Screen.width * rect.x, Screen.height * rect.y, Screen.width * rect.width, Screen.height * rect.height); }
+		}
+
+		public void SetReplacementShader(Shader shader, string replacementTag)
+		{
+			replacementShader = shader;
+			this.replacementTag = replacementTag;
+		}
+
+		public void ResetReplacementShader()
+		{
+			replacementShader = null;
+			replacementTag = null;
+		}
+
+		Vector3 CamPosition { get { return transform != null ? transform.position : Vector3.zero; } }
+		Quaternion CamRotation { get { return transform != null ? transform.rotation : Quaternion.identity; } }
+
+		/// World to camera space; camera space looks down -z as in Unity.
+		public Matrix4x4 worldToCameraMatrix
+		{
+			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(CamPosition, CamRotation, Vector3.one).inverse; }
+		}
+
+		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
+
+		public Matrix4x4 projectionMatrix
+		{
+			get
+			{
+				if (orthographic)
+				{
+					float w = orthographicSize * aspect;
+					return Matrix4x4.Ortho(-w, w, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
+				}
+				return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
+			}
+		}
+
+		// Camera-local point (x right, y up, z forward) -> viewport (0..1, z = distance along forward)
+		Vector3 LocalToViewport(Vector3 local)
+		{
+			float halfH, halfW;
+			if (orthographic)
+			{
+				halfH = orthographicSize;
+				halfW = halfH * aspect;
+			}
+			else
+			{
+				float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+				halfH = local.z * tan;
+				halfW = halfH * aspect;
+			}
+			float vx = halfW != 0f ? local.x / halfW : 0f;
+			float vy = halfH != 0f ? local.y / halfH : 0f;
+			return new Vector3((vx + 1f) * 0.5f, (vy + 1f) * 0.5f, local.z);
+		}
+
+		Vector3 ViewportToLocal(Vector3 viewport)
+		{
+			float nx = viewport.x * 2f - 1f, ny = viewport.y * 2f - 1f;
+			float halfH, halfW;
+			if (orthographic)
+			{
+				halfH = orthographicSize;
+				halfW = halfH * aspect;
+			}
+			else
+			{
+				float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+				halfH = viewport.z * tan;
+				halfW = halfH * aspect;
+			}
+			return new Vector3(nx * halfW, ny * halfH, viewport.z);
+		}
+
+		public Vector3 WorldToViewportPoint(Vector3 position)
+		{
+			Vector3 local = Quaternion.Inverse(CamRotation) * (position - CamPosition);
+			return LocalToViewport(local);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 position)
+		{
+			return CamPosition + CamRotation * ViewportToLocal(position);
+		}
+
+		public Vector3 ViewportToScreenPoint(Vector3 position)
+		{
+			Rect r = pixelRect;
+			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
+		}
+
+		public Vector3 ScreenToViewportPoint(Vector3 position)
+		{
+			Rect r = pixelRect;
+			return new Vector3(r.width != 0f ? (position.x - r.x) / r.width : 0f, r.height != 0f ? (position.y - r.y) / r.height : 0f, position.z);
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
+		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
+
+		public Ray ViewportPointToRay(Vector3 position)
+		{
+			if (orthographic)
+			{
+				Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+				return new Ray(origin, CamRotation * Vector3.forward);
+			}
+			Vector3 p = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+			Vector3 dir = (p - CamPosition).normalized;
+			return new Ray(p, dir);
+		}
+
+		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
+	}
+
+	public class Light : Behaviour
+	{
+		public LightType type = LightType.Point;
+		public Color color = Color.white;
+		public float intensity = 1f;
+		public float range = 10f;
+		public float spotAngle = 30f;
+		public float shadowStrength = 1f;
+		public LightShadows shadows = LightShadows.None;
+		public int cullingMask = -1;
+	}
+
+	public class Projector : Behaviour
+	{
+		public float fieldOfView = 60f;
+		public float nearClipPlane = 0.1f;
+		public float farClipPlane = 100f;
+		public float aspectRatio = 1f;
+		public bool orthographic;
+		public float orthographicSize = 10f;
+		public int ignoreLayers;
+		public Material material;
+	}
+}

@@ -1,0 +1,148 @@
+// Stand-in for the Unity engine: WWW as a real HTTP request (HttpClient) that finishes on a later frame.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	/// <summary>Starts the request at once on a background task; isDone becomes true once the answer
+	/// is in and at least one frame (Engine.Step) has begun since the request was made.</summary>
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		static readonly HttpClient s_Client = new HttpClient();
+
+		readonly string m_Url;
+		readonly int m_StartFrame;
+		readonly System.Threading.Tasks.Task m_Task;
+		byte[] m_Bytes;
+		string m_Error;
+		Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+		bool m_Disposed;
+
+		public WWW(string url) : this(url, null, null)
+		{
+		}
+
+		public WWW(string url, byte[] postData) : this(url, postData, null)
+		{
+		}
+
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			m_Url = url;
+			m_StartFrame = Time.frameCount;
+			m_Task = Fetch(url, postData, headers);
+		}
+
+		async System.Threading.Tasks.Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			try
+			{
+				using (HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url))
+				{
+					if (postData != null)
+						req.Content = new ByteArrayContent(postData);
+					if (headers != null)
+					{
+						foreach (KeyValuePair<string, string> h in headers)
+						{
+							if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null)
+								req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+						}
+					}
+					using (HttpResponseMessage resp = await s_Client.SendAsync(req).ConfigureAwait(false))
+					{
+						byte[] body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+						Dictionary<string, string> hs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Headers)
+							hs[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Content.Headers)
+							hs[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+						hs["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
+						m_Headers = hs;
+						m_Bytes = body;
+						if (!resp.IsSuccessStatusCode)
+							m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				m_Bytes = new byte[0];
+				m_Error = e.InnerException != null ? e.InnerException.Message : e.Message;
+			}
+		}
+
+		public string url
+		{
+			get { return m_Url; }
+		}
+
+		public bool isDone
+		{
+			get { return !m_Disposed && m_Task.IsCompleted && Time.frameCount > m_StartFrame; }
+		}
+
+		public override bool keepWaiting
+		{
+			get { return !isDone; }
+		}
+
+		public float progress
+		{
+			get { return isDone ? 1f : 0f; }
+		}
+
+		public float uploadProgress
+		{
+			get { return isDone ? 1f : 0f; }
+		}
+
+		public int bytesDownloaded
+		{
+			get { return isDone && m_Bytes != null ? m_Bytes.Length : 0; }
+		}
+
+		public string error
+		{
+			get { return isDone ? m_Error : null; }
+		}
+
+		public byte[] bytes
+		{
+			get { return isDone && m_Bytes != null ? m_Bytes : new byte[0]; }
+		}
+
+		public string text
+		{
+			get
+			{
+				byte[] b = bytes;
+				int start = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(b, start, b.Length - start);
+			}
+		}
+
+		public Dictionary<string, string> responseHeaders
+		{
+			get { return isDone ? m_Headers : new Dictionary<string, string>(); }
+		}
+
+		public static string EscapeURL(string s)
+		{
+			return Uri.EscapeDataString(s ?? "");
+		}
+
+		public static string UnEscapeURL(string s)
+		{
+			return Uri.UnescapeDataString(s ?? "");
+		}
+
+		public void Dispose()
+		{
+			m_Disposed = true;
+		}
+	}
+}
