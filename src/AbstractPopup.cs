@@ -19,7 +19,7 @@ public abstract class AbstractPopup : MonoBehaviour
 	private static Queue<QueuedShow> queuedPopups = new Queue<QueuedShow>();
 	private static HashSet<string> notReportedNames = new HashSet<string>();
 
-	protected bool Show(bool showQueued, params object[] showParams)
+	protected bool Show(bool showQueued = false, params object[] showParams)
 	{
 		// Popups destroyed with their scene no longer count as displayed.
 		displayedPopups.RemoveAll(p => p == null);

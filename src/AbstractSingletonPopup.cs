@@ -28,6 +28,11 @@ public abstract class AbstractSingletonPopup<T> : AbstractPopup where T : Abstra
 		}
 	}
 
+	public static bool exists
+	{
+		get { return self != null; }
+	}
+
 	protected virtual void Awake()
 	{
 		if (self != this)

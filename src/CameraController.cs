@@ -7,7 +7,8 @@ using UnityHelpers;
 public enum ControlsType
 {
     GYRO,
-    SWIPE
+    SWIPE,
+    JOYSTICK
 }
 
 public class CameraController : MonoBehaviour {

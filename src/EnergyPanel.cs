@@ -156,7 +156,7 @@ public class EnergyPanel : MonoBehaviour {
                         fullContainer.GetChild(zeroBasedEnergy).gameObject.SetActive(true);
 
                         var p = fullContainer.GetChild(zeroBasedEnergy).gameObject.SafeComponent<UIImpactAnim>();
-                        p.SetAnimationParams(5f, t, impact: true, resetSprite: true, animatedObject: fullContainer.GetChild(zeroBasedEnergy).gameObject);
+                        p.SetAnimationParams(5f, t, fullContainer.GetChild(zeroBasedEnergy).gameObject);
                         // At the end of the impact the spent icon becomes empty and the fade
                         // colour is reset for reuse.
                         p.OnFinished = () => {
@@ -175,7 +175,7 @@ public class EnergyPanel : MonoBehaviour {
 
                         var p = cautionContainer.GetChild(zeroBasedEnergy).gameObject.SafeComponent<UIImpactAnim>();
 
-                        p.SetAnimationParams(5f, t, impact: true, resetSprite: true, animatedObject: cautionContainer.GetChild(zeroBasedEnergy).gameObject);
+                        p.SetAnimationParams(5f, t, cautionContainer.GetChild(zeroBasedEnergy).gameObject);
                         p.OnFinished = () => {
                             fullContainer.GetChild(zeroBasedEnergy).gameObject.SetActive(false);
                             cautionContainer.GetChild(zeroBasedEnergy).gameObject.SetActive(false);

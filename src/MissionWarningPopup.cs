@@ -288,14 +288,14 @@ public class MissionWarningPopup : AbstractPopup {
 			}
 
 			SceneLoader.Instance.LoadScene(mission.sceneName);
-			// Level type for analytics: 1 for specOp, 2 for combat, 0 for any other type.
+			// Level type for analytics: 1 for specOp, 2 for primary, 0 for any other type.
 			int lvlType = 0;
 			if (mission.missionType == ChallengeMission.Type.specOp)
 				lvlType = 1;
-			else if (mission.missionType == ChallengeMission.Type.combat)
+			else if (mission.missionType == ChallengeMission.Type.primary)
 				lvlType = 2;
 			GameEventCollection.LevelEvent(lvlType, mission.missionIndex.ToString(), 0);
-		}, gameObject);
+		});
 
 		if (DailyChallengeController.GetCurrentEnergy() < mission.energyRequired)
 		{

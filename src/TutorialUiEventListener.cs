@@ -210,7 +210,7 @@ public class TutorialUiEventListener : MonoBehaviour
             // the delayed call to this object.
             Delayed.Call(5, () => { animator.SetBool(showAimingTutorialSwipeHash, false); }, gameObject);
         }
-        else if (UserPreferences.currentControlsType == ControlsType.GYROCOPE
+        else if (UserPreferences.currentControlsType == ControlsType.GYRO
             && eventsToRegister == EventsToRegister.firstMissionAimingTutorialGyro)
         {
             animator.SetBool(showAimingTutorialGyroHash, true);
@@ -229,7 +229,7 @@ public class TutorialUiEventListener : MonoBehaviour
         {
             animator.SetBool(showAimingTutorialSwipeHash, false);
         }
-        else if (UserPreferences.currentControlsType == ControlsType.GYROCOPE
+        else if (UserPreferences.currentControlsType == ControlsType.GYRO
             && eventsToRegister == EventsToRegister.firstMissionAimingTutorialGyro)
         {
             animator.SetBool(showAimingTutorialGyroHash, false);

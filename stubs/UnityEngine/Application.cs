@@ -170,6 +170,15 @@ namespace UnityEngine
 		public static bool genuineCheckAvailable { get { return true; } }
 		public static bool genuine { get { return false; } }
 
+		internal static void ResetValues()
+		{
+			platform = RuntimePlatform.Android;
+			systemLanguage = SystemLanguage.English;
+			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			targetFrameRate = -1;
+			isFocused = true;
+		}
+
 		// ---- levels ----
 
 		public static string loadedLevelName

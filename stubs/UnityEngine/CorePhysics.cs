@@ -62,7 +62,7 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		[NonSerialized] internal bool m_Enabled = true;
+		internal bool m_Enabled = true;
 		public bool isTrigger;
 		public PhysicMaterial sharedMaterial;
 		public PhysicMaterial material;

@@ -75,6 +75,22 @@ namespace UnityEngine
 			Step(Math.Max(1, frames));
 		}
 
+		/// <summary>Runs frames until the condition holds (checked before each frame) or maxFrames have
+		/// run; returns whether it holds. While a WWW request is still out it waits a millisecond per
+		/// frame so that the answer can come in.</summary>
+		public static bool StepUntil(Func<bool> condition, int maxFrames = 10000)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (condition())
+					return true;
+				if (WWW.Pending > 0)
+					System.Threading.Thread.Sleep(1);
+				RunFrame();
+			}
+			return condition();
+		}
+
 		static void RunFrame()
 		{
 			if (s_InFrame)
@@ -265,7 +281,17 @@ namespace UnityEngine
 			return 0;
 		}
 
+		// The array's runtime type is the asked type, so that "FindObjectsOfType(typeof(Light)) as Light[]" works.
 		internal static Object[] FindObjects(Type type, bool firstOnly)
+		{
+			List<Object> found = CollectObjects(type, firstOnly);
+			Object[] result = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, found.Count) : new Object[found.Count];
+			for (int i = 0; i < found.Count; i++)
+				result[i] = found[i];
+			return result;
+		}
+
+		static List<Object> CollectObjects(Type type, bool firstOnly)
 		{
 			List<Object> list = new List<Object>();
 			if (type == typeof(GameObject) || type == typeof(Object))
@@ -276,11 +302,11 @@ namespace UnityEngine
 					{
 						list.Add(go);
 						if (firstOnly)
-							return list.ToArray();
+							return list;
 					}
 				}
 				if (type == typeof(GameObject))
-					return list.ToArray();
+					return list;
 			}
 			if (!typeof(ScriptableObject).IsAssignableFrom(type))
 			{
@@ -294,7 +320,7 @@ namespace UnityEngine
 						{
 							list.Add(c);
 							if (firstOnly)
-								return list.ToArray();
+								return list;
 						}
 					}
 				}
@@ -307,11 +333,11 @@ namespace UnityEngine
 					{
 						list.Add(so);
 						if (firstOnly)
-							return list.ToArray();
+							return list;
 					}
 				}
 			}
-			return list.ToArray();
+			return list;
 		}
 
 		internal static Type FindType(string name)
@@ -578,7 +604,9 @@ namespace UnityEngine
 
 		/// <summary>For tests: destroys every object (DontDestroyOnLoad ones too), stops coroutines and
 		/// timers, clears the scenes, sets Time back to 0 and timeScale to 1, clears the OpenURL record,
-		/// the quit flag, the input state and the Resources cache.</summary>
+		/// the quit flag, the input state, the Resources cache, scene names that loads added to BuildScenes,
+		/// and the values tests set on Screen, SystemInfo and Application. PlayerPrefs (a file), registered
+		/// Android hosts and Resources.RootPath stay.</summary>
 		public static void Reset()
 		{
 			bool wasInFrame = s_InFrame;
@@ -634,6 +662,9 @@ namespace UnityEngine
 			SceneManagement.SceneManager.ResetScenes();
 			Time.ResetTime();
 			Input.ResetInput();
+			Screen.ResetValues();
+			SystemInfo.ResetValues();
+			Application.ResetValues();
 			Resources.ClearCache();
 			s_InFrame = wasInFrame;
 		}

@@ -100,7 +100,7 @@ namespace UnityEngine
 					return false;
 				for (Transform t = m_Transform; t != null; t = t.m_Parent)
 				{
-					if (!t.m_GameObject.m_ActiveSelf)
+					if (!t.m_GameObject.m_ActiveSelf || t.m_GameObject.m_IsAsset)
 						return false;
 				}
 				return true;

@@ -51,19 +51,17 @@ namespace UnityEngine
 			return name + " (" + GetType().FullName + ")";
 		}
 
-		internal bool IsAlive
-		{
-			get { return !m_Destroyed; }
-		}
-
+		// A destroyed object equals null; two references to objects are equal only if they are the same object.
 		static bool CompareBaseObjects(Object a, Object b)
 		{
-			bool aNull = ReferenceEquals(a, null) || a.m_Destroyed;
-			bool bNull = ReferenceEquals(b, null) || b.m_Destroyed;
+			bool aNull = ReferenceEquals(a, null);
+			bool bNull = ReferenceEquals(b, null);
 			if (aNull && bNull)
 				return true;
-			if (aNull || bNull)
-				return false;
+			if (bNull)
+				return a.m_Destroyed;
+			if (aNull)
+				return b.m_Destroyed;
 			return ReferenceEquals(a, b);
 		}
 

@@ -130,6 +130,7 @@ namespace UnityEngine.SceneManagement
 		static SceneData s_Active;
 		static int s_NextHandle = 1;
 		static int s_LoadingHandle;
+		static readonly List<string> s_AutoAdded = new List<string>();
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityAction<Scene> sceneUnloaded;
@@ -170,6 +171,7 @@ namespace UnityEngine.SceneManagement
 			if (index < 0 && !string.IsNullOrEmpty(name))
 			{
 				Engine.BuildScenes.Add(name);
+				s_AutoAdded.Add(name);
 				index = Engine.BuildScenes.Count - 1;
 			}
 			d.BuildIndex = index;
@@ -184,6 +186,9 @@ namespace UnityEngine.SceneManagement
 			s_All.Clear();
 			s_Pending.Clear();
 			s_LoadingHandle = 0;
+			foreach (string n in s_AutoAdded)
+				Engine.BuildScenes.Remove(n);
+			s_AutoAdded.Clear();
 			SceneData first = new SceneData();
 			first.Handle = s_NextHandle++;
 			first.Name = "";

@@ -55,6 +55,16 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void ResetValues()
+		{
+			width = 1280;
+			height = 720;
+			dpi = 320f;
+			fullScreen = true;
+			sleepTimeout = SleepTimeout.SystemSetting;
+			orientation = ScreenOrientation.LandscapeLeft;
+		}
+
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			Screen.width = width;
@@ -93,5 +103,15 @@ namespace UnityEngine
 		public static bool supportsRenderTextures { get; set; } = true;
 		public static bool supportsShadows { get; set; } = true;
 		public static int maxTextureSize { get; set; } = 4096;
+
+		internal static void ResetValues()
+		{
+			deviceModel = "Stand-in Device";
+			graphicsDeviceName = "Stand-in GPU";
+			graphicsMemorySize = 1024;
+			systemMemorySize = 2048;
+			supportsAccelerometer = false;
+			supportsGyroscope = false;
+		}
 	}
 }

@@ -7,8 +7,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	/// <summary>Starts the request at once on a background task; isDone becomes true once the answer
-	/// is in and at least one frame (Engine.Step) has begun since the request was made.</summary>
+	/// <summary>Starts the request at once on a background task (http(s) through HttpClient, file:// from
+	/// disk); isDone becomes true once the answer is in and at least one frame (Engine.Step) has begun
+	/// since the request was made.</summary>
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient s_Client = new HttpClient();
@@ -33,13 +34,29 @@ namespace UnityEngine
 		{
 			m_Url = url;
 			m_StartFrame = Time.frameCount;
+			System.Threading.Interlocked.Increment(ref s_Pending);
 			m_Task = Fetch(url, postData, headers);
+		}
+
+		static int s_Pending;
+
+		// Requests whose answer has not come in yet.
+		internal static int Pending
+		{
+			get { return System.Threading.Volatile.Read(ref s_Pending); }
 		}
 
 		async System.Threading.Tasks.Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			try
 			{
+				Uri uri;
+				if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile)
+				{
+					await System.Threading.Tasks.Task.Yield();
+					m_Bytes = System.IO.File.ReadAllBytes(uri.LocalPath);
+					return;
+				}
 				using (HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url))
 				{
 					if (postData != null)
@@ -72,6 +89,10 @@ namespace UnityEngine
 			{
 				m_Bytes = new byte[0];
 				m_Error = e.InnerException != null ? e.InnerException.Message : e.Message;
+			}
+			finally
+			{
+				System.Threading.Interlocked.Decrement(ref s_Pending);
 			}
 		}
 
