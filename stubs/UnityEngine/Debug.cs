@@ -62,7 +62,9 @@ namespace UnityEngine
 
 		public static void LogException(Exception exception)
 		{
-			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+			string trace = exception.StackTrace ?? "";
+			string first = trace.Split('\n')[0].Trim();
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (first.Length > 0 ? " (" + first + ")" : ""), trace);
 		}
 
 		public static void LogException(Exception exception, Object context)

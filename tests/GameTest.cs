@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Tests
+{
+	/// <summary>
+	/// Each test starts from an empty world: no objects, Time at 0, and its own empty PlayerPrefs file.
+	/// </summary>
+	public abstract class GameTest : IDisposable
+	{
+		protected readonly string dataPath;
+
+		protected GameTest()
+		{
+			Engine.Reset();
+			dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dataPath);
+			Engine.SetPersistentDataPath(dataPath);
+			PlayerPrefs.DeleteAll();
+		}
+
+		/// <summary>An active object with the given components, as a scene file would hold it.</summary>
+		protected static GameObject Make(string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			foreach (Type type in components)
+			{
+				go.AddComponent(type);
+			}
+			return go;
+		}
+
+		/// <summary>Sets a field by name, private or inherited, as the scene file sets a serialized field.</summary>
+		protected static void Set(object target, string field, object value)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (info != null)
+				{
+					info.SetValue(target, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		/// <summary>Reads a field by name, private or inherited.</summary>
+		protected static T Get<T>(object target, string field)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (info != null)
+				{
+					return (T)info.GetValue(target);
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		public virtual void Dispose()
+		{
+			Engine.Reset();
+		}
+	}
+}
