@@ -1,9 +1,5 @@
 using UnityEngine;
 
-public interface IUISelectable<T> {
-bool selected { get; set; }
-}
-
 /// <summary>
 /// Base for components that switch between a selected and an unselected look.
 /// </summary>

@@ -60,6 +60,31 @@ namespace Tests
 			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
+		/// <summary>The time server stand-in on the port that src/Resources/GetTimeStampConfig names, one for the test run.</summary>
+		protected static Servers.TimeServer TimeServer
+		{
+			get
+			{
+				if (timeServer == null)
+				{
+					timeServer = new Servers.TimeServer(28361);
+				}
+				return timeServer;
+			}
+		}
+		private static Servers.TimeServer timeServer;
+
+		/// <summary>Syncs the game's clock with the time server, as Initializer and GetTimeStamp do at start.</summary>
+		protected static void SyncServerTime()
+		{
+			TimeServer.answering = true;
+			UnityHelpers.MonoSingleton<GetTimeStamp>.ProvideInstance();
+			if (!Engine.StepUntil(() => GetTimeStamp.instance.IsSync, 3000))
+			{
+				throw new TimeoutException("no server time");
+			}
+		}
+
 		public virtual void Dispose()
 		{
 			Engine.Reset();

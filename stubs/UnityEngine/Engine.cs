@@ -654,6 +654,7 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			s_TimedDestroys.Clear();
 			ClearCoroutinesAndInvokes();
+			PlainState.Reset();
 			s_QuitPending = false;
 			QuitRequested = false;
 			OpenedUrls.Clear();
