@@ -64,8 +64,9 @@ public class UIGenericInOut : MonoBehaviour
 	{
 		if (rect != null && duration > 0f)
 		{
-			rect.alpha = Mathf.MoveTowards(rect.alpha, targetAlpha, deltaTime / duration);
-			if (rect.alpha != targetAlpha)
+			float alpha = Mathf.MoveTowards(rect.alpha, targetAlpha, deltaTime / duration);
+			rect.alpha = alpha;
+			if (alpha != targetAlpha)
 			{
 				return;
 			}

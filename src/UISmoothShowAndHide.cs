@@ -42,8 +42,9 @@ public class UISmoothShowAndHide : MonoBehaviour
 	{
 		if (rect != null && duration > 0f)
 		{
-			rect.alpha = Mathf.MoveTowards(rect.alpha, targetAlpha, deltaTime / duration);
-			if (rect.alpha != targetAlpha)
+			float alpha = Mathf.MoveTowards(rect.alpha, targetAlpha, deltaTime / duration);
+			rect.alpha = alpha;
+			if (alpha != targetAlpha)
 			{
 				return;
 			}
