@@ -41,6 +41,11 @@ namespace Example
 
 			bool reached = Engine.StepUntil(() => Engine.LoadedScenes.Contains("MainMenu") || Engine.LoadedScenes.Contains("SharedScene") || Engine.QuitRequested, MaxFrames);
 			Console.WriteLine("[example] " + (reached ? "reached " : "stopped after " + MaxFrames + " frames in ") + string.Join(" -> ", Engine.LoadedScenes) + " (frame " + Time.frameCount + ")");
+			Console.WriteLine("[example] server time synced: " + DailyChallengeController.isSync + ", bundle server requests: " + bundleServer.requests);
+			if (Advisor.Instance != null)
+			{
+				Console.WriteLine("[example] loading screen hint (" + Localization.language + "): " + Advisor.Instance.textField.text);
+			}
 			return reached && Engine.Exceptions.Count == 0 ? 0 : 1;
 		}
 	}

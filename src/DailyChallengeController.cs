@@ -376,10 +376,11 @@ public static class DailyChallengeController
 
         // Level 1 maps to index 0 (30 s); levels below 1 clamp to index 0 and levels above 7 to
         // the last entry (50 min).
-        upgradeLevel = Mathf.Clamp(upgradeLevel - 1, 0, deliveryTimes.Length - 1);
-        // A stored override for the clamped index replaces the table value.
+        int index = Mathf.Clamp(upgradeLevel - 1, 0, deliveryTimes.Length - 1);
+        // A stored override for the level (as SetUpgradeDeliveryTimeForWeapon keys it) replaces
+        // the table value.
         return ObscuredPrefs.GetInt(upgradeDeliveryTimeForWeaponKey + upgradeLevel,
-            deliveryTimes[upgradeLevel]);
+            deliveryTimes[index]);
     }
 
     public static void SetUpgradeDeliveryTimeForWeapon(int upgradeLevel, int time)

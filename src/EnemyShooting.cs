@@ -860,9 +860,7 @@ public class EnemyShooting : MonoBehaviour {
 			case "startDelay":
 				return currentBalance.prop_startDelay[0]._value;
 			case "damage":
-				// This key reads prop_delayBetweenSeries rather than a damage property, so Damage
-				// returns the series delay whenever a balance asset is in use.
-				return currentBalance.prop_delayBetweenSeries[0]._value;
+				return currentBalance.prop_damage[0]._value;
 			case "reloadingDuration":
 				return currentBalance.prop_reloadingDuration[0]._value;
 			case "bulletVelocityGrenade":

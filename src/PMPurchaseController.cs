@@ -59,6 +59,7 @@ public class PMPurchaseController : MonoBehaviour, ICoroutable {
         
         foreach (PMProductInfo it in curProducts)
             _products.Add(it.Clone());
+        InitializePurchases();
     }
     
     public static PMPurchaseController Instance

@@ -615,7 +615,7 @@ public class PlayerManager : MonoSingleton<PlayerManager>
 			ScoreManager.Instance.Reset(false);
 		}
 		
-		SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+		SceneLoader.Instance.LoadScene(SceneManager.GetActiveScene().name);
 	}
 
 	public void ForceImmediateWin() 

@@ -15,6 +15,11 @@ public class UIExtendedLocalize : MonoBehaviour
 		}
 	}
 
+	private void OnLocalize()
+	{
+		Start();
+	}
+
 	public void SetKey(string newKey)
 	{
 		key = newKey;

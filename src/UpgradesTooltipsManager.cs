@@ -32,6 +32,7 @@ public class UpgradesTooltipsManager : MonoBehaviour
     public void Awake()
     {
         buttons_bottom.SetActive(false);
+        Evt.Register<string>(UIMap.UIMAP_SHOW_NODE_EVENT, onUIMapShowNodeEvent);
     }
 
     public void OnDisable()
@@ -58,6 +59,7 @@ public class UpgradesTooltipsManager : MonoBehaviour
 
     public void OnDestroy()
     {
+        Evt.Unregister<string>(UIMap.UIMAP_SHOW_NODE_EVENT, onUIMapShowNodeEvent);
         if (!TutorialManager.TutorialPassed())
             return;
 

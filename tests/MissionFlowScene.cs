@@ -1,6 +1,8 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityHelpers;
+using Xunit;
 
 namespace Tests
 {
@@ -37,7 +39,23 @@ namespace Tests
 			assets.ranks = Resources.Load<RanksDefinition>("MissionFlow/Ranks");
 			new GameObject("ScoreManager").AddComponent<ScoreManager>();
 			MonoSingleton<ChallengeBalance>.ProvideInstance();
+			Loader();
+			return Resources.Load<ChallengeMissionSet>("MissionFlow/Harbor");
+		}
+
+		/// <summary>The kept objects of the first scene that take the player in and out of missions:
+		/// the scene loader with its advisor, the trial weapon and the store with its revive product.</summary>
+		public static void Loader()
+		{
 			new GameObject("ChallengeTrialWeapon").AddComponent<ChallengeTrialWeapon>();
+			PMProductInfo revive = new PMProductInfo();
+			revive.tabType = PMPurchaseController.TabType.revive;
+			revive.itemName = "revive";
+			Set(revive, "productIDForAndroid", "revive");
+			revive.gears = new PMProductGear[0];
+			GameObject store = Inactive("PMPurchaseController");
+			store.AddComponent<PMPurchaseController>().Products = new System.Collections.Generic.List<PMProductInfo> { revive };
+			store.SetActive(true);
 
 			GameObject advisorGo = Inactive("Advisor");
 			Advisor advisor = advisorGo.AddComponent<Advisor>();
@@ -53,7 +71,6 @@ namespace Tests
 			advisorGo.transform.parent = loaderGo.transform;
 			loaderGo.SetActive(true);
 			advisorGo.SetActive(true);
-			return Resources.Load<ChallengeMissionSet>("MissionFlow/Harbor");
 		}
 
 		/// <summary>The popup of reward boxes of the results screen.</summary>
@@ -97,6 +114,9 @@ namespace Tests
 			summary.nextLevelText.gameObject.AddComponent<UILabel>();
 			summary.nextButton = Child<SwitchSceneMapButton>(go, "NextButton").gameObject;
 			Child<RetryButton>(go, "RetryButton");
+			MinigunGiftPopup minigun = new GameObject("Popup - Minigun gift").AddComponent<MinigunGiftPopup>();
+			minigun.buyButton = Child<UIButtonDelegate>(minigun.gameObject, "Buy");
+			minigun.closeButton = Child<UIButtonDelegate>(minigun.gameObject, "Close");
 			return summary;
 		}
 
@@ -131,6 +151,62 @@ namespace Tests
 				}
 			}
 			throw new MissingFieldException(target.GetType().Name, field);
+		}
+	}
+
+	/// <summary>
+	/// A test that plays the mission of tests/MissionScene as the game loads it: SceneLoader loads
+	/// the mission scene, then SharedScene, whose objects (with what configure adds) are built when
+	/// the engine loads it.
+	/// </summary>
+	public abstract class MissionFlowTest : GameTest
+	{
+		protected MissionScene scene;
+		private Action<MissionScene> configure;
+
+		protected MissionScene Play(Action<MissionScene> configure = null)
+		{
+			this.configure = configure;
+			MissionFlowScene.Loader();
+			scene = new MissionScene();
+			scene.BuildPersistent();
+			// The built-in world's set, as SceneLoader knows it by name.
+			scene.set.name = "Harbor";
+			scene.set.loadingScreenTexture = "HarbourLoading";
+			SceneManager.sceneLoaded += OnSceneLoaded;
+			SceneLoader.Instance.LoadScene(scene.mission.sceneName);
+			Assert.True(Engine.StepUntil(() => scene.playerManager != null && Engine.LoadedScenes.Contains("SharedScene"), 300));
+			Engine.Step(5);
+			scene.Go();
+			Engine.StepSeconds(1f);
+			return scene;
+		}
+
+		private void OnSceneLoaded(Scene loaded, LoadSceneMode mode)
+		{
+			if (loaded.name != "SharedScene")
+			{
+				return;
+			}
+			new GameObject("PersistentAssets").AddComponent<PersistentAssets>().ranks = Resources.Load<RanksDefinition>("MissionFlow/Ranks");
+			MissionScene next = new MissionScene();
+			next.mission = scene.mission;
+			next.set = scene.set;
+			next.configure = configure;
+			next.Build();
+			scene = next;
+		}
+
+		/// <summary>A button of the mission's UI, found by name.</summary>
+		protected GameObject Button(string name)
+		{
+			return scene.ui.FindGameObjectWithNameInChilds(name);
+		}
+
+		public override void Dispose()
+		{
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+			base.Dispose();
 		}
 	}
 }

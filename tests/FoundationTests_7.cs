@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Issue 7: taps on UIButtonDelegate reaching the game's popups, and the popup queue of AbstractPopup.</summary>
+	public class FoundationPopupTests : FoundationTest
+	{
+		static ConfirmationPopup ConfirmationPopup(GameObject root)
+		{
+			GameObject go = Under(root, "ConfirmationPopup", typeof(UIPanel));
+			ConfirmationPopup popup = go.AddComponent<ConfirmationPopup>();
+			popup.confirmButton = Under(go, "confirm", typeof(UISprite));
+			popup.cancelButton = Under(go, "cancel", typeof(UISprite));
+			popup.description = Text(go, "description");
+			popup.price = Text(go, "price");
+			popup.additionalInfo = Text(go, "info");
+			popup.softCurrency = Under(go, "coin");
+			popup.hardCurrency = Under(go, "eagle");
+			popup.animationClip = new AnimationClip("popupIntro", 0.3f);
+			foreach (Transform child in go.transform)
+			{
+				child.gameObject.SetActive(false);
+			}
+			return popup;
+		}
+
+		[Fact]
+		public void ConfirmTap_RunsTheSuccessOnlyAfterTheIntro_AndCancelTapRejects()
+		{
+			GameObject root = Scene("menu");
+			ConfirmationPopup popup = ConfirmationPopup(root);
+			root.SetActive(true);
+			WeaponItem ak = Resources.Load<WeaponItem>("Menu/Weapons/ak-47");
+			GearItem kevlar = Resources.Load<GearItem>("Menu/Gear/kevlar");
+			List<string> outcome = new List<string>();
+			List<string> opened = Heard<string>("GameAnalytics.NewPopup");
+			List<string> closed = Heard<string>("GameAnalytics.PopupClosed");
+
+			global::ConfirmationPopup.Instance.Show(ak, () => outcome.Add("bought"), () => outcome.Add("rejected"));
+			Assert.True(popup.confirmButton.activeSelf);
+			Assert.Equal("confirmationDscNewWeapon AK-47", popup.description.text);
+			Assert.Equal("500", popup.price.text);
+			Assert.True(popup.softCurrency.activeSelf);
+			Assert.False(popup.hardCurrency.activeSelf);
+			Assert.False(popup.additionalInfo.gameObject.activeSelf);
+			Tap(popup.confirmButton);
+			Engine.StepSeconds(1);
+			Assert.Empty(outcome);
+			Assert.Equal(new[] { "ConfirmationPopup" }, opened);
+
+			Tap(popup.confirmButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(new[] { "bought" }, outcome);
+			Assert.False(popup.confirmButton.activeSelf);
+			Assert.Equal(new[] { "ConfirmationPopup" }, closed);
+
+			global::ConfirmationPopup.Instance.Show(kevlar, () => outcome.Add("bought"), () => outcome.Add("rejected"));
+			Assert.Equal("Kevlar", popup.description.text);
+			Tap(popup.cancelButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(new[] { "bought", "rejected" }, outcome);
+			Assert.False(popup.cancelButton.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void APopupShownWhileAnotherIsOpen_IsQueuedAndShownWhenTheFirstCloses()
+		{
+			GameObject root = Scene("summary");
+			GameObject unlockGo = Under(root, "Unlock new world popup", typeof(UnlockNewWorldPopup));
+			UnlockNewWorldPopup unlock = unlockGo.GetComponent<UnlockNewWorldPopup>();
+			unlock.confirmButtonGO = Under(unlockGo, "ok", typeof(UISprite));
+			GameObject bonusGo = Under(root, "Currency bonus popup", typeof(AudioSource), typeof(CurrencyBonusPopup));
+			CurrencyBonusPopup bonus = bonusGo.GetComponent<CurrencyBonusPopup>();
+			bonus.confirmButtonGO = Under(bonusGo, "collect", typeof(UISprite));
+			bonus.headerText = Text(bonusGo, "header");
+			bonus.descriptionText = Text(bonusGo, "description");
+			bonus.currencyAmountText = Text(bonusGo, "amount");
+			bonus.hardCurrencyIcon = Under(bonusGo, "eagle");
+			bonus.softCurrencyIcon = Under(bonusGo, "coin");
+			foreach (GameObject popup in new[] { unlockGo, bonusGo })
+			{
+				foreach (Transform child in popup.transform)
+				{
+					child.gameObject.SetActive(false);
+				}
+			}
+			root.SetActive(true);
+			List<string> opened = Heard<string>("GameAnalytics.NewPopup");
+
+			UnlockNewWorldPopup.instance.Show();
+			CurrencyBonusPopup.instance.Show(50, true, null, null);
+			Assert.True(unlock.confirmButtonGO.activeSelf);
+			Assert.False(bonus.confirmButtonGO.activeSelf);
+			Assert.Equal(new[] { "UnlockNewWorldPopup" }, opened);
+
+			Tap(unlock.confirmButtonGO);
+			Assert.False(unlock.confirmButtonGO.activeSelf);
+			Assert.True(bonus.confirmButtonGO.activeSelf);
+			Assert.Equal("BONUS", bonus.headerText.text);
+			Assert.Equal("50", bonus.currencyAmountText.text);
+			Assert.True(bonus.softCurrencyIcon.activeSelf);
+			Assert.False(bonus.hardCurrencyIcon.activeSelf);
+			Assert.Equal(new[] { "UnlockNewWorldPopup", "CurrencyBonusPopup" }, opened);
+
+			Tap(bonus.confirmButtonGO);
+			Assert.Equal(50f, UserPreferences.SoftCurrency);
+			Assert.False(bonus.confirmButtonGO.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}

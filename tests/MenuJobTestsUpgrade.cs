@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class MenuUpgradeTests : MenuArmoryTest
+	{
+		WeaponStatsPanel stats;
+		GearCategory pistols;
+
+		static UpgradeStepsController Steps(Component parent, string name)
+		{
+			UpgradeStepsController steps = Ui<UpgradeStepsController>(name, parent);
+			for (int i = 0; i < 3; i++)
+				steps.steps.Add(Ui<UpgradeStepUI>("step" + i, steps));
+			return steps;
+		}
+
+		/// <summary>The armory with the pistol tab open and the upgrade screen that its entries' upgrade
+		/// buttons lead to, with the delivery restorer of the menu scene.</summary>
+		void UpgradeScene()
+		{
+			ArmoryScene();
+			Activate(Ui<RestoreUpgradesDelivery>("RestoreUpgradesDelivery"));
+			Store(new PMProductInfo { tabType = PMPurchaseController.TabType.oneKeyFullUpgrade, itemName = "onekey", name = "FULL UPGRADE" });
+			UIWeaponUpgradeMapButton upgrade = weaponButton.GetComponent<WeaponBuyEquip>().upgradeButton.AddComponent<UIWeaponUpgradeMapButton>();
+			upgrade.viewName = "upgradeBackToOverview";
+			pistols = WeaponTab("pistolTab_get", "PistolsGet", GearItem.GearItemCategory.PISTOL);
+			GameObject node = Child(map, "upgradeBackToOverview", typeof(UINode));
+			WeaponUpgradePanel panel = Ui<WeaponUpgradePanel>("UpgradeView", node);
+			node.GetComponent<UINode>().view = panel.gameObject;
+			panel.gameObject.SetActive(false);
+			panel.backButton = Ui<UIMapButton>("back", panel);
+			stats = Ui<WeaponStatsPanel>("UpgradeStats", panel);
+			panel.upgradeStats = stats;
+			foreach (FieldInfo f in typeof(WeaponStatsPanel).GetFields())
+			{
+				object value = f.GetValue(stats);
+				if (f.FieldType == typeof(UpgradeStepsController))
+					f.SetValue(stats, Steps(stats, f.Name));
+				else if (f.Name.StartsWith("startUpgrading"))
+					((GameObject)value).AddComponent<UISelectSprite>().gameObject.AddComponent<BoxCollider>();
+				else if (f.Name.StartsWith("upgradeDelivery") && f.Name.EndsWith("Panel"))
+					Fill(((GameObject)value).AddComponent<UpgradeDeliveryButton>());
+				else if (value is UIText && f.Name.EndsWith("Label") && !f.Name.Contains("By"))
+					((UIText)value).gameObject.AddComponent<BoxCollider>();
+			}
+			stats.advertBtn.AddComponent<AdvertsUpgradeWweaponButton>();
+			map.defaultDefaultView = "pistolTab_get";
+			Activate(map);
+			Engine.Step();
+		}
+
+		/// <summary>Opens the glock's upgrade screen from its armory entry and starts the suggested
+		/// accuracy upgrade for coins.</summary>
+		void StartGlockUpgrade()
+		{
+			Tap(Entry(pistols, "glock").upgradeButton);
+			Engine.StepSeconds(0.5f);
+			Assert.Equal("Glock", Text(stats.weaponName));
+			Assert.True(stats.upgradeDamageButton.activeSelf);
+			Assert.Equal("200", Text(stats.upgradeDamagePrice));
+			Tap(stats.upgradeDamageButton);
+			Assert.EndsWith("30s", Text(confirmation.additionalInfo));
+			Confirm();
+			Assert.Equal(3800f, UserPreferences.SoftCurrency);
+			Assert.True(stats.upgradeDeliveryAccuracyPanel.activeSelf);
+			Assert.Equal(0, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
+		}
+
+		// Job 11: an upgrade bought for coins is delivered after its 30 seconds, counting down on
+		// the delivery button, and then raises the weapon's power.
+		[Fact]
+		public void UpgradeArrivesWhenItsTimeHasPassed()
+		{
+			UpgradeScene();
+			StartGlockUpgrade();
+			UpgradeDeliveryButton delivery = stats.upgradeDeliveryAccuracyPanel.GetComponent<UpgradeDeliveryButton>();
+			Assert.Equal("0:30", Text(delivery.deliveryTime));
+			Assert.Equal("1", Text(delivery.deliveryPrice));
+			Engine.StepSeconds(31);
+			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
+			Assert.False(PersistentDataAccessors.IsWaitingForUpgradeDelivery(Weapon("glock"), "accuracy"));
+			Assert.Equal("14", Text(stats.totalPowerValue));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Job 11: eagles finish a pending delivery at once.
+		[Fact]
+		public void EaglesFinishTheDeliveryAtOnce()
+		{
+			UpgradeScene();
+			StartGlockUpgrade();
+			Tap(stats.instantDeliveryAccuracyButton);
+			Assert.Equal("1", Text(confirmation.price));
+			Confirm();
+			Assert.Equal(99f, UserPreferences.HardCurrency);
+			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
+			Assert.Equal("14", Text(stats.totalPowerValue));
+			Engine.StepSeconds(31);
+			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Job 37: the revive offer after the player dies.</summary>
+	public class MissionFlowReviveTests : MissionFlowTest
+	{
+		private AndroidHost.MUtils host;
+
+		private static void ReviveOffer(MissionScene m)
+		{
+			GameObject button = MissionScene.Obj("ReviveButton", m.revivePanel);
+			ReviveOpatio revive = MissionScene.Add<ReviveOpatio>(button);
+			revive.advertReviveBtn = MissionScene.Obj("AdReviveButton", m.revivePanel);
+			revive.advertGetItemBtn = MissionScene.Obj("AdItemButton", m.revivePanel);
+			m.uiManager.reviveTimerLabel = MissionScene.Add<UILabel>(MissionScene.Obj("Timer", m.revivePanel));
+		}
+
+		/// <summary>The enemies' shots take the player's last health.</summary>
+		private void Die()
+		{
+			host = AndroidHost.MUtils.Register();
+			new GameObject("AndroidInfo").AddComponent<AndroidInfo>();
+			Play(ReviveOffer);
+			scene.health.TakeDamage(1000f, scene.player.transform.position);
+			Engine.Step();
+			Assert.True(scene.revivePanel.activeSelf);
+			Assert.False(Button("AdReviveButton").activeSelf);
+			Assert.Equal("10", scene.uiManager.reviveTimerLabel.text);
+		}
+
+		[Fact]
+		public void PayingForReviveEndsUnpaidAndTheMissionIsLost()
+		{
+			Die();
+			float eagles = UserPreferences.HardCurrency;
+			Button("ReviveButton").SendMessage("OnClick");
+			Engine.Step(3);
+
+			Assert.Contains("pay(AndroidInfo, PayCallBack, revive)", host.calls);
+			Assert.False(scene.revivePanel.activeSelf);
+			Assert.True(scene.killedPanel.activeSelf);
+			Assert.True(scene.playerManager.paused);
+			Assert.Equal(eagles, UserPreferences.HardCurrency);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void LettingTheOfferRunOutEndsTheMission()
+		{
+			Die();
+			Engine.StepSeconds(5f);
+			Assert.Equal("5", scene.uiManager.reviveTimerLabel.text);
+			Engine.StepSeconds(5.1f);
+
+			Assert.False(scene.revivePanel.activeSelf);
+			Assert.True(scene.killedPanel.activeSelf);
+			Assert.DoesNotContain(host.calls, c => c.StartsWith("pay("));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}

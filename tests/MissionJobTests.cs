@@ -1,0 +1,99 @@
+using System;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Job 31: play a mission, from the briefing's Go to the mission won or lost.</summary>
+	public class MissionPlayTests : GameTest
+	{
+		[Fact]
+		public void MissionPlay_KillingEveryWaveWinsPaysAndUnlocksTheNextMission()
+		{
+			MissionScene m = new MissionScene().Build();
+			Engine.Step();
+			m.Go();
+			Assert.False(m.briefing.activeSelf);
+
+			Enemy first = m.KillNextEnemy();
+			Assert.False(first.alive);
+			Assert.Equal(1, ScoreManager.Instance.KillCount);
+			Assert.False(m.finishedPanel.activeSelf);
+			m.KillNextEnemy(head: true);
+			Engine.StepSeconds(1f);
+
+			Assert.Equal(2, ScoreManager.Instance.KillCount);
+			Assert.True(m.finishedPanel.activeSelf);
+			Assert.False(m.hud.activeSelf);
+			// main reward 250 and the headshot bonus for the one headshot kill
+			Assert.Equal(250 + DailyChallengeController.headshotBonus, (int)UserPreferences.SoftCurrency);
+			Assert.False(Resources.Load<ChallengeMission>("Mission/Mission2").Locked);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void MissionPlay_ShotDownByEnemiesTheMissionIsLost()
+		{
+			MissionScene m = new MissionScene().Build();
+			Engine.Step();
+			m.Go();
+			m.NextEnemy();
+			Engine.StepUntil(() => m.health._health <= 0f, 900);
+
+			// the revive offer comes first; left alone it closes and the mission is lost
+			Assert.True(m.revivePanel.activeSelf);
+			Assert.True(m.playerManager.paused);
+			Engine.StepSeconds(m.uiManager.reviveTime + 1f);
+			Assert.False(m.revivePanel.activeSelf);
+			Assert.True(m.killedPanel.activeSelf);
+			Assert.False(m.finishedPanel.activeSelf);
+			Assert.Equal(0, (int)UserPreferences.SoftCurrency);
+			Assert.True(Resources.Load<ChallengeMission>("Mission/Mission2").Locked);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void MissionPlay_ReloadZoomSwitchAndKnifeFromTheHud()
+		{
+			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "ak47");
+			MissionScene m = new MissionScene().Build();
+			Engine.Step();
+			m.Go();
+			Enemy enemy = m.NextEnemy();
+			m.AimAt(enemy);
+
+			// a full clip is not reloaded: the fire button still fires at once
+			m.reloadButton.SendMessage("OnClick");
+			Assert.True(m.weapon.ShootStart());
+			Engine.StepUntil(() => m.weapon.CurrentWeaponBulletsLeft == 0, 100);
+			m.weapon.ShootStop();
+			// the empty clip reloads by itself; pressing fire meanwhile shoots nothing
+			Assert.False(m.weapon.ShootStart());
+			Assert.Equal(0, m.weapon.CurrentWeaponBulletsLeft);
+			Engine.StepSeconds(1.2f);
+			Assert.Equal(3, m.weapon.CurrentWeaponBulletsLeft);
+
+			m.zoomButton.SendMessage("OnClick");
+			Assert.True(m.weapon.IsInZoomMode);
+			Assert.True(m.playerCamera.GetComponent<CameraZoomController>().ZoomEnabled);
+			Engine.StepSeconds(1.1f);
+			m.zoomButton.SendMessage("OnClick");
+			Assert.False(m.weapon.IsInZoomMode);
+
+			m.swapButton.SendMessage("OnClick");
+			Engine.StepSeconds(1f);
+			Assert.Equal("ak47", m.weapon.CurrentWeapon.itemKey);
+			Assert.Equal("ak47", ObscuredPrefs.GetString("weapon"));
+			Assert.Equal("glock", ObscuredPrefs.GetString("pistol"));
+
+			m.knifeButton.SendMessage("OnClick");
+			Engine.StepSeconds(0.4f);
+			Assert.True(m.weapon.knifeRenderer.activeSelf);
+			Engine.StepSeconds(0.8f);
+			Assert.False(m.weapon.knifeRenderer.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}

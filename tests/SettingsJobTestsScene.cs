@@ -1,0 +1,78 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace Tests
+{
+	/// <summary>
+	/// Builds the objects that the settings, language, services and developer jobs (3, 5, 23-30)
+	/// need, as the menu scene holds them; the data comes from src/Resources/Settings.
+	/// </summary>
+	public static class SettingsScene
+	{
+		/// <summary>An object whose components wake when it (or its parent) is switched on.</summary>
+		public static GameObject Inactive(string name, GameObject parent = null)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			if (parent != null)
+			{
+				go.transform.parent = parent.transform;
+				go.SetActive(true);
+			}
+			return go;
+		}
+
+		/// <summary>A child object with a component, as the scene holds it under parent.</summary>
+		public static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			return go.AddComponent<T>();
+		}
+
+		/// <summary>A plain child object (a button, an icon).</summary>
+		public static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
+		/// <summary>A tap: NGUI sends OnClick to the touched object.</summary>
+		public static void Tap(GameObject go)
+		{
+			go.SendMessage("OnClick");
+		}
+
+		public static void Tap(Component c)
+		{
+			c.gameObject.SendMessage("OnClick");
+		}
+
+		/// <summary>A static field as a fresh process has it (the statics a restart clears).</summary>
+		public static void SetStatic(Type type, string field, object value)
+		{
+			type.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
+		}
+
+		/// <summary>The player leaves the app (the engine writes the prefs), the system ends it, and it starts
+		/// again: objects and the statics that cache saved values are gone, the prefs are read from the file.</summary>
+		public static void Restart()
+		{
+			Engine.Pause(true);
+			Engine.Reset();
+			PlayerPrefs.Reload();
+			SetStatic(typeof(QualityController), "qualityLevel", QualityController.QualityLevel.UNDEFINED);
+			SetStatic(typeof(DailyChallengeController), "numEaglesForUpgradeDeliveryMinuteAssigned", false);
+		}
+
+		/// <summary>The Android host and the first scene's AndroidInfo object.</summary>
+		public static AndroidHost.MUtils Host()
+		{
+			AndroidHost.MUtils host = AndroidHost.MUtils.Register();
+			new GameObject("AndroidInfo").AddComponent<AndroidInfo>();
+			return host;
+		}
+	}
+}

@@ -1,0 +1,691 @@
+using System;
+using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The shop's data as the scene files hold it on PMPurchaseController and the reward popups;
+	/// src/Resources/Shop/*.asset fill it.
+	/// </summary>
+	public class ShopData : ScriptableObject
+	{
+		public List<PMProductInfo> products;
+		public List<RewardSlotSet> daily;
+		public RewardSlot dailyDefault;
+		public List<RewardSlot> nextDay;
+		public List<RewardSlotDay> days;
+		public List<RewardSlot> firstPay;
+		public List<RewardSlot> czGift;
+	}
+
+	/// <summary>
+	/// Jobs 15-22: energy, daily reward, login gifts, packs for real money, restore, promotions,
+	/// rewarded ads and mystery boxes, each from the object the engine or NGUI calls first.
+	/// </summary>
+	public partial class ShopJobTests : GameTest
+	{
+		// ---- the scene's objects ----
+
+		protected static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			GameObject go = Make(name, components);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
+		protected static UIText Text(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
+		}
+
+		protected static UILabel Label(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(UILabel)).GetComponent<UILabel>();
+		}
+
+		protected static T Monit<T>(string name) where T : SimpleMonit
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			T monit = go.AddComponent<T>();
+			monit.title = Label(go, "title");
+			monit.message = Label(go, "message");
+			ConfirmMonit confirm = monit as ConfirmMonit;
+			if (confirm != null)
+			{
+				confirm.confirmButton = Child(go, "ok");
+			}
+			ConfirmRejectMonit reject = monit as ConfirmRejectMonit;
+			if (reject != null)
+			{
+				reject.cancelButton = Child(go, "cancel");
+			}
+			return monit;
+		}
+
+		protected static void Tap(GameObject button)
+		{
+			button.SendMessage("OnClick");
+		}
+
+		protected static void Tap(Component button)
+		{
+			Tap(button.gameObject);
+		}
+
+		/// <summary>A player past the tutorial, as TutorialManager leaves the prefs at its end.</summary>
+		protected static void PastTutorial()
+		{
+			ObscuredPrefs.SetInt(TutorialManager.TUTORIAL_STEP, (int)TutorialManager.TutorialState.stateTutorialCompleted);
+			DailyChallengeController.EnableAutoEnergyRefill();
+		}
+
+		/// <summary>Lets the server clock run offsetSeconds ahead of now and syncs the game with it.</summary>
+		protected static void ServerTimeAt(long offsetSeconds)
+		{
+			TimeServer.offsetSeconds = offsetSeconds;
+			SyncServerTime();
+			// A request already on its way may carry the earlier clock: ask once more.
+			GetTimeStamp.instance.Refresh();
+			Assert.True(Engine.StepUntil(() => GetTimeStamp.instance.IsSync, 3000));
+		}
+
+		protected static ShopData Data(string name)
+		{
+			return Resources.Load<ShopData>("Shop/" + name);
+		}
+
+		protected static float Eagles { get { return UserPreferences.HardCurrency; } }
+		protected static float Coins { get { return UserPreferences.SoftCurrency; } }
+
+		/// <summary>The energy popup of the menu scene, named as its Instance looks it up.</summary>
+		protected static T EnergyPopup<T>(ConfirmMonit info) where T : NotEnoughEnergyPopup
+		{
+			GameObject root = new GameObject("Popup - Not enough energy", typeof(UIPanel));
+			root.SetActive(false);
+			T popup = root.AddComponent<T>();
+			GameObject go = Child(root, "window");
+			popup.RefillObj = Child(go, "refill");
+			popup.AdObj = Child(go, "ad");
+			popup.refillForEaglesButton = Child(popup.RefillObj, "refill button");
+			popup.watchAdButton = Child(popup.AdObj, "watch ad button");
+			popup.backButton = Child(go, "back", typeof(UIButtonDelegate)).GetComponent<UIButtonDelegate>();
+			popup.notEnoughTitle = Child(go, "title not enough");
+			popup.buyEnergyTitle = Child(go, "title buy");
+			popup.timerAndDescription = Label(go, "timer");
+			popup.requiredEagles = Label(popup.RefillObj, "price");
+			popup.infoPopup = info;
+			popup.animationClip = new AnimationClip("popup", 0.3f);
+			root.SetActive(true);
+			return popup;
+		}
+
+		/// <summary>The insufficient-balance popup with its product button prefab.</summary>
+		protected static PurchasePopup BalancePopup(GameObject buttonPrefab, ConfirmMonit confirm)
+		{
+			GameObject go = new GameObject("Popup - InsufficientBalance", typeof(UIPanel));
+			go.SetActive(false);
+			PurchasePopup popup = go.AddComponent<PurchasePopup>();
+			popup.confirmPanel = confirm;
+			popup.exitButton = Child(go, "exit");
+			popup.titleNotEnoughCoins = Child(go, "title coins");
+			popup.titleNotEnoughtEagles = Child(go, "title eagles");
+			popup.buttonPrefab = buttonPrefab;
+			popup.content = Child(go, "content", typeof(UIGrid));
+			go.SetActive(true);
+			return popup;
+		}
+
+		/// <summary>
+		/// A product button prefab as PMProductsList and PurchasePopup instantiate it: kept under an
+		/// inactive holder so that only its copies come alive.
+		/// </summary>
+		protected static GameObject ButtonPrefab()
+		{
+			GameObject holder = new GameObject("prefabs");
+			holder.SetActive(false);
+			GameObject go = Child(holder, "Product button", typeof(UIWidget), typeof(PurchaseButton));
+			PurchaseButton b = go.GetComponent<PurchaseButton>();
+			b.mainWidget = go.GetComponent<UIWidget>();
+			b.titleLabel = Label(go, "title");
+			b.priceLabel = Label(go, "price");
+			b.softLabel = Label(go, "soft");
+			b.hardLabel = Label(go, "hard");
+			b.itemNameLabel = Label(go, "item name");
+			b.infoLabelsWidget = Child(go, "info", typeof(UIWidget)).GetComponent<UIWidget>();
+			b.mainIcon = Icon(go, "main icon");
+			b.softIcon = Icon(go, "soft icon");
+			b.hardIcon = Icon(go, "hard icon");
+			b.smallIcon = Icon(go, "small icon");
+			b.speciallOfer = Child(go, "special offer");
+			b.restoreButton = Child(go, "restore");
+			return go;
+		}
+
+		protected static UISprite Icon(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name, typeof(UISprite), typeof(AutoAtlas));
+			go.GetComponent<AutoAtlas>().atlases = new UIAtlas[0];
+			return go.GetComponent<UISprite>();
+		}
+
+		/// <summary>PMPurchaseController as the first scene holds it, with the products of Shop/Products.</summary>
+		protected static PMPurchaseController Store(GameObject buttonPrefab = null)
+		{
+			List<PMProductInfo> products = Data("Products").products;
+			foreach (PMProductInfo p in products)
+			{
+				p.buttonPrefab = buttonPrefab;
+			}
+			GameObject go = new GameObject("PMPurchaseController");
+			go.SetActive(false);
+			PMPurchaseController store = go.AddComponent<PMPurchaseController>();
+			store.Products = products;
+			go.SetActive(true);
+			return store;
+		}
+
+		/// <summary>The Android side and the AndroidInfo object that the first scene holds.</summary>
+		protected static AndroidHost.MUtils Host()
+		{
+			AndroidHost.MUtils host = AndroidHost.MUtils.Register();
+			Make("AndroidInfo", typeof(AndroidInfo));
+			return host;
+		}
+
+
+		/// <summary>An object whose fields are set before it wakes, as a scene file loads it.</summary>
+		protected static T Build<T>(string name, Action<T, GameObject> fields, params Type[] others) where T : Component
+		{
+			GameObject go = new GameObject(name, others);
+			go.SetActive(false);
+			T component = go.AddComponent<T>();
+			fields(component, go);
+			go.SetActive(true);
+			return component;
+		}
+
+		protected static UIButtonDelegate Button(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(UIButtonDelegate)).GetComponent<UIButtonDelegate>();
+		}
+
+		/// <summary>A reward slot (DailyRewardField or RewardItem) with its labels and icons.</summary>
+		protected static T Slot<T>(GameObject parent, string name) where T : Component
+		{
+			GameObject go = Child(parent, name, typeof(T));
+			T slot = go.GetComponent<T>();
+			Set(slot, "collectButton", Child(go, "collect"));
+			Set(slot, "collectedLabel", Child(go, "collected"));
+			Set(slot, "collectTommorowLabel", Child(go, "tomorrow"));
+			Set(slot, "rewardValue", Text(go, "value"));
+			Set(slot, "rewardName", Text(go, "name"));
+			Set(slot, "rewardSprite", Child(go, "sprite", typeof(UISprite)).GetComponent<UISprite>());
+			Set(slot, "smallIconSprite", Child(go, "small icon", typeof(UISprite)).GetComponent<UISprite>());
+			Set(slot, "soundOnCollect", Child(go, "sound", typeof(UIPlaySound)).GetComponent<UIPlaySound>());
+			return slot;
+		}
+
+		protected const long Day = 24 * 60 * 60;
+
+		protected static TopControl Top()
+		{
+			return Build<TopControl>("Top control", (t, go) =>
+			{
+				t.m_buttonActivity = Button(go, "activity");
+				t.m_buttonSetting = Button(go, "settings");
+			});
+		}
+
+		protected static ActivitiesMainPopup Activities()
+		{
+			return Build<ActivitiesMainPopup>("Popup - Activity", (p, go) =>
+			{
+				p.nextDayLobinBtn = Child(go, "next day");
+				p.dailyAwardBtn = Child(go, "daily");
+				p.daysAwardBtn = Child(go, "days");
+				p.CZGiftBtn = Child(go, "cz gift");
+				p.firstPayGiftBtn = Child(go, "first pay");
+				p.backButton = Button(go, "back");
+			}, typeof(UIPanel));
+		}
+
+		/// <summary>A login gift popup (next day, first pay or CZ gift) with one RewardItem per reward.</summary>
+		protected static T GiftPopup<T>(string name, List<RewardSlot> rewards) where T : AbstractPopup
+		{
+			return Build<T>(name, (p, go) =>
+			{
+				Set(p, "backButton", Button(go, "back"));
+				Set(p, "collectButton", Button(go, "collect"));
+				Set(p, "collectedButton", Child(go, "collected"));
+				if (typeof(T) != typeof(ActivityMain_CZGiftPopup))
+				{
+					Set(p, "collectTomorrowButton", Child(go, "tomorrow"));
+				}
+				Set(p, "rewards", rewards);
+				List<RewardItem> items = new List<RewardItem>();
+				for (int i = 0; i < rewards.Count; i++)
+				{
+					items.Add(Slot<RewardItem>(go, "reward " + i));
+				}
+				Set(p, "rewardItems", items);
+			}, typeof(UIPanel));
+		}
+
+		// ---- 15. energy ----
+
+		EnergyPanel EnergyPanel()
+		{
+			GameObject go = Make("Energy panel", typeof(EnergyPanel));
+			EnergyPanel panel = go.GetComponent<EnergyPanel>();
+			panel.energyLabel = Text(go, "label");
+			panel.energyCounter = Text(go, "counter");
+			panel.energyFull = Child(Child(go, "full"), "icon", typeof(UISprite));
+			panel.energyEmpty = Child(Child(go, "empty"), "icon", typeof(UISprite));
+			panel.energyCaution = Child(Child(go, "caution"), "icon", typeof(UISprite));
+			panel.buyEnergyButton = Child(go, "buy energy");
+			return panel;
+		}
+
+		static int Lit(EnergyPanel panel)
+		{
+			int lit = 0;
+			foreach (string container in new[] { "full", "caution" })
+			{
+				foreach (Transform icon in panel.transform.Find(container))
+				{
+					lit += icon.gameObject.activeSelf ? 1 : 0;
+				}
+			}
+			return lit;
+		}
+
+		[Fact]
+		public void Job15_EnergySpentRefillsOverServerTimeAndIsBoughtForEagles()
+		{
+			ServerTimeAt(0);
+			PastTutorial();
+			Host();
+			NotEnoughEnergyPopup popup = EnergyPopup<NotEnoughEnergyPopup>(Monit<ConfirmMonit>("info"));
+			EnergyPanel panel = EnergyPanel();
+			Engine.Step(2);
+			Assert.Equal("8 / 8", panel.energyLabel.text);
+			Assert.False(panel.buyEnergyButton.activeSelf);
+
+			DailyChallengeController.UseEnergy(3);
+			Engine.StepSeconds(1);
+			Assert.Equal("5 / 8", panel.energyLabel.text);
+			Assert.Equal(5, Lit(panel));
+			Assert.Matches("^1[45]:[0-5][0-9]$", panel.energyCounter.text);
+
+			ServerTimeAt(40 * 60);
+			Engine.Step();
+			Assert.Equal("7 / 8", panel.energyLabel.text);
+
+			Tap(panel.buyEnergyButton);
+			Assert.True(popup.gameObject.activeSelf);
+			Assert.True(popup.buyEnergyTitle.activeSelf);
+			Assert.Equal("40", popup.requiredEagles.text);
+			Tap(popup.refillForEaglesButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(60f, Eagles);
+			Assert.Equal("8 / 8", panel.energyLabel.text);
+			Assert.False(panel.buyEnergyButton.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+			Assert.Equal(0f, popup.GetComponent<UIPanel>().alpha);
+		}
+
+		[Fact]
+		public void Job15_NotEnoughEnergyForAMissionAndNotEnoughEaglesToRefill()
+		{
+			ServerTimeAt(0);
+			PastTutorial();
+			Host();
+			GameObject button = ButtonPrefab();
+			Store(button);
+			PurchasePopup shop = BalancePopup(button, Monit<ConfirmMonit>("confirm"));
+			MissionNotEnoughEnergyPopup popup = EnergyPopup<MissionNotEnoughEnergyPopup>(Monit<ConfirmMonit>("info"));
+			DailyChallengeController.UseAllEnergy();
+			UserPreferences.HardCurrency = 10;
+
+			ChallengeMissionSlot.PlayMission(Resources.Load<ChallengeMission>("Menu/Missions/Harbor1"), null, true, false);
+			Assert.True(popup.notEnoughTitle.activeInHierarchy);
+			Assert.False(popup.buyEnergyTitle.activeInHierarchy);
+			Tap(popup.refillForEaglesButton);
+			Engine.StepSeconds(1);
+
+			Assert.True(shop.gameObject.activeSelf);
+			Assert.True(shop.titleNotEnoughtEagles.activeSelf);
+			Assert.False(shop.titleNotEnoughCoins.activeSelf);
+			List<string> offered = new List<string>();
+			foreach (Transform product in shop.content.transform)
+			{
+				offered.Add(product.GetComponent<PurchaseButton>().titleLabel.text);
+			}
+			Assert.Equal(new[] { "150 EAGLES", "50 EAGLES" }, offered);
+			Assert.Equal(10f, Eagles);
+			Assert.Equal(0, DailyChallengeController.GetCurrentEnergy());
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// ---- 16. daily reward ----
+
+		DailyRewardPopup DailyPopup()
+		{
+			ShopData rewards = Data("Rewards");
+			return Build<DailyRewardPopup>("Popup - Daily reward", (p, go) =>
+			{
+				p.defaultItem = rewards.dailyDefault;
+				p.rewardSlotList = rewards.daily;
+				Set(p, "clickableOverlay", Child(go, "overlay"));
+				for (int i = 0; i < 5; i++)
+				{
+					p.fields.Add(Slot<DailyRewardField>(go, "day " + (i + 1)));
+				}
+			}, typeof(UIPanel));
+		}
+
+		void OpenDaily(TopControl top, ActivitiesMainPopup activities)
+		{
+			Tap(top.m_buttonActivity);
+			Engine.StepSeconds(1);
+			Assert.True(activities.gameObject.activeSelf);
+			Tap(activities.dailyAwardBtn);
+			Engine.StepSeconds(1);
+			Assert.False(activities.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void Job16_DailyRewardDayAfterDayAndBackToDayOneAfterAMissedDay()
+		{
+			ServerTimeAt(0);
+			PastTutorial();
+			Host();
+			TopControl top = Top();
+			ActivitiesMainPopup activities = Activities();
+			DailyRewardPopup daily = DailyPopup();
+
+			OpenDaily(top, activities);
+			Assert.True(daily.gameObject.activeSelf);
+			Assert.True(daily.fields[0].collectButton.activeSelf);
+			Assert.True(daily.fields[1].collectTommorowLabel.activeSelf);
+			Assert.Equal("200", daily.fields[1].rewardValue.text);
+			Tap(daily.fields[0].collectButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(100f, Coins);
+			Assert.Equal(2, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
+			Assert.False(daily.gameObject.activeSelf);
+			Assert.True(activities.gameObject.activeSelf);
+
+			// Later the same day it is already claimed: the overlay only closes the popup.
+			Tap(activities.backButton);
+			Engine.StepSeconds(1);
+			OpenDaily(top, activities);
+			Assert.True(daily.fields[0].collectedLabel.activeSelf);
+			Assert.True(daily.fields[1].collectTommorowLabel.activeSelf);
+			Assert.False(daily.fields[1].collectButton.activeSelf);
+			Tap(Get<GameObject>(daily, "clickableOverlay"));
+			Engine.StepSeconds(1);
+			Assert.Equal(100f, Coins);
+			Assert.False(daily.gameObject.activeSelf);
+
+			ServerTimeAt(Day);
+			Tap(activities.backButton);
+			Engine.StepSeconds(1);
+			OpenDaily(top, activities);
+			Tap(daily.fields[1].collectButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(300f, Coins);
+			Assert.Equal(3, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
+
+			// A missed day starts over at day 1.
+			ServerTimeAt(3 * Day);
+			Tap(activities.backButton);
+			Engine.StepSeconds(1);
+			OpenDaily(top, activities);
+			Assert.True(daily.fields[0].collectButton.activeSelf);
+			Assert.False(daily.fields[2].collectButton.activeSelf);
+			Tap(daily.fields[0].collectButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(400f, Coins);
+			Assert.Equal(2, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// ---- 17. login gifts ----
+
+		[Fact]
+		public void Job17_LoginGiftsOnTheSecondDayAndFirstPayGiftLockedUntilAPayment()
+		{
+			ServerTimeAt(0);
+			PastTutorial();
+			Host();
+			ShopData rewards = Data("Rewards");
+			TopControl top = Top();
+			ActivitiesMainPopup activities = Activities();
+			ActivityMain_NextDayPopup nextDay = GiftPopup<ActivityMain_NextDayPopup>("Popup - ActivityMain_NextDay", rewards.nextDay);
+			ActivityMain_FirstPayGiftPopup firstPay = GiftPopup<ActivityMain_FirstPayGiftPopup>("Popup - FirstPayGiftPopup", rewards.firstPay);
+			ActivityMain_daysRewardPopup days = Build<ActivityMain_daysRewardPopup>("Popup - ActivityMain_daysReward", (p, go) =>
+			{
+				p.backButton = Button(go, "back");
+				p.rewards = rewards.days;
+				for (int i = 0; i < rewards.days.Count; i++)
+				{
+					p.rewardItems.Add(Slot<RewardItem>(go, "day reward " + i));
+				}
+			}, typeof(UIPanel));
+			Engine.StepSeconds(2);
+
+			// The first day: the next-day gift waits for tomorrow, the first-pay gift for a payment.
+			Tap(top.m_buttonActivity);
+			Engine.StepSeconds(1);
+			Tap(activities.nextDayLobinBtn);
+			Engine.StepSeconds(1);
+			Assert.True(nextDay.gameObject.activeSelf);
+			Assert.True(nextDay.collectTomorrowButton.activeSelf);
+			Assert.False(nextDay.collectButton.gameObject.activeSelf);
+			Tap(nextDay.backButton);
+			Engine.StepSeconds(1);
+			Tap(activities.firstPayGiftBtn);
+			Engine.StepSeconds(1);
+			Assert.True(firstPay.collectTomorrowButton.activeSelf);
+			Assert.False(firstPay.collectButton.gameObject.activeSelf);
+			Tap(firstPay.backButton);
+			Engine.StepSeconds(1);
+
+			// The next day the menu is entered again: the login count goes to 2.
+			ServerTimeAt(Day);
+			UnityEngine.Object.Destroy(activities.gameObject);
+			Engine.Step();
+			activities = Activities();
+			Engine.StepSeconds(2);
+			Assert.Equal(2, DailyChallengeController.LogindaysCount());
+			Tap(top.m_buttonActivity);
+			Engine.StepSeconds(1);
+			Tap(activities.nextDayLobinBtn);
+			Engine.StepSeconds(1);
+			Tap(nextDay.collectButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(1000f, Coins);
+			Assert.Equal(110f, Eagles);
+			Assert.True(ObscuredPrefs.GetBool("next_day_login_reward", false));
+
+			Tap(activities.daysAwardBtn);
+			Engine.StepSeconds(1);
+			Assert.True(days.rewardItems[0].collectButton.activeSelf);
+			Assert.True(days.rewardItems[1].collectTommorowLabel.activeSelf);
+			Tap(days.rewardItems[0].collectButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(1500f, Coins);
+			Assert.Equal(1, ObscuredPrefs.GetInt(ActivityMain_daysRewardPopup.DAYS_REWARD_DAY, 0));
+			Assert.True(days.rewardItems[0].collectedLabel.activeSelf);
+			Assert.False(days.rewardItems[1].collectButton.activeSelf);
+
+			// Reopened, the next-day gift shows as collected and pays nothing more.
+			Tap(days.backButton);
+			Engine.StepSeconds(1);
+			Tap(activities.nextDayLobinBtn);
+			Engine.StepSeconds(1);
+			Assert.True(nextDay.collectedButton.activeSelf);
+			Assert.False(nextDay.collectButton.gameObject.activeSelf);
+			Assert.Equal(1500f, Coins);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// ---- 18. packs for real money ----
+
+		PMProductsList ShopList(PMPurchaseController.TabType tab, SimpleMonit progress, ConfirmMonit confirm)
+		{
+			GameObject panel = Make("Shop panel", typeof(UIPanel));
+			return Build<PMProductsList>("Products", (l, go) =>
+			{
+				go.transform.parent = panel.transform;
+				l.simplePanel = progress;
+				l.confirmPanel = confirm;
+				l.confirmCancelPanel = Monit<ConfirmRejectMonit>("confirm or cancel");
+				l.extraItems = new GameObject[0];
+				l.currentTabType = tab;
+			}, typeof(UIGrid));
+		}
+
+		static PurchaseButton Product(GameObject list, string title)
+		{
+			foreach (Transform child in list.transform)
+			{
+				PurchaseButton b = child.GetComponent<PurchaseButton>();
+				if (b.titleLabel.text == title)
+				{
+					return b;
+				}
+			}
+			return null;
+		}
+
+		static void AssertShown(SimpleMonit monit, string titleKey)
+		{
+			Assert.True(monit.gameObject.activeSelf);
+			Assert.Equal(Localization.Get(titleKey).ToUpper(), monit.title.text);
+		}
+
+		[Fact]
+		public void Job18_ShopPackFailsUnpaidAndArrivesOncePaid()
+		{
+			AndroidHost.MUtils host = Host();
+			Store(ButtonPrefab());
+			SimpleMonit progress = Monit<SimpleMonit>("progress");
+			ConfirmMonit confirm = Monit<ConfirmMonit>("confirm");
+			PMProductsList list = ShopList(PMPurchaseController.TabType.Eagles, progress, confirm);
+			Assert.Equal(2, list.transform.childCount);
+			PurchaseButton small = Product(list.gameObject, "50 EAGLES");
+			Assert.Equal("$0.99", small.priceLabel.text);
+
+			Tap(small);
+			AssertShown(progress, "operationInProgressHeader");
+			Engine.Step(2);
+			Assert.Contains("pay(AndroidInfo, PayCallBack, eagle1)", host.calls);
+			AssertShown(confirm, "popuppurchasesucceedfailed");
+			Assert.False(progress.gameObject.activeSelf);
+			Assert.Equal(100f, Eagles);
+			Tap(confirm.confirmButton);
+
+			host.nextPaymentPaid = true;
+			Tap(Product(list.gameObject, "150 EAGLES"));
+			Engine.Step(2);
+			Assert.Equal(250f, Eagles);
+			AssertShown(confirm, "PopupPurchaseSucceedHeader");
+			Assert.StartsWith("150 EAGLES", confirm.message.text);
+			Assert.True(ObscuredPrefs.GetBool("pay_flag", false));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void Job18_ShortOfEaglesThePopupSellsAPackAndTheEnergyRefillFollows()
+		{
+			AndroidHost.MUtils host = Host();
+			GameObject button = ButtonPrefab();
+			Store(button);
+			ConfirmMonit confirm = Monit<ConfirmMonit>("confirm");
+			PurchasePopup shop = BalancePopup(button, confirm);
+			NotEnoughEnergyPopup energy = EnergyPopup<NotEnoughEnergyPopup>(Monit<ConfirmMonit>("info"));
+			DailyChallengeController.UseAllEnergy();
+			UserPreferences.HardCurrency = 10;
+			energy.ShowBuyPopup();
+			Tap(energy.refillForEaglesButton);
+			Engine.StepSeconds(1);
+
+			Tap(Product(shop.content, "50 EAGLES"));
+			Engine.Step(2);
+			AssertShown(confirm, "popupproblemheader");
+			Assert.True(shop.gameObject.activeSelf);
+			Assert.Equal(10f, Eagles);
+			Assert.Equal(0, DailyChallengeController.GetCurrentEnergy());
+			Tap(confirm.confirmButton);
+
+			host.nextPaymentPaid = true;
+			Tap(Product(shop.content, "50 EAGLES"));
+			Engine.StepSeconds(1);
+			Assert.Equal(20f, Eagles);
+			Assert.Equal(8, DailyChallengeController.GetCurrentEnergy());
+			Assert.False(shop.gameObject.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void Job18_CzGiftFailsUnpaidThenPaidOnceGrantsItsRewardsAndTheFirstPayGift()
+		{
+			AndroidHost.MUtils host = Host();
+			Store();
+			PastTutorial();
+			ShopData rewards = Data("Rewards");
+			TopControl top = Top();
+			ActivitiesMainPopup activities = Activities();
+			ConfirmMonit confirm = Monit<ConfirmMonit>("confirm");
+			ActivityMain_CZGiftPopup cz = GiftPopup<ActivityMain_CZGiftPopup>("Popup - CZGiftPopup", rewards.czGift);
+			cz.confirmPanel = confirm;
+			cz.restoreButton = Child(cz.gameObject, "restore");
+			ActivityMain_FirstPayGiftPopup firstPay = GiftPopup<ActivityMain_FirstPayGiftPopup>("Popup - FirstPayGiftPopup", rewards.firstPay);
+			Engine.Step();
+
+			Tap(top.m_buttonActivity);
+			Engine.StepSeconds(1);
+			Tap(activities.CZGiftBtn);
+			Engine.StepSeconds(1);
+			Tap(cz.collectButton);
+			Engine.Step(2);
+			Assert.Contains("pay(AndroidInfo, PayCallBack, czgift)", host.calls);
+			AssertShown(confirm, "popuppurchasesucceedfailed");
+			Assert.Equal(0f, Coins);
+			Assert.Equal(100f, Eagles);
+			Tap(confirm.confirmButton);
+
+			host.nextPaymentPaid = true;
+			Tap(cz.collectButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(5000f, Coins);
+			Assert.Equal(150f, Eagles);
+			AssertShown(confirm, "PopupPurchaseSucceedHeader");
+			Assert.False(cz.gameObject.activeSelf);
+
+			// Owned now: the gift shows as collected and offers no second purchase.
+			Tap(activities.CZGiftBtn);
+			Engine.StepSeconds(1);
+			Assert.True(cz.collectedButton.activeSelf);
+			Assert.False(cz.collectButton.gameObject.activeSelf);
+			Tap(cz.backButton);
+			Engine.StepSeconds(1);
+
+			// The first payment unlocks the first-pay gift.
+			Tap(activities.firstPayGiftBtn);
+			Engine.StepSeconds(1);
+			Tap(firstPay.collectButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(170f, Eagles);
+			Assert.Equal(6500f, Coins);
+			Assert.True(ObscuredPrefs.GetBool("first_pay_gift", false));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}

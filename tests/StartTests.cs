@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using AssetBundles;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The stand-in servers and host the start needs, as the example starts them.</summary>
+	public abstract class StartTest : GameTest
+	{
+		private static Servers.BundleServer bundleServer;
+
+		protected readonly AndroidHost.MUtils host = AndroidHost.MUtils.Register();
+
+		protected StartTest()
+		{
+			ForgetHintOrder();
+			EndStuckDispatches();
+			TimeServer.answering = true;
+			if (bundleServer == null)
+			{
+				bundleServer = new Servers.BundleServer(StartScenes.BundlePort, StartScenes.BundleFolder);
+			}
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			ForgetHintOrder();
+		}
+
+		/// <summary>A listener that threw inside an earlier test's dispatch leaves Evt's dispatch count up, so that every
+		/// later Register is queued for ever; each test starts as a new process would.</summary>
+		private static void EndStuckDispatches()
+		{
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+			typeof(EvtBase<EvtDelegate>).GetField("_duringEnumerate", flags).SetValue(null, 0);
+			((System.Collections.IList)typeof(EvtBase<EvtDelegate>).GetField("toRegister", flags).GetValue(null)).Clear();
+			((System.Collections.IList)typeof(EvtBase<EvtDelegate>).GetField("toUnregister", flags).GetValue(null)).Clear();
+		}
+
+		/// <summary>Advisor keeps its shuffled hint order in a static list sized by the first Advisor's hints, as for one process; each test is a new one.</summary>
+		private static void ForgetHintOrder()
+		{
+			typeof(Advisor).GetField("hintsToShowIndices", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+		}
+
+		protected static int BundleRequests
+		{
+			get { return bundleServer.requests; }
+		}
+	}
+
+	/// <summary>Job 1: the start, through the same scene objects as the example.</summary>
+	public class StartGameTests : StartTest
+	{
+		public StartGameTests()
+		{
+			StartScenes.Attach();
+		}
+
+		public override void Dispose()
+		{
+			StartScenes.Detach();
+			base.Dispose();
+		}
+
+		private static void Boot(string lastScene)
+		{
+			SceneManager.LoadScene(StartScenes.FirstScene);
+			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains(lastScene), 3000), string.Join(",", Engine.LoadedScenes));
+		}
+
+		[Fact]
+		public void FirstRunLoadsTheTutorialMissionWithSharedScene()
+		{
+			Boot("SharedScene");
+
+			Assert.Equal(new[] { "MiniSplashScene", "SplashScene", "TutorialMission1", "SharedScene" }, Engine.LoadedScenes);
+			Assert.Empty(Engine.Exceptions);
+			Assert.Same(Resources.Load<ChallengeMission>("Start/TutorialMission1"), ChallengeBalance.instance.currentMission);
+			Assert.Equal("TutorialMission1", UserPreferences.ChallengeMissionLevelName);
+			Assert.Equal(4000, (int)UserPreferences.SoftCurrency);
+			Assert.Equal("glock", ObscuredPrefs.GetString("weapon"));
+			Assert.Contains(Advisor.Instance.textField.text, new[] { "Swipe to aim, tap to shoot.", "Aim for the head to deal more damage." });
+			Assert.True(DailyChallengeController.isSync);
+		}
+
+		[Fact]
+		public void WithTheTutorialPassedItLoadsMainMenu()
+		{
+			StartScenes.PassTutorial();
+
+			Boot("MainMenu");
+
+			Assert.Equal(new[] { "MiniSplashScene", "SplashScene", "MainMenu" }, Engine.LoadedScenes);
+			Assert.Empty(Engine.Exceptions);
+			Assert.Null(ChallengeBalance.instance.currentMission);
+			Assert.Equal(0, (int)UserPreferences.SoftCurrency);
+			Assert.Contains(Advisor.Instance.textField.text, new[] { "Upgrade your weapons in the armory.", "Boosts help when a mission gets hard." });
+		}
+
+		[Fact]
+		public void LowRamWaitsForThePopupThenLoadsInLowQuality()
+		{
+			StartScenes.PassTutorial();
+			SystemInfo.systemMemorySize = 256;
+			SystemInfo.graphicsMemorySize = 128;
+
+			SceneManager.LoadScene(StartScenes.FirstScene);
+			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("SplashScene"), 3000));
+			Engine.StepSeconds(2f);
+
+			LowRamPopup popup = UnityEngine.Object.FindObjectOfType<LowRamPopup>();
+			Assert.Equal(" NOT ENOUGH \n(384 MB) RAM MEMORY.", popup.message1.text);
+			Assert.DoesNotContain("MainMenu", Engine.LoadedScenes);
+
+			popup.okButton.SendMessage("OnClick");
+			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("MainMenu"), 300));
+			Assert.False(popup.gameObject.activeSelf);
+			Assert.Equal(QualityController.QualityLevel.LOW, QualityController.GetQuality());
+		}
+	}
+
+	/// <summary>Job 2: the server's time reaches DailyChallengeController; a server that does not answer is asked again.</summary>
+	public class StartServerTimeTests : StartTest
+	{
+		[Fact]
+		public void GetTimeStampSyncsTheServersTime()
+		{
+			TimeServer.offsetSeconds = 86400;
+			try
+			{
+				SyncServerTime();
+				Assert.True(DailyChallengeController.isSync);
+				Assert.InRange(DailyChallengeController.serverTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 86400 - 5, 86400 + 5);
+			}
+			finally
+			{
+				TimeServer.offsetSeconds = 0;
+			}
+		}
+
+		[Fact]
+		public void WithoutAnAnswerItRetriesUntilTheServerAnswers()
+		{
+			TimeServer.answering = false;
+			int asked = TimeServer.requests;
+			UnityHelpers.MonoSingleton<GetTimeStamp>.ProvideInstance();
+			Engine.StepUntil(() => TimeServer.requests > asked + 1, 600);
+
+			Assert.False(GetTimeStamp.instance.IsSync);
+			Assert.False(DailyChallengeController.isSync);
+			Assert.True(TimeServer.requests >= asked + 2);
+
+			TimeServer.answering = true;
+			Assert.True(Engine.StepUntil(() => GetTimeStamp.instance.IsSync, 600));
+			Assert.True(DailyChallengeController.isSync);
+		}
+	}
+
+	/// <summary>A payment through the Android host: unpaid unless the test itself says paid.</summary>
+	public class StartPaymentTests : StartTest
+	{
+		private readonly List<string> results = new List<string>();
+
+		private void Purchase(string item)
+		{
+			Make("AndroidInfo", typeof(AndroidInfo));
+			PurchaseAndroid.getInstance().purchase(item, s => results.Add("paid"), s => results.Add("failed"));
+			Engine.Step(2);
+		}
+
+		[Fact]
+		public void APaymentEndsUnpaid()
+		{
+			Purchase("gems_100");
+
+			Assert.Equal(new[] { "failed" }, results);
+			Assert.Contains("pay(AndroidInfo, PayCallBack, gems_100)", host.calls);
+			Assert.False(ObscuredPrefs.HasKey("pay_flag"));
+		}
+
+		[Fact]
+		public void APaymentTheHostAnswersPaidSetsThePayFlag()
+		{
+			host.nextPaymentPaid = true;
+			Purchase("gems_100");
+
+			Assert.Equal(new[] { "paid" }, results);
+			Assert.True(ObscuredPrefs.GetBool("pay_flag"));
+		}
+	}
+
+	/// <summary>A world's download from the bundle server stand-in, as BundleDownloadManager preloads it.</summary>
+	public class StartBundleDownloadTests : StartTest
+	{
+		[Fact]
+		public void PreloadWorldDownloadsEachMissionOnce()
+		{
+			BundleDownloadManager manager = Make("BundleDownloadManager", typeof(BundleDownloadManager)).GetComponent<BundleDownloadManager>();
+			manager.StartCoroutine(manager.Initialize());
+			Assert.True(Engine.StepUntil(() => AssetBundleManager.Initialized, 600));
+			ChallengeMissionSet world = Resources.Load<ChallengeMissionSet>("Start/Harbor");
+			int asked = BundleRequests;
+
+			manager.PreloadWorld(world);
+			Assert.True(Engine.StepUntil(() => !manager.preloadingWorld && AssetBundleManager.CheckProgress() == -1, 600));
+
+			Assert.Equal(3, manager.preloadingWorldCountDownloaded);
+			Assert.Equal(3, BundleRequests - asked);
+			foreach (ChallengeMission mission in world.GetAllMissions())
+			{
+				Assert.True(AssetBundleManager.IsBundleCached(mission.sceneName.ToLower()));
+			}
+
+			manager.PreloadWorld(world);
+			Assert.True(Engine.StepUntil(() => !manager.preloadingWorld, 600));
+			Assert.Equal(3, manager.preloadingWorldCountDownloaded);
+			Assert.Equal(3, BundleRequests - asked);
+		}
+	}
+}
