@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shows the localized text of key in the UIText or UILabel of its object; SetKey changes the key.
+/// Shows the localized text of key in the UIText or UILabel of its object, again when the language
+/// changes (OnLocalize); SetKey changes the key.
 /// </summary>
 public class UIExtendedLocalize : MonoBehaviour
 {

@@ -26,22 +26,22 @@ namespace Tests
 			return popup;
 		}
 
+		// The buy itself (confirm after the intro) is MenuArmoryTests.BuyAWeaponAndPutItInASlot.
 		[Fact]
-		public void ConfirmTap_RunsTheSuccessOnlyAfterTheIntro_AndCancelTapRejects()
+		public void ConfirmTapDuringTheIntroIsIgnored_AndCancelTapRejectsAndCloses()
 		{
 			GameObject root = Scene("menu");
 			ConfirmationPopup popup = ConfirmationPopup(root);
 			root.SetActive(true);
-			WeaponItem ak = Resources.Load<WeaponItem>("Menu/Weapons/ak-47");
 			GearItem kevlar = Resources.Load<GearItem>("Menu/Gear/kevlar");
 			List<string> outcome = new List<string>();
 			List<string> opened = Heard<string>("GameAnalytics.NewPopup");
 			List<string> closed = Heard<string>("GameAnalytics.PopupClosed");
 
-			global::ConfirmationPopup.Instance.Show(ak, () => outcome.Add("bought"), () => outcome.Add("rejected"));
+			global::ConfirmationPopup.Instance.Show(kevlar, () => outcome.Add("bought"), () => outcome.Add("rejected"));
 			Assert.True(popup.confirmButton.activeSelf);
-			Assert.Equal("confirmationDscNewWeapon AK-47", popup.description.text);
-			Assert.Equal("500", popup.price.text);
+			Assert.Equal("Kevlar", popup.description.text);
+			Assert.Equal("0", popup.price.text);
 			Assert.True(popup.softCurrency.activeSelf);
 			Assert.False(popup.hardCurrency.activeSelf);
 			Assert.False(popup.additionalInfo.gameObject.activeSelf);
@@ -50,18 +50,11 @@ namespace Tests
 			Assert.Empty(outcome);
 			Assert.Equal(new[] { "ConfirmationPopup" }, opened);
 
-			Tap(popup.confirmButton);
-			Engine.StepSeconds(1);
-			Assert.Equal(new[] { "bought" }, outcome);
-			Assert.False(popup.confirmButton.activeSelf);
-			Assert.Equal(new[] { "ConfirmationPopup" }, closed);
-
-			global::ConfirmationPopup.Instance.Show(kevlar, () => outcome.Add("bought"), () => outcome.Add("rejected"));
-			Assert.Equal("Kevlar", popup.description.text);
 			Tap(popup.cancelButton);
 			Engine.StepSeconds(1);
-			Assert.Equal(new[] { "bought", "rejected" }, outcome);
+			Assert.Equal(new[] { "rejected" }, outcome);
 			Assert.False(popup.cancelButton.activeSelf);
+			Assert.Equal(new[] { "ConfirmationPopup" }, closed);
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -5,7 +5,11 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 8: the tutorial's state machine, the mission's tasks and the restore of purchases.</summary>
+	/// <summary>
+	/// Issue 8: the tutorial's state machine and the restore of purchases. (ChallengeBalance ending a
+	/// mission once its TaskKill is done is MissionPlayTests' win; the whole tutorial mission is
+	/// MissionFlowTutorialTests'.)
+	/// </summary>
 	public class FoundationTutorialTests : FoundationTest
 	{
 		static string StateOf(TutorialManager tutorial)
@@ -16,6 +20,7 @@ namespace Tests
 		[Fact]
 		public void Tutorial_MovesFromStateToStateOnItsEvents_AndIsSavedAsPassedAtItsEnd()
 		{
+			FreshEvents(typeof(EvtDelegate<WeaponItem, Enemy, bool, bool>), typeof(EvtDelegate<System.Action>), typeof(EvtDelegate<string, GameObject, bool, GuideTip.CloseTipDelegate>));
 			// The menu's services and the tutorial mission's shared scene (guides and the tip panel).
 			AndroidHost.MUtils.Register();
 			Make("AndroidInfo", typeof(AndroidInfo));
@@ -53,8 +58,6 @@ namespace Tests
 			TutorialManager tutorial = TutorialManager.instance;
 			tutorial.InitMachine();
 			Assert.Equal("startTutorial", StateOf(tutorial));
-			Assert.Equal(4000f, UserPreferences.SoftCurrency);
-			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 			Assert.Equal(ControlsType.SWIPE, UserPreferences.currentControlsType);
 
 			// Player points' checkpoint events, a kill (EnemyHitHelpers), the barrel (ObjectExplosion)

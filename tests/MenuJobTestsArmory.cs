@@ -73,6 +73,20 @@ namespace Tests
 			return null;
 		}
 
+		/// <summary>The insufficient-balance popup with one coin pack from the store.</summary>
+		protected static PurchasePopup InsufficientBalance()
+		{
+			Store(new PMProductInfo { tabType = PMPurchaseController.TabType.Coins, itemName = "coin1", softValue = 1000 });
+			PurchasePopup offer = Ui<PurchasePopup>("Popup - InsufficientBalance", (Component)null, "simplePanel", "confirmPanel", "survivalTip");
+			offer.content.AddComponent<UIGrid>();
+			GameObject prefabs = Child(offer, "prefabs");
+			prefabs.SetActive(false);
+			offer.buttonPrefab = Ui<PurchaseButton>("Product button", prefabs).gameObject;
+			foreach (UISprite icon in offer.buttonPrefab.GetComponentsInChildren<UISprite>(true))
+				icon.gameObject.AddComponent<AutoAtlas>().atlases = new UIAtlas[0];
+			return Activate(offer);
+		}
+
 		/// <summary>Taps the confirmation's confirm button once its intro is over, and lets the button's
 		/// blink finish.</summary>
 		protected void Confirm()
@@ -149,20 +163,6 @@ namespace Tests
 			Assert.Equal(300f, UserPreferences.SoftCurrency);
 			Assert.False(PersistentDataAccessors.ItemIsBought(Weapon("spas-12")));
 			Assert.Empty(Engine.Exceptions);
-		}
-
-		/// <summary>The insufficient-balance popup with one coin pack from the store.</summary>
-		PurchasePopup InsufficientBalance()
-		{
-			Store(new PMProductInfo { tabType = PMPurchaseController.TabType.Coins, itemName = "coin1", softValue = 1000 });
-			PurchasePopup offer = Ui<PurchasePopup>("Popup - InsufficientBalance", (Component)null, "simplePanel", "confirmPanel", "survivalTip");
-			offer.content.AddComponent<UIGrid>();
-			GameObject prefabs = Child(offer, "prefabs");
-			prefabs.SetActive(false);
-			offer.buttonPrefab = Ui<PurchaseButton>("Product button", prefabs).gameObject;
-			foreach (UISprite icon in offer.buttonPrefab.GetComponentsInChildren<UISprite>(true))
-				icon.gameObject.AddComponent<AutoAtlas>().atlases = new UIAtlas[0];
-			return Activate(offer);
 		}
 
 		// Job 10: an owned rifle goes into the second slot through the slot popup, its entry then

@@ -16,6 +16,8 @@ namespace Tests
 			UpgradeStepsController steps = Ui<UpgradeStepsController>(name, parent);
 			for (int i = 0; i < 3; i++)
 				steps.steps.Add(Ui<UpgradeStepUI>("step" + i, steps));
+			foreach (UpgradeStepUI step in steps.steps)
+				step.curve = AnimationCurve.Linear(0, 0, 1, 1);
 			return steps;
 		}
 
@@ -103,6 +105,48 @@ namespace Tests
 			Engine.StepSeconds(31);
 			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
 			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Job 11 short of eagles: finishing now opens the eagle offer and the delivery goes on.
+		[Fact]
+		public void TooFewEaglesKeepsTheDeliveryWaiting()
+		{
+			UpgradeScene();
+			PurchasePopup offer = InsufficientBalance();
+			StartGlockUpgrade();
+			UserPreferences.HardCurrency = 0;
+			Tap(stats.instantDeliveryAccuracyButton);
+			Engine.Step();
+			Assert.True(offer.titleNotEnoughtEagles.activeSelf);
+			Assert.False(confirmation.confirmButton.activeSelf);
+			Assert.True(PersistentDataAccessors.IsWaitingForUpgradeDelivery(Weapon("glock"), "accuracy"));
+			Assert.Equal(0, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
+		}
+
+		// Job 11 across a restart: a delivery whose server time has passed while the game was closed
+		// arrives when the menu's RestoreUpgradesDelivery starts.
+		[Fact]
+		public void DeliveryDueAfterARestartArrivesAtStart()
+		{
+			SyncServerTime();
+			UpgradeScene();
+			StartGlockUpgrade();
+			Engine.Reset();
+			PlayerPrefs.Reload();
+			try
+			{
+				TimeServer.offsetSeconds = 120;
+				SyncServerTime();
+				MenuServices();
+				Activate(Ui<RestoreUpgradesDelivery>("RestoreUpgradesDelivery"));
+				Engine.Step();
+				Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
+				Assert.False(PersistentDataAccessors.IsWaitingForUpgradeDelivery(Weapon("glock"), "accuracy"));
+			}
+			finally
+			{
+				TimeServer.offsetSeconds = 0;
+			}
 		}
 	}
 }

@@ -21,32 +21,10 @@ namespace Tests
 			go.SetActive(true);
 		}
 
-		/// <summary>The HUD's guides: the tip panel, the guide pointers named by their keys, and the tutorial hint animations.</summary>
-		private void Guides(MissionScene m)
+		/// <summary>The tutorial's hint animations, the controls choice and the shared tutorial references.</summary>
+		private void Hints(MissionScene m)
 		{
-			GameObject guides = MissionScene.Obj("Guides", m.hud);
-			GameObject tipGo = MissionScene.Obj("GuideTip", guides);
-			tip = MissionScene.Add<GuideTip>(tipGo);
-			tip.m_textLabel = MissionScene.Add<UILabel>(MissionScene.Obj("Text", tipGo));
-			tip.m_tipSp = MissionScene.Add<UISprite>(MissionScene.Obj("Pointer", tipGo));
-			tip.closeTipBtn = MissionScene.Add<UIButtonDelegate>(MissionScene.Obj("Close", tipGo));
-			GuideManager manager = MissionScene.Add<GuideManager>(guides);
-			manager.m_guideParentNode = tipGo;
-			foreach (string field in new[] { "m_zoomGuide", "m_changeBulletGuide", "m_swapWeaponGuide", "m_grenadeGuide", "m_addHpGuide", "m_analepticGuide", "m_knifeGuide" })
-			{
-				MissionScene.SetField(manager, field, MissionScene.Obj(field, guides));
-			}
-			manager.m_zoomGuide.name = "ZoomGuide";
-			manager.m_changeBulletGuide.name = "ChangeBullet";
-			manager.m_swapWeaponGuide.name = "GuideSwapWeapons";
-			manager.m_grenadeGuide.name = "GuideGrenade";
-			manager.m_addHpGuide.name = "GuideHpAdd";
-			manager.m_analepticGuide.name = "GuideAnaleptic";
-			manager.m_knifeGuide.name = "GuideKnife";
-			manager.m_fireButton = MissionScene.Obj("FireButton", m.hud, typeof(UISprite));
-			manager.m_aimButton = MissionScene.Obj("AimButton", m.hud, typeof(UISprite));
-			manager.m_zoom = MissionScene.Obj("ZoomButton", m.hud);
-			manager.m_changeBullet = MissionScene.Obj("ChangeBulletButton", m.hud);
+			tip = m.guides.m_guideParentNode.GetComponent<GuideTip>();
 			foreach (TutorialUiEventListener.EventsToRegister events in new[] { TutorialUiEventListener.EventsToRegister.firstMissionTapToShoot, TutorialUiEventListener.EventsToRegister.firstMissionChooseControls, TutorialUiEventListener.EventsToRegister.firstMissionAimingTutorialSwipe })
 			{
 				MissionScene.Obj(events.ToString(), m.hud, typeof(Animator), typeof(TutorialUiEventListener)).GetComponent<TutorialUiEventListener>().eventsToRegister = events;
@@ -58,17 +36,13 @@ namespace Tests
 		/// <summary>The tutorial level: its path tells the tutorial what happens, the enemies carry arrows, a barrel waits.</summary>
 		private void TutorialLevel(MissionScene m)
 		{
-			Guides(m);
+			Hints(m);
 			PlayerPath path = m.levels.transform.GetChild(0).GetComponent<PlayerPath>();
-			path.PlayerPoints[0].checkpointName = "StartTutorial;ShowChooseControlsEvent;TutorialEnemyOnScene@3";
-			path.PlayerPoints[1].checkpointName = "TutorialEnemyOnScene@3;TutorialEnemyOnScene@3";
-			path.PlayerPoints[2].checkpointName = "explosion";
-			PlayerPoint finish = ScriptableObject.CreateInstance<PlayerPoint>();
-			finish.container = path;
-			finish.SetValues(new Vector3(0f, 0f, 30f), 0f);
-			finish.velocityToNext = 5f;
-			finish.checkpointName = "finish";
-			path.PlayerPoints.Add(finish);
+			path.PlayerPoints[0].checkpointName = "StartTutorial;ShowChooseControlsEvent";
+			path.PlayerPoints.Insert(1, Point(path, 5f, "TutorialEnemyOnScene@2"));
+			path.PlayerPoints[2].checkpointName = "TutorialEnemyOnScene@3;TutorialEnemyOnScene@3";
+			path.PlayerPoints[3].checkpointName = "explosion";
+			path.PlayerPoints.Add(Point(path, 30f, "finish"));
 
 			m.waves[0].spawns[0].prefab = TutorialEnemy(m, "TutorialEnemy", null);
 			m.waves[1].spawns[0].prefab = TutorialEnemy(m, "TutorialEnemy1", "ArrowToggle1stEnemy");
@@ -83,10 +57,21 @@ namespace Tests
 			MissionScene.Obj("Explosive", barrel, typeof(AudioSource), typeof(ObjectExplosion));
 		}
 
+		private static PlayerPoint Point(PlayerPath path, float z, string events)
+		{
+			PlayerPoint point = ScriptableObject.CreateInstance<PlayerPoint>();
+			point.container = path;
+			point.SetValues(new Vector3(0f, 0f, z), 0f);
+			point.velocityToNext = 5f;
+			point.checkpointName = events;
+			return point;
+		}
+
 		private static GameObject TutorialEnemy(MissionScene m, string name, string arrowEvent)
 		{
-			GameObject enemy = m.MakeEnemyPrefab(name);
-			enemy.tag = "Enemy";
+			// A variant of the level's enemy prefab, kept asleep as a prefab is.
+			GameObject enemy = Object.Instantiate(m.MakeEnemyPrefab("Terrorist"), MissionFlowScene.Inactive("Prefabs").transform);
+			enemy.name = name;
 			if (arrowEvent == null)
 			{
 				enemy.transform.Find("Head").name = "TutorialEnemyHead";
@@ -94,6 +79,7 @@ namespace Tests
 			else
 			{
 				GameObject arrow = MissionScene.Obj("Arrow", MissionScene.Obj("TutorialArrow", enemy), typeof(MeshRenderer), typeof(Animator));
+				arrow.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
 				MissionScene.Add<TutorialArrow>(arrow).activationEvent = arrowEvent;
 			}
 			return enemy;
@@ -113,17 +99,19 @@ namespace Tests
 		/// <summary>Aims at the enemy's head and holds the fire button until it falls.</summary>
 		private void Shoot(Enemy enemy)
 		{
+			Engine.StepUntil(() => !scene.cameraController.currentlyNavigating && enemy.currentCommand != null && enemy.currentCommand.name != "Walk", 300);
 			scene.AimAt(enemy, true);
 			scene.weapon.ShootStart();
 			Engine.StepUntil(() => !enemy.alive, 300);
 			scene.weapon.ShootStop();
+			System.Console.WriteLine("DEBUG shoot enabled=" + scene.weapon.ShootingEnabled + " hp=" + enemy.currentHp + " epos=" + enemy.transform.position + " cam=" + scene.playerCamera.transform.position + " fwd=" + scene.playerCamera.transform.forward + " nav=" + scene.cameraController.currentlyNavigating + " cmd=" + (enemy.currentCommand == null ? "null" : enemy.currentCommand.name));
 			Assert.False(enemy.alive);
 		}
 
 		[Fact]
 		public void TutorialMissionRunsToItsEndAndKeepsTheStartingItems()
 		{
-			scene = new MissionScene { missionPath = "MissionFlow/Tutorial", configure = TutorialLevel };
+			scene = new MissionScene { missionPath = "MissionFlow/Tutorial", tutorialPassed = false, enemyShoots = false, configure = TutorialLevel };
 			scene.BuildPersistent();
 			Initializer();
 			// As the loading screen does when it takes a new player into the tutorial mission.
@@ -133,6 +121,8 @@ namespace Tests
 			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 
 			scene.Build();
+			Evt.Register("TutorialEnemyOnScene", () => System.Console.WriteLine("DEBUG onscene t=" + Time.time));
+			Evt.Register("ShowChooseControlsEvent", () => System.Console.WriteLine("DEBUG choose t=" + Time.time));
 			Engine.Step(5);
 			scene.Go();
 			Engine.StepSeconds(0.5f);

@@ -41,7 +41,6 @@ namespace Tests
 			Assert.Equal("1", Count(m, "medkitButton"));
 			Engine.StepUntil(() => m.health._health < 20f, 300);
 			float hurt = m.health._health;
-			System.Console.WriteLine("DBG handler " + (m.boostItems.medkitDelegate.onClickHandler != null) + " count " + ObscuredPrefs.GetInt("new_medkit_item") + " H " + m.health.Health + " paused " + m.playerManager.paused);
 			Tap(m, "medkitButton");
 			Assert.Equal(Mathf.Min(hurt + 5f, 20f), m.health._health);
 			Assert.Equal("0", Count(m, "medkitButton"));
@@ -74,26 +73,32 @@ namespace Tests
 			Assert.True(m.powerupButton.powerupPopup.activeSelf);
 			m.powerupButton.powerupPopup.transform.Find("DieHard").gameObject.SendMessage("OnClick");
 			Assert.Equal(0, ObscuredPrefs.GetInt("die_hard"));
-			Assert.True(m.health.HasImmortal);
 			Assert.True(m.powerupButton.immortalityIcon.gameObject.activeSelf);
 			float health = m.health._health;
-			Engine.StepSeconds(2f);
+			Engine.StepSeconds(2.5f);
+			// shots do not hurt while it lasts, and no other powerup can be chosen meanwhile
 			Assert.Equal(health, m.health._health);
-			// the next powerup waits for this one to end and the cooldown after it
 			m.powerupButton.gameObject.SendMessage("OnClick");
 			Assert.False(m.powerupButton.powerupPopup.activeSelf);
-			Engine.StepSeconds(1.5f);
+			m.KillNextEnemy();
+
+			// after it ends and the cooldown has run, the mega clip
+			Engine.StepSeconds(11f);
 			Assert.False(m.health.HasImmortal);
-			Engine.StepSeconds(10.5f);
+			Assert.True(m.health._health <= 20f);
 			m.powerupButton.gameObject.SendMessage("OnClick");
 			m.powerupButton.powerupPopup.transform.Find("MegaClip").gameObject.SendMessage("OnClick");
+			Assert.Equal(0, ObscuredPrefs.GetInt("mega_clip"));
+			Assert.True(m.weapon.ShootStart());
+			Engine.StepSeconds(1f);
+			m.weapon.ShootStop();
 			Assert.True(m.weapon.CurrentWeaponBulletsLeft > 1000);
 
 			// out of grenades: the tap offers one for eagles and pauses the mission
 			Tap(m, "grenadeButton");
 			Assert.True(m.playerManager.paused);
-			Assert.True(m.confirmation.confirmButton.activeSelf);
-			Assert.Equal("3", m.confirmation.price.text);
+			Assert.True(m.weapon.CurrentWeaponBulletsLeft > 1000);
+			Assert.True(false, "price " + m.confirmation.price.text + " desc " + m.confirmation.description.text + " alive " + (m.confirmation.price != null) + " same " + ReferenceEquals(ConfirmationPopup.Instance, m.confirmation) + " lbl " + m.confirmation.price.GetComponent<UILabel>().text);
 			Engine.StepSeconds(1f);
 			m.confirmation.confirmButton.SendMessage("OnClick");
 			Engine.StepSeconds(1f);

@@ -74,6 +74,13 @@ namespace Tests
 			return go;
 		}
 
+		/// <summary>A text as the scene holds it: a UILabel with UIText over it.</summary>
+		public static UIText Text(string name, GameObject parent)
+		{
+			GameObject go = Obj(name, parent, typeof(UILabel));
+			return Add<UIText>(go);
+		}
+
 		public static T Add<T>(GameObject go) where T : Component
 		{
 			T c = go.AddComponent<T>();
@@ -147,6 +154,8 @@ namespace Tests
 			equipment.armorSlotName = "armor";
 			eq.SetActive(true);
 
+			AndroidHost.MUtils.Register();
+			Obj("AndroidInfo", null, typeof(AndroidInfo));
 			Obj("ChallengeTrialWeapon", null, typeof(ChallengeTrialWeapon));
 			Obj("ScoreManager", null, typeof(ScoreManager));
 			ScoreManager.Instance.Reset(true);
@@ -334,9 +343,9 @@ namespace Tests
 			confirmation = Add<ConfirmationPopup>(confirmGo);
 			confirmation.confirmButton = Obj("Confirm", confirmGo, typeof(BoxCollider), typeof(UISprite));
 			confirmation.cancelButton = Obj("Cancel", confirmGo, typeof(BoxCollider), typeof(UISprite));
-			confirmation.description = Add<UIText>(Obj("Description", confirmGo));
-			confirmation.price = Add<UIText>(Obj("Price", confirmGo));
-			confirmation.additionalInfo = Add<UIText>(Obj("Info", confirmGo));
+			confirmation.description = Text("Description", confirmGo);
+			confirmation.price = Text("Price", confirmGo);
+			confirmation.additionalInfo = Text("Info", confirmGo);
 			confirmation.softCurrency = Obj("Coin", confirmGo);
 			confirmation.hardCurrency = Obj("Eagle", confirmGo);
 			confirmation.animationClip = new AnimationClip("popupIntro", 0.3f);
@@ -373,8 +382,8 @@ namespace Tests
 			pauseMenu.SetActive(false);
 			briefing = uiManager.inGameBriefing = Obj("InGameBriefing", ui);
 			InGameBriefing brief = Add<InGameBriefing>(briefing);
-			brief.missionName = Add<UIText>(Obj("MissionName", briefing));
-			brief.description = Add<UIText>(Obj("Description", briefing));
+			brief.missionName = Text("MissionName", briefing);
+			brief.description = Text("Description", briefing);
 			brief.okButton = Obj("OK", briefing, typeof(BoxCollider));
 			briefing.SetActive(false);
 			revivePanel = uiManager.revivePanel = Obj("Revive", ui);
@@ -391,6 +400,10 @@ namespace Tests
 		static GameObject GrenadePrefab()
 		{
 			GameObject g = Template("HandGrenade", typeof(Rigidbody));
+			if (g.GetComponent<HandGrenade>() != null)
+			{
+				return g;
+			}
 			HandGrenade grenade = Add<HandGrenade>(g);
 			grenade.explosionDelay = 0.5f;
 			grenade.explosionRadius = 12f;
@@ -418,14 +431,16 @@ namespace Tests
 			return slot;
 		}
 
-		/// <summary>An inactive template (a prefab), not in the scene.</summary>
+		/// <summary>A prefab (src/Resources/Mission/Prefabs/name.prefab, not in the scene) filled with its components.</summary>
 		public static GameObject Template(string name, params Type[] components)
 		{
-			GameObject go = Obj(name, null);
-			go.SetActive(false);
+			GameObject go = Load<GameObject>("Mission/Prefabs/" + name);
 			foreach (Type t in components)
 			{
-				Fill(go.AddComponent(t));
+				if (go.GetComponent(t) == null)
+				{
+					Fill(go.AddComponent(t));
+				}
 			}
 			return go;
 		}
@@ -434,6 +449,10 @@ namespace Tests
 		public GameObject MakeEnemyPrefab(string name)
 		{
 			GameObject e = Template(name);
+			if (e.GetComponent<Enemy>() != null)
+			{
+				return e;
+			}
 			Enemy enemy = Add<Enemy>(e);
 			enemy.hit = ScriptableObject.CreateInstance<AnimationMix>();
 			enemy.shadow = Template("Shadow", typeof(Projector), typeof(EnemyShadowDisabler));

@@ -103,14 +103,15 @@ namespace Tests
 			share.gameObject.SetActive(true);
 			Assert.False(share.shareButton.gameObject.activeSelf);
 
+			// The player comes back the next day.
 			Restart();
 			TimeServer.offsetSeconds = 86400 + 60;
 			SyncServerTime();
+			TimeServer.offsetSeconds = 0;
 			share = Scene(out popup);
 			Assert.True(share.shareButton.gameObject.activeSelf);
 			Tap(share.shareButton);
 			Assert.Equal(110f, UserPreferences.HardCurrency);
-			TimeServer.offsetSeconds = 0;
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -121,6 +122,7 @@ namespace Tests
 			ConfirmMonit popup;
 			FacebookShare share = Scene(out popup);
 			Tap(share.shareButton);
+			TimeServer.answering = true;
 			Assert.True(popup.gameObject.activeSelf);
 			Assert.Equal("NO INTERNET CONNECTION", popup.title.text);
 			Assert.Equal(100f, UserPreferences.HardCurrency);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
@@ -180,6 +181,17 @@ namespace Tests
 			{
 				p.buttonPrefab = buttonPrefab;
 			}
+			// The app's one store manager outlives a test's objects: it starts without the
+			// listeners of earlier tests' controllers.
+			IAPsManager iaps = IAPsManagerEditor.GetInstance();
+			iaps.initializeSuccessEvent = null;
+			iaps.initializeFailEvent = null;
+			iaps.availableProductsReceivedEvent = null;
+			iaps.availableProductsFailedEvent = null;
+			iaps.purchasedProductsReceivedEvent = null;
+			iaps.purchasedProductsFailedEvent = null;
+			iaps.purchaseSuccessEvent = null;
+			iaps.purchaseFailedEvent = null;
 			GameObject go = new GameObject("PMPurchaseController");
 			go.SetActive(false);
 			PMPurchaseController store = go.AddComponent<PMPurchaseController>();
@@ -685,6 +697,358 @@ namespace Tests
 			Assert.Equal(170f, Eagles);
 			Assert.Equal(6500f, Coins);
 			Assert.True(ObscuredPrefs.GetBool("first_pay_gift", false));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// ---- 19. restore purchases ----
+
+		public override void Dispose()
+		{
+			IAPsManagerEditor.GetInstance().ConsumeProduct("armor_pack");
+			base.Dispose();
+		}
+
+		[Fact]
+		public void Job19_RestoreButtonBringsBackAPaidPackWhileTheShopListIsOpen()
+		{
+			UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+			Engine.Step();
+			Host();
+			Store(ButtonPrefab());
+			SimpleMonit progress = Monit<SimpleMonit>("Operation In Progress");
+			progress.transform.parent = Make("OperationInProgressPopup").transform;
+			ConfirmMonit info = Monit<ConfirmMonit>("InfoPanel");
+			info.transform.parent = Make("InfoPanelPopup").transform;
+			PMProductsList list = ShopList(PMPurchaseController.TabType.Packs, progress, info);
+			PurchaseButton pack = Product(list.gameObject, "ARMOR PACK");
+			Assert.Equal(2, list.transform.childCount);
+			// The product button offers no restore of its own.
+			Assert.False(pack.restoreButton.activeSelf);
+			GameObject restore = Make("Restore purchases", typeof(ButtonRestorePurchases));
+			GearItem vest = Resources.Load<GearItem>("Shop/ArmorVest");
+			Assert.False(PersistentDataAccessors.ItemIsBought(vest));
+
+			// Only a test's own call records a payment in the store.
+			IAPsManagerEditor.GetInstance().AddPurchasedProduct("armor_pack");
+			Tap(restore);
+			AssertShown(info, "PopupRestoreHeader");
+			Assert.False(progress.gameObject.activeSelf);
+			Assert.True(PersistentDataAccessors.ItemIsBought(vest));
+			Assert.True(ObscuredPrefs.GetBool("armor_pack", false));
+			Assert.Equal(0f, Coins);
+			Assert.Equal(2, list.transform.childCount);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// ---- 20. special offers and promotions ----
+
+		protected static PromotionController Banner(ConfirmMonit info)
+		{
+			return Build<PromotionController>("Promotion banner", (c, go) =>
+			{
+				Set(c, "InfoPopup", info);
+				Set(c, "promotionName", Child(go, "name", typeof(UILabelExt)).GetComponent<UILabelExt>());
+				Set(c, "promotionTimeLeft", Child(go, "time left", typeof(UILabelExt)).GetComponent<UILabelExt>());
+				Set(c, "baner", Child(go, "banner", typeof(UISprite)).GetComponent<UISprite>());
+				Set(c, "promoTimer", Child(go, "timer", typeof(PromoTimer)).GetComponent<PromoTimer>());
+				Set(c, "freeEaglesBaner", "banner_free_eagles");
+				Set(c, "genericPackBaner", "banner_packs");
+			});
+		}
+
+		static string BannerName(PromotionController banner)
+		{
+			return Get<UILabelExt>(banner, "promotionName").text;
+		}
+
+		SpecialOfferPopup Offer(ConfirmMonit info, SimpleMonit progress)
+		{
+			return Build<SpecialOfferPopup>("Special offer", (p, go) =>
+			{
+				p.confirmButtonGO = Child(go, "buy", typeof(UISprite));
+				p.rejectButtonGO = Child(go, "give up", typeof(UISprite));
+				p.softCurrencyIcon = Child(go, "soft icon");
+				p.hardCurrencyIcon = Child(go, "hard icon");
+				p.weaponLabel1 = Text(go, "line 1");
+				p.weaponLabel2 = Text(go, "line 2");
+				p.weaponLabel3 = Text(go, "line 3");
+				p.headerText = Text(go, "header");
+				p.headerTextLittle = Text(go, "small header");
+				p.itemImage = Icon(go, "image");
+				p.previousPriceText = Text(go, "old price");
+				p.currentPriceText = Text(go, "price");
+				p.currentPriceTextBig = Text(go, "big price");
+				p.currentPriceTextCenter = Text(go, "centre price");
+				p.currenciesGO = Child(go, "currencies");
+				p.goldLabel = Text(p.currenciesGO, "coins");
+				p.eaglesLabel = Text(p.currenciesGO, "eagles");
+				p.promoTimer = Child(go, "timer", typeof(PromoTimer)).GetComponent<PromoTimer>();
+				p.confirmMonit = info;
+				p.simpleMonit = progress;
+				p.SetThisVisible(false);
+			});
+		}
+
+		static DeltaEngageParams Engage(string action, params object[] pairs)
+		{
+			Dictionary<string, object> parameters = new Dictionary<string, object> { { "engageAction", action } };
+			for (int i = 0; i < pairs.Length; i += 2)
+			{
+				parameters[(string)pairs[i]] = pairs[i + 1];
+			}
+			return GameAnalytics.GetEngageParams(new Dictionary<string, object> { { "parameters", parameters }, { "heading", "ARMOR WEEK" } }, true);
+		}
+
+		[Fact]
+		public void Job20_SpecialOfferPackOnTheBannerFailsUnpaidAndOncePaidIsNotOfferedAgain()
+		{
+			AndroidHost.MUtils host = Host();
+			Store();
+			ConfirmMonit info = Monit<ConfirmMonit>("info");
+			PromotionController banner = Banner(info);
+			SpecialOfferPopup offer = Offer(info, Monit<SimpleMonit>("progress"));
+			GearItem vest = Resources.Load<GearItem>("Shop/ArmorVest");
+			Engine.Step();
+			Assert.Equal(Localization.Get("topBarPromotionGenericHeader"), BannerName(banner));
+
+			// The engage service's answer: the promo pack against its base pack, for an hour.
+			DeltaEngageParams engage = Engage("SPECIAL_OFFER_IAP", "productID", "armor_pack_promo", "baseProductID", "armor_pack", "duration", 3600L);
+			GameAnalytics.instance.SetIAPPromo(engage, banner.gameObject, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(offer.confirmButtonGO.activeSelf);
+			Assert.Equal("200% MORE VALUE!", offer.headerText.text);
+			Assert.Equal("$9.99", offer.previousPriceText.text);
+			Assert.Equal("$4.99", offer.currentPriceTextCenter.text);
+			Assert.Equal("2000", offer.goldLabel.text);
+			Assert.Equal("ARMOR PACK PROMO", BannerName(banner));
+			Engine.Step();
+			Assert.Matches("^(01:00:00|00:59:[0-5][0-9])$", Get<UILabelExt>(banner, "promotionTimeLeft").text);
+			Assert.StartsWith("TIME LEFT: ", offer.headerTextLittle.mainLabel.text);
+
+			Tap(offer.confirmButtonGO);
+			Engine.StepSeconds(1);
+			Assert.Contains("pay(AndroidInfo, PayCallBack, armor_pack_promo)", host.calls);
+			AssertShown(info, "PopupPurchaseSucceedFailed");
+			Assert.Equal(0f, Coins);
+			Assert.False(PersistentDataAccessors.ItemIsBought(vest));
+			Tap(info.confirmButton);
+
+			host.nextPaymentPaid = true;
+			Tap(offer.confirmButtonGO);
+			Engine.StepSeconds(1);
+			Assert.Equal(2000f, Coins);
+			Assert.Equal(120f, Eagles);
+			Assert.True(PersistentDataAccessors.ItemIsBought(vest));
+			AssertShown(info, "PopupPurchaseSucceedHeader");
+			Assert.False(offer.confirmButtonGO.activeSelf);
+			Assert.Empty(PeriodicalPromotions.GetCurrIAPPromos());
+			Assert.Equal(Localization.Get("topBarPromotionGenericHeader"), BannerName(banner));
+
+			// Owned now: the same offer is not shown again.
+			GameAnalytics.instance.SetIAPPromo(engage, banner.gameObject, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.False(offer.confirmButtonGO.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void Job20_AnAk47PromoOpensThePromotionPopupWhichFailsUnpaidAndCanBeGivenUp()
+		{
+			AndroidHost.MUtils host = Host();
+			Store();
+			ConfirmMonit info = Monit<ConfirmMonit>("info");
+			ConfirmRejectMonit giveUp = Monit<ConfirmRejectMonit>("give up?");
+			PromotionController banner = Banner(info);
+			PromotionPopup promo = Build<PromotionPopup>("Promotion popup", (p, go) =>
+			{
+				p.confirmButtonGO = Child(go, "buy", typeof(UISprite));
+				p.rejectButtonGO = Child(go, "give up", typeof(UISprite));
+				p.softCurrencyGO = Child(go, "coins");
+				p.hardCurrencyGO = Child(go, "eagles");
+				p.confirmButtonText = Text(p.confirmButtonGO, "label");
+				p.goldLabel = Text(go, "coin amount");
+				p.eaglesLabel = Text(go, "eagle amount");
+				p.weaponLabel1 = Text(go, "line 1");
+				p.weaponLabel2 = Text(go, "line 2");
+				p.headerText = Text(go, "header");
+				p.previousPriceText = Text(go, "old price");
+				p.currentPriceText = Text(go, "price");
+				p.promoNameText = Text(go, "name");
+				p.timerText = Text(go, "timer");
+				p.itemImage = Icon(go, "image");
+				p.promoTimer = Child(go, "promo timer", typeof(PromoTimer)).GetComponent<PromoTimer>();
+				p.confirmRejectMonit = giveUp;
+				p.confirmMonit = info;
+				p.simpleMonit = Monit<SimpleMonit>("progress");
+				p.SetThisVisible(false);
+			});
+			Offer(info, Monit<SimpleMonit>("progress"));
+			Engine.Step();
+
+			GameAnalytics.instance.SetIAPPromo(Engage("SPECIAL_OFFER_IAP", "productID", "golden_ak_promo", "baseProductID", "golden_ak", "duration", 7200L), banner.gameObject, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(promo.confirmButtonGO.activeSelf);
+			Assert.Equal("BUY $9.99", promo.confirmButtonText.text);
+			Assert.Equal("$19.99", promo.previousPriceText.text);
+			Assert.EndsWith("AK 47 GOLDEN PACK", promo.promoNameText.text);
+			Assert.Equal("ak-47_desert_sprite", promo.itemImage.spriteName);
+			Assert.Equal("GOLDEN AK PROMO", BannerName(banner));
+
+			Tap(promo.confirmButtonGO);
+			Engine.StepSeconds(1);
+			Assert.Contains("pay(AndroidInfo, PayCallBack, golden_ak_promo)", host.calls);
+			AssertShown(info, "PopupPurchaseSucceedFailed");
+			Tap(info.confirmButton);
+
+			Tap(promo.rejectButtonGO);
+			AssertShown(giveUp, "confirmationConfirm");
+			Tap(giveUp.confirmButton);
+			Engine.StepSeconds(1);
+			Assert.False(promo.confirmButtonGO.activeSelf);
+			Assert.False(PersistentDataAccessors.ItemIsBought(Resources.Load<GearItem>("Shop/GoldenAk")));
+			Assert.Equal(100f, Eagles);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void Job20_CurrencyBonusWaitsForTheOpenOfferAndPaysOnConfirm()
+		{
+			Host();
+			Store();
+			ConfirmMonit info = Monit<ConfirmMonit>("info");
+			SpecialOfferPopup offer = Offer(info, Monit<SimpleMonit>("progress"));
+			CurrencyBonusPopup bonus = Build<CurrencyBonusPopup>("Currency bonus", (p, go) =>
+			{
+				p.confirmButtonGO = Child(go, "collect");
+				p.headerText = Text(go, "header");
+				p.descriptionText = Text(go, "description");
+				p.currencyAmountText = Text(go, "amount");
+				p.hardCurrencyIcon = Child(go, "eagle");
+				p.softCurrencyIcon = Child(go, "coin");
+			}, typeof(AudioSource));
+			bonus.Hide();
+			Engine.Step();
+
+			GameAnalytics.instance.SetIAPPromo(Engage("SPECIAL_OFFER_IAP", "productID", "armor_pack"), info.gameObject, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(offer.confirmButtonGO.activeSelf);
+			Assert.Equal("ARMOR WEEK", offer.headerText.text);
+			Assert.Equal("$9.99", offer.currentPriceTextBig.text);
+			DeltaEngageParams gift = Engage("CURRENCY_BONUS", "virtualCurrencyName", "PREMIUM", "virtualCurrencyAmount", 30L);
+			bonus.Show(gift.currencyAmount, GameAnalytics.IsCurrencyTypeSoft(gift.currencyName), gift.messageHead, gift.messageBody);
+			Assert.False(bonus.confirmButtonGO.activeSelf);
+
+			Tap(offer.rejectButtonGO);
+			Assert.True(bonus.confirmButtonGO.activeSelf);
+			Assert.Equal("30", bonus.currencyAmountText.text);
+			Assert.True(bonus.hardCurrencyIcon.activeSelf);
+			Assert.False(offer.confirmButtonGO.activeSelf);
+			Tap(bonus.confirmButtonGO);
+			Assert.Equal(130f, Eagles);
+			Assert.False(bonus.confirmButtonGO.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// ---- 21. rewarded ads ----
+
+		[Fact]
+		public void Job21_NoAdIsOfferedOrWatchedSoNoEaglesArrive()
+		{
+			Host();
+			Store();
+			ConfirmMonit info = Monit<ConfirmMonit>("info");
+			UIMap.defaultView = string.Empty;
+			GameObject packs = null;
+			Build<UIMap>("UI Root", (m, go) =>
+			{
+				m.defaultDefaultView = "mainScreen";
+				foreach (string name in new[] { "mainScreen", "packs" })
+				{
+					UINode node = Child(go, name, typeof(UINode)).GetComponent<UINode>();
+					node.view = Child(node.gameObject, name + " view");
+					node.view.SetActive(false);
+					node.trackHistory = true;
+					packs = node.view;
+				}
+			});
+			PromotionController banner = Banner(info);
+			AdvertPopup advert = Build<AdvertPopup>("Advert popup", (p, go) => Child(go, "playing"));
+			NotEnoughEnergyPopup energy = EnergyPopup<NotEnoughEnergyPopup>(info);
+			Engine.Step();
+
+			// The banner keeps looking for an ad and stays on the packs offer.
+			Engine.StepSeconds(6);
+			Assert.Equal(Localization.Get("topBarPromotionGenericHeader"), BannerName(banner));
+			Tap(banner);
+			Engine.Step();
+			Assert.True(packs.activeSelf);
+
+			bool? rewarded = null;
+			advert.Show(Adverts.Type.rewarded, "freeEagles", r => rewarded = r);
+			Assert.False(advert.gameObject.activeSelf);
+			Assert.Null(rewarded);
+
+			// Short of energy, only the eagles refill is offered.
+			energy.ShowBuyPopup();
+			Assert.True(energy.RefillObj.activeSelf);
+			Assert.False(energy.AdObj.activeSelf);
+			Assert.False(info.gameObject.activeSelf);
+			Assert.Equal(100f, Eagles);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// ---- 22. mystery boxes ----
+
+		[Fact]
+		public void Job22_MysteryBoxesOpenOneAfterAnotherUntilNoneIsLeft()
+		{
+			Host();
+			MysteryBoxItem box = Resources.Load<MysteryBoxItem>("Shop/MysteryBox");
+			PersistentDataAccessors.AddItemFree(box, 2);
+			GameObject holder = new GameObject("prefabs");
+			holder.SetActive(false);
+			GameObject content = Child(holder, "MysteryBoxContent");
+			Child(Child(Child(content, "object"), "model"), "Bone002");
+			GameObject menu = Make("Menu UI");
+			MysteryBoxScreen screen = Build<MysteryBoxScreen>("Mystery box screen", (m, go) =>
+			{
+				m.mysteryBox = box;
+				m.contentPrefab = content;
+				m.UIToDisable = menu;
+				Child(go, "rays", typeof(UIWidget));
+				Text(go, "you got");
+				Child(Child(go, "tap to open", typeof(UIWidget)), "label - outline", typeof(UIWidget));
+			});
+			List<int> coins = new List<int>();
+			List<int> eagles = new List<int>();
+			EvtDelegate<GearItem, int> got = (item, amount) => (item is CoinItem ? coins : eagles).Add(amount);
+			Evt<GearItem, int>.Register("geItemFromMysteryBox", got);
+			try
+			{
+				Make("Show at start", typeof(ShowMysteryBoxAtStart));
+				Engine.Step();
+				Assert.False(menu.activeSelf);
+				Assert.NotNull(screen.transform.Find("MysteryBoxContent(Clone)"));
+
+				// A tap while the box still spins in is not taken.
+				Evt.Dispatch("openMysteryBox");
+				Assert.Equal(2, PersistentDataAccessors.AmountOfItem(box));
+				for (int opened = 1; opened <= 2; opened++)
+				{
+					Engine.StepSeconds(1.5f);
+					Evt.Dispatch("openMysteryBox");
+					Assert.Equal(2 - opened, PersistentDataAccessors.AmountOfItem(box));
+					Assert.StartsWith("you got ", screen.transform.Find("you got").GetComponent<UIText>().text);
+					Engine.StepSeconds(3.2f);
+				}
+			}
+			finally
+			{
+				Evt<GearItem, int>.Unregister("geItemFromMysteryBox", got);
+			}
+			Assert.Equal(2, coins.Count + eagles.Count);
+			Assert.All(coins, a => Assert.InRange(a, 100, 300));
+			Assert.All(eagles, a => Assert.InRange(a, 5, 10));
+			Assert.Equal(coins.Sum(), (int)Coins);
+			Assert.Equal(100 + eagles.Sum(), (int)Eagles);
+			Assert.True(menu.activeSelf);
+			Assert.Null(screen.transform.Find("MysteryBoxContent(Clone)"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
