@@ -338,8 +338,8 @@ public class GearCategory : MonoBehaviour
 	
 	public GearItem CurrentItem()
 	{
-		// Returns the fifth item and throws if the list holds fewer than five.
-		return items[4];
+		// The first item, the one CurrentItemGraphic shows.
+		return items[0];
 	}
 
 	public void UpdateCurrentItem(bool anim = false)

@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Combines what slows or stops the game into Time.timeScale: a pause stops it, the bullet time
-/// camera animation plays at TimeScale.scale, and the slow motion boost slows whatever else runs
-/// to SlowMotionTimeScale.
+/// Combines what slows the game into Time.timeScale: the bullet time camera animation plays at
+/// TimeScale.scale, and the slow motion boost slows whatever else runs to SlowMotionTimeScale. A
+/// pause runs at normal speed: PlayerManager stops the play itself, and the menus, popups and
+/// results shown meanwhile wait on game time.
 /// </summary>
 public static class TimeScaleController
 {
@@ -43,7 +44,7 @@ public static class TimeScaleController
 	{
 		if (gamePaused)
 		{
-			Time.timeScale = 0f;
+			Time.timeScale = 1f;
 			return;
 		}
 		float scale = bulletTimeAnim ? TimeScale.scale : 1f;

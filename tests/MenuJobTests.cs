@@ -69,6 +69,16 @@ namespace Tests
 			return Activate(store);
 		}
 
+		/// <summary>The persistent loading screen with its advisor.</summary>
+		protected static SceneLoader Loader()
+		{
+			SceneLoader loader = Ui<SceneLoader>("SceneLoader");
+			loader.gameObject.AddComponent<UIPanel>();
+			loader.advisor = Ui<Advisor>("Advisor", loader);
+			loader.advisor.hintsList = new[] { "hint1" };
+			return Activate(loader);
+		}
+
 		/// <summary>A briefing panel with its mission slot, as the map screen holds it.</summary>
 		protected static BriefingPanel Briefing(string name, Component parent)
 		{
@@ -303,11 +313,7 @@ namespace Tests
 		(MissionWarningPopup, NotEnoughEnergyPopup) PlayScene()
 		{
 			MapScene();
-			SceneLoader loader = Ui<SceneLoader>("SceneLoader");
-			loader.gameObject.AddComponent<UIPanel>();
-			loader.advisor = Ui<Advisor>("Advisor", loader);
-			loader.advisor.hintsList = new[] { "hint1" };
-			Activate(loader);
+			Loader();
 			MenuScreenBlocker blocker = Ui<MenuScreenBlocker>("MenuScreenBlocker");
 			Child(blocker, "Blocker").SetActive(false);
 			Activate(blocker);
@@ -350,6 +356,10 @@ namespace Tests
 			Assert.Same(Asset<ChallengeMission>("Missions/Harbor1"), briefing.missionSlot.mission);
 			Assert.Equal("25", Text(briefing.missionSlot.rewardCounter));
 			Assert.Equal("0 XP", briefing.missionSlot.xpCounterLabel.text);
+			Assert.False(briefing.previousButton.activeSelf);
+			Tap(briefing.nextButton);
+			Assert.Same(Asset<ChallengeMission>("Missions/Harbor2"), briefing.missionSlot.mission);
+			Assert.True(briefing.previousButton.activeSelf);
 
 			// The last mission of the world is its boss: locked until the spec ops are done.
 			Tap(buttons[2].clickButton);

@@ -39,7 +39,7 @@ namespace Tests
 
 		/// <summary>A map node whose view lists one category of weapons; a view named "...Get" lists the
 		/// owned ones, any other the ones still to buy.</summary>
-		protected GearCategory WeaponTab(string node, string view, GearItem.GearItemCategory category)
+		protected GearCategory WeaponTab(string node, string view, GearItem.GearItemCategory? category = null)
 		{
 			GameObject holder = Child(map, node, typeof(UINode));
 			GearCategory tab = Ui<GearCategory>(view, holder.transform, "buyComplete", "itemSlot");
@@ -48,13 +48,13 @@ namespace Tests
 			tab.container.AddComponent<UIPanel>();
 			Child(tab.container, "List", typeof(UIGrid));
 			tab.collection = Weapons;
-			tab.useCategory = true;
-			tab.category = category;
+			tab.useCategory = category != null;
+			tab.category = category ?? default(GearItem.GearItemCategory);
 			tab.gearsAvailableOnlyWhenBought = new GearItem[0];
 			tab.itemImages = new List<GameObject>();
 			foreach (GearItem item in Weapons.items)
 			{
-				if (item.category == category)
+				if (category == null || item.category == category)
 					tab.itemImages.Add(Child(tab, item.itemKey + " image", typeof(UISprite)));
 			}
 			tab.lockedItemImages = tab.itemImages;
@@ -87,6 +87,16 @@ namespace Tests
 			return Activate(offer);
 		}
 
+		protected static UpgradeStepsController Steps(Component parent, string name)
+		{
+			UpgradeStepsController steps = Ui<UpgradeStepsController>(name, parent);
+			for (int i = 0; i < 3; i++)
+				steps.steps.Add(Ui<UpgradeStepUI>("step" + i, steps));
+			foreach (UpgradeStepUI step in steps.steps)
+				step.curve = AnimationCurve.Linear(0, 0, 1, 1);
+			return steps;
+		}
+
 		/// <summary>Taps the confirmation's confirm button once its intro is over, and lets the button's
 		/// blink finish.</summary>
 		protected void Confirm()
@@ -99,18 +109,20 @@ namespace Tests
 
 	public class MenuArmoryTests : MenuArmoryTest
 	{
-		// Job 9: the arsenal button opens the owned-weapons tab of the equipped weapon; in the
-		// shotgun shop tab the SPAS-12 is bought for coins after the confirmation and put into the
-		// slot the player picks.
+		// Job 9: the arsenal button opens the owned-weapons tab of the equipped weapon; in the shop
+		// tab the AK-47 is bought for coins and the SPAS-12 for eagles, each after the confirmation,
+		// and put into the slot the player picks.
 		[Fact]
-		public void BuyAWeaponAndPutItInASlot()
+		public void BuyWeaponsAndPutThemInSlots()
 		{
+			// Finishing Harbor1 has unlocked the AK-47.
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
 			ArmoryScene();
 			GearCategory pistols = WeaponTab("pistolTab_get", "PistolsGet", GearItem.GearItemCategory.PISTOL);
-			GearCategory shotguns = WeaponTab("shotgunTab", "Shotguns", GearItem.GearItemCategory.SHOTGUN);
+			GearCategory shop = WeaponTab("weaponsTab", "Weapons");
 			ArsenalButton arsenal = Ui<ArsenalButton>("Button - Arsenal", map);
-			UIMapButton shotgunTab = Ui<UIMapButton>("Button - Shotguns", map);
-			shotgunTab.viewName = "shotgunTab";
+			UIMapButton shopTab = Ui<UIMapButton>("Button - Weapons", map);
+			shopTab.viewName = "weaponsTab";
 			Activate(map);
 			Engine.Step();
 
@@ -118,27 +130,35 @@ namespace Tests
 			Assert.True(pistols.gameObject.activeSelf);
 			Assert.True(Entry(pistols, "glock").upgradeButton.activeSelf);
 			Engine.Step();
-			Tap(shotgunTab);
-			Assert.True(shotguns.gameObject.activeSelf);
-			WeaponBuyEquip spas = Entry(shotguns, "spas-12");
-			Assert.True(spas.buyButton.activeSelf);
-			Assert.Equal("900", Text(spas.priceLabel));
-			Assert.Equal("28", Text(spas.totalPower));
+			Tap(shopTab);
+			Assert.True(shop.gameObject.activeSelf);
+			Assert.True(Entry(shop, "mk11").lockedButton.activeSelf);
+			WeaponBuyEquip ak = Entry(shop, "ak-47");
+			Assert.Equal("500", Text(ak.priceLabel));
+			Assert.Equal("20", Text(ak.totalPower));
 
-			Tap(spas.buyButton);
-			Assert.True(confirmation.confirmButton.activeSelf);
-			Assert.Equal("900", Text(confirmation.price));
-			Assert.EndsWith("SPAS-12", Text(confirmation.description));
+			Tap(ak.buyButton);
+			Assert.Equal("500", Text(confirmation.price));
+			Assert.EndsWith("AK-47", Text(confirmation.description));
 			Confirm();
-			Assert.Equal(3100f, UserPreferences.SoftCurrency);
-			Assert.True(PersistentDataAccessors.ItemIsBought(Weapon("spas-12")));
+			Assert.Equal(3500f, UserPreferences.SoftCurrency);
 			Assert.False(confirmation.confirmButton.activeSelf);
 			Assert.True(slots.gameObject.activeSelf);
-
 			Tap(Get<WeaponSlotButton[]>(slots, "Slots")[0]);
-			Assert.Equal("spas-12", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			Assert.Equal("ak-47", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 			Assert.False(slots.gameObject.activeSelf);
-			Assert.Null(Entry(shotguns, "spas-12"));
+			Assert.Null(Entry(shop, "ak-47"));
+
+			WeaponBuyEquip spas = Entry(shop, "spas-12");
+			Assert.True(spas.priceIcon.iconHard.activeSelf);
+			Tap(spas.buyButton);
+			Assert.True(confirmation.hardCurrency.activeSelf);
+			Confirm();
+			Assert.Equal(70f, UserPreferences.HardCurrency);
+			Assert.Equal(3500f, UserPreferences.SoftCurrency);
+			Tap(Get<WeaponSlotButton[]>(slots, "Slots")[1]);
+			Assert.Equal("spas-12", PersistentDataAccessors.GetEquippedItemInSlot("pistol"));
+			Assert.True(PersistentDataAccessors.ItemIsBought(Weapon("spas-12")));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -147,21 +167,22 @@ namespace Tests
 		[Fact]
 		public void TooFewCoinsOpensTheCoinOffer()
 		{
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
 			ArmoryScene();
 			PurchasePopup offer = InsufficientBalance();
-			GearCategory shotguns = WeaponTab("shotgunTab", "Shotguns", GearItem.GearItemCategory.SHOTGUN);
-			map.defaultDefaultView = "shotgunTab";
+			GearCategory shop = WeaponTab("weaponsTab", "Weapons");
+			map.defaultDefaultView = "weaponsTab";
 			UserPreferences.SoftCurrency = 300;
 			Activate(map);
 			Engine.Step();
 
-			Tap(Entry(shotguns, "spas-12").buyButton);
+			Tap(Entry(shop, "ak-47").buyButton);
 			Engine.Step();
 			Assert.True(offer.gameObject.activeSelf);
 			Assert.True(offer.titleNotEnoughCoins.activeSelf);
 			Assert.False(confirmation.confirmButton.activeSelf);
 			Assert.Equal(300f, UserPreferences.SoftCurrency);
-			Assert.False(PersistentDataAccessors.ItemIsBought(Weapon("spas-12")));
+			Assert.False(PersistentDataAccessors.ItemIsBought(Weapon("ak-47")));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -206,6 +227,117 @@ namespace Tests
 			Assert.Equal("AK-47", overview.topName.text);
 			Assert.Equal("Glock", overview.bottomName.text);
 			Engine.Step(5);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
+
+namespace Tests
+{
+	public class MenuTrialTests : MenuArmoryTest
+	{
+		GearCategory rifles;
+
+		void TrialScene()
+		{
+			// Finishing Harbor3 has unlocked the MK11, a gift weapon the armory offers to try.
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor3", true);
+			ArmoryScene();
+			Loader();
+			ChallengeTrialWeapon trial = Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon");
+			trial.missionSet = Harbor;
+			trial.mission = Asset<ChallengeMission>("Missions/Harbor2");
+			Activate(trial);
+			rifles = WeaponTab("heavyRifleTab", "HeavyRifles", GearItem.GearItemCategory.HEAVY_RIFLE);
+			map.defaultDefaultView = "heavyRifleTab";
+			Activate(map);
+			Engine.Step();
+		}
+
+		// Job 13: the trial button puts the MK11 into the weapon slot for one mission and starts it;
+		// leaving the mission gives the old weapon back and returns to the world map.
+		[Fact]
+		public void TryAWeaponForOneMission()
+		{
+			TrialScene();
+			WeaponBuyEquip mk11 = Entry(rifles, "mk11");
+			Assert.True(mk11.trialButton.activeSelf);
+			Assert.False(mk11.buyButton.activeSelf);
+			Tap(mk11.trialButton);
+			Assert.Equal("mk11", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			Engine.StepSeconds(3);
+			Assert.Equal(new[] { "Harbor_02", "SharedScene" }, Engine.LoadedScenes);
+
+			Tap(Child(new GameObject("PauseMenu"), "Exit", typeof(ExitToMainMenuButton)));
+			Engine.StepSeconds(3);
+			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			Assert.False(ChallengeTrialWeapon.Instance.trialWeaponFlag);
+			Assert.Equal("MainMenu", Engine.LoadedScenes[Engine.LoadedScenes.Count - 1]);
+			Assert.Equal("harborIn", UIMap.defaultView);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Job 13 when the game is closed during the trial mission: the next start gives the old
+		// weapon back.
+		[Fact]
+		public void ClosingTheGameDuringATrialGivesTheOldWeaponBack()
+		{
+			TrialScene();
+			Tap(Entry(rifles, "mk11").trialButton);
+			Engine.StepSeconds(3);
+			Assert.Equal("mk11", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			Engine.Reset();
+			PlayerPrefs.Reload();
+			Activate(Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon"));
+			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+		}
+	}
+}
+
+namespace Tests
+{
+	public class MenuSkinTests : MenuArmoryTest
+	{
+		// Job 14: the skins button opens the skin panel over the owned rifles: it fades in with a
+		// copy of the weapon's picture and stops the list's swipes; closing it gives them back and
+		// refreshes the list.
+		[Fact]
+		public void OpenAndCloseTheSkinPanel()
+		{
+			PersistentDataAccessors.SetItemAmount("ak-47", 1);
+			PersistentDataAccessors.SetEquippedSkin("ak-47", "ak-47_desert");
+			ArmoryScene();
+			GearCategory rifles = WeaponTab("assaultRifleTab_get", "RiflesGet", GearItem.GearItemCategory.ASSAULT_RIFLE);
+			SwipeDetect swipes = rifles.gameObject.AddComponent<SwipeDetect>();
+			SkinPanel skins = Ui<SkinPanel>("SkinPanel", map, "purchasePopup");
+			skins.gearPanel = rifles;
+			Child(skins, "skins");
+			Child(skins.unlockButton, "icon", typeof(CurrencyIcon));
+			Child(skins.unlockButton, "label", typeof(UILabel), typeof(UIText));
+			skins.gameObject.SetActive(false);
+			ButtonOpenSkinPanel open = Ui<ButtonOpenSkinPanel>("Button - Skins", map);
+			open.skinPanel = skins;
+			ButtonCloseSkinPanel close = Ui<ButtonCloseSkinPanel>("Button - Close skins", skins);
+			close.skinPanel = skins;
+			close.gearCategory = rifles;
+			map.defaultDefaultView = "assaultRifleTab_get";
+			Activate(map);
+			Engine.Step();
+
+			Tap(open);
+			Engine.Step();
+			Assert.True(skins.gameObject.activeSelf);
+			Assert.False(swipes.enabled);
+			Assert.Equal(1, skins.weaponPanel.transform.childCount);
+			Assert.StartsWith("ak-47 image", skins.weaponPanel.transform.GetChild(0).name);
+			Assert.False(skins.unlockButton.activeSelf);
+			Engine.StepSeconds(1.5f);
+			Assert.Equal(1f, skins.GetComponent<UIPanel>().alpha);
+
+			Tap(close);
+			Assert.False(skins.gameObject.activeSelf);
+			Assert.True(swipes.enabled);
+			Assert.NotNull(Entry(rifles, "ak-47"));
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

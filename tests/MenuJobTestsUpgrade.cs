@@ -11,16 +11,6 @@ namespace Tests
 		WeaponStatsPanel stats;
 		GearCategory pistols;
 
-		static UpgradeStepsController Steps(Component parent, string name)
-		{
-			UpgradeStepsController steps = Ui<UpgradeStepsController>(name, parent);
-			for (int i = 0; i < 3; i++)
-				steps.steps.Add(Ui<UpgradeStepUI>("step" + i, steps));
-			foreach (UpgradeStepUI step in steps.steps)
-				step.curve = AnimationCurve.Linear(0, 0, 1, 1);
-			return steps;
-		}
-
 		/// <summary>The armory with the pistol tab open and the upgrade screen that its entries' upgrade
 		/// buttons lead to, with the delivery restorer of the menu scene.</summary>
 		void UpgradeScene()
@@ -147,6 +137,71 @@ namespace Tests
 			{
 				TimeServer.offsetSeconds = 0;
 			}
+		}
+	}
+}
+
+namespace Tests
+{
+	public class MenuPowerupTests : MenuArmoryTest
+	{
+		PowerupUpgrade Upgrade(string name, string item)
+		{
+			PowerupUpgrade upgrade = Ui<PowerupUpgrade>(name, map);
+			upgrade.steps = Steps(upgrade, "steps");
+			upgrade.item = Asset<GearItem>("Gear/" + item);
+			upgrade.showOnEnable = true;
+			return upgrade;
+		}
+
+		// Job 12: the slow motion's duration and the kevlar's armor are each upgraded one step for
+		// coins after the confirmation; the panels then show the new values and the next prices.
+		[Fact]
+		public void UpgradeAPowerupsDurationAndTheKevlar()
+		{
+			ArmoryScene();
+			PowerupUpgrade slowMotion = Upgrade("slowMotion", "slowMotion");
+			PowerupUpgrade kevlar = Upgrade("kevlar", "kevlar");
+			Activate(map);
+			Engine.Step();
+			Assert.Equal("10 S", Text(slowMotion.statValue));
+			Assert.Equal("+2.5", Text(slowMotion.statIncrease));
+			Assert.Equal("400", Text(slowMotion.priceLabel));
+			Assert.Equal("20", Text(kevlar.statValue));
+
+			Tap(slowMotion.upgradeButton);
+			Confirm();
+			Assert.Equal(3600f, UserPreferences.SoftCurrency);
+			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(slowMotion.item, "duration"));
+			Assert.Equal("12.5 S", Text(slowMotion.statValue));
+			Assert.Equal("20", Text(slowMotion.priceLabel));
+			Assert.True(slowMotion.priceIcon.iconHard.activeSelf);
+
+			Tap(kevlar.upgradeButton);
+			Confirm();
+			Assert.Equal(3000f, UserPreferences.SoftCurrency);
+			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(kevlar.item, "health"));
+			Assert.Equal("30", Text(kevlar.statValue));
+			Assert.Equal("+15", Text(kevlar.statIncrease));
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Job 12 short of coins: the upgrade opens the coin offer instead of the confirmation.
+		[Fact]
+		public void TooFewCoinsForTheKevlarOpensTheCoinOffer()
+		{
+			ArmoryScene();
+			PurchasePopup offer = InsufficientBalance();
+			PowerupUpgrade kevlar = Upgrade("kevlar", "kevlar");
+			UserPreferences.SoftCurrency = 100;
+			Activate(map);
+			Engine.Step();
+			Tap(kevlar.upgradeButton);
+			Engine.Step();
+			Assert.True(offer.titleNotEnoughCoins.activeSelf);
+			Assert.False(confirmation.confirmButton.activeSelf);
+			Assert.Equal(0, PersistentDataAccessors.IsItemUpgraded(kevlar.item, "health"));
+			Assert.Equal(100f, UserPreferences.SoftCurrency);
 		}
 	}
 }

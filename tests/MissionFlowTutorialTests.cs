@@ -49,12 +49,39 @@ namespace Tests
 			Spawn second = Spawn.InstantiateNew();
 			second.prefab = TutorialEnemy(m, "TutorialEnemy2", "ArrowToggle2ndEnemy");
 			second.spawnType = SpawnType.Enemy;
-			second.path = m.waves[1].spawns[0].path;
+			// The second enemy walks the same way three metres to the left.
+			EnemyPath first = m.waves[1].spawns[0].path.GetComponent<EnemyPath>();
+			GameObject secondPath = MissionScene.Obj("EnemyPath_1b", first.transform.parent.gameObject);
+			secondPath.transform.position = first.transform.position + new Vector3(-3f, 0f, 0f);
+			EnemyPath copy = MissionScene.Add<EnemyPath>(secondPath);
+			foreach (WayPoint point in first.Points)
+			{
+				WayPoint moved = point.Copy();
+				moved.container = copy;
+				moved.position = point.position;
+				copy.Points.Add(moved);
+			}
+			second.path = secondPath;
 			m.waves[1].spawns.Add(second);
 
 			GameObject barrel = MissionScene.Obj("Barrel", MissionScene.Obj("BarrelGroup", null));
 			barrel.transform.position = new Vector3(20f, 0f, 40f);
 			MissionScene.Obj("Explosive", barrel, typeof(AudioSource), typeof(ObjectExplosion));
+		}
+
+		/// <summary>
+		/// The tip hides itself in its Start and a mission's first guide is shown from GuideManager's
+		/// Start, so the scene has the tip start first; here the manager is made again after the tip.
+		/// </summary>
+		private static void TipStartsFirst(MissionScene m)
+		{
+			GuideManager first = m.guides;
+			m.guides = MissionScene.Add<GuideManager>(first.gameObject);
+			foreach (System.Reflection.FieldInfo field in typeof(GuideManager).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+			{
+				field.SetValue(m.guides, field.GetValue(first));
+			}
+			Object.DestroyImmediate(first);
 		}
 
 		private static PlayerPoint Point(PlayerPath path, float z, string events)
@@ -101,10 +128,10 @@ namespace Tests
 		{
 			Engine.StepUntil(() => !scene.cameraController.currentlyNavigating && enemy.currentCommand != null && enemy.currentCommand.name != "Walk", 300);
 			scene.AimAt(enemy, true);
-			scene.weapon.ShootStart();
+			// The fire button is held; a reload in progress has to end first.
+			Engine.StepUntil(scene.weapon.ShootStart, 300);
 			Engine.StepUntil(() => !enemy.alive, 300);
 			scene.weapon.ShootStop();
-			System.Console.WriteLine("DEBUG shoot enabled=" + scene.weapon.ShootingEnabled + " hp=" + enemy.currentHp + " epos=" + enemy.transform.position + " cam=" + scene.playerCamera.transform.position + " fwd=" + scene.playerCamera.transform.forward + " nav=" + scene.cameraController.currentlyNavigating + " cmd=" + (enemy.currentCommand == null ? "null" : enemy.currentCommand.name));
 			Assert.False(enemy.alive);
 		}
 
@@ -121,8 +148,6 @@ namespace Tests
 			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 
 			scene.Build();
-			Evt.Register("TutorialEnemyOnScene", () => System.Console.WriteLine("DEBUG onscene t=" + Time.time));
-			Evt.Register("ShowChooseControlsEvent", () => System.Console.WriteLine("DEBUG choose t=" + Time.time));
 			Engine.Step(5);
 			scene.Go();
 			Engine.StepSeconds(0.5f);
@@ -130,9 +155,7 @@ namespace Tests
 			scene.hud.transform.Find("SwipeChoice").SendMessage("OnClick");
 			Assert.True(Hint(TutorialUiEventListener.EventsToRegister.firstMissionChooseControls).GetBool("HideChooseControls"));
 
-			bool tipShown = Engine.StepUntil(() => tip.gameObject.activeSelf, 300);
-			System.Console.WriteLine("DEBUG during=" + typeof(EvtBase<EvtDelegate>).GetField("_duringEnumerate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null) + " exc=" + string.Join("\n", Engine.Exceptions) + " pos=" + scene.player.transform.position);
-			Assert.True(tipShown);
+			Assert.True(Engine.StepUntil(() => tip.gameObject.activeSelf, 300));
 			Assert.Equal("tutorialtaptoshoot", tip.m_textLabel.text);
 			CloseTip();
 			Assert.False(tip.gameObject.activeSelf);
@@ -140,7 +163,6 @@ namespace Tests
 			Shoot(scene.Enemies()[0]);
 
 			bool shown = Engine.StepUntil(() => tip.gameObject.activeSelf, 300);
-			System.Console.WriteLine("DEBUG during=" + typeof(EvtBase<EvtDelegate>).GetField("_duringEnumerate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null) + " exc=" + string.Join("\n", Engine.Exceptions) + " pos=" + scene.player.transform.position);
 			Assert.True(shown);
 			Assert.Equal("tutorialaim", tip.m_textLabel.text);
 			CloseTip();
@@ -154,7 +176,59 @@ namespace Tests
 
 			Assert.True(Engine.StepUntil(TutorialManager.TutorialPassed, 600));
 			Assert.True(scene.finishedPanel.activeSelf);
+			Assert.Equal(4000f + 100f + 10f * ScoreManager.lastResults["HeadshotKillCount"], UserPreferences.SoftCurrency);
 			Assert.Empty(Engine.Exceptions);
+		}
+	
+		[Fact]
+		public void SwapWeaponGuideLeadsToTheSwapButton()
+		{
+			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "ak47");
+			scene = new MissionScene { missionPath = "MissionFlow/Tutorial2", tutorialPassed = false, configure = m =>
+			{
+				TipStartsFirst(m);
+				// The mission opens at its first fight, where the tip waits for the player.
+				PlayerPath path = m.levels.transform.GetChild(0).GetComponent<PlayerPath>();
+				path.PlayerPoints.RemoveAt(0);
+				path.PlayerPoints[0].startingPoint = true;
+				GuideSwapWeapon guide = MissionScene.Add<GuideSwapWeapon>(m.guides.m_swapWeaponGuide);
+				guide.m_swapWeaponsContorl = m.swapButton.GetComponent<SwapWeapons>();
+				guide.m_weaponIcon = MissionScene.Add<UISprite>(MissionScene.Obj("Icon", m.guides.m_swapWeaponGuide));
+				guide.m_weaponAmmo = MissionScene.Add<UILabelExt>(MissionScene.Obj("Ammo", m.guides.m_swapWeaponGuide));
+			} }.Build();
+			Engine.Step(2);
+			tip = scene.guides.m_guideParentNode.GetComponent<GuideTip>();
+			Assert.True(tip.gameObject.activeSelf);
+			Assert.Equal("GuideSwapWeapons", tip.m_textLabel.text);
+			Assert.False(scene.weapon.ShootingEnabled);
+
+			tip.closeTipBtn.gameObject.SendMessage("OnClick");
+			Assert.True(tip.m_tipSp.gameObject.activeSelf);
+			Assert.Same(scene.guides.m_swapWeaponGuide.transform, tip.m_tipSp.transform.parent);
+			Assert.Equal(21, scene.guides.m_swapWeaponGuide.GetComponent<GuideSwapWeapon>().m_weaponIcon.depth);
+
+			scene.guides.m_swapWeaponGuide.SendMessage("OnClick");
+			Assert.Equal("ak47", ObscuredPrefs.GetString("weapon"));
+			Assert.False(tip.gameObject.activeSelf);
+			Assert.False(scene.guides.m_swapWeaponGuide.activeSelf);
+			Assert.False(ObscuredPrefs.GetBool("guide_GuideSwapWeapons", true));
+			Assert.True(scene.weapon.ShootingEnabled);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		[Fact]
+		public void PlayerWhoGotPastTheFirstMissionKeepsHisCoins()
+		{
+			UserPreferences.SoftCurrency = 1234;
+			Resources.Load<ChallengeMission>("MissionFlow/Tutorial2").Locked = false;
+			Initializer();
+			MonoSingleton<TutorialManager>.instance.InitMachine();
+			Engine.Step();
+
+			Assert.True(TutorialManager.TutorialPassed());
+			Assert.Equal(1234f, UserPreferences.SoftCurrency);
+			Assert.False(MonoSingleton<TutorialManager>.exists);
 		}
 	}
 }

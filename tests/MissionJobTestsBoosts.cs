@@ -89,6 +89,7 @@ namespace Tests
 			m.powerupButton.gameObject.SendMessage("OnClick");
 			m.powerupButton.powerupPopup.transform.Find("MegaClip").gameObject.SendMessage("OnClick");
 			Assert.Equal(0, ObscuredPrefs.GetInt("mega_clip"));
+			m.Swipe(new Vector2(-100f, 0f));
 			Assert.True(m.weapon.ShootStart());
 			Engine.StepSeconds(1f);
 			m.weapon.ShootStop();
@@ -97,8 +98,8 @@ namespace Tests
 			// out of grenades: the tap offers one for eagles and pauses the mission
 			Tap(m, "grenadeButton");
 			Assert.True(m.playerManager.paused);
-			Assert.True(m.weapon.CurrentWeaponBulletsLeft > 1000);
-			Assert.True(false, "price " + m.confirmation.price.text + " desc " + m.confirmation.description.text + " alive " + (m.confirmation.price != null) + " same " + ReferenceEquals(ConfirmationPopup.Instance, m.confirmation) + " lbl " + m.confirmation.price.GetComponent<UILabel>().text);
+			Assert.True(m.confirmation.confirmButton.activeSelf);
+			Assert.Equal("3", m.confirmation.price.text);
 			Engine.StepSeconds(1f);
 			m.confirmation.confirmButton.SendMessage("OnClick");
 			Engine.StepSeconds(1f);

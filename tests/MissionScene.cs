@@ -597,8 +597,14 @@ namespace Tests
 			Vector3 want = Quaternion.LookRotation(target - playerCamera.transform.position).eulerAngles;
 			Vector3 have = player.transform.rotation.eulerAngles;
 			float sensitivity = UserPreferences.SwipeSensitivity;
+			Swipe(new Vector2(Mathf.DeltaAngle(have.y, want.y) / sensitivity, -Mathf.DeltaAngle(have.x, want.x) / sensitivity));
+		}
+
+		/// <summary>A swipe on the swipe area (pixels), then a frame.</summary>
+		public void Swipe(Vector2 delta)
+		{
 			swipeArea.SendMessage("OnPress", true);
-			swipeArea.SendMessage("OnDrag", new Vector2(Mathf.DeltaAngle(have.y, want.y) / sensitivity, -Mathf.DeltaAngle(have.x, want.x) / sensitivity));
+			swipeArea.SendMessage("OnDrag", delta);
 			Engine.Step();
 			swipeArea.SendMessage("OnPress", false);
 		}

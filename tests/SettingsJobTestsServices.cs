@@ -34,6 +34,14 @@ namespace Tests
 		{
 			AndroidHost.MUtils host;
 			GameAnalytics analytics = Start(out host);
+			{
+				var f = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+				var t = typeof(EvtBase<EvtDelegate<string>>);
+				var d = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<EvtDelegate<string>>>)t.GetField("listeners", f).GetValue(null);
+				string info = "\nDBGA enum=" + t.GetField("_duringEnumerate", f).GetValue(null) + " toReg=" + ((System.Collections.ICollection)t.GetField("toRegister", f).GetValue(null)).Count + " exc=" + Engine.Exceptions.Count + " " + string.Join(";", Engine.Exceptions);
+				if (d.ContainsKey("UIMapShowNode")) foreach (var l in d["UIMapShowNode"]) info += " L:" + l.Method.DeclaringType.Name + "." + l.Method.Name + (l.Target is UnityEngine.Object o && o == null ? "(dead)" : "");
+				System.IO.File.AppendAllText("/tmp/dbg.txt", info);
+			}
 			Evt<string>.Dispatch(UIMap.UIMAP_SHOW_NODE_EVENT, "harborIn");
 			Evt<string>.Dispatch(GameAnalytics.EVT_NEW_SCREEN, "MainMenu");
 			Assert.Equal("MainMenu", analytics.GetCurrScreen());

@@ -26,28 +26,59 @@ namespace Tests
 	/// Jobs 15-22: energy, daily reward, login gifts, packs for real money, restore, promotions,
 	/// rewarded ads and mystery boxes, each from the object the engine or NGUI calls first.
 	/// </summary>
-	public partial class ShopJobTests : GameTest
+	public class ShopJobTests : GameTest
 	{
+		/// <summary>
+		/// The game's event tables are static: listeners that earlier tests' destroyed popups left
+		/// registered are dropped, as a fresh app start would have none.
+		/// </summary>
+		public ShopJobTests()
+		{
+			foreach (Type table in new[] { typeof(EvtBase<EvtDelegate>), typeof(EvtBase<EvtDelegate<string>>), typeof(EvtBase<EvtDelegate<PMProductInfo, string, string>>), typeof(EvtBase<EvtDelegate<List<PMProductInfo>>>), typeof(EvtBase<EvtDelegate<System.Action>>) })
+			{
+				var listeners = (System.Collections.IDictionary)table.GetField("listeners", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+				foreach (System.Collections.IList list in listeners.Values)
+				{
+					for (int i = list.Count - 1; i >= 0; i--)
+					{
+						UnityEngine.Object owner = ((Delegate)list[i]).Target as UnityEngine.Object;
+						if (!ReferenceEquals(owner, null) && owner == null)
+						{
+							list.RemoveAt(i);
+						}
+					}
+				}
+			}
+		}
+
+		public override void Dispose()
+		{
+			// The store manager and the time server serve the whole run: leave them as found.
+			IAPsManagerEditor.GetInstance().ConsumeProduct("armor_pack");
+			TimeServer.offsetSeconds = 0;
+			base.Dispose();
+		}
+
 		// ---- the scene's objects ----
 
-		protected static GameObject Child(GameObject parent, string name, params Type[] components)
+		static GameObject Child(GameObject parent, string name, params Type[] components)
 		{
 			GameObject go = Make(name, components);
 			go.transform.parent = parent.transform;
 			return go;
 		}
 
-		protected static UIText Text(GameObject parent, string name)
+		static UIText Text(GameObject parent, string name)
 		{
 			return Child(parent, name, typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
 		}
 
-		protected static UILabel Label(GameObject parent, string name)
+		static UILabel Label(GameObject parent, string name)
 		{
 			return Child(parent, name, typeof(UILabel)).GetComponent<UILabel>();
 		}
 
-		protected static T Monit<T>(string name) where T : SimpleMonit
+		static T Monit<T>(string name) where T : SimpleMonit
 		{
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
@@ -67,25 +98,25 @@ namespace Tests
 			return monit;
 		}
 
-		protected static void Tap(GameObject button)
+		static void Tap(GameObject button)
 		{
 			button.SendMessage("OnClick");
 		}
 
-		protected static void Tap(Component button)
+		static void Tap(Component button)
 		{
 			Tap(button.gameObject);
 		}
 
 		/// <summary>A player past the tutorial, as TutorialManager leaves the prefs at its end.</summary>
-		protected static void PastTutorial()
+		static void PastTutorial()
 		{
 			ObscuredPrefs.SetInt(TutorialManager.TUTORIAL_STEP, (int)TutorialManager.TutorialState.stateTutorialCompleted);
 			DailyChallengeController.EnableAutoEnergyRefill();
 		}
 
 		/// <summary>Lets the server clock run offsetSeconds ahead of now and syncs the game with it.</summary>
-		protected static void ServerTimeAt(long offsetSeconds)
+		static void ServerTimeAt(long offsetSeconds)
 		{
 			TimeServer.offsetSeconds = offsetSeconds;
 			SyncServerTime();
@@ -94,57 +125,53 @@ namespace Tests
 			Assert.True(Engine.StepUntil(() => GetTimeStamp.instance.IsSync, 3000));
 		}
 
-		protected static ShopData Data(string name)
+		static ShopData Data(string name)
 		{
 			return Resources.Load<ShopData>("Shop/" + name);
 		}
 
-		protected static float Eagles { get { return UserPreferences.HardCurrency; } }
-		protected static float Coins { get { return UserPreferences.SoftCurrency; } }
+		static float Eagles { get { return UserPreferences.HardCurrency; } }
+		static float Coins { get { return UserPreferences.SoftCurrency; } }
 
 		/// <summary>The energy popup of the menu scene, named as its Instance looks it up.</summary>
-		protected static T EnergyPopup<T>(ConfirmMonit info) where T : NotEnoughEnergyPopup
+		static T EnergyPopup<T>(ConfirmMonit info) where T : NotEnoughEnergyPopup
 		{
-			GameObject root = new GameObject("Popup - Not enough energy", typeof(UIPanel));
-			root.SetActive(false);
-			T popup = root.AddComponent<T>();
-			GameObject go = Child(root, "window");
-			popup.RefillObj = Child(go, "refill");
-			popup.AdObj = Child(go, "ad");
-			popup.refillForEaglesButton = Child(popup.RefillObj, "refill button");
-			popup.watchAdButton = Child(popup.AdObj, "watch ad button");
-			popup.backButton = Child(go, "back", typeof(UIButtonDelegate)).GetComponent<UIButtonDelegate>();
-			popup.notEnoughTitle = Child(go, "title not enough");
-			popup.buyEnergyTitle = Child(go, "title buy");
-			popup.timerAndDescription = Label(go, "timer");
-			popup.requiredEagles = Label(popup.RefillObj, "price");
-			popup.infoPopup = info;
-			popup.animationClip = new AnimationClip("popup", 0.3f);
-			root.SetActive(true);
-			return popup;
+			return Build<T>("Popup - Not enough energy", (p, root) =>
+			{
+				GameObject go = Child(root, "window");
+				p.RefillObj = Child(go, "refill");
+				p.AdObj = Child(go, "ad");
+				p.refillForEaglesButton = Child(p.RefillObj, "refill button");
+				p.watchAdButton = Child(p.AdObj, "watch ad button");
+				p.backButton = Button(go, "back");
+				p.notEnoughTitle = Child(go, "title not enough");
+				p.buyEnergyTitle = Child(go, "title buy");
+				p.timerAndDescription = Label(go, "timer");
+				p.requiredEagles = Label(p.RefillObj, "price");
+				p.infoPopup = info;
+				p.animationClip = new AnimationClip("popup", 0.3f);
+			}, typeof(UIPanel));
 		}
 
 		/// <summary>The insufficient-balance popup with its product button prefab.</summary>
-		protected static PurchasePopup BalancePopup(GameObject buttonPrefab, ConfirmMonit confirm)
+		static PurchasePopup BalancePopup(GameObject buttonPrefab, ConfirmMonit confirm)
 		{
-			GameObject go = new GameObject("Popup - InsufficientBalance", typeof(UIPanel));
-			go.SetActive(false);
-			PurchasePopup popup = go.AddComponent<PurchasePopup>();
-			popup.confirmPanel = confirm;
-			popup.exitButton = Child(go, "exit");
-			popup.titleNotEnoughCoins = Child(go, "title coins");
-			popup.titleNotEnoughtEagles = Child(go, "title eagles");
-			popup.buttonPrefab = buttonPrefab;
-			popup.content = Child(go, "content", typeof(UIGrid));
-			go.SetActive(true);
-			return popup;
+			return Build<PurchasePopup>("Popup - InsufficientBalance", (p, go) =>
+			{
+				p.confirmPanel = confirm;
+				p.exitButton = Child(go, "exit");
+				p.titleNotEnoughCoins = Child(go, "title coins");
+				p.titleNotEnoughtEagles = Child(go, "title eagles");
+				p.buttonPrefab = buttonPrefab;
+				p.content = Child(go, "content", typeof(UIGrid));
+			}, typeof(UIPanel));
 		}
 
 		/// <summary>
 		/// A product button prefab as PMProductsList and PurchasePopup instantiate it: kept under an
 		/// inactive holder so that only its copies come alive.
 		/// </summary>
-		protected static GameObject ButtonPrefab()
+		static GameObject ButtonPrefab()
 		{
 			GameObject holder = new GameObject("prefabs");
 			holder.SetActive(false);
@@ -166,7 +193,7 @@ namespace Tests
 			return go;
 		}
 
-		protected static UISprite Icon(GameObject parent, string name)
+		static UISprite Icon(GameObject parent, string name)
 		{
 			GameObject go = Child(parent, name, typeof(UISprite), typeof(AutoAtlas));
 			go.GetComponent<AutoAtlas>().atlases = new UIAtlas[0];
@@ -174,7 +201,7 @@ namespace Tests
 		}
 
 		/// <summary>PMPurchaseController as the first scene holds it, with the products of Shop/Products.</summary>
-		protected static PMPurchaseController Store(GameObject buttonPrefab = null)
+		static PMPurchaseController Store(GameObject buttonPrefab = null)
 		{
 			List<PMProductInfo> products = Data("Products").products;
 			foreach (PMProductInfo p in products)
@@ -184,33 +211,23 @@ namespace Tests
 			// The app's one store manager outlives a test's objects: it starts without the
 			// listeners of earlier tests' controllers.
 			IAPsManager iaps = IAPsManagerEditor.GetInstance();
-			iaps.initializeSuccessEvent = null;
-			iaps.initializeFailEvent = null;
-			iaps.availableProductsReceivedEvent = null;
-			iaps.availableProductsFailedEvent = null;
-			iaps.purchasedProductsReceivedEvent = null;
-			iaps.purchasedProductsFailedEvent = null;
-			iaps.purchaseSuccessEvent = null;
-			iaps.purchaseFailedEvent = null;
-			GameObject go = new GameObject("PMPurchaseController");
-			go.SetActive(false);
-			PMPurchaseController store = go.AddComponent<PMPurchaseController>();
-			store.Products = products;
-			go.SetActive(true);
-			return store;
+			foreach (System.Reflection.FieldInfo f in typeof(IAPsManager).GetFields())
+			{
+				f.SetValue(iaps, null);
+			}
+			return Build<PMPurchaseController>("PMPurchaseController", (c, go) => c.Products = products);
 		}
 
 		/// <summary>The Android side and the AndroidInfo object that the first scene holds.</summary>
-		protected static AndroidHost.MUtils Host()
+		static AndroidHost.MUtils Host()
 		{
 			AndroidHost.MUtils host = AndroidHost.MUtils.Register();
 			Make("AndroidInfo", typeof(AndroidInfo));
 			return host;
 		}
 
-
 		/// <summary>An object whose fields are set before it wakes, as a scene file loads it.</summary>
-		protected static T Build<T>(string name, Action<T, GameObject> fields, params Type[] others) where T : Component
+		static T Build<T>(string name, Action<T, GameObject> fields, params Type[] others) where T : Component
 		{
 			GameObject go = new GameObject(name, others);
 			go.SetActive(false);
@@ -220,13 +237,13 @@ namespace Tests
 			return component;
 		}
 
-		protected static UIButtonDelegate Button(GameObject parent, string name)
+		static UIButtonDelegate Button(GameObject parent, string name)
 		{
 			return Child(parent, name, typeof(UIButtonDelegate)).GetComponent<UIButtonDelegate>();
 		}
 
 		/// <summary>A reward slot (DailyRewardField or RewardItem) with its labels and icons.</summary>
-		protected static T Slot<T>(GameObject parent, string name) where T : Component
+		static T Slot<T>(GameObject parent, string name) where T : Component
 		{
 			GameObject go = Child(parent, name, typeof(T));
 			T slot = go.GetComponent<T>();
@@ -241,9 +258,9 @@ namespace Tests
 			return slot;
 		}
 
-		protected const long Day = 24 * 60 * 60;
+		const long Day = 24 * 60 * 60;
 
-		protected static TopControl Top()
+		static TopControl Top()
 		{
 			return Build<TopControl>("Top control", (t, go) =>
 			{
@@ -252,7 +269,7 @@ namespace Tests
 			});
 		}
 
-		protected static ActivitiesMainPopup Activities()
+		static ActivitiesMainPopup Activities()
 		{
 			return Build<ActivitiesMainPopup>("Popup - Activity", (p, go) =>
 			{
@@ -266,7 +283,7 @@ namespace Tests
 		}
 
 		/// <summary>A login gift popup (next day, first pay or CZ gift) with one RewardItem per reward.</summary>
-		protected static T GiftPopup<T>(string name, List<RewardSlot> rewards) where T : AbstractPopup
+		static T GiftPopup<T>(string name, List<RewardSlot> rewards) where T : AbstractPopup
 		{
 			return Build<T>(name, (p, go) =>
 			{
@@ -378,6 +395,9 @@ namespace Tests
 				offered.Add(product.GetComponent<PurchaseButton>().titleLabel.text);
 			}
 			Assert.Equal(new[] { "150 EAGLES", "50 EAGLES" }, offered);
+			Tap(shop.exitButton);
+			Engine.StepSeconds(1);
+			Assert.False(shop.gameObject.activeSelf);
 			Assert.Equal(10f, Eagles);
 			Assert.Equal(0, DailyChallengeController.GetCurrentEnergy());
 			Assert.Empty(Engine.Exceptions);
@@ -444,17 +464,24 @@ namespace Tests
 			Assert.Equal(100f, Coins);
 			Assert.False(daily.gameObject.activeSelf);
 
-			ServerTimeAt(Day);
-			Tap(activities.backButton);
-			Engine.StepSeconds(1);
-			OpenDaily(top, activities);
-			Tap(daily.fields[1].collectButton);
-			Engine.StepSeconds(1);
-			Assert.Equal(300f, Coins);
-			Assert.Equal(3, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
+			// Day after day the next slot pays: coins, eagles and on day 5 a pistol, worn at once.
+			for (int day = 2; day <= 5; day++)
+			{
+				ServerTimeAt((day - 1) * Day);
+				Tap(activities.backButton);
+				Engine.StepSeconds(1);
+				OpenDaily(top, activities);
+				Assert.True(daily.fields[day - 2].collectedLabel.activeSelf);
+				Tap(daily.fields[day - 1].collectButton);
+				Engine.StepSeconds(1);
+				Assert.Equal(day + 1, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
+			}
+			Assert.Equal(800f, Coins);
+			Assert.Equal(105f, Eagles);
+			Assert.Equal("desert_eagle", PersistentDataAccessors.GetEquippedItemInSlot("pistol"));
 
 			// A missed day starts over at day 1.
-			ServerTimeAt(3 * Day);
+			ServerTimeAt(6 * Day);
 			Tap(activities.backButton);
 			Engine.StepSeconds(1);
 			OpenDaily(top, activities);
@@ -462,7 +489,7 @@ namespace Tests
 			Assert.False(daily.fields[2].collectButton.activeSelf);
 			Tap(daily.fields[0].collectButton);
 			Engine.StepSeconds(1);
-			Assert.Equal(400f, Coins);
+			Assert.Equal(900f, Coins);
 			Assert.Equal(2, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -702,12 +729,6 @@ namespace Tests
 
 		// ---- 19. restore purchases ----
 
-		public override void Dispose()
-		{
-			IAPsManagerEditor.GetInstance().ConsumeProduct("armor_pack");
-			base.Dispose();
-		}
-
 		[Fact]
 		public void Job19_RestoreButtonBringsBackAPaidPackWhileTheShopListIsOpen()
 		{
@@ -742,7 +763,7 @@ namespace Tests
 
 		// ---- 20. special offers and promotions ----
 
-		protected static PromotionController Banner(ConfirmMonit info)
+		static PromotionController Banner(ConfirmMonit info)
 		{
 			return Build<PromotionController>("Promotion banner", (c, go) =>
 			{
@@ -1026,7 +1047,8 @@ namespace Tests
 				Assert.False(menu.activeSelf);
 				Assert.NotNull(screen.transform.Find("MysteryBoxContent(Clone)"));
 
-				// A tap while the box still spins in is not taken.
+				// A tap on the box reaches the screen as the game event "openMysteryBox" (its sender
+				// sat on the box prefab, not among the scripts). A tap while it spins in is not taken.
 				Evt.Dispatch("openMysteryBox");
 				Assert.Equal(2, PersistentDataAccessors.AmountOfItem(box));
 				for (int opened = 1; opened <= 2; opened++)
