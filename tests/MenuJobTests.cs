@@ -37,10 +37,13 @@ namespace Tests
 			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
 		}
 
+		/// <summary>The Android side, registered by MenuServices.</summary>
+		protected static AndroidHost.MUtils host;
+
 		/// <summary>The menu's persistent objects: the asset holder and the equipment manager.</summary>
 		protected static EquipmentManager MenuServices()
 		{
-			AndroidHost.MUtils.Register();
+			host = AndroidHost.MUtils.Register();
 			Activate(Ui<AndroidInfo>("AndroidInfo"));
 			PersistentAssets assets = Ui<PersistentAssets>("PersistentAssets");
 			assets.ranks = Asset<RanksDefinition>("Ranks");

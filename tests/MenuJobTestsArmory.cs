@@ -312,6 +312,9 @@ namespace Tests
 			SkinPanel skins = Ui<SkinPanel>("SkinPanel", map, "purchasePopup");
 			skins.gearPanel = rifles;
 			Child(skins, "skins");
+			SwitchNavigatorFree navigator = skins.GetComponent<SwitchNavigatorFree>();
+			navigator.navigatePointsInOrder = new[] { Child(skins, "left").transform, Child(skins, "centre").transform, Child(skins, "offscreen").transform };
+			navigator.offScreenTransform1 = navigator.navigatePointsInOrder[2];
 			Child(skins.unlockButton, "icon", typeof(CurrencyIcon));
 			Child(skins.unlockButton, "label", typeof(UILabel), typeof(UIText));
 			skins.gameObject.SetActive(false);

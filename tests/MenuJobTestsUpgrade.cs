@@ -113,6 +113,35 @@ namespace Tests
 			Assert.Equal(0, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
 		}
 
+		// Job 11, one-key full upgrade: the store's product is paid through the Android side; unpaid
+		// it changes nothing, paid (a test's own call) it maxes every stat.
+		[Fact]
+		public void OneKeyUpgradeMaxesTheWeaponOnlyWhenPaid()
+		{
+			UpgradeScene();
+			PurchaseInfoPopup info = Activate(Ui<PurchaseInfoPopup>("Popup - PurchaseInfoPopup"));
+			Tap(Entry(pistols, "glock").upgradeButton);
+			Engine.StepSeconds(0.5f);
+			Tap(stats.oneKeyUpgradeButton);
+			Assert.True(info.gameObject.activeSelf);
+			Assert.Equal("FULL UPGRADE", info.titleLabel.text);
+			Tap(info.buyButton);
+			Engine.Step(2);
+			Assert.Contains("pay(AndroidInfo, PayCallBack, onekey)", host.calls);
+			Assert.True(info.gameObject.activeSelf);
+			Assert.Equal(0, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "fireRate"));
+			Assert.Equal("10", Text(stats.totalPowerValue));
+
+			host.nextPaymentPaid = true;
+			Tap(info.buyButton);
+			Engine.StepSeconds(0.5f);
+			Assert.False(info.gameObject.activeSelf);
+			Assert.Equal(2, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "fireRate"));
+			Assert.Equal("41", Text(stats.totalPowerValue));
+			Assert.False(stats.oneKeyUpgradeButton.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		// Job 11 across a restart: a delivery whose server time has passed while the game was closed
 		// arrives when the menu's RestoreUpgradesDelivery starts.
 		[Fact]

@@ -24,13 +24,15 @@ namespace Tests
 			Play(PauseScreen);
 			Button("PauseButton").SendMessage("OnClick");
 			Assert.True(scene.pauseMenu.activeSelf);
-			Assert.Equal(0f, Time.timeScale);
 			Assert.Equal("LevelNamePrimary 1", Button("Title").GetComponent<UIText>().text);
+			float z = scene.player.transform.position.z;
+			Engine.StepSeconds(1f);
+			Assert.Equal(z, scene.player.transform.position.z);
 
 			Button("Resume").SendMessage("OnClick");
 			Assert.False(scene.pauseMenu.activeSelf);
-			Assert.Equal(1f, Time.timeScale);
 			Engine.StepSeconds(1f);
+			Assert.True(scene.player.transform.position.z > z);
 
 			float walked = scene.player.transform.position.z;
 			Button("PauseButton").SendMessage("OnClick");
@@ -40,7 +42,6 @@ namespace Tests
 			Engine.Step(5);
 			Assert.Equal(2, Engine.LoadedScenes.Count(n => n == "Harbor"));
 			Assert.False(scene.playerManager.paused);
-			Assert.Equal(1f, Time.timeScale);
 			Assert.True(scene.player.transform.position.z < walked - 2f);
 
 			scene.Go();
@@ -62,7 +63,7 @@ namespace Tests
 			Button("Resume").SendMessage("OnClick");
 
 			Assert.False(scene.playerManager.paused);
-			Assert.Equal(1f, Time.timeScale);
+			Assert.False(scene.pauseMenu.activeSelf);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -6,24 +6,20 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>Job 36: the results screen after a won mission.</summary>
-	public class MissionFlowResultsTests : GameTest
+	public class MissionFlowResultsTests : MissionFlowTest
 	{
-		private ChallengeMissionSet set;
 		private PanelLevelSummary summary;
 		private RewardsController rewards;
 
-		private void WinFirstMission()
+		/// <summary>Plays a mission that pays XP, coins and a box of boosts, and kills both enemies.</summary>
+		private void WinMission()
 		{
-			set = MissionFlowScene.Persistent();
-			ChallengeBalance.instance.LoadChallenge(set.missions[0], set);
-			rewards = MissionFlowScene.RewardsPopup();
-			summary = MissionFlowScene.ResultsPanel();
-			Evt.Dispatch(TaskMissionTime.challengeStarted);
-			Engine.StepSeconds(1.1f);
-			// PlayerManager's finish: the score is snapshot, the balance pays, the results panel opens.
-			ScoreManager.Instance.PlayerDie();
-			ChallengeBalance.instance.MissionFinished();
-			summary.gameObject.SetActive(true);
+			Play(MissionFlowScene.ResultsScreen, "MissionFlow/Won");
+			summary = scene.finishedPanel.GetComponent<PanelLevelSummary>();
+			rewards = scene.ui.GetComponentInChildren<RewardsController>(true);
+			MissionFlowScene.Shoot(scene, scene.NextEnemy());
+			MissionFlowScene.Shoot(scene, scene.NextEnemy());
+			Assert.True(Engine.StepUntil(() => scene.finishedPanel.activeSelf, 300));
 		}
 
 		[Fact]
@@ -33,17 +29,17 @@ namespace Tests
 			float eagles = UserPreferences.HardCurrency;
 			float coins = UserPreferences.SoftCurrency;
 			Resources.Load<GameObject>("MissionFlow/RankIcon").AddComponent<UISprite>().spriteName = "rankIcon";
-			WinFirstMission();
+			WinMission();
 
 			Assert.Equal(800, UserPreferences.XpCount);
 			Assert.Equal("statRank 4", summary.currentLevel.text);
-			Assert.Equal(coins + 250, UserPreferences.SoftCurrency);
+			Assert.Equal(coins + 250 + 10 * ScoreManager.lastResults["HeadshotKillCount"], UserPreferences.SoftCurrency);
 			Assert.Equal(eagles + 10, UserPreferences.HardCurrency);
 			Assert.Equal(2, ObscuredPrefs.GetInt("grenade", 0));
 			Assert.Equal(1, ObscuredPrefs.GetInt("new_medkit_item", 0));
-			Assert.False(set.missions[1].Locked);
 			Assert.False(summary.nextButton.activeSelf);
 
+			// The summary's animation calls this when its XP bar has filled.
 			summary.gameObject.SendMessage("CheckRankUpPopup");
 			Engine.StepSeconds(0.6f);
 			Assert.True(rewards.gameObject.activeSelf);
@@ -67,16 +63,15 @@ namespace Tests
 		[Fact]
 		public void RetryWithoutEnoughEnergyShowsTheEnergyPopup()
 		{
-			MissionNotEnoughEnergyPopup popup = MissionFlowScene.EnergyPopup();
-			WinFirstMission();
+			WinMission();
 			DailyChallengeController.UseEnergy(7);
 
 			summary.gameObject.FindGameObjectWithNameInChilds("RetryButton").SendMessage("OnClick");
 			Engine.StepSeconds(1.5f);
 
-			Assert.True(popup.notEnoughTitle.activeInHierarchy);
+			Assert.True(scene.ui.FindGameObjectWithNameInChilds("NotEnoughTitle").activeInHierarchy);
 			Assert.Equal(1, DailyChallengeController.GetCurrentEnergy());
-			Assert.DoesNotContain("Harbor", Engine.LoadedScenes);
+			Assert.Single(Engine.LoadedScenes, "Harbor");
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -20,9 +20,8 @@ namespace Tests
 		/// <summary>The enemies' shots take the player's last health.</summary>
 		private void Die()
 		{
-			host = AndroidHost.MUtils.Register();
-			new GameObject("AndroidInfo").AddComponent<AndroidInfo>();
 			Play(ReviveOffer);
+			host = AndroidHost.MUtils.Register();
 			scene.health.TakeDamage(1000f, scene.player.transform.position);
 			Engine.Step();
 			Assert.True(scene.revivePanel.activeSelf);

@@ -32,17 +32,6 @@ namespace Tests
 			return go;
 		}
 
-		/// <summary>The kept objects of the first scene: ranks, score, challenge balance and the scene loader.</summary>
-		public static ChallengeMissionSet Persistent()
-		{
-			PersistentAssets assets = new GameObject("PersistentAssets").AddComponent<PersistentAssets>();
-			assets.ranks = Resources.Load<RanksDefinition>("MissionFlow/Ranks");
-			new GameObject("ScoreManager").AddComponent<ScoreManager>();
-			MonoSingleton<ChallengeBalance>.ProvideInstance();
-			Loader();
-			return Resources.Load<ChallengeMissionSet>("MissionFlow/Harbor");
-		}
-
 		/// <summary>The kept objects of the first scene that take the player in and out of missions:
 		/// the scene loader with its advisor, the trial weapon and the store with its revive product.</summary>
 		public static void Loader()
@@ -73,37 +62,12 @@ namespace Tests
 			advisorGo.SetActive(true);
 		}
 
-		/// <summary>The popup of reward boxes of the results screen.</summary>
-		public static RewardsController RewardsPopup()
+		/// <summary>The results screen in the mission's UI: the summary panel that UIManager opens
+		/// when the mission is won, the popups of reward boxes and of the minigun gift, and the
+		/// mission's energy popup.</summary>
+		public static void ResultsScreen(MissionScene m)
 		{
-			GameObject go = new GameObject("Popup - Rewards", typeof(Animator), typeof(AudioSource));
-			RewardsController rewards = go.AddComponent<RewardsController>();
-			rewards.RewardsButton = Child<UIButtonDelegate>(go, "Box");
-			rewards.CollectButton = Child<UIButtonDelegate>(go, "Collect");
-			Child<UIExtendedLocalize>(rewards.CollectButton.gameObject, "CollectText").gameObject.AddComponent<UILabel>();
-			rewards.RankIcon = Child<UISprite>(go, "RankIcon");
-			rewards.RankUpMessage = Child<UILabelExt>(go, "RankUpMessage");
-			rewards.RankUpDescription = Child<UILabelExt>(go, "RankUpDescription");
-			foreach (string slot in new[] { "Left", "Middle", "Right" })
-			{
-				UISprite icon = Child<UISprite>(go, slot + "RewardIcon");
-				icon.gameObject.AddComponent<AutoAtlas>().atlases = new UIAtlas[0];
-				Set(rewards, slot + "RewardIcon", icon);
-				Set(rewards, slot + "RewardLabel", Child<UILabelExt>(go, slot + "RewardLabel"));
-			}
-			foreach (string reward in new[] { "Eagles", "Energy", "Medkit", "Grenade", "Adrenaline", "Uzi" })
-			{
-				UISprite sprite = Child<UISprite>(go, reward + "RewardSprite");
-				sprite.spriteName = reward.ToLower();
-				Set(rewards, reward + "RewardSprite", sprite);
-			}
-			return rewards;
-		}
-
-		/// <summary>The mission results panel, off until the mission ends.</summary>
-		public static PanelLevelSummary ResultsPanel()
-		{
-			GameObject go = Inactive("Panel - Level summary");
+			GameObject go = m.finishedPanel;
 			go.AddComponent<Animator>();
 			PanelLevelSummary summary = go.AddComponent<PanelLevelSummary>();
 			summary.currentLevel = Child<UILabel>(go, "Rank");
@@ -114,29 +78,59 @@ namespace Tests
 			summary.nextLevelText.gameObject.AddComponent<UILabel>();
 			summary.nextButton = Child<SwitchSceneMapButton>(go, "NextButton").gameObject;
 			Child<RetryButton>(go, "RetryButton");
-			MinigunGiftPopup minigun = new GameObject("Popup - Minigun gift").AddComponent<MinigunGiftPopup>();
+
+			GameObject box = Child<Animator>(m.ui, "Popup - Rewards").gameObject;
+			box.AddComponent<AudioSource>();
+			RewardsController rewards = box.AddComponent<RewardsController>();
+			rewards.RewardsButton = Child<UIButtonDelegate>(box, "Box");
+			rewards.CollectButton = Child<UIButtonDelegate>(box, "Collect");
+			Child<UIExtendedLocalize>(rewards.CollectButton.gameObject, "CollectText").gameObject.AddComponent<UILabel>();
+			rewards.RankIcon = Child<UISprite>(box, "RankIcon");
+			rewards.RankUpMessage = Child<UILabelExt>(box, "RankUpMessage");
+			rewards.RankUpDescription = Child<UILabelExt>(box, "RankUpDescription");
+			foreach (string slot in new[] { "Left", "Middle", "Right" })
+			{
+				UISprite icon = Child<UISprite>(box, slot + "RewardIcon");
+				icon.gameObject.AddComponent<AutoAtlas>().atlases = new UIAtlas[0];
+				Set(rewards, slot + "RewardIcon", icon);
+				Set(rewards, slot + "RewardLabel", Child<UILabelExt>(box, slot + "RewardLabel"));
+			}
+			foreach (string reward in new[] { "Eagles", "Energy", "Medkit", "Grenade", "Adrenaline", "Uzi" })
+			{
+				UISprite sprite = Child<UISprite>(box, reward + "RewardSprite");
+				sprite.spriteName = reward.ToLower();
+				Set(rewards, reward + "RewardSprite", sprite);
+			}
+
+			MinigunGiftPopup minigun = Child<MinigunGiftPopup>(m.ui, "Popup - Minigun gift");
 			minigun.buyButton = Child<UIButtonDelegate>(minigun.gameObject, "Buy");
 			minigun.closeButton = Child<UIButtonDelegate>(minigun.gameObject, "Close");
-			return summary;
-		}
 
-		/// <summary>The mission scene's energy popup, found by its name.</summary>
-		public static MissionNotEnoughEnergyPopup EnergyPopup()
-		{
-			GameObject go = Inactive("Popup - Not enough energy");
-			go.AddComponent<UIPanel>();
-			MissionNotEnoughEnergyPopup popup = go.AddComponent<MissionNotEnoughEnergyPopup>();
-			popup.RefillObj = Inactive("Refill", go);
-			popup.AdObj = Inactive("Ad", go);
+			GameObject energy = Inactive("Popup - Not enough energy", m.ui);
+			energy.AddComponent<UIPanel>();
+			MissionNotEnoughEnergyPopup popup = energy.AddComponent<MissionNotEnoughEnergyPopup>();
+			popup.RefillObj = Inactive("Refill", energy);
+			popup.AdObj = Inactive("Ad", energy);
 			popup.refillForEaglesButton = Inactive("RefillButton", popup.RefillObj);
 			popup.watchAdButton = Inactive("AdButton", popup.AdObj);
-			popup.backButton = Child<UIButtonDelegate>(go, "Back");
-			popup.notEnoughTitle = Inactive("NotEnoughTitle", go);
-			popup.buyEnergyTitle = Inactive("BuyTitle", go);
-			popup.timerAndDescription = Child<UILabel>(go, "Timer");
-			popup.requiredEagles = Child<UILabel>(go, "Price");
-			go.SetActive(true);
-			return popup;
+			popup.backButton = Child<UIButtonDelegate>(energy, "Back");
+			popup.notEnoughTitle = Inactive("NotEnoughTitle", energy);
+			popup.buyEnergyTitle = Inactive("BuyTitle", energy);
+			popup.timerAndDescription = Child<UILabel>(energy, "Timer");
+			popup.requiredEagles = Child<UILabel>(energy, "Price");
+			energy.SetActive(true);
+		}
+
+		/// <summary>Aims at the enemy's head once it stands, and holds the HUD's fire button
+		/// (PlayerWeapon.ShootStart) until it falls; a reload in progress ends first.</summary>
+		public static void Shoot(MissionScene m, Enemy enemy)
+		{
+			Engine.StepUntil(() => !m.cameraController.currentlyNavigating && enemy.currentCommand != null && enemy.currentCommand.name != "Walk", 300);
+			m.AimAt(enemy, true);
+			Engine.StepUntil(m.weapon.ShootStart, 300);
+			Engine.StepUntil(() => !enemy.alive, 300);
+			m.weapon.ShootStop();
+			Assert.False(enemy.alive);
 		}
 
 		public static void Set(object target, string field, object value)
@@ -164,11 +158,12 @@ namespace Tests
 		protected MissionScene scene;
 		private Action<MissionScene> configure;
 
-		protected MissionScene Play(Action<MissionScene> configure = null)
+		protected MissionScene Play(Action<MissionScene> configure = null, string missionPath = "Mission/Mission1")
 		{
 			this.configure = configure;
 			MissionFlowScene.Loader();
 			scene = new MissionScene();
+			scene.missionPath = missionPath;
 			scene.BuildPersistent();
 			// The built-in world's set, as SceneLoader knows it by name.
 			scene.set.name = "Harbor";

@@ -44,10 +44,11 @@ namespace Tests
 			path.PlayerPoints[3].checkpointName = "explosion";
 			path.PlayerPoints.Add(Point(path, 30f, "finish"));
 
-			m.waves[0].spawns[0].prefab = TutorialEnemy(m, "TutorialEnemy", null);
-			m.waves[1].spawns[0].prefab = TutorialEnemy(m, "TutorialEnemy1", "ArrowToggle1stEnemy");
+			GameObject enemy = m.waves[0].spawns[0].prefab;
+			m.waves[0].spawns[0].prefab = TutorialEnemy(enemy, "TutorialEnemy", null);
+			m.waves[1].spawns[0].prefab = TutorialEnemy(enemy, "TutorialEnemy1", "ArrowToggle1stEnemy");
 			Spawn second = Spawn.InstantiateNew();
-			second.prefab = TutorialEnemy(m, "TutorialEnemy2", "ArrowToggle2ndEnemy");
+			second.prefab = TutorialEnemy(enemy, "TutorialEnemy2", "ArrowToggle2ndEnemy");
 			second.spawnType = SpawnType.Enemy;
 			// The second enemy walks the same way three metres to the left.
 			EnemyPath first = m.waves[1].spawns[0].path.GetComponent<EnemyPath>();
@@ -94,10 +95,10 @@ namespace Tests
 			return point;
 		}
 
-		private static GameObject TutorialEnemy(MissionScene m, string name, string arrowEvent)
+		private static GameObject TutorialEnemy(GameObject prefab, string name, string arrowEvent)
 		{
 			// A variant of the level's enemy prefab, kept asleep as a prefab is.
-			GameObject enemy = Object.Instantiate(m.MakeEnemyPrefab("Terrorist"), MissionFlowScene.Inactive("Prefabs").transform);
+			GameObject enemy = Object.Instantiate(prefab, MissionFlowScene.Inactive("Prefabs").transform);
 			enemy.name = name;
 			if (arrowEvent == null)
 			{
@@ -123,16 +124,9 @@ namespace Tests
 			Engine.StepSeconds(0.3f);
 		}
 
-		/// <summary>Aims at the enemy's head and holds the fire button until it falls.</summary>
 		private void Shoot(Enemy enemy)
 		{
-			Engine.StepUntil(() => !scene.cameraController.currentlyNavigating && enemy.currentCommand != null && enemy.currentCommand.name != "Walk", 300);
-			scene.AimAt(enemy, true);
-			// The fire button is held; a reload in progress has to end first.
-			Engine.StepUntil(scene.weapon.ShootStart, 300);
-			Engine.StepUntil(() => !enemy.alive, 300);
-			scene.weapon.ShootStop();
-			Assert.False(enemy.alive);
+			MissionFlowScene.Shoot(scene, enemy);
 		}
 
 		[Fact]

@@ -57,7 +57,7 @@ namespace Tests
 		public void MissionPlay_ReloadZoomSwitchAndKnifeFromTheHud()
 		{
 			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
-			PersistentDataAccessors.EquipItemToSlot("pistol", "ak47");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "ak-47");
 			MissionScene m = new MissionScene().Build();
 			Engine.Step();
 			m.Go();
@@ -84,8 +84,8 @@ namespace Tests
 
 			m.swapButton.SendMessage("OnClick");
 			Engine.StepSeconds(1f);
-			Assert.Equal("ak47", m.weapon.CurrentWeapon.itemKey);
-			Assert.Equal("ak47", ObscuredPrefs.GetString("weapon"));
+			Assert.Equal("ak-47", m.weapon.CurrentWeapon.itemKey);
+			Assert.Equal("ak-47", ObscuredPrefs.GetString("weapon"));
 			Assert.Equal("glock", ObscuredPrefs.GetString("pistol"));
 
 			m.knifeButton.SendMessage("OnClick");

@@ -30,6 +30,8 @@ namespace Tests
 		public bool enemyBoss = false;
 		public bool tutorialPassed = true;
 		public Action<MissionScene> configure;
+		/// <summary>Called with each stop's enemy prefab (Enemy0, Enemy1, ...) after it is made.</summary>
+		public Action<int, GameObject> configureEnemy;
 
 		public ChallengeMission mission;
 		public ChallengeMissionSet set;
@@ -46,7 +48,8 @@ namespace Tests
 		public CameraController cameraController;
 		public UIManager uiManager;
 		public EquipmentManager equipment;
-		public GameObject enemyPrefab;
+		public readonly List<GameObject> enemyPrefabs = new List<GameObject>();
+		public DroppedItemPool drops;
 		public readonly List<EnemyWave> waves = new List<EnemyWave>();
 
 		static T Load<T>(string path) where T : UnityEngine.Object
@@ -279,6 +282,18 @@ namespace Tests
 			bullets.playerBulletPrefab = Template("PlayerBullet");
 			bullets.playerBulletPrefab_gold = Template("PlayerBulletGold");
 
+			// Drops: a prefab per kind that enemies drop (DropItemComponent on their prefab).
+			GameObject dropPool = Obj("DroppedItemPool", pools);
+			drops = Add<DroppedItemPool>(dropPool);
+			drops.droppedItemPrefabs = new DroppedItem[]
+			{
+				DropPrefab("DropMagnet", DroppableItemEnum.coin_vacuum, "Mission/Magnet", false),
+				DropPrefab("DropCoin", DroppableItemEnum.coin, "Mission/Coin", true),
+				DropPrefab("DropAk47", DroppableItemEnum.AK_47, "Mission/WeaponAk47", false),
+				DropPrefab("DropMedkit", DroppableItemEnum.medikit, "Mission/Medkit", false),
+			};
+			Add<CoinVacuumSettings>(player);
+
 			// HUD and screens.
 			ui = Obj("UI Root", sharedRoot);
 			uiManager = Add<UIManager>(ui);
@@ -416,6 +431,21 @@ namespace Tests
 			return g;
 		}
 
+		/// <summary>A dropped item prefab; coins are pulled in by the magnet (MagneticCoin).</summary>
+		static DroppedItem DropPrefab(string name, DroppableItemEnum type, string item, bool magnetic)
+		{
+			GameObject g = Template(name, typeof(BoxCollider), typeof(Rigidbody), typeof(SimpleRotateItem));
+			DroppedItem dropped = g.GetComponent<DroppedItem>() ?? Add<DroppedItem>(g);
+			dropped.itemType = type;
+			dropped.item = Load<GearItem>(item);
+			dropped.title = dropped.item.gearName;
+			if (magnetic && g.GetComponent<MagneticCoin>() == null)
+			{
+				Add<MagneticCoin>(g);
+			}
+			return dropped;
+		}
+
 		static GameWeaponSlot WeaponSlot(string name, GameObject parent)
 		{
 			GameObject go = Obj(name, parent, typeof(UIWidget));
@@ -494,7 +524,6 @@ namespace Tests
 		{
 			levels = Obj("Levels", null);
 			levels.SetActive(false);
-			enemyPrefab = MakeEnemyPrefab("Terrorist");
 			GameObject level = Obj("Level_01", levels);
 			PlayerPath path = Add<PlayerPath>(level);
 			PathContainer container = Add<PathContainer>(level);
@@ -538,6 +567,12 @@ namespace Tests
 
 				EnemyWave wave = ScriptableObject.CreateInstance<EnemyWave>();
 				wave.name = "Wave_" + i;
+				GameObject enemyPrefab = MakeEnemyPrefab("Enemy" + i);
+				if (configureEnemy != null)
+				{
+					configureEnemy(i, enemyPrefab);
+				}
+				enemyPrefabs.Add(enemyPrefab);
 				Spawn spawn = Spawn.InstantiateNew();
 				spawn.prefab = enemyPrefab;
 				spawn.spawnType = SpawnType.Enemy;

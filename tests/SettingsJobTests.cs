@@ -6,7 +6,7 @@ using static Tests.SettingsScene;
 namespace Tests
 {
 	/// <summary>Job 23: the settings popup, kept across a restart.</summary>
-	public class SettingsPopupTests : GameTest
+	public class SettingsPopupTests : SettingsTest
 	{
 		class Popup
 		{
@@ -107,7 +107,6 @@ namespace Tests
 		[Fact]
 		public void SettingsChosenInThePopupAreKeptAcrossARestart()
 		{
-			SetStatic(typeof(QualityController), "qualityLevel", QualityController.QualityLevel.UNDEFINED);
 			Popup p = Scene();
 			Assert.False(p.popup.gameObject.activeSelf);
 
@@ -158,7 +157,6 @@ namespace Tests
 		[Fact]
 		public void WithoutAGyroscopeTheGyroChoiceIsGreyedOutAndSwipeStaysUsable()
 		{
-			CameraController._cameraBehavior = CameraBehavior.None;
 			Popup p = Scene();
 			Tap(p.top.m_buttonSetting);
 			Engine.StepSeconds(1f);

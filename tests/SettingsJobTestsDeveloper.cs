@@ -8,7 +8,7 @@ using static Tests.SettingsScene;
 namespace Tests
 {
 	/// <summary>Job 29: developer mode.</summary>
-	public class SettingsDeveloperTests : GameTest
+	public class SettingsDeveloperTests : SettingsTest
 	{
 		class Dev
 		{
@@ -104,7 +104,7 @@ namespace Tests
 	}
 
 	/// <summary>Job 30: menu guides and tutorial popups.</summary>
-	public class SettingsGuideTests : GameTest
+	public class SettingsGuideTests : SettingsTest
 	{
 		public SettingsGuideTests()
 		{
@@ -168,9 +168,7 @@ namespace Tests
 		public void TheUpgradeGuideLeadsStepByStepAndUnlocksTheMenuOnce()
 		{
 			ObscuredPrefs.SetBool(ChallengeMission.MISSION_LOCK_KEY + "Harbor2", false);
-			System.IO.File.AppendAllText("/tmp/dbg.txt", "\nDBG enum=" + typeof(EvtBase<EvtDelegate<string>>).GetField("_duringEnumerate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null) + " toReg=" + ((System.Collections.ICollection)typeof(EvtBase<EvtDelegate<string>>).GetField("toRegister", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Count + " inframe=" + Engine.InFrame);
 			Guide g = GuideScene();
-			System.IO.File.AppendAllText("/tmp/dbg.txt", " after: enum=" + typeof(EvtBase<EvtDelegate<string>>).GetField("_duringEnumerate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null) + " toReg=" + ((System.Collections.ICollection)typeof(EvtBase<EvtDelegate<string>>).GetField("toRegister", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Count);
 			Assert.False(g.specOps.GetComponent<BoxCollider>().enabled);
 
 			UIMap.Show("harborIn");

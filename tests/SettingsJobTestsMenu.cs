@@ -7,7 +7,7 @@ using static Tests.SettingsScene;
 namespace Tests
 {
 	/// <summary>Job 24: change language.</summary>
-	public class SettingsLanguageTests : GameTest
+	public class SettingsLanguageTests : SettingsTest
 	{
 		public SettingsLanguageTests()
 		{
@@ -67,7 +67,7 @@ namespace Tests
 	}
 
 	/// <summary>Job 25: share for eagles once a day.</summary>
-	public class SettingsShareTests : GameTest
+	public class SettingsShareTests : SettingsTest
 	{
 		static FacebookShare Scene(out ConfirmMonit popup)
 		{
@@ -132,7 +132,7 @@ namespace Tests
 	}
 
 	/// <summary>Jobs 26-28: achievements, reminders, about/more games/quit.</summary>
-	public class SettingsServicesTests : GameTest
+	public class SettingsServicesTests : SettingsTest
 	{
 		[Fact]
 		public void AchievementsAnswerNotSignedIn()

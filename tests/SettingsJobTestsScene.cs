@@ -1,9 +1,32 @@
 using System;
+using System.Collections;
 using System.Reflection;
 using UnityEngine;
 
 namespace Tests
 {
+	/// <summary>
+	/// A test of jobs 3, 5, 23-30: besides the empty world of GameTest, the statics these jobs read
+	/// start as in a new process (Evt's tables, cached quality, the gyro check).
+	/// </summary>
+	public abstract class SettingsTest : GameTest
+	{
+		protected SettingsTest()
+		{
+			foreach (Type shape in new[] { typeof(EvtDelegate), typeof(EvtDelegate<string>), typeof(EvtDelegate<bool, bool>), typeof(EvtDelegate<QualityController.QualityLevel>) })
+			{
+				Type table = typeof(EvtBase<>).MakeGenericType(shape);
+				BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
+				((IDictionary)table.GetField("listeners", flags).GetValue(null)).Clear();
+				((IList)table.GetField("toRegister", flags).GetValue(null)).Clear();
+				((IList)table.GetField("toUnregister", flags).GetValue(null)).Clear();
+				table.GetField("_duringEnumerate", flags).SetValue(null, 0);
+			}
+			SettingsScene.SetStatic(typeof(QualityController), "qualityLevel", QualityController.QualityLevel.UNDEFINED);
+			CameraController._cameraBehavior = CameraBehavior.None;
+		}
+	}
+
 	/// <summary>
 	/// Builds the objects that the settings, language, services and developer jobs (3, 5, 23-30)
 	/// need, as the menu scene holds them; the data comes from src/Resources/Settings.

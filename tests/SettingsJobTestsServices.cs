@@ -7,7 +7,7 @@ using static Tests.SettingsScene;
 namespace Tests
 {
 	/// <summary>Job 3: analytics and remote tuning.</summary>
-	public class SettingsAnalyticsTests : GameTest
+	public class SettingsAnalyticsTests : SettingsTest
 	{
 		static GameAnalytics Start(out AndroidHost.MUtils host)
 		{
@@ -34,14 +34,6 @@ namespace Tests
 		{
 			AndroidHost.MUtils host;
 			GameAnalytics analytics = Start(out host);
-			{
-				var f = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-				var t = typeof(EvtBase<EvtDelegate<string>>);
-				var d = (System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<EvtDelegate<string>>>)t.GetField("listeners", f).GetValue(null);
-				string info = "\nDBGA enum=" + t.GetField("_duringEnumerate", f).GetValue(null) + " toReg=" + ((System.Collections.ICollection)t.GetField("toRegister", f).GetValue(null)).Count + " exc=" + Engine.Exceptions.Count + " " + string.Join(";", Engine.Exceptions);
-				if (d.ContainsKey("UIMapShowNode")) foreach (var l in d["UIMapShowNode"]) info += " L:" + l.Method.DeclaringType.Name + "." + l.Method.Name + (l.Target is UnityEngine.Object o && o == null ? "(dead)" : "");
-				System.IO.File.AppendAllText("/tmp/dbg.txt", info);
-			}
 			Evt<string>.Dispatch(UIMap.UIMAP_SHOW_NODE_EVENT, "harborIn");
 			Evt<string>.Dispatch(GameAnalytics.EVT_NEW_SCREEN, "MainMenu");
 			Assert.Equal("MainMenu", analytics.GetCurrScreen());
@@ -73,9 +65,7 @@ namespace Tests
 		[Fact]
 		public void ZeroOrMissingEngageValuesLeaveTheBalanceAlone()
 		{
-			AndroidHost.MUtils host;
-			GameAnalytics analytics = Start(out host);
-			analytics.SetGameConfig(Response(new Dictionary<string, object>
+			Start(out _).SetGameConfig(Response(new Dictionary<string, object>
 			{
 				{ "engageAction", "GAME_CONFIG" }, { "harborRegular1Reward", 0 }, { "energyTime", 0 },
 			}));
@@ -89,7 +79,7 @@ namespace Tests
 	}
 
 	/// <summary>Job 5: music and sound, quality helpers.</summary>
-	public class SettingsSoundAndQualityTests : GameTest
+	public class SettingsSoundAndQualityTests : SettingsTest
 	{
 		static AudioClip Clip(string name, float seconds)
 		{
@@ -145,7 +135,6 @@ namespace Tests
 		public void AQualityChangeReachesTheSwitchersAndTheCountersRun()
 		{
 			QualitySettings.names = new[] { "AndroidFull", "AndroidHalf", "AndroidLow" };
-			SetStatic(typeof(QualityController), "qualityLevel", QualityController.QualityLevel.UNDEFINED);
 			GameObject decals = new GameObject("FloorShadowDecals");
 			GameObject lowOnly = new GameObject("LowQualityLights");
 			GameObject highOnly = new GameObject("Reflections");
@@ -174,7 +163,6 @@ namespace Tests
 		[Fact]
 		public void AQualityTheProjectDoesNotDefineIsNotSaved()
 		{
-			SetStatic(typeof(QualityController), "qualityLevel", QualityController.QualityLevel.UNDEFINED);
 			QualityController.SetQuality(QualityController.QualityLevel.LOW);
 			Assert.True(QualityController.QualityWasNeverSet());
 			Assert.Equal(3, QualitySettings.GetQualityLevel());

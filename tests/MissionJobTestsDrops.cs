@@ -1,0 +1,62 @@
+using System.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Job 33: what killed enemies drop (DropItemComponent on their prefab) and picking it up.</summary>
+	public class MissionPlayDropTests : GameTest
+	{
+		static DroppedItem Dropped(DroppableItemEnum type)
+		{
+			return Object.FindObjectsOfType<DroppedItem>().FirstOrDefault(d => d.itemType == type);
+		}
+
+		[Fact]
+		public void MissionPlayDrop_MagnetPullsCoinsAndADroppedGunIsTakenUp()
+		{
+			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "ak-47");
+			ObscuredPrefs.SetInt("ak-47", 1);
+			DroppableItemEnum[][] drops =
+			{
+				new[] { DroppableItemEnum.coin_vacuum },
+				new[] { DroppableItemEnum.coin },
+				// the medkit is not owned, so it is never dropped; the gun comes instead
+				new[] { DroppableItemEnum.medikit, DroppableItemEnum.AK_47 },
+			};
+			MissionScene m = new MissionScene { missionPath = "Mission/MissionDrops", stops = 3 };
+			m.configureEnemy = (i, prefab) => MissionScene.Add<DropItemComponent>(prefab).items =
+				drops[i].Select(d => new DroppableItem { item = d, probability = 100f }).ToArray();
+			m.Build();
+			Engine.Step();
+			m.Go();
+
+			Enemy first = m.KillNextEnemy();
+			DroppedItem magnet = Dropped(DroppableItemEnum.coin_vacuum);
+			Assert.Equal(first.transform.position.z, magnet.transform.position.z, 2);
+			Assert.False(MagneticCoin.coinVacuumEnabled);
+			// a tap on the drop (its NGUI button message) takes it
+			magnet.gameObject.SendMessage("ActivateBonus");
+			Assert.True(MagneticCoin.coinVacuumEnabled);
+			Assert.False(magnet.GetComponent<Collider>().enabled);
+
+			Enemy second = m.KillNextEnemy();
+			Assert.True(second != null && !second.alive, second == null ? "none" : "hp " + second.currentHp + " pos " + second.transform.position + " player " + m.player.transform.position + " clip " + m.weapon.CurrentWeaponBulletsLeft + " cam " + m.playerCamera.transform.forward + " paused " + m.playerManager.paused + " en " + m.weapon.ShootingEnabled);
+			DroppedItem coin = Dropped(DroppableItemEnum.coin);
+			Assert.True(coin != null, "kills " + ScoreManager.Instance.KillCount + " drops " + string.Join(",", Object.FindObjectsOfType<DroppedItem>().Select(d => d.itemType)) + " exc " + string.Join("\n", Engine.Exceptions));
+			Engine.Step(2);
+			Assert.False(coin.GetComponent<Collider>().enabled);
+
+			m.KillNextEnemy();
+			Assert.Null(Dropped(DroppableItemEnum.medikit));
+			DroppedItem gun = Dropped(DroppableItemEnum.AK_47);
+			Assert.Equal("glock", m.weapon.CurrentWeapon.itemKey);
+			gun.gameObject.SendMessage("ActivateBonus");
+			Engine.StepSeconds(1f);
+			Assert.Equal("ak-47", m.weapon.CurrentWeapon.itemKey);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
