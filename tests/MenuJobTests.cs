@@ -40,7 +40,8 @@ namespace Tests
 		/// <summary>The Android side, registered by MenuServices.</summary>
 		protected static AndroidHost.MUtils host;
 
-		/// <summary>The menu's persistent objects: the asset holder and the equipment manager.</summary>
+		/// <summary>The menu's persistent objects: the Android side, the asset holder, the equipment
+		/// manager and the guide manager.</summary>
 		protected static EquipmentManager MenuServices()
 		{
 			host = AndroidHost.MUtils.Register();
@@ -222,6 +223,7 @@ namespace Tests
 			armoryButton.detailedViewName = "assaultRifleTab";
 			GameObject back = Child(map, "Button - Back", typeof(UIMapBackButton), typeof(OnClickOnBackButton));
 			UICurrentWorldMapButton worldButton = Ui<UICurrentWorldMapButton>("Button - World", map);
+			Ui<TopControl>("TopControl", map);
 			Activate(map);
 			Engine.Step();
 			Assert.True(main.view.activeSelf);
@@ -253,11 +255,17 @@ namespace Tests
 			Assert.Equal("mainScreen", map.CurrentView);
 			Assert.True(main.view.activeSelf);
 
+			// Back with nothing left in the history falls back to the harbor map.
+			Tap(back);
+			Engine.Step();
+			Assert.True(harbor.view.activeSelf);
+			Assert.False(main.view.activeSelf);
+
 			UserPreferences.WorldName = "metroIn";
 			Tap(worldButton);
 			Engine.Step();
 			Assert.True(metro.view.activeSelf);
-			Assert.False(main.view.activeSelf);
+			Assert.False(harbor.view.activeSelf);
 			Assert.Empty(Engine.Exceptions);
 		}
 

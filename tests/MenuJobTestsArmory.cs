@@ -32,7 +32,7 @@ namespace Tests
 			GameObject prefabs = Child(map, "prefabs");
 			prefabs.SetActive(false);
 			WeaponBuyEquip button = Ui<WeaponBuyEquip>("weaponButton", prefabs);
-			button.giftWeapons = new List<GearItem> { Weapon("mk11") };
+			button.giftWeapons = new List<GearItem> { Weapon("spas-12") };
 			Child(button, "itemPanel");
 			weaponButton = button.gameObject;
 		}
@@ -110,13 +110,14 @@ namespace Tests
 	public class MenuArmoryTests : MenuArmoryTest
 	{
 		// Job 9: the arsenal button opens the owned-weapons tab of the equipped weapon; in the shop
-		// tab the AK-47 is bought for coins and the SPAS-12 for eagles, each after the confirmation,
-		// and put into the slot the player picks.
+		// tab the AK-47 is bought for coins and the MK11 for eagles, each after the confirmation, and
+		// put into the slot the player picks.
 		[Fact]
 		public void BuyWeaponsAndPutThemInSlots()
 		{
-			// Finishing Harbor1 has unlocked the AK-47.
+			// Finishing Harbor1 and Harbor3 has unlocked the AK-47 and the MK11.
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor3", true);
 			ArmoryScene();
 			GearCategory pistols = WeaponTab("pistolTab_get", "PistolsGet", GearItem.GearItemCategory.PISTOL);
 			GearCategory shop = WeaponTab("weaponsTab", "Weapons");
@@ -132,7 +133,7 @@ namespace Tests
 			Engine.Step();
 			Tap(shopTab);
 			Assert.True(shop.gameObject.activeSelf);
-			Assert.True(Entry(shop, "mk11").lockedButton.activeSelf);
+			Assert.True(Entry(shop, "spas-12").trialButton.activeSelf);
 			WeaponBuyEquip ak = Entry(shop, "ak-47");
 			Assert.Equal("500", Text(ak.priceLabel));
 			Assert.Equal("20", Text(ak.totalPower));
@@ -149,16 +150,16 @@ namespace Tests
 			Assert.False(slots.gameObject.activeSelf);
 			Assert.Null(Entry(shop, "ak-47"));
 
-			WeaponBuyEquip spas = Entry(shop, "spas-12");
-			Assert.True(spas.priceIcon.iconHard.activeSelf);
-			Tap(spas.buyButton);
+			WeaponBuyEquip mk11 = Entry(shop, "mk11");
+			Assert.True(mk11.priceIcon.iconHard.activeSelf);
+			Tap(mk11.buyButton);
 			Assert.True(confirmation.hardCurrency.activeSelf);
 			Confirm();
-			Assert.Equal(70f, UserPreferences.HardCurrency);
+			Assert.Equal(60f, UserPreferences.HardCurrency);
 			Assert.Equal(3500f, UserPreferences.SoftCurrency);
 			Tap(Get<WeaponSlotButton[]>(slots, "Slots")[1]);
-			Assert.Equal("spas-12", PersistentDataAccessors.GetEquippedItemInSlot("pistol"));
-			Assert.True(PersistentDataAccessors.ItemIsBought(Weapon("spas-12")));
+			Assert.Equal("mk11", PersistentDataAccessors.GetEquippedItemInSlot("pistol"));
+			Assert.True(PersistentDataAccessors.ItemIsBought(Weapon("mk11")));
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -236,35 +237,34 @@ namespace Tests
 {
 	public class MenuTrialTests : MenuArmoryTest
 	{
-		GearCategory rifles;
+		GearCategory shotguns;
 
 		void TrialScene()
 		{
-			// Finishing Harbor3 has unlocked the MK11, a gift weapon the armory offers to try.
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor3", true);
 			ArmoryScene();
 			Loader();
 			ChallengeTrialWeapon trial = Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon");
 			trial.missionSet = Harbor;
 			trial.mission = Asset<ChallengeMission>("Missions/Harbor2");
 			Activate(trial);
-			rifles = WeaponTab("heavyRifleTab", "HeavyRifles", GearItem.GearItemCategory.HEAVY_RIFLE);
-			map.defaultDefaultView = "heavyRifleTab";
+			// The SPAS-12 is a gift weapon, offered to try.
+			shotguns = WeaponTab("shotgunTab", "Shotguns", GearItem.GearItemCategory.SHOTGUN);
+			map.defaultDefaultView = "shotgunTab";
 			Activate(map);
 			Engine.Step();
 		}
 
-		// Job 13: the trial button puts the MK11 into the weapon slot for one mission and starts it;
+		// Job 13: the trial button puts the SPAS-12 into the weapon slot for one mission and starts it;
 		// leaving the mission gives the old weapon back and returns to the world map.
 		[Fact]
 		public void TryAWeaponForOneMission()
 		{
 			TrialScene();
-			WeaponBuyEquip mk11 = Entry(rifles, "mk11");
-			Assert.True(mk11.trialButton.activeSelf);
-			Assert.False(mk11.buyButton.activeSelf);
-			Tap(mk11.trialButton);
-			Assert.Equal("mk11", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			WeaponBuyEquip spas = Entry(shotguns, "spas-12");
+			Assert.True(spas.trialButton.activeSelf);
+			Assert.False(spas.buyButton.activeSelf);
+			Tap(spas.trialButton);
+			Assert.Equal("spas-12", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 			Engine.StepSeconds(3);
 			Assert.Equal(new[] { "Harbor_02", "SharedScene" }, Engine.LoadedScenes);
 
@@ -283,9 +283,9 @@ namespace Tests
 		public void ClosingTheGameDuringATrialGivesTheOldWeaponBack()
 		{
 			TrialScene();
-			Tap(Entry(rifles, "mk11").trialButton);
+			Tap(Entry(shotguns, "spas-12").trialButton);
 			Engine.StepSeconds(3);
-			Assert.Equal("mk11", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			Assert.Equal("spas-12", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 			Engine.Reset();
 			PlayerPrefs.Reload();
 			Activate(Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon"));

@@ -10,11 +10,21 @@ namespace Tests
 
 		private static void ReviveOffer(MissionScene m)
 		{
+			MissionFlowScene.ResultsScreen(m);
 			GameObject button = MissionScene.Obj("ReviveButton", m.revivePanel);
 			ReviveOpatio revive = MissionScene.Add<ReviveOpatio>(button);
 			revive.advertReviveBtn = MissionScene.Obj("AdReviveButton", m.revivePanel);
 			revive.advertGetItemBtn = MissionScene.Obj("AdItemButton", m.revivePanel);
 			m.uiManager.reviveTimerLabel = MissionScene.Add<UILabel>(MissionScene.Obj("Timer", m.revivePanel));
+
+			MissionFailedScreen failed = MissionScene.Add<MissionFailedScreen>(m.killedPanel);
+			foreach (string field in new[] { "_quitBtn", "_upgradeBtn", "_retryBtn" })
+			{
+				GameObject go = MissionScene.Obj(field, m.killedPanel, typeof(BoxCollider));
+				go.GetComponent<BoxCollider>().enabled = false;
+				MissionScene.SetField(failed, field, go);
+			}
+			MissionScene.Add<SwitchSceneMapButton>(m.killedPanel.transform.Find("_upgradeBtn").gameObject);
 		}
 
 		/// <summary>The enemies' shots take the player's last health.</summary>
@@ -46,8 +56,9 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LettingTheOfferRunOutEndsTheMission()
+		public void LettingTheOfferRunOutEndsTheMissionAndLeadsToTheArmory()
 		{
+			PersistentDataAccessors.EquipItemToSlot("pistol", "glock");
 			Die();
 			Engine.StepSeconds(5f);
 			Assert.Equal("5", scene.uiManager.reviveTimerLabel.text);
@@ -56,6 +67,14 @@ namespace Tests
 			Assert.False(scene.revivePanel.activeSelf);
 			Assert.True(scene.killedPanel.activeSelf);
 			Assert.DoesNotContain(host.calls, c => c.StartsWith("pay("));
+
+			// The failure screen's animation ends: its buttons wake, upgrade leads to the weapon's armory tab.
+			scene.killedPanel.SendMessage("MissionFailedAnimFinish");
+			GameObject upgrade = Button("_upgradeBtn");
+			Assert.True(upgrade.GetComponent<BoxCollider>().enabled);
+			upgrade.SendMessage("OnClick");
+			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("MainMenu"), 300));
+			Assert.Equal("pistolTab_get", UIMap.defaultView);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

@@ -156,8 +156,7 @@ namespace Tests
 			Assert.True(Hint(TutorialUiEventListener.EventsToRegister.firstMissionTapToShoot).GetBool("ShowTapToShoot"));
 			Shoot(scene.Enemies()[0]);
 
-			bool shown = Engine.StepUntil(() => tip.gameObject.activeSelf, 300);
-			Assert.True(shown);
+			Assert.True(Engine.StepUntil(() => tip.gameObject.activeSelf, 300));
 			Assert.Equal("tutorialaim", tip.m_textLabel.text);
 			CloseTip();
 			foreach (string arrow in new[] { "ArrowToggle1stEnemy", "ArrowToggle2ndEnemy" })
@@ -173,12 +172,12 @@ namespace Tests
 			Assert.Equal(4000f + 100f + 10f * ScoreManager.lastResults["HeadshotKillCount"], UserPreferences.SoftCurrency);
 			Assert.Empty(Engine.Exceptions);
 		}
-	
+
 		[Fact]
 		public void SwapWeaponGuideLeadsToTheSwapButton()
 		{
 			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
-			PersistentDataAccessors.EquipItemToSlot("pistol", "ak47");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "ak-47");
 			scene = new MissionScene { missionPath = "MissionFlow/Tutorial2", tutorialPassed = false, configure = m =>
 			{
 				TipStartsFirst(m);
@@ -203,7 +202,7 @@ namespace Tests
 			Assert.Equal(21, scene.guides.m_swapWeaponGuide.GetComponent<GuideSwapWeapon>().m_weaponIcon.depth);
 
 			scene.guides.m_swapWeaponGuide.SendMessage("OnClick");
-			Assert.Equal("ak47", ObscuredPrefs.GetString("weapon"));
+			Assert.Equal("ak-47", ObscuredPrefs.GetString("weapon"));
 			Assert.False(tip.gameObject.activeSelf);
 			Assert.False(scene.guides.m_swapWeaponGuide.activeSelf);
 			Assert.False(ObscuredPrefs.GetBool("guide_GuideSwapWeapons", true));

@@ -22,9 +22,9 @@ namespace Tests
 			DroppableItemEnum[][] drops =
 			{
 				new[] { DroppableItemEnum.coin_vacuum },
-				new[] { DroppableItemEnum.coin },
 				// the medkit is not owned, so it is never dropped; the gun comes instead
 				new[] { DroppableItemEnum.medikit, DroppableItemEnum.AK_47 },
+				new[] { DroppableItemEnum.coin },
 			};
 			MissionScene m = new MissionScene { missionPath = "Mission/MissionDrops", stops = 3 };
 			m.configureEnemy = (i, prefab) => MissionScene.Add<DropItemComponent>(prefab).items =
@@ -37,25 +37,27 @@ namespace Tests
 			DroppedItem magnet = Dropped(DroppableItemEnum.coin_vacuum);
 			Assert.Equal(first.transform.position.z, magnet.transform.position.z, 2);
 			Assert.False(MagneticCoin.coinVacuumEnabled);
-			// a tap on the drop (its NGUI button message) takes it
+			// once it has landed, a tap on the drop (its NGUI button message) takes it
+			Engine.StepSeconds(1f);
 			magnet.gameObject.SendMessage("ActivateBonus");
 			Assert.True(MagneticCoin.coinVacuumEnabled);
 			Assert.False(magnet.GetComponent<Collider>().enabled);
 
-			Enemy second = m.KillNextEnemy();
-			Assert.True(second != null && !second.alive, second == null ? "none" : "hp " + second.currentHp + " pos " + second.transform.position + " player " + m.player.transform.position + " clip " + m.weapon.CurrentWeaponBulletsLeft + " cam " + m.playerCamera.transform.forward + " paused " + m.playerManager.paused + " en " + m.weapon.ShootingEnabled);
-			DroppedItem coin = Dropped(DroppableItemEnum.coin);
-			Assert.True(coin != null, "kills " + ScoreManager.Instance.KillCount + " drops " + string.Join(",", Object.FindObjectsOfType<DroppedItem>().Select(d => d.itemType)) + " exc " + string.Join("\n", Engine.Exceptions));
-			Engine.Step(2);
-			Assert.False(coin.GetComponent<Collider>().enabled);
-
 			m.KillNextEnemy();
 			Assert.Null(Dropped(DroppableItemEnum.medikit));
 			DroppedItem gun = Dropped(DroppableItemEnum.AK_47);
+			Engine.StepSeconds(1f);
 			Assert.Equal("glock", m.weapon.CurrentWeapon.itemKey);
 			gun.gameObject.SendMessage("ActivateBonus");
 			Engine.StepSeconds(1f);
 			Assert.Equal("ak-47", m.weapon.CurrentWeapon.itemKey);
+
+			// the magnet still runs: the last enemy's coin is pulled in by itself
+			m.KillNextEnemy();
+			DroppedItem coin = Dropped(DroppableItemEnum.coin);
+			Assert.True(coin.GetComponent<Collider>().enabled);
+			Engine.Step(2);
+			Assert.False(coin.GetComponent<Collider>().enabled);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

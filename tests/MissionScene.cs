@@ -29,6 +29,10 @@ namespace Tests
 		public bool enemyShoots = true;
 		public bool enemyBoss = false;
 		public bool tutorialPassed = true;
+		/// <summary>Survival: the briefing is InGameWeaponTrialBriefing, rolling between glock and ak-47.</summary>
+		public bool survivalBriefing = false;
+		/// <summary>When above 0, each enemy leaves its path ("Disappear") after shooting this long.</summary>
+		public float leaveAfter = 0f;
 		public Action<MissionScene> configure;
 		/// <summary>Called with each stop's enemy prefab (Enemy0, Enemy1, ...) after it is made.</summary>
 		public Action<int, GameObject> configureEnemy;
@@ -41,6 +45,7 @@ namespace Tests
 		public BoostItemDisplay boostItems;
 		public PowerupButton powerupButton;
 		public ConfirmationPopup confirmation;
+		public InGameWeaponTrialBriefing trialBriefing;
 		public GameObject briefing, pauseMenu, revivePanel, finishedPanel, killedPanel, failedPanel, boostsRoot;
 		public PlayerManager playerManager;
 		public PlayerWeapon weapon;
@@ -401,6 +406,30 @@ namespace Tests
 			brief.description = Text("Description", briefing);
 			brief.okButton = Obj("OK", briefing, typeof(BoxCollider));
 			briefing.SetActive(false);
+			if (survivalBriefing)
+			{
+				GameObject roulette = Obj("InGameWeaponTrialBriefing", ui, typeof(Animator));
+				roulette.SetActive(false);
+				trialBriefing = Add<InGameWeaponTrialBriefing>(roulette);
+				trialBriefing.survivalWeapons = new GearItem[] { Load<GearItem>("Mission/WeaponGlock"), Load<GearItem>("Mission/WeaponAk47") };
+				trialBriefing.weaponChanceMultiplier = new int[] { 1, 1 };
+				trialBriefing.playButton = Add<UIButtonDelegate>(Obj("Play", roulette, typeof(BoxCollider)));
+				trialBriefing.changeWeaponButton = Add<UIButtonDelegate>(Obj("Change", roulette, typeof(BoxCollider)));
+				UIAtlas atlas = Add<UIAtlas>(Obj("WeaponAtlas", ui));
+				atlas.spriteList = new List<UISpriteData>
+				{
+					new UISpriteData { name = "icon_glock", width = 200, height = 100 },
+					new UISpriteData { name = "icon_ak-47", width = 400, height = 100 },
+				};
+				GameObject icon = Obj("WeaponIcon", roulette);
+				trialBriefing.weaponIcon = Add<UISprite>(icon);
+				Add<AutoAtlas>(icon).atlases = new UIAtlas[] { atlas };
+				foreach (string label in new[] { "weaponNameLabel", "weaponTierLabel", "firepowerLabel", "accuracyLabel", "firerateLabel", "clipSizeLabel", "reloadLabel" })
+				{
+					SetField(trialBriefing, label, Add<UILabelExt>(Obj(label, roulette)));
+				}
+				briefing = uiManager.inGameBriefing = roulette;
+			}
 			revivePanel = uiManager.revivePanel = Obj("Revive", ui);
 			revivePanel.SetActive(false);
 			finishedPanel = uiManager.challengeFinishedPanel = Obj("ChallengeFinished", ui);
@@ -553,9 +582,11 @@ namespace Tests
 				EnemyCommandCustom walk = Command("Walk", ScriptableObject.CreateInstance<EnemyCommandWalk>());
 				EnemyCommandCustom shoot = Command("Shoot", ScriptableObject.CreateInstance<EnemyCommandStartShooting>());
 				EnemyCommandCustom stand = Command("Stand", ScriptableObject.CreateInstance<EnemyCommandDelay>());
-				((EnemyCommandDelay)stand._commands[0]).duration = 1000f;
-				float[] xs = { 4f, 0f, 0f };
-				EnemyCommandCustom[] cmds = { walk, shoot, stand };
+				((EnemyCommandDelay)stand._commands[0]).duration = leaveAfter > 0f ? leaveAfter : 1000f;
+				float[] xs = { 4f, 0f, 0f, 0f };
+				EnemyCommandCustom[] cmds = leaveAfter > 0f
+					? new[] { walk, shoot, stand, Command("Disappear", ScriptableObject.CreateInstance<EnemyCommandDestroy>()) }
+					: new[] { walk, shoot, stand };
 				for (int p = 0; p < cmds.Length; p++)
 				{
 					WayPoint wp = ScriptableObject.CreateInstance<WayPoint>();
@@ -589,6 +620,11 @@ namespace Tests
 		public void Go()
 		{
 			briefing.SetActive(true);
+			if (trialBriefing != null)
+			{
+				trialBriefing.playButton.SendMessage("OnClick");
+				return;
+			}
 			briefing.GetComponent<InGameBriefing>().okButton.SendMessage("OnClick");
 		}
 
@@ -605,8 +641,8 @@ namespace Tests
 		{
 			Enemy enemy = NextEnemy();
 			AimAt(enemy, head);
-			weapon.ShootStart();
-			Engine.StepUntil(() => !enemy.alive, 300);
+			// fire is pressed again whenever the weapon is ready (a reload ends a burst)
+			Engine.StepUntil(() => { weapon.ShootStart(); return !enemy.alive; }, 300);
 			weapon.ShootStop();
 			return enemy;
 		}
