@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityHelpers;
@@ -137,8 +138,8 @@ public class SkinPanel : MonoBehaviour
 
         skins = weapon.availableSkins;
 
-        // Old slot graphics are destroyed before StretchItems rebuilds them, so slots for the
-        // previous weapon do not pile up.
+        // Old slot graphics are destroyed and one slot per skin is built from pathToSkins before
+        // StretchItems places them, so slots for the previous weapon do not pile up.
         if (navigator.itemsGraphics != null)
         {
             foreach (GameObject p in navigator.itemsGraphics)
@@ -146,6 +147,14 @@ public class SkinPanel : MonoBehaviour
                 Destroy(p);
             }
             navigator.itemsGraphics = null;
+        }
+
+        navigator.itemsGraphics = new List<GameObject>();
+        foreach (WeaponSkin skin in skins)
+        {
+            GameObject slot = NGUITools.AddChild(skinsParent.gameObject, Resources.Load(pathToSkins + skin.uniqueKey) as GameObject);
+            slot.GetComponent<SkinSlot>().skinPanelReference = this;
+            navigator.itemsGraphics.Add(slot);
         }
 
         navigator.StretchItems();
@@ -198,7 +207,7 @@ public class SkinPanel : MonoBehaviour
 
     private void UpdateCurrentSkin()
     {
-        // Does nothing until the navigator has built slot graphics.
+        // Does nothing while there are no slot graphics.
         if (navigator.itemsGraphics == null || navigator.itemsGraphics.Count == 0)
         {
             return;

@@ -299,10 +299,11 @@ namespace Tests
 	public class MenuSkinTests : MenuArmoryTest
 	{
 		// Job 14: the skins button opens the skin panel over the owned rifles: it fades in with a
-		// copy of the weapon's picture and stops the list's swipes; closing it gives them back and
-		// refreshes the list.
+		// copy of the weapon's picture showing the equipped skin, one slot per skin, and stops the
+		// list's swipes; a swipe and a tap on a slot show other skins; a swipe right after reopening
+		// is ignored; closing gives the list its swipes back and refreshes it.
 		[Fact]
-		public void OpenAndCloseTheSkinPanel()
+		public void OpenTheSkinPanelAndBrowseTheSkins()
 		{
 			PersistentDataAccessors.SetItemAmount("ak-47", 1);
 			PersistentDataAccessors.SetEquippedSkin("ak-47", "ak-47_desert");
@@ -311,7 +312,14 @@ namespace Tests
 			SwipeDetect swipes = rifles.gameObject.AddComponent<SwipeDetect>();
 			SkinPanel skins = Ui<SkinPanel>("SkinPanel", map, "purchasePopup");
 			skins.gearPanel = rifles;
-			Child(skins, "skins");
+			GameObject slots = Child(skins, "skins");
+			// Each skin's slot prefab: the slot and its tappable picture.
+			foreach (WeaponSkin skin in Weapon("ak-47").availableSkins)
+			{
+				GameObject slot = Resources.Load<GameObject>(SkinPanel.pathToSkins + skin.uniqueKey);
+				slot.AddComponent<SkinSlot>();
+				Child(slot, "picture", typeof(SwitchToThis));
+			}
 			SwitchNavigatorFree navigator = skins.GetComponent<SwitchNavigatorFree>();
 			navigator.navigatePointsInOrder = new[] { Child(skins, "left").transform, Child(skins, "centre").transform, Child(skins, "offscreen").transform };
 			navigator.offScreenTransform1 = navigator.navigatePointsInOrder[2];
@@ -333,9 +341,31 @@ namespace Tests
 			Assert.False(swipes.enabled);
 			Assert.Equal(1, skins.weaponPanel.transform.childCount);
 			Assert.StartsWith("ak-47 image", skins.weaponPanel.transform.GetChild(0).name);
+			UISprite picture = skins.weaponPanel.GetComponentInChildren<UISprite>();
+			Assert.Equal("ak-47_desert_sprite", picture.spriteName);
+			Assert.Equal(3, slots.transform.childCount);
 			Assert.False(skins.unlockButton.activeSelf);
 			Engine.StepSeconds(1.5f);
 			Assert.Equal(1f, skins.GetComponent<UIPanel>().alpha);
+
+			skins.SendMessage("SwipeUpDetected");
+			Engine.StepSeconds(0.5f);
+			Assert.Equal("ak-47_jungle_sprite", picture.spriteName);
+			// The tiger slot is two places behind the front one.
+			Tap(slots.transform.GetChild(2).GetChild(0));
+			Engine.StepSeconds(0.5f);
+			Assert.Equal("ak-47_tiger_sprite", picture.spriteName);
+
+			Tap(close);
+			Tap(open);
+			skins.SendMessage("SwipeUpDetected");
+			Engine.StepSeconds(0.5f);
+			picture = skins.weaponPanel.GetComponentInChildren<UISprite>();
+			Assert.Equal("ak-47_desert_sprite", picture.spriteName);
+			Assert.Equal(3, slots.transform.childCount);
+			skins.SendMessage("SwipeUpDetected");
+			Engine.StepSeconds(0.5f);
+			Assert.Equal("ak-47_jungle_sprite", picture.spriteName);
 
 			Tap(close);
 			Assert.False(skins.gameObject.activeSelf);

@@ -165,6 +165,7 @@ namespace Tests
 			scene = new MissionScene();
 			scene.missionPath = missionPath;
 			scene.BuildPersistent();
+			UserPreferences.SelectedCheckpointName = scene.mission.checkpointName;
 			// The built-in world's set, as SceneLoader knows it by name.
 			scene.set.name = "Harbor";
 			scene.set.loadingScreenTexture = "HarbourLoading";

@@ -134,6 +134,7 @@ namespace Tests
 		{
 			scene = new MissionScene { missionPath = "MissionFlow/Tutorial", tutorialPassed = false, enemyShoots = false, configure = TutorialLevel };
 			scene.BuildPersistent();
+			UserPreferences.SelectedCheckpointName = scene.mission.checkpointName;
 			Initializer();
 			// As the loading screen does when it takes a new player into the tutorial mission.
 			MonoSingleton<TutorialManager>.instance.InitMachine();
@@ -178,6 +179,8 @@ namespace Tests
 		{
 			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
 			PersistentDataAccessors.EquipItemToSlot("pistol", "ak-47");
+			// As the briefing's Play does.
+			UserPreferences.SelectedCheckpointName = null;
 			scene = new MissionScene { missionPath = "MissionFlow/Tutorial2", tutorialPassed = false, configure = m =>
 			{
 				TipStartsFirst(m);

@@ -29,6 +29,7 @@ namespace Tests
 			// main reward 250 and the headshot bonus for the one headshot kill
 			Assert.Equal(250 + DailyChallengeController.headshotBonus, (int)UserPreferences.SoftCurrency);
 			Assert.False(Resources.Load<ChallengeMission>("Mission/Mission2").Locked);
+			Assert.True(Resources.Load<ChallengeMission>("Mission/MissionBoss").Locked);
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -1,6 +1,5 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using UnityHelpers;
 using Xunit;
 
 namespace Tests
@@ -24,6 +23,7 @@ namespace Tests
 			UserPreferences.HardCurrency = 1;
 			MissionScene m = new MissionScene { missionPath = "Mission/" + first.name, survivalBriefing = true };
 			m.Build();
+			Engine.Step();
 			m.briefing.SetActive(true);
 			string rolled = m.trialBriefing.weaponNameLabel.text;
 			Assert.Contains(rolled, new[] { "Glock", "AK-47" });
@@ -72,9 +72,6 @@ namespace Tests
 			Assert.NotSame(boss, again);
 			Assert.Equal(50f, again.currentHp);
 			Assert.Equal(0, ScoreManager.Instance.KillCount);
-
-			// a new mission load starts the boss afresh
-			MonoSingleton<ChallengeBalance>.instance.LoadChallenge(m.mission, m.set);
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

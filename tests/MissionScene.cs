@@ -9,18 +9,19 @@ namespace Tests
 {
 	/// <summary>
 	/// Builds a mission as the game holds it: the persistent objects an earlier scene left
-	/// (ChallengeBalance with the mission loaded as the briefing's Play does, ScoreManager,
-	/// EquipmentManager, PersistentAssets), the mission scene ("Levels": one path of player points,
-	/// enemy paths, one wave per stop with enemies as prefabs) and SharedScene's objects (player
-	/// with PlayerManager, PlayerHealth, PlayerWeapon, CameraController..., HUD pieces under UIManager).
-	/// Data comes from src/Resources/Mission/ (mission set HARBOR: Mission1, Mission2, MissionBoss;
-	/// balances, TaskKillTwo, weapons glock and ak47).
-	/// Use: <c>var m = new MissionScene(); m.Build(); m.Go();</c> then Engine.Step...
-	/// Options before Build: <c>mission</c> (default Mission1), <c>enemiesPerStop</c> (1 enemy per
-	/// wave, two stops), <c>enemyShoots</c>, <c>configure</c> (called with the inactive root before
-	/// activation, to add HUD pieces). After Build: <c>player</c>, <c>playerManager</c>,
-	/// <c>weapon</c>, <c>health</c>, <c>ui</c>, <c>Enemies()</c>, <c>AimAt(enemy, head)</c>,
-	/// <c>KillEnemy(enemy)</c>, <c>boostsRoot</c> (HUD parent for boost buttons).
+	/// (AndroidInfo, ChallengeTrialWeapon, ScoreManager, EquipmentManager, PersistentAssets,
+	/// ChallengeBalance with the mission loaded as the briefing's Play does), the mission scene
+	/// ("Levels": one path, a stop per wave, each wave one enemy prefab Enemy0.. walking in, shooting
+	/// and standing) and SharedScene's objects (player with PlayerManager, PlayerHealth, PlayerWeapon,
+	/// CameraController...; HUD under UIManager: swipe area, reload/zoom/knife/swap buttons, boosts,
+	/// powerup button, guides, briefing, revive/result panels, ConfirmationPopup; bullet and drop pools).
+	/// Data: src/Resources/Mission/ (set HARBOR: Mission1, Mission2, MissionBoss, spec op MissionDrops,
+	/// survival SurvivalA/B; balances, tasks, weapons glock and ak-47, boosts, drop prefabs).
+	/// Use: <c>var m = new MissionScene().Build(); Engine.Step(); m.Go(); m.KillNextEnemy();</c>
+	/// Options before Build: missionPath, stops, enemyShoots, enemyBoss, tutorialPassed,
+	/// survivalBriefing, leaveAfter, configure (inactive scene, before wake-up), configureEnemy.
+	/// Helpers: NextEnemy(), KillNextEnemy(head), AimAt(enemy, head), Swipe(delta), Enemies(),
+	/// static Obj/Add/Text/Template/SetField for more scene pieces.
 	/// </summary>
 	public class MissionScene
 	{
