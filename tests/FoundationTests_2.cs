@@ -12,28 +12,6 @@ namespace Tests
 	/// <summary>Shared scene helpers of the Foundation tests (issues 2-9).</summary>
 	public abstract class FoundationTest : GameTest
 	{
-		protected FoundationTest()
-		{
-			FreshEvents(typeof(EvtDelegate), typeof(EvtDelegate<string>));
-		}
-
-		/// <summary>
-		/// Evt's tables are static: a test starts with them as a new process would, without the
-		/// listeners of earlier tests' objects and without a dispatch that an exception left open.
-		/// </summary>
-		protected static void FreshEvents(params Type[] delegateShapes)
-		{
-			BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
-			foreach (Type shape in delegateShapes)
-			{
-				Type table = typeof(EvtBase<>).MakeGenericType(shape);
-				((IDictionary)table.GetField("listeners", flags).GetValue(null)).Clear();
-				((IList)table.GetField("toRegister", flags).GetValue(null)).Clear();
-				((IList)table.GetField("toUnregister", flags).GetValue(null)).Clear();
-				table.GetField("_duringEnumerate", flags).SetValue(null, 0);
-			}
-		}
-
 		/// <summary>An inactive root: objects built under it wake (Awake) when it is activated, after their fields are set, as a scene file loads them.</summary>
 		protected static GameObject Scene(string name = "scene")
 		{

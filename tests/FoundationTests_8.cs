@@ -20,7 +20,6 @@ namespace Tests
 		[Fact]
 		public void Tutorial_MovesFromStateToStateOnItsEvents_AndIsSavedAsPassedAtItsEnd()
 		{
-			FreshEvents(typeof(EvtDelegate<WeaponItem, Enemy, bool, bool>), typeof(EvtDelegate<System.Action>), typeof(EvtDelegate<string, GameObject, bool, GuideTip.CloseTipDelegate>));
 			// The menu's services and the tutorial mission's shared scene (guides and the tip panel).
 			AndroidHost.MUtils.Register();
 			Make("AndroidInfo", typeof(AndroidInfo));

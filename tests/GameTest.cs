@@ -18,6 +18,47 @@ namespace Tests
 			Directory.CreateDirectory(dataPath);
 			Engine.SetPersistentDataPath(dataPath);
 			PlayerPrefs.DeleteAll();
+			FreshEvents();
+		}
+
+		/// <summary>
+		/// Evt's listener tables are static: each test starts with them as a new process would, without
+		/// the listeners of earlier tests' objects and without a dispatch that a throwing listener left open
+		/// (which queues every later register for ever). The tables are every EvtBase of a delegate shape
+		/// that the game or the tests name.
+		/// </summary>
+		private static void FreshEvents()
+		{
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+			foreach (System.Reflection.Module module in new[] { typeof(EvtBase<>).Module, typeof(GameTest).Module })
+			{
+				for (int row = 1; ; row++)
+				{
+					Type type;
+					try
+					{
+						type = module.ResolveType(0x1B000000 | row);
+					}
+					catch (ArgumentOutOfRangeException)
+					{
+						break;
+					}
+					catch (ArgumentException)
+					{
+						continue;
+					}
+					for (; type != null && !type.ContainsGenericParameters; type = type.BaseType)
+					{
+						if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(EvtBase<>))
+						{
+							((System.Collections.IDictionary)type.GetField("listeners", flags).GetValue(null)).Clear();
+							((System.Collections.IList)type.GetField("toRegister", flags).GetValue(null)).Clear();
+							((System.Collections.IList)type.GetField("toUnregister", flags).GetValue(null)).Clear();
+							type.GetField("_duringEnumerate", flags).SetValue(null, 0);
+						}
+					}
+				}
+			}
 		}
 
 		/// <summary>An active object with the given components, as a scene file would hold it.</summary>

@@ -13,15 +13,6 @@ namespace Tests
 	{
 		protected SettingsTest()
 		{
-			foreach (Type shape in new[] { typeof(EvtDelegate), typeof(EvtDelegate<string>), typeof(EvtDelegate<bool, bool>), typeof(EvtDelegate<QualityController.QualityLevel>) })
-			{
-				Type table = typeof(EvtBase<>).MakeGenericType(shape);
-				BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
-				((IDictionary)table.GetField("listeners", flags).GetValue(null)).Clear();
-				((IList)table.GetField("toRegister", flags).GetValue(null)).Clear();
-				((IList)table.GetField("toUnregister", flags).GetValue(null)).Clear();
-				table.GetField("_duringEnumerate", flags).SetValue(null, 0);
-			}
 			SettingsScene.SetStatic(typeof(QualityController), "qualityLevel", QualityController.QualityLevel.UNDEFINED);
 			CameraController._cameraBehavior = CameraBehavior.None;
 		}

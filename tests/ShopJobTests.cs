@@ -28,29 +28,6 @@ namespace Tests
 	/// </summary>
 	public class ShopJobTests : GameTest
 	{
-		/// <summary>
-		/// The game's event tables are static: listeners that earlier tests' destroyed popups left
-		/// registered are dropped, as a fresh app start would have none.
-		/// </summary>
-		public ShopJobTests()
-		{
-			foreach (Type table in new[] { typeof(EvtBase<EvtDelegate>), typeof(EvtBase<EvtDelegate<string>>), typeof(EvtBase<EvtDelegate<PMProductInfo, string, string>>), typeof(EvtBase<EvtDelegate<List<PMProductInfo>>>), typeof(EvtBase<EvtDelegate<System.Action>>) })
-			{
-				var listeners = (System.Collections.IDictionary)table.GetField("listeners", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-				foreach (System.Collections.IList list in listeners.Values)
-				{
-					for (int i = list.Count - 1; i >= 0; i--)
-					{
-						UnityEngine.Object owner = ((Delegate)list[i]).Target as UnityEngine.Object;
-						if (!ReferenceEquals(owner, null) && owner == null)
-						{
-							list.RemoveAt(i);
-						}
-					}
-				}
-			}
-		}
-
 		public override void Dispose()
 		{
 			// The store manager and the time server serve the whole run: leave them as found.

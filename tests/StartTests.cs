@@ -19,7 +19,6 @@ namespace Tests
 		protected StartTest()
 		{
 			ForgetHintOrder();
-			EndStuckDispatches();
 			TimeServer.answering = true;
 			if (bundleServer == null)
 			{
@@ -31,16 +30,6 @@ namespace Tests
 		{
 			base.Dispose();
 			ForgetHintOrder();
-		}
-
-		/// <summary>A listener that threw inside an earlier test's dispatch leaves Evt's dispatch count up, so that every
-		/// later Register is queued for ever; each test starts as a new process would.</summary>
-		private static void EndStuckDispatches()
-		{
-			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
-			typeof(EvtBase<EvtDelegate>).GetField("_duringEnumerate", flags).SetValue(null, 0);
-			((System.Collections.IList)typeof(EvtBase<EvtDelegate>).GetField("toRegister", flags).GetValue(null)).Clear();
-			((System.Collections.IList)typeof(EvtBase<EvtDelegate>).GetField("toUnregister", flags).GetValue(null)).Clear();
 		}
 
 		/// <summary>Advisor keeps its shuffled hint order in a static list sized by the first Advisor's hints, as for one process; each test is a new one.</summary>
