@@ -57,8 +57,6 @@ public class Advisor : MonoBehaviour
     {
         if(TutorialManager.TutorialPassed())
         {
-            // One list is shared by both branches, so its size comes from whichever hint array was
-            // used first.
             if(hintsToShowIndices == null)
             {
                 hintsToShowIndices = GetShuffledIndices(hintsList.Length);

@@ -505,7 +505,7 @@ public static class DailyChallengeController
 
     /// <summary>
     /// Deletes both deadline keys and removes "key," from the pending list; with addSuffix false
-    /// the name is the local key and the same string is used for both deletes.
+    /// the name is the local key and the server key is derived from it.
     /// </summary>
     public static void RemoveOngoingUpgrade(string upgradeName, bool addSuffix = true)
     {

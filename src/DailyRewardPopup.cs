@@ -98,10 +98,9 @@ public class DailyRewardPopup : AbstractPopup
 				{
 					field.assignAudioClipOnCollect(pickWeaponAC);
 				}
-				int savedDay = ObscuredPrefs.GetInt("daily_reward_day", 0);
-				// When the day is not over, the saved day's slot shows "collect tomorrow" instead
-				// of a button.
-				if (slotIndex + 1 == savedDay && dailyState == DailyRewardController.DailyRewardState.DAY_NOT_PASSED_YET)
+				// When the day is not over, the shown day's slot (the saved day within its set)
+				// shows "collect tomorrow" instead of a button.
+				if (slotIndex + 1 == ObscuredPrefs.GetInt("daily_reward_day", 0) && dailyState == DailyRewardController.DailyRewardState.DAY_NOT_PASSED_YET)
 				{
 					field.SetValueAndState(rewardSlot, false, false, true);
 				}

@@ -64,9 +64,8 @@ public class EnemiesPool : MonoSingleton<EnemiesPool>
 	{
 		Dictionary<GameObject, int> prefabsCount = new Dictionary<GameObject, int>();
 
-		// This AddRange extends the first level's own PlayerPoints list in place, so later levels'
-		// points are appended to it.
-		List<PlayerPoint> playerPoints = levels[firstLevelIndex].GetComponent<PlayerPath>().PlayerPoints;
+		// A copy: later levels' points are counted with the first level's, not appended to its path.
+		List<PlayerPoint> playerPoints = new List<PlayerPoint>(levels[firstLevelIndex].GetComponent<PlayerPath>().PlayerPoints);
 		Dictionary<GameObject, int> wavePrefabsCount = new Dictionary<GameObject, int>();
 		for (int i = firstLevelIndex + 1; i < levels.Count; ++i)
 		{

@@ -51,15 +51,11 @@ public class EnemyCommandTaunt : EnemyCommand
 		}).Start(null);
     }
 
-    /// <summary>
-    /// Reports the variant number as the duration, so variant 2 estimates 2 seconds while the real
-    /// wait stays 1.5.
-    /// </summary>
     public override float EstimateDuration(Enemy enemy, int pointOffset, float accumulatedDuration)
     {
-        estimatedDuration = variant;
+        estimatedDuration = duration;
 
-        return variant;
+        return duration;
     }
     public override void FixedUpdate()
     {

@@ -171,11 +171,11 @@ public class GuideManager : MonoBehaviour
                             swapWeapon.SetWeaponObjDep();
                         }
                     }
-                    // This check sits inside the GUIDE_KEY4 branch, so it is never true here.
-                    if (key == GUIDE_KEY10 || key == GUIDE_KEY12)
-                    {
-                        PlayerManager.instance.Pause(false);
-                    }
+                }
+                // The knife tips hold the game until the knife is used; disGuide resumes it.
+                if (key == GUIDE_KEY10 || key == GUIDE_KEY12)
+                {
+                    PlayerManager.instance.Pause(false);
                 }
 
                 // Raises the fire and aim buttons above the tip overlay once the text is closed;
@@ -193,7 +193,7 @@ public class GuideManager : MonoBehaviour
                 }
         });
 
-        // Unpauses the player while these tips are up; disGuide resumes them again on close.
+        // Pauses the player while these tips are up; disGuide resumes them again on close.
         if (key == GUIDE_KEY5 || key == GUIDE_KEY12)
         {
             PlayerManager.instance.Pause(false);

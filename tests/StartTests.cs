@@ -32,10 +32,11 @@ namespace Tests
 			ForgetHintOrder();
 		}
 
-		/// <summary>Advisor keeps its shuffled hint order in a static list sized by the first Advisor's hints, as for one process; each test is a new one.</summary>
+		/// <summary>Advisor keeps its shuffled hint orders (hints, tutorial hints) in static lists, as for one process; each test is a new one.</summary>
 		private static void ForgetHintOrder()
 		{
 			typeof(Advisor).GetField("hintsToShowIndices", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+			typeof(Advisor).GetField("advisorsToShowIndices", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		protected static int BundleRequests

@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Job 1: the loading screen's advisor, one new Advisor per loading screen as each scene holds it.</summary>
+	public class ReviewAdvisorTests : GameTest
+	{
+		public ReviewAdvisorTests()
+		{
+			ForgetHintOrders();
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			ForgetHintOrders();
+		}
+
+		/// <summary>The hint orders are static, as for one process; each test is a new one.</summary>
+		static void ForgetHintOrders()
+		{
+			foreach (string field in new[] { "hintsToShowIndices", "advisorsToShowIndices" })
+			{
+				typeof(Advisor).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+			}
+		}
+
+		static string LoadingScreenHint()
+		{
+			GameObject go = new GameObject("Advisor");
+			go.SetActive(false);
+			Advisor advisor = go.AddComponent<Advisor>();
+			advisor.hintsList = new[] { "Hint A", "Hint B", "Hint C" };
+			advisor.tutorialHintsList = new[] { "Tutorial hint" };
+			advisor.textField = new GameObject("Hint", typeof(UILabel)).GetComponent<UILabel>();
+			go.SetActive(true);
+			Engine.Step();
+			UnityEngine.Object.Destroy(go);
+			return advisor.textField.text;
+		}
+
+		// After a tutorial loading screen, the later loading screens still go through every hint.
+		[Fact]
+		public void AfterTheTutorialEveryHintComesInTurn()
+		{
+			Assert.Equal("Tutorial hint", LoadingScreenHint());
+			ObscuredPrefs.SetInt(TutorialManager.TUTORIAL_STEP, (int)TutorialManager.TutorialState.stateTutorialCompleted);
+			HashSet<string> shown = new HashSet<string> { LoadingScreenHint(), LoadingScreenHint(), LoadingScreenHint() };
+			Assert.Equal(3, shown.Count);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	/// <summary>Job 16 in the second set of five days, from the activities button as in the menu.</summary>
+	public class ReviewDailyRewardTests : GameTest
+	{
+		static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			GameObject go = Make(name, components);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
+		static T Build<T>(string name, Action<T, GameObject> fields, params Type[] others) where T : Component
+		{
+			GameObject go = new GameObject(name, others);
+			go.SetActive(false);
+			T component = go.AddComponent<T>();
+			fields(component, go);
+			go.SetActive(true);
+			return component;
+		}
+
+		static UIButtonDelegate Button(GameObject parent, string name)
+		{
+			return Child(parent, name, typeof(UIButtonDelegate)).GetComponent<UIButtonDelegate>();
+		}
+
+		static DailyRewardField Field(GameObject parent, string name)
+		{
+			GameObject go = Child(parent, name, typeof(DailyRewardField));
+			DailyRewardField f = go.GetComponent<DailyRewardField>();
+			f.collectButton = Child(go, "collect");
+			f.collectedLabel = Child(go, "collected");
+			f.collectTommorowLabel = Child(go, "tomorrow");
+			f.rewardValue = Child(go, "value", typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
+			f.rewardName = Child(go, "name", typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
+			f.rewardSprite = Child(go, "sprite", typeof(UISprite)).GetComponent<UISprite>();
+			f.smallIconSprite = Child(go, "small icon", typeof(UISprite)).GetComponent<UISprite>();
+			f.soundOnCollect = Child(go, "sound", typeof(UIPlaySound)).GetComponent<UIPlaySound>();
+			return f;
+		}
+
+		static void Tap(GameObject button)
+		{
+			button.SendMessage("OnClick");
+			Engine.StepSeconds(1);
+		}
+
+		// Day 6 is collected; reopened the same day, day 7 waits for tomorrow and pays nothing.
+		[Fact]
+		public void InTheSecondSetTodaysRewardIsCollectedOnce()
+		{
+			SyncServerTime();
+			ObscuredPrefs.SetInt(TutorialManager.TUTORIAL_STEP, (int)TutorialManager.TutorialState.stateTutorialCompleted);
+			AndroidHost.MUtils.Register();
+			Make("AndroidInfo", typeof(AndroidInfo));
+			// Five days collected, the last one yesterday.
+			ObscuredPrefs.SetInt(DailyRewardController.DAILY_REWARD_DAY, 6);
+			ObscuredPrefs.SetLong(DailyRewardController.DAILY_REWARD_LAST_TIMESTAMP, DailyChallengeController.serverTime - 24 * 60 * 60);
+			ShopData rewards = Resources.Load<ShopData>("Shop/Rewards");
+			TopControl top = Build<TopControl>("Top control", (t, go) =>
+			{
+				t.m_buttonActivity = Button(go, "activity");
+				t.m_buttonSetting = Button(go, "settings");
+			});
+			ActivitiesMainPopup activities = Build<ActivitiesMainPopup>("Popup - Activity", (p, go) =>
+			{
+				p.nextDayLobinBtn = Child(go, "next day");
+				p.dailyAwardBtn = Child(go, "daily");
+				p.daysAwardBtn = Child(go, "days");
+				p.CZGiftBtn = Child(go, "cz gift");
+				p.firstPayGiftBtn = Child(go, "first pay");
+				p.backButton = Button(go, "back");
+			}, typeof(UIPanel));
+			DailyRewardPopup daily = Build<DailyRewardPopup>("Popup - Daily reward", (p, go) =>
+			{
+				p.defaultItem = rewards.dailyDefault;
+				p.rewardSlotList = rewards.daily;
+				Set(p, "clickableOverlay", Child(go, "overlay"));
+				for (int i = 0; i < 5; i++)
+				{
+					p.fields.Add(Field(go, "day " + (i + 1)));
+				}
+			}, typeof(UIPanel));
+
+			Tap(top.m_buttonActivity.gameObject);
+			Tap(activities.dailyAwardBtn);
+			Tap(daily.fields[0].collectButton);
+			Assert.Equal(300f, UserPreferences.SoftCurrency);
+			Assert.Equal(7, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
+
+			Tap(activities.dailyAwardBtn);
+			Assert.True(daily.gameObject.activeSelf);
+			Assert.True(daily.fields[0].collectedLabel.activeSelf);
+			Assert.True(daily.fields[1].collectTommorowLabel.activeSelf);
+			Assert.False(daily.fields[1].collectButton.activeSelf);
+			Tap(Get<GameObject>(daily, "clickableOverlay"));
+			Assert.Equal(300f, UserPreferences.SoftCurrency);
+			Assert.Equal(7, ObscuredPrefs.GetInt(DailyRewardController.DAILY_REWARD_DAY));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	/// <summary>Job 11 across a time-server outage, in the menu with its delivery restorer.</summary>
+	public class ReviewUpgradeDeliveryTests : MenuTest
+	{
+		public override void Dispose()
+		{
+			TimeServer.answering = true;
+			base.Dispose();
+		}
+
+		// The first accuracy step is bought online and finished at once; the second (5 min) is bought
+		// while the time server is away. Once server time is back it still waits and costs its price,
+		// not the 30 s deadline that the first delivery left.
+		[Fact]
+		public void ADeliveryStartedOfflineWaitsItsTimeOnceOnlineAgain()
+		{
+			SyncServerTime();
+			TutorialPassed();
+			MenuServices();
+			Activate(Ui<RestoreUpgradesDelivery>("RestoreUpgradesDelivery"));
+			Engine.Step();
+			WeaponItem glock = Asset<WeaponItem>("Weapons/glock");
+			PersistentDataAccessors.StartUpgradeDelivery(glock, "accuracy", glock.upgradesAccuracy[0], 1);
+			PersistentDataAccessors.BuyInstantUpgradeDelivery(glock, "accuracy");
+			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(glock, "accuracy"));
+
+			TimeServer.answering = false;
+			Engine.Pause(true);
+			Engine.Pause(false);
+			Assert.False(DailyChallengeController.isSync);
+			PersistentDataAccessors.StartUpgradeDelivery(glock, "accuracy", glock.upgradesAccuracy[1], 2);
+			// The upgrade screen's delivery button counts the wait down.
+			GameObject panel = new GameObject("upgradeDeliveryAccuracyPanel");
+			panel.SetActive(false);
+			UpgradeDeliveryButton delivery = panel.AddComponent<UpgradeDeliveryButton>();
+			delivery.deliveryPrice = Child(panel, "price", typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
+			delivery.deliveryTime = Child(panel, "time", typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
+			delivery.SetItem(glock, "accuracy");
+			panel.SetActive(true);
+			Engine.Step();
+			Assert.Matches("^(5:00|4:5[0-9])$", delivery.deliveryTime.text);
+
+			TimeServer.answering = true;
+			Assert.True(Engine.StepUntil(() => DailyChallengeController.isSync, 3000));
+			Engine.StepSeconds(1);
+			Assert.True(panel.activeSelf);
+			Assert.Matches("^(5:00|4:[0-5][0-9])$", delivery.deliveryTime.text);
+			Assert.Equal("10", delivery.deliveryPrice.text);
+			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(glock, "accuracy"));
+			Assert.True(PersistentDataAccessors.IsWaitingForUpgradeDelivery(glock, "accuracy"));
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+}
