@@ -75,16 +75,16 @@ public class Advisor : MonoBehaviour
         }
         else
         {
-            if(hintsToShowIndices == null)
+            if(advisorsToShowIndices == null)
             {
-                hintsToShowIndices = GetShuffledIndices(tutorialHintsList.Length);
+                advisorsToShowIndices = GetShuffledIndices(tutorialHintsList.Length);
             }
 
-            int curHintIndex = hintsToShowIndices[0];
+            int curHintIndex = advisorsToShowIndices[0];
             textField.text = Localization.Get(tutorialHintsList[curHintIndex]);
 
-            hintsToShowIndices.RemoveAt(0);
-            hintsToShowIndices.Insert(hintsToShowIndices.Count, curHintIndex);
+            advisorsToShowIndices.RemoveAt(0);
+            advisorsToShowIndices.Insert(advisorsToShowIndices.Count, curHintIndex);
         }
     }
 

@@ -510,7 +510,7 @@ public static class DailyChallengeController
     public static void RemoveOngoingUpgrade(string upgradeName, bool addSuffix = true)
     {
         string keyLocal = upgradeName;
-        string keyServer = upgradeName;
+        string keyServer = upgradeName.Replace(DailyChallengeController.localTimeSuffix, DailyChallengeController.serverTimeSuffix);
         if(addSuffix){
             keyLocal = upgradeName+ongoingUpgradeKeySuffixLocal;
             keyServer = upgradeName+ongoingUpgradeKeySuffixServer;

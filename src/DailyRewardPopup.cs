@@ -100,7 +100,7 @@ public class DailyRewardPopup : AbstractPopup
 				}
 				// When the day is not over, the shown day's slot (the saved day within its set)
 				// shows "collect tomorrow" instead of a button.
-				if (slotIndex + 1 == ObscuredPrefs.GetInt("daily_reward_day", 0) && dailyState == DailyRewardController.DailyRewardState.DAY_NOT_PASSED_YET)
+				if (slotIndex + 1 == day && dailyState == DailyRewardController.DailyRewardState.DAY_NOT_PASSED_YET)
 				{
 					field.SetValueAndState(rewardSlot, false, false, true);
 				}

@@ -43,6 +43,7 @@ namespace Tests
 			PersistentAssets assets = Inactive<PersistentAssets>("PersistentAssets");
 			assets.allWorldsMissions = Resources.Load<AllChallengeMissions>("Menu/Missions/AllMissions");
 			assets.weaponsToBuy = Resources.Load<GearItemCollection>("Menu/Weapons/AllWeapons");
+			assets.gameObject.AddComponent<PersistentObject>();
 			assets.gameObject.SetActive(true);
 			EquipmentManager equipment = Inactive<EquipmentManager>("EquipmentManager");
 			equipment.allAvailableInGameWeapons = equipment.shopWeapons = assets.weaponsToBuy;
