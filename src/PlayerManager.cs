@@ -1192,6 +1192,7 @@ public class PlayerManager : MonoSingleton<PlayerManager>
 					if (previousWave.IsWaveDone(false))
 					{
 						previousWave = null;
+						StartCurrentWave();
 					}
 					else
 					{
