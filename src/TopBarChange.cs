@@ -21,6 +21,8 @@ public class TopBarChange : UISelectBase
             DisableAll();
             if(highlight != null)
                 highlight.enabled = value;
+            if(normal != null)
+                normal.enabled = !value;
         }
     }
 
