@@ -195,7 +195,7 @@ public class MinigunController : MonoBehaviour, SpecialWeaponController
 
 				AudioClip startSoundClip = _weaponItem.startShootingSounds[UnityEngine.Random.Range(0, _weaponItem.startShootingSounds.Length)];
 
-				// A 3 s clip with 2 s left to max speed gives delay 1, and playback starts 2 s
+				// A 3 s clip with 2 s left to max speed gives delay 1, and playback starts 1 s
 				// into the clip. A clip no longer than the remaining spin-up starts from 0 after
 				// -delay seconds.
 				float delay = startSoundClip.length - TimeToMaxSpeed;
@@ -205,7 +205,7 @@ public class MinigunController : MonoBehaviour, SpecialWeaponController
 				
 				if (delay > 0)
 				{
-					_audioSource.time = startSoundClip.length - delay;
+					_audioSource.time = delay;
 					_audioSource.Play();
 				}
 				else

@@ -122,7 +122,7 @@ public class PersistentDataAccessors
 	}
 
     public static bool BuyPowerup(PowerupItem powerup){
-        if (UserPreferences.HardCurrency >= PowerupButton.boostUsePrice){
+        if (UserPreferences.HardCurrency >= powerup.price){
             UserPreferences.HardCurrency -= powerup.price;
             Evt<GearItem>.Dispatch("itemHasBeenPurchased", powerup);
 

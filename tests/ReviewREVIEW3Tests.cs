@@ -23,4 +23,62 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
+
+	/// <summary>Job 32: after a powerup from the popup, a boost is still bought with just its price in eagles.</summary>
+	public class Review3BoostBuyTests : GameTest
+	{
+		[Fact]
+		public void BoostIsBoughtWithExactlyItsPriceAfterAPowerupWasUsed()
+		{
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("die_hard", 1);
+			MissionScene m = new MissionScene().Build();
+			Engine.Step();
+			m.Go();
+			UserPreferences.HardCurrency = 3;
+			m.NextEnemy();
+			m.powerupButton.gameObject.SendMessage("OnClick");
+			m.powerupButton.powerupPopup.transform.Find("DieHard").gameObject.SendMessage("OnClick");
+
+			// out of grenades: the offer shows 3 eagles, the player has 3 and confirms
+			m.boostItems.transform.Find("grenadeButton").gameObject.SendMessage("OnClick");
+			Assert.Equal("3", m.confirmation.price.text);
+			Engine.StepSeconds(1f);
+			m.confirmation.confirmButton.SendMessage("OnClick");
+			Engine.StepSeconds(1f);
+			Assert.Equal(0, (int)UserPreferences.HardCurrency);
+			Assert.Equal("1", m.boostItems.transform.Find("grenadeButton/Count").GetComponent<UILabel>().text);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
+
+	/// <summary>Job 31: a weapon that spins up (as the minigun) plays its warm-up clip so that it ends at full speed.</summary>
+	public class Review3MinigunTests : GameTest
+	{
+		[Fact]
+		public void WarmUpClipEndsWhenTheBarrelReachesFullSpeed()
+		{
+			PersistentDataAccessors.EquipItemToSlot("weapon", "ak-47");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "glock");
+			MissionScene m = new MissionScene();
+			MinigunController minigun = null;
+			m.configure = s =>
+			{
+				GameObject gun = s.playerBody.transform.Find("ak-47").gameObject;
+				minigun = MissionScene.Add<MinigunController>(gun);
+				minigun.minigunCanon = MissionScene.Obj("barrels", gun).transform;
+				WeaponItem item = (WeaponItem)s.equipment.GetAllAvailableWeapons().GetByName("ak-47");
+				item.firstShootDelay = 2f;
+				item.startShootingSounds = new[] { new AudioClip("spin up", 3f) };
+				item.stopShootingSounds = new[] { new AudioClip("spin down", 1f) };
+			};
+			m.Build();
+			Engine.Step();
+			m.Go();
+			m.NextEnemy();
+			Assert.True(m.weapon.ShootStart());
+			// 2 s to full speed: the 3 s clip plays from 1 s in, so it ends as full speed is reached.
+			Assert.Equal(1f, minigun.GetComponent<AudioSource>().time, 2);
+			Assert.Empty(Engine.Exceptions);
+		}
+	}
 }
