@@ -19,7 +19,25 @@ namespace Tests
 			Engine.SetPersistentDataPath(dataPath);
 			PlayerPrefs.DeleteAll();
 			FreshEvents();
+			for (int i = 0; i < processStatics.Length; i++)
+			{
+				processStatics[i].SetValue(null, processStartValues[i]);
+			}
 		}
+
+		/// <summary>
+		/// Game statics that keep a value for the rest of the process: the instant-delivery price per minute,
+		/// cached at its first read, and the boost price and cooldown, which only the mission scene's load
+		/// (ChallengeBalance.OnLevelWasLoaded) clears. Each test starts with them as a new process does.
+		/// </summary>
+		private static readonly System.Reflection.FieldInfo[] processStatics =
+		{
+			typeof(DailyChallengeController).GetField("_numEaglesForUpgradeDeliveryMinute", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
+			typeof(DailyChallengeController).GetField("numEaglesForUpgradeDeliveryMinuteAssigned", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
+			typeof(PowerupButton).GetField("boostUsePrice"),
+			typeof(PowerupButton).GetField("boostCooldownLeft"),
+		};
+		private static readonly object[] processStartValues = Array.ConvertAll(processStatics, field => field.GetValue(null));
 
 		/// <summary>
 		/// Evt's listener tables are static: each test starts with them as a new process would, without
