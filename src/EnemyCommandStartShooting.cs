@@ -1,16 +1,10 @@
 /// <summary>
-/// Marks where on its path the enemy starts shooting. It has no duration of its own: the enemy's
-/// shooting plan reads the marks when the custom command estimates its duration, and the enemy
-/// starts shooting when it reaches the mark.
+/// Marks where on its path the enemy starts (or, in EnemyCommandStopShooting, stops) shooting. It has
+/// no duration of its own: the enemy's shooting plan reads the marks when the custom command estimates
+/// its duration, and the enemy starts or stops shooting when it reaches the mark.
 /// </summary>
-[System.Serializable]
-public class EnemyCommandStartShooting : EnemyCommand
+public abstract class EnemyCommandShootingMark : EnemyCommand
 {
-    public static string CommandName()
-    {
-        return "StartShooting";
-    }
-
     protected override EnemyCommand InitClone(EnemyCommand other)
     {
         return other;
@@ -22,13 +16,29 @@ public class EnemyCommandStartShooting : EnemyCommand
         EnemyShooting shooting = enemy.GetComponent<EnemyShooting>();
         if (shooting != null)
         {
-            shooting.StartShooting();
+            Mark(shooting);
         }
         isDone = true;
     }
 
+    protected abstract void Mark(EnemyShooting shooting);
+
     public override void FixedUpdate()
     {
 
+    }
+}
+
+[System.Serializable]
+public class EnemyCommandStartShooting : EnemyCommandShootingMark
+{
+    public static string CommandName()
+    {
+        return "StartShooting";
+    }
+
+    protected override void Mark(EnemyShooting shooting)
+    {
+        shooting.StartShooting();
     }
 }

@@ -1,34 +1,16 @@
 /// <summary>
-/// Marks where on its path the enemy stops shooting. It has no duration of its own: the enemy's
-/// shooting plan reads the marks when the custom command estimates its duration, and the enemy
-/// stops shooting when it reaches the mark.
+/// Marks where on its path the enemy stops shooting (see EnemyCommandShootingMark).
 /// </summary>
 [System.Serializable]
-public class EnemyCommandStopShooting : EnemyCommand
+public class EnemyCommandStopShooting : EnemyCommandShootingMark
 {
     public static string CommandName()
     {
         return "StopShooting";
     }
 
-    protected override EnemyCommand InitClone(EnemyCommand other)
+    protected override void Mark(EnemyShooting shooting)
     {
-        return other;
-    }
-
-    public override void StartCommand(Enemy enemy)
-    {
-        base.StartCommand(enemy);
-        EnemyShooting shooting = enemy.GetComponent<EnemyShooting>();
-        if (shooting != null)
-        {
-            shooting.StopShooting();
-        }
-        isDone = true;
-    }
-
-    public override void FixedUpdate()
-    {
-
+        shooting.StopShooting();
     }
 }

@@ -62,14 +62,9 @@ public class UIGenericInOut : MonoBehaviour
 
 	private void Step(float deltaTime)
 	{
-		if (rect != null && duration > 0f)
+		if (!UISmoothShowAndHide.Fade(rect, targetAlpha, duration, deltaTime))
 		{
-			float alpha = Mathf.MoveTowards(rect.alpha, targetAlpha, deltaTime / duration);
-			rect.alpha = alpha;
-			if (alpha != targetAlpha)
-			{
-				return;
-			}
+			return;
 		}
 
 		fading = false;

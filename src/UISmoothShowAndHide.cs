@@ -38,16 +38,23 @@ public class UISmoothShowAndHide : MonoBehaviour
 		Step(Time.unscaledDeltaTime);
 	}
 
-	private void Step(float deltaTime)
+	/// <summary>One step of a fade (UIGenericInOut's too); true once the alpha is there.</summary>
+	public static bool Fade(UIRect rect, float targetAlpha, float duration, float deltaTime)
 	{
 		if (rect != null && duration > 0f)
 		{
 			float alpha = Mathf.MoveTowards(rect.alpha, targetAlpha, deltaTime / duration);
 			rect.alpha = alpha;
-			if (alpha != targetAlpha)
-			{
-				return;
-			}
+			return alpha == targetAlpha;
+		}
+		return true;
+	}
+
+	private void Step(float deltaTime)
+	{
+		if (!Fade(rect, targetAlpha, duration, deltaTime))
+		{
+			return;
 		}
 
 		enabled = false;

@@ -20,25 +20,9 @@ namespace Tests
 			return root;
 		}
 
-		protected static GameObject Under(GameObject parent, string name, params Type[] components)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			foreach (Type type in components)
-			{
-				go.AddComponent(type);
-			}
-			return go;
-		}
-
 		protected static UIText Text(GameObject parent, string name)
 		{
 			return Under(parent, name, typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
-		}
-
-		protected static void Tap(GameObject button)
-		{
-			button.SendMessage("OnClick");
 		}
 
 		/// <summary>Records what the game dispatches under a name with one argument (analytics, guides...).</summary>

@@ -90,8 +90,53 @@ namespace Tests
 			return go;
 		}
 
+		/// <summary>An object made as Make makes it (its components wake at once), then put under parent.</summary>
+		protected static GameObject Child(GameObject parent, string name, params Type[] components)
+		{
+			GameObject go = Make(name, components);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
+		/// <summary>An object put under parent before it gets its components: under an inactive parent they wake with it.</summary>
+		protected static GameObject Under(GameObject parent, string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			foreach (Type type in components)
+			{
+				go.AddComponent(type);
+			}
+			return go;
+		}
+
+		/// <summary>A child with one component, put under parent first as Under does.</summary>
+		public static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			return Under(parent, name).AddComponent<T>();
+		}
+
+		/// <summary>A tap: NGUI sends OnClick to the touched object.</summary>
+		protected static void Tap(GameObject button)
+		{
+			button.SendMessage("OnClick");
+		}
+
+		protected static void Tap(Component button)
+		{
+			Tap(button.gameObject);
+		}
+
+		/// <summary>The Android side and the AndroidInfo object that the first scene holds.</summary>
+		protected static AndroidHost.MUtils Host()
+		{
+			AndroidHost.MUtils host = AndroidHost.MUtils.Register();
+			Make("AndroidInfo", typeof(AndroidInfo));
+			return host;
+		}
+
 		/// <summary>Sets a field by name, private or inherited, as the scene file sets a serialized field.</summary>
-		protected static void Set(object target, string field, object value)
+		public static void Set(object target, string field, object value)
 		{
 			for (Type type = target.GetType(); type != null; type = type.BaseType)
 			{

@@ -149,35 +149,21 @@ namespace Tests
 			}
 		}
 
+		/// <summary>The menu's objects are put under their parent first, as Under does (not made first as GameTest.Child).</summary>
 		protected static GameObject Child(Component parent, string name, params Type[] components)
 		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			foreach (Type type in components)
-				go.AddComponent(type);
-			return go;
+			return Under(parent.gameObject, name, components);
 		}
 
 		protected static GameObject Child(GameObject parent, string name, params Type[] components)
 		{
-			return Child(parent.transform, name, components);
+			return Under(parent, name, components);
 		}
 
 		protected static T Activate<T>(T c) where T : Component
 		{
 			c.gameObject.SetActive(true);
 			return c;
-		}
-
-		/// <summary>A tap, as NGUI sends it to the touched object.</summary>
-		protected static void Tap(GameObject go)
-		{
-			go.SendMessage("OnClick");
-		}
-
-		protected static void Tap(Component c)
-		{
-			Tap(c.gameObject);
 		}
 
 		protected static string Text(UIText t)

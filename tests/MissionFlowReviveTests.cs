@@ -22,7 +22,7 @@ namespace Tests
 			{
 				GameObject go = MissionScene.Obj(field, m.killedPanel, typeof(BoxCollider));
 				go.GetComponent<BoxCollider>().enabled = false;
-				MissionScene.SetField(failed, field, go);
+				Set(failed, field, go);
 			}
 			MissionScene.Add<SwitchSceneMapButton>(m.killedPanel.transform.Find("_upgradeBtn").gameObject);
 		}

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityHelpers;
 using Xunit;
+using static Tests.GameTest;
 
 namespace Tests
 {
@@ -12,14 +13,6 @@ namespace Tests
 	/// </summary>
 	public static class MissionFlowScene
 	{
-		/// <summary>A child object with a component, as the scene holds it under parent.</summary>
-		public static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
-		}
-
 		/// <summary>An inactive object whose components wake when it is switched on.</summary>
 		public static GameObject Inactive(string name, GameObject parent = null)
 		{
@@ -131,20 +124,6 @@ namespace Tests
 			Engine.StepUntil(() => !enemy.alive, 300);
 			m.weapon.ShootStop();
 			Assert.False(enemy.alive);
-		}
-
-		public static void Set(object target, string field, object value)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 

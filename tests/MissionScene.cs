@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityHelpers;
+using static Tests.GameTest;
 
 namespace Tests
 {
@@ -21,7 +22,7 @@ namespace Tests
 	/// Options before Build: missionPath, stops, enemyShoots, enemyBoss, tutorialPassed,
 	/// survivalBriefing, leaveAfter, configure (inactive scene, before wake-up), configureEnemy.
 	/// Helpers: NextEnemy(), KillNextEnemy(head), AimAt(enemy, head), Swipe(delta), Enemies(),
-	/// static Obj/Add/Text/Template/SetField for more scene pieces.
+	/// static Obj/Add/Text/Template (and GameTest.Set) for more scene pieces.
 	/// </summary>
 	public class MissionScene
 	{
@@ -123,20 +124,6 @@ namespace Tests
 			}
 		}
 
-		public static void SetField(object target, string field, object value)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		/// <summary>The persistent objects the menu leaves and the mission loaded as the briefing's Play does.</summary>
 		public void BuildPersistent()
 		{
@@ -235,7 +222,7 @@ namespace Tests
 			aimSet.movementSightSizeCurve = new AnimationCurve();
 			foreach (string part in new[] { "left", "right", "top", "down", "center" })
 			{
-				SetField(aimSet, part, Obj(part, aim, typeof(UISprite)));
+				Set(aimSet, part, Obj(part, aim, typeof(UISprite)));
 			}
 			GameObject syringe = Obj("Syringe", player);
 			GameObject knife = Obj("Knife", player);
@@ -255,19 +242,19 @@ namespace Tests
 					weaponObjects.Add(t.gameObject);
 				}
 			}
-			SetField(skins, "go_weapons", weaponObjects.ToArray());
+			Set(skins, "go_weapons", weaponObjects.ToArray());
 			CameraRecoil recoil = Add<CameraRecoil>(player);
 			recoil.AimingUpgradeSet = aimSet;
 			recoil.cameraZoomController = zoom;
 			weapon = Add<PlayerWeapon>(player);
-			SetField(weapon, "cameraZoomControllers", new CameraZoomController[] { zoom });
-			SetField(weapon, "playerBody", playerBody);
-			SetField(weapon, "playerCamera", playerCamera.GetComponent<Camera>());
-			SetField(weapon, "aimSign", aim);
-			SetField(weapon, "playerSoundSet", sounds);
-			SetField(weapon, "projectileImpactAudioSource", player.GetComponent<AudioSource>());
+			Set(weapon, "cameraZoomControllers", new CameraZoomController[] { zoom });
+			Set(weapon, "playerBody", playerBody);
+			Set(weapon, "playerCamera", playerCamera.GetComponent<Camera>());
+			Set(weapon, "aimSign", aim);
+			Set(weapon, "playerSoundSet", sounds);
+			Set(weapon, "projectileImpactAudioSource", player.GetComponent<AudioSource>());
 			weapon.grenadeBone = Obj("GrenadeBone", player);
-			SetField(weapon, "grenadePrefab", GrenadePrefab());
+			Set(weapon, "grenadePrefab", GrenadePrefab());
 			weapon.syringeRenderer = syringe;
 			weapon.knifeRenderer = knife;
 			weapon.knifeCollider = knifeCollider;
@@ -336,10 +323,10 @@ namespace Tests
 				UILabel guideLabel = Add<UILabel>(Obj("GuideCount", button));
 				UISprite radial = Add<UISprite>(Obj("Radial", button));
 				string prefix = b == "grenade" ? "grenade" : b == "medkit" ? "medkit" : "adrenaline";
-				SetField(boostItems, prefix == "adrenaline" ? "adrenilneDelegate" : prefix + "Delegate", del);
-				SetField(boostItems, prefix + "s", label);
-				SetField(boostItems, prefix + "s_guide", guideLabel);
-				SetField(boostItems, prefix + "sRadial", radial);
+				Set(boostItems, prefix == "adrenaline" ? "adrenilneDelegate" : prefix + "Delegate", del);
+				Set(boostItems, prefix + "s", label);
+				Set(boostItems, prefix + "s_guide", guideLabel);
+				Set(boostItems, prefix + "sRadial", radial);
 			}
 			boostItems.adrenalineUseSound = Add<AudioSource>(boostGo);
 			boostItems.medkitUseSound = Add<AudioSource>(Obj("MedkitSound", boostGo));
@@ -348,7 +335,7 @@ namespace Tests
 			powerupButton = Add<PowerupButton>(powerupGo);
 			foreach (string icon in new[] { "progressBar", "buyPowerupIcon", "immortalityIcon", "slowMotionIcon", "doubleDamageIcon", "unlimitedAmmoIcon", "cooldownIcon" })
 			{
-				SetField(powerupButton, icon, Add<UISprite>(Obj(icon, powerupGo)));
+				Set(powerupButton, icon, Add<UISprite>(Obj(icon, powerupGo)));
 			}
 			powerupButton.powerupPopup = Obj("PowerupPopup", hud);
 			foreach (string key in new[] { "DieHard", "SlowMotion", "MegaClip", "AwesomeAmmo" })
@@ -427,7 +414,7 @@ namespace Tests
 				Add<AutoAtlas>(icon).atlases = new UIAtlas[] { atlas };
 				foreach (string label in new[] { "weaponNameLabel", "weaponTierLabel", "firepowerLabel", "accuracyLabel", "firerateLabel", "clipSizeLabel", "reloadLabel" })
 				{
-					SetField(trialBriefing, label, Add<UILabelExt>(Obj(label, roulette)));
+					Set(trialBriefing, label, Add<UILabelExt>(Obj(label, roulette)));
 				}
 				briefing = uiManager.inGameBriefing = roulette;
 			}

@@ -58,44 +58,8 @@ namespace Tests
 	/// <summary>Job 16 in the second set of five days, from the activities button as in the menu.</summary>
 	public class ReviewDailyRewardTests : GameTest
 	{
-		static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			GameObject go = Make(name, components);
-			go.transform.parent = parent.transform;
-			return go;
-		}
-
-		static T Build<T>(string name, Action<T, GameObject> fields, params Type[] others) where T : Component
-		{
-			GameObject go = new GameObject(name, others);
-			go.SetActive(false);
-			T component = go.AddComponent<T>();
-			fields(component, go);
-			go.SetActive(true);
-			return component;
-		}
-
-		static UIButtonDelegate Button(GameObject parent, string name)
-		{
-			return Child(parent, name, typeof(UIButtonDelegate)).GetComponent<UIButtonDelegate>();
-		}
-
-		static DailyRewardField Field(GameObject parent, string name)
-		{
-			GameObject go = Child(parent, name, typeof(DailyRewardField));
-			DailyRewardField f = go.GetComponent<DailyRewardField>();
-			f.collectButton = Child(go, "collect");
-			f.collectedLabel = Child(go, "collected");
-			f.collectTommorowLabel = Child(go, "tomorrow");
-			f.rewardValue = Child(go, "value", typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
-			f.rewardName = Child(go, "name", typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
-			f.rewardSprite = Child(go, "sprite", typeof(UISprite)).GetComponent<UISprite>();
-			f.smallIconSprite = Child(go, "small icon", typeof(UISprite)).GetComponent<UISprite>();
-			f.soundOnCollect = Child(go, "sound", typeof(UIPlaySound)).GetComponent<UIPlaySound>();
-			return f;
-		}
-
-		static void Tap(GameObject button)
+		/// <summary>A tap, then a second for the popups' fades (the scene is ShopJobTests' job 16 scene).</summary>
+		static new void Tap(GameObject button)
 		{
 			button.SendMessage("OnClick");
 			Engine.StepSeconds(1);
@@ -107,36 +71,13 @@ namespace Tests
 		{
 			SyncServerTime();
 			ObscuredPrefs.SetInt(TutorialManager.TUTORIAL_STEP, (int)TutorialManager.TutorialState.stateTutorialCompleted);
-			AndroidHost.MUtils.Register();
-			Make("AndroidInfo", typeof(AndroidInfo));
+			Host();
 			// Five days collected, the last one yesterday.
 			ObscuredPrefs.SetInt(DailyRewardController.DAILY_REWARD_DAY, 6);
 			ObscuredPrefs.SetLong(DailyRewardController.DAILY_REWARD_LAST_TIMESTAMP, DailyChallengeController.serverTime - 24 * 60 * 60);
-			ShopData rewards = Resources.Load<ShopData>("Shop/Rewards");
-			TopControl top = Build<TopControl>("Top control", (t, go) =>
-			{
-				t.m_buttonActivity = Button(go, "activity");
-				t.m_buttonSetting = Button(go, "settings");
-			});
-			ActivitiesMainPopup activities = Build<ActivitiesMainPopup>("Popup - Activity", (p, go) =>
-			{
-				p.nextDayLobinBtn = Child(go, "next day");
-				p.dailyAwardBtn = Child(go, "daily");
-				p.daysAwardBtn = Child(go, "days");
-				p.CZGiftBtn = Child(go, "cz gift");
-				p.firstPayGiftBtn = Child(go, "first pay");
-				p.backButton = Button(go, "back");
-			}, typeof(UIPanel));
-			DailyRewardPopup daily = Build<DailyRewardPopup>("Popup - Daily reward", (p, go) =>
-			{
-				p.defaultItem = rewards.dailyDefault;
-				p.rewardSlotList = rewards.daily;
-				Set(p, "clickableOverlay", Child(go, "overlay"));
-				for (int i = 0; i < 5; i++)
-				{
-					p.fields.Add(Field(go, "day " + (i + 1)));
-				}
-			}, typeof(UIPanel));
+			TopControl top = ShopJobTests.Top();
+			ActivitiesMainPopup activities = ShopJobTests.Activities();
+			DailyRewardPopup daily = ShopJobTests.DailyPopup();
 
 			Tap(top.m_buttonActivity.gameObject);
 			Tap(activities.dailyAwardBtn);

@@ -37,33 +37,6 @@ namespace Tests
 			return go;
 		}
 
-		/// <summary>A child object with a component, as the scene holds it under parent.</summary>
-		public static T Child<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
-		}
-
-		/// <summary>A plain child object (a button, an icon).</summary>
-		public static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
-		}
-
-		/// <summary>A tap: NGUI sends OnClick to the touched object.</summary>
-		public static void Tap(GameObject go)
-		{
-			go.SendMessage("OnClick");
-		}
-
-		public static void Tap(Component c)
-		{
-			c.gameObject.SendMessage("OnClick");
-		}
-
 		/// <summary>A static field as a fresh process has it (the statics a restart clears).</summary>
 		public static void SetStatic(Type type, string field, object value)
 		{
@@ -79,14 +52,6 @@ namespace Tests
 			PlayerPrefs.Reload();
 			SetStatic(typeof(QualityController), "qualityLevel", QualityController.QualityLevel.UNDEFINED);
 			SetStatic(typeof(DailyChallengeController), "numEaglesForUpgradeDeliveryMinuteAssigned", false);
-		}
-
-		/// <summary>The Android host and the first scene's AndroidInfo object.</summary>
-		public static AndroidHost.MUtils Host()
-		{
-			AndroidHost.MUtils host = AndroidHost.MUtils.Register();
-			new GameObject("AndroidInfo").AddComponent<AndroidInfo>();
-			return host;
 		}
 	}
 }

@@ -38,13 +38,6 @@ namespace Tests
 
 		// ---- the scene's objects ----
 
-		static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			GameObject go = Make(name, components);
-			go.transform.parent = parent.transform;
-			return go;
-		}
-
 		static UIText Text(GameObject parent, string name)
 		{
 			return Child(parent, name, typeof(UILabel), typeof(UIText)).GetComponent<UIText>();
@@ -73,16 +66,6 @@ namespace Tests
 				reject.cancelButton = Child(go, "cancel");
 			}
 			return monit;
-		}
-
-		static void Tap(GameObject button)
-		{
-			button.SendMessage("OnClick");
-		}
-
-		static void Tap(Component button)
-		{
-			Tap(button.gameObject);
 		}
 
 		/// <summary>A player past the tutorial, as TutorialManager leaves the prefs at its end.</summary>
@@ -195,14 +178,6 @@ namespace Tests
 			return Build<PMPurchaseController>("PMPurchaseController", (c, go) => c.Products = products);
 		}
 
-		/// <summary>The Android side and the AndroidInfo object that the first scene holds.</summary>
-		static AndroidHost.MUtils Host()
-		{
-			AndroidHost.MUtils host = AndroidHost.MUtils.Register();
-			Make("AndroidInfo", typeof(AndroidInfo));
-			return host;
-		}
-
 		/// <summary>An object whose fields are set before it wakes, as a scene file loads it.</summary>
 		static T Build<T>(string name, Action<T, GameObject> fields, params Type[] others) where T : Component
 		{
@@ -237,7 +212,7 @@ namespace Tests
 
 		const long Day = 24 * 60 * 60;
 
-		static TopControl Top()
+		internal static TopControl Top()
 		{
 			return Build<TopControl>("Top control", (t, go) =>
 			{
@@ -246,7 +221,7 @@ namespace Tests
 			});
 		}
 
-		static ActivitiesMainPopup Activities()
+		internal static ActivitiesMainPopup Activities()
 		{
 			return Build<ActivitiesMainPopup>("Popup - Activity", (p, go) =>
 			{
@@ -382,7 +357,7 @@ namespace Tests
 
 		// ---- 16. daily reward ----
 
-		DailyRewardPopup DailyPopup()
+		internal static DailyRewardPopup DailyPopup()
 		{
 			ShopData rewards = Data("Rewards");
 			return Build<DailyRewardPopup>("Popup - Daily reward", (p, go) =>

@@ -213,12 +213,5 @@ namespace Tests
 			}
 			return c;
 		}
-
-		static GameObject Child(GameObject parent, string name, params Type[] components)
-		{
-			GameObject go = Make(name, components);
-			go.transform.parent = parent.transform;
-			return go;
-		}
 	}
 }

@@ -12,7 +12,7 @@ namespace UnityHelpers
 		readonly bool world;
 		Vector3 start;
 
-		public MoveTo(Vector3 position, float duration, bool worldPosition = true) : base(duration)
+		public MoveTo(Vector3 position, float duration, bool worldPosition = true, bool unscaled = false) : base(duration, unscaled)
 		{
 			end = position;
 			world = worldPosition;
@@ -37,24 +37,10 @@ namespace UnityHelpers
 		}
 	}
 
-	public class MoveLocalTo : ActionInterval
+	public class MoveLocalTo : MoveTo
 	{
-		readonly Vector3 end;
-		Vector3 start;
-
-		public MoveLocalTo(Vector3 position, float duration, bool unscaled = false) : base(duration, unscaled)
+		public MoveLocalTo(Vector3 position, float duration, bool unscaled = false) : base(position, duration, false, unscaled)
 		{
-			end = position;
-		}
-
-		protected internal override void Init()
-		{
-			start = transform.localPosition;
-		}
-
-		protected internal override void Update(float t)
-		{
-			transform.localPosition = start + (end - start) * t;
 		}
 	}
 
@@ -166,27 +152,6 @@ namespace UnityHelpers
 		}
 	}
 
-	public class RotateLocalTo : ActionInterval
-	{
-		readonly Quaternion end;
-		Quaternion start;
-
-		public RotateLocalTo(Vector3 angles, float duration) : base(duration)
-		{
-			end = Quaternion.Euler(angles);
-		}
-
-		protected internal override void Init()
-		{
-			start = transform.localRotation;
-		}
-
-		protected internal override void Update(float t)
-		{
-			transform.localRotation = Quaternion.Slerp(start, end, t);
-		}
-	}
-
 	/// <summary>
 	/// Turns along the shortest arc to a rotation: the local one when local, else the world one.
 	/// </summary>
@@ -218,6 +183,13 @@ namespace UnityHelpers
 			{
 				transform.rotation = rotation;
 			}
+		}
+	}
+
+	public class RotateLocalTo : RotateQuaternionSpherically
+	{
+		public RotateLocalTo(Vector3 angles, float duration) : base(Quaternion.Euler(angles), duration, true)
+		{
 		}
 	}
 

@@ -67,6 +67,21 @@ public class EventDelegate
 		}
 	}
 
+	/// <summary>Executes the list with the control's static current set to sender meanwhile.</summary>
+	public static void Execute<T>(List<EventDelegate> list, ref T current, T sender)
+	{
+		T before = current;
+		current = sender;
+		try
+		{
+			Execute(list);
+		}
+		finally
+		{
+			current = before;
+		}
+	}
+
 	public static bool IsValid(List<EventDelegate> list)
 	{
 		if (list == null) return false;

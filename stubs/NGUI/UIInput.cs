@@ -23,16 +23,7 @@ public class UIInput : MonoBehaviour
 			if (mValue == value) return;
 			mValue = value;
 			if (label != null) label.text = value;
-			var before = current;
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onChange);
-			}
-			finally
-			{
-				current = before;
-			}
+			EventDelegate.Execute(onChange, ref current, this);
 		}
 	}
 }

@@ -21,16 +21,7 @@ public class UIPopupList : UIWidgetContainer
 			if (mSelectedItem == value) return;
 			mSelectedItem = value;
 			if (value == null) return;
-			var before = current;
-			current = this;
-			try
-			{
-				EventDelegate.Execute(onChange);
-			}
-			finally
-			{
-				current = before;
-			}
+			EventDelegate.Execute(onChange, ref current, this);
 		}
 	}
 }

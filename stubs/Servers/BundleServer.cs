@@ -2,50 +2,31 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Threading;
 
 namespace Servers
 {
-	public class BundleServer : IDisposable
+	public class BundleServer : LocalServer
 	{
-		private readonly HttpListener listener = new HttpListener();
 		private readonly string root;
-
-		public int requests;
 
 		public BundleServer(int port, string folder)
 		{
 			root = Path.GetFullPath(folder);
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			new Thread(Serve) { IsBackground = true }.Start();
+			Listen(port);
 		}
 
-		private void Serve()
+		protected override void Answer(HttpListenerContext context)
 		{
-			while (listener.IsListening)
+			string path = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
+			if (path.StartsWith(root) && File.Exists(path))
 			{
-				HttpListenerContext context;
-				try { context = listener.GetContext(); }
-				catch (Exception) { return; }
-				Interlocked.Increment(ref requests);
-				string path = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/')));
-				if (path.StartsWith(root) && File.Exists(path))
-				{
-					byte[] body = File.ReadAllBytes(path);
-					context.Response.OutputStream.Write(body, 0, body.Length);
-				}
-				else
-				{
-					context.Response.StatusCode = 404;
-				}
-				context.Response.Close();
+				byte[] body = File.ReadAllBytes(path);
+				context.Response.OutputStream.Write(body, 0, body.Length);
 			}
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
+			else
+			{
+				context.Response.StatusCode = 404;
+			}
 		}
 	}
 }

@@ -2,54 +2,34 @@
 using System;
 using System.Net;
 using System.Text;
-using System.Threading;
 
 namespace Servers
 {
-	public class TimeServer : IDisposable
+	public class TimeServer : LocalServer
 	{
-		private readonly HttpListener listener = new HttpListener();
-
 		/// <summary>Seconds added to the real clock, so that a test can let days pass.</summary>
 		public long offsetSeconds;
 
 		/// <summary>While false the server answers 503, as a server that is down.</summary>
 		public bool answering = true;
 
-		public int requests;
-
 		public TimeServer(int port)
 		{
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			new Thread(Serve) { IsBackground = true }.Start();
+			Listen(port);
 		}
 
-		private void Serve()
+		protected override void Answer(HttpListenerContext context)
 		{
-			while (listener.IsListening)
+			if (answering)
 			{
-				HttpListenerContext context;
-				try { context = listener.GetContext(); }
-				catch (Exception) { return; }
-				Interlocked.Increment(ref requests);
-				if (answering)
-				{
-					byte[] body = Encoding.ASCII.GetBytes((DateTimeOffset.UtcNow.ToUnixTimeSeconds() + offsetSeconds).ToString());
-					context.Response.ContentType = "text/plain";
-					context.Response.OutputStream.Write(body, 0, body.Length);
-				}
-				else
-				{
-					context.Response.StatusCode = 503;
-				}
-				context.Response.Close();
+				byte[] body = Encoding.ASCII.GetBytes((DateTimeOffset.UtcNow.ToUnixTimeSeconds() + offsetSeconds).ToString());
+				context.Response.ContentType = "text/plain";
+				context.Response.OutputStream.Write(body, 0, body.Length);
 			}
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
+			else
+			{
+				context.Response.StatusCode = 503;
+			}
 		}
 	}
 }

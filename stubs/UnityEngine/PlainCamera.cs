@@ -136,17 +136,7 @@ namespace UnityEngine
 		Vector3 LocalToViewport(Vector3 local)
 		{
 			float halfH, halfW;
-			if (orthographic)
-			{
-				halfH = orthographicSize;
-				halfW = halfH * aspect;
-			}
-			else
-			{
-				float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-				halfH = local.z * tan;
-				halfW = halfH * aspect;
-			}
+			HalfSize(local.z, out halfW, out halfH);
 			float vx = halfW != 0f ? local.x / halfW : 0f;
 			float vy = halfH != 0f ? local.y / halfH : 0f;
 			return new Vector3((vx + 1f) * 0.5f, (vy + 1f) * 0.5f, local.z);
@@ -156,18 +146,15 @@ namespace UnityEngine
 		{
 			float nx = viewport.x * 2f - 1f, ny = viewport.y * 2f - 1f;
 			float halfH, halfW;
-			if (orthographic)
-			{
-				halfH = orthographicSize;
-				halfW = halfH * aspect;
-			}
-			else
-			{
-				float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-				halfH = viewport.z * tan;
-				halfW = halfH * aspect;
-			}
+			HalfSize(viewport.z, out halfW, out halfH);
 			return new Vector3(nx * halfW, ny * halfH, viewport.z);
+		}
+
+		// Half the view's width and height at depth along forward.
+		void HalfSize(float depth, out float halfW, out float halfH)
+		{
+			halfH = orthographic ? orthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			halfW = halfH * aspect;
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
