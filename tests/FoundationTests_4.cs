@@ -13,8 +13,8 @@ namespace Tests
 		[Fact]
 		public void AWeaponPurchase_IsStoredAndReadBackAfterARestart()
 		{
-			WeaponItem ak = Resources.Load<WeaponItem>("Menu/Weapons/ak-47");
-			WeaponItem spas = Resources.Load<WeaponItem>("Menu/Weapons/spas-12");
+			WeaponItem ak = Resources.Load<WeaponItem>("Weapons/ak-47");
+			WeaponItem spas = Resources.Load<WeaponItem>("Weapons/spas-12");
 			UserPreferences.SoftCurrency = 800;
 			Assert.Equal(100f, UserPreferences.HardCurrency);
 

@@ -33,7 +33,7 @@ namespace Tests
 			GameObject root = Scene("menu");
 			ConfirmationPopup popup = ConfirmationPopup(root);
 			root.SetActive(true);
-			GearItem kevlar = Resources.Load<GearItem>("Menu/Gear/kevlar");
+			GearItem kevlar = Resources.Load<GearItem>("Gear/kevlar");
 			List<string> outcome = new List<string>();
 			List<string> opened = Heard<string>("GameAnalytics.NewPopup");
 			List<string> closed = Heard<string>("GameAnalytics.PopupClosed");

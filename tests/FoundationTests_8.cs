@@ -25,13 +25,13 @@ namespace Tests
 			Make("AndroidInfo", typeof(AndroidInfo));
 			GameObject services = Scene("services");
 			EquipmentManager equipment = Under(services, "EquipmentManager", typeof(EquipmentManager)).GetComponent<EquipmentManager>();
-			equipment.allAvailableInGameWeapons = Resources.Load<GearItemCollection>("Menu/Weapons/AllWeapons");
-			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Menu/Gear/Powerups");
+			equipment.allAvailableInGameWeapons = Resources.Load<GearItemCollection>("Weapons/AllWeapons");
+			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Gear/Powerups");
 			equipment.weaponSlotName = "weapon";
 			equipment.handsSlotName = "hands";
 			equipment.armorSlotName = "armor";
 			services.SetActive(true);
-			ChallengeBalance.instance.currentMission = Resources.Load<ChallengeMission>("Foundation/TutorialMission");
+			ChallengeBalance.instance.currentMission = Resources.Load<ChallengeMission>("Worlds/Tutorial/TutorialMission1");
 			GameObject shared = Scene("SharedScene");
 			GuideManager guides = Under(shared, "GuideManager", typeof(GuideManager)).GetComponent<GuideManager>();
 			GuideTip tip = Under(shared, "GuideTip", typeof(GuideTip)).GetComponent<GuideTip>();

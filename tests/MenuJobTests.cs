@@ -24,7 +24,7 @@ namespace Tests
 
 		protected static ChallengeMissionSet Harbor
 		{
-			get { return Asset<ChallengeMissionSet>("Missions/Harbor"); }
+			get { return Asset<ChallengeMissionSet>("Worlds/Harbor/Harbor"); }
 		}
 
 		/// <summary>A saved game past the tutorial.</summary>
@@ -48,7 +48,7 @@ namespace Tests
 			Activate(Ui<AndroidInfo>("AndroidInfo"));
 			PersistentAssets assets = Ui<PersistentAssets>("PersistentAssets");
 			assets.ranks = Asset<RanksDefinition>("Ranks");
-			assets.allWorldsMissions = Asset<AllChallengeMissions>("Missions/AllMissions");
+			assets.allWorldsMissions = Asset<AllChallengeMissions>("Worlds/AllWorlds");
 			assets.weaponsToBuy = Weapons;
 			Activate(assets);
 			EquipmentManager equipment = Ui<EquipmentManager>("EquipmentManager");
@@ -93,7 +93,7 @@ namespace Tests
 
 		protected static T Asset<T>(string path) where T : UnityEngine.Object
 		{
-			T asset = Resources.Load<T>("Menu/" + path);
+			T asset = Resources.Load<T>(path);
 			Assert.True(asset != null, "missing asset Menu/" + path);
 			return asset;
 		}
@@ -290,7 +290,7 @@ namespace Tests
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
 			MenuServices();
 			ChallengeMissionsScreen worlds = Ui<ChallengeMissionsScreen>("missionsSetSelection");
-			worlds.allMissions = Asset<AllChallengeMissions>("Missions/AllMissions");
+			worlds.allMissions = Asset<AllChallengeMissions>("Worlds/AllWorlds");
 			Activate(worlds);
 			map = Ui<ChallengeMissionSetControler>("harborIn");
 			map.missionSet = Harbor;
@@ -338,7 +338,7 @@ namespace Tests
 			Assert.False(buttons[3].transform.parent.gameObject.activeSelf);
 			BriefingPanel briefing = map.briefing;
 			Assert.True(briefing.gameObject.activeSelf);
-			Assert.Same(Asset<ChallengeMission>("Missions/Harbor2"), briefing.missionSlot.mission);
+			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor2"), briefing.missionSlot.mission);
 			Assert.True(briefing.missionStartButton.activeSelf);
 			Assert.False(briefing.missionLockedButton.activeSelf);
 			Assert.Equal("300", Text(briefing.missionSlot.rewardCounter));
@@ -350,12 +350,12 @@ namespace Tests
 			Tap(buttons[0].clickButton);
 			Assert.True(buttons[0].SelectIcon.activeSelf);
 			Assert.False(buttons[1].SelectIcon.activeSelf);
-			Assert.Same(Asset<ChallengeMission>("Missions/Harbor1"), briefing.missionSlot.mission);
+			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor1"), briefing.missionSlot.mission);
 			Assert.Equal("25", Text(briefing.missionSlot.rewardCounter));
 			Assert.Equal("0 XP", briefing.missionSlot.xpCounterLabel.text);
 			Assert.False(briefing.previousButton.activeSelf);
 			Tap(briefing.nextButton);
-			Assert.Same(Asset<ChallengeMission>("Missions/Harbor2"), briefing.missionSlot.mission);
+			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor2"), briefing.missionSlot.mission);
 			Assert.True(briefing.previousButton.activeSelf);
 
 			// The last mission of the world is its boss: locked until the spec ops are done.
@@ -365,7 +365,7 @@ namespace Tests
 			Assert.False(map.bossbriefing.missionStartButton.activeSelf);
 
 			Tap(spec.clickButton);
-			Assert.Same(Asset<ChallengeMission>("Missions/HarborSpec1"), briefing.missionSlot.mission);
+			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/HarborSpec1"), briefing.missionSlot.mission);
 			Assert.True(briefing.missionStartButton.activeSelf);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -381,7 +381,7 @@ namespace Tests
 			Assert.True(MenuScreenBlocker.IsBlocked);
 			Engine.StepSeconds(4);
 			Assert.Equal(new[] { "Harbor_02", "SharedScene" }, Engine.LoadedScenes);
-			Assert.Same(Asset<ChallengeMission>("Missions/Harbor2"), ChallengeBalance.instance.currentMission);
+			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor2"), ChallengeBalance.instance.currentMission);
 			Assert.Equal("Harbor_02", UserPreferences.ChallengeMissionLevelName);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -402,7 +402,7 @@ namespace Tests
 			Engine.StepSeconds(4);
 			Assert.Equal(new[] { "Harbor_01", "SharedScene" }, Engine.LoadedScenes);
 			Assert.Equal(6, DailyChallengeController.GetCurrentEnergy());
-			Assert.Same(Asset<ChallengeMission>("Missions/HarborSpec1"), ChallengeBalance.instance.currentMission);
+			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/HarborSpec1"), ChallengeBalance.instance.currentMission);
 			Assert.Empty(Engine.Exceptions);
 		}
 

@@ -245,7 +245,7 @@ namespace Tests
 			Loader();
 			ChallengeTrialWeapon trial = Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon");
 			trial.missionSet = Harbor;
-			trial.mission = Asset<ChallengeMission>("Missions/Harbor2");
+			trial.mission = Asset<ChallengeMission>("Worlds/Harbor/Harbor2");
 			Activate(trial);
 			// The SPAS-12 is a gift weapon, offered to try.
 			shotguns = WeaponTab("shotgunTab", "Shotguns", GearItem.GearItemCategory.SHOTGUN);

@@ -26,6 +26,7 @@ namespace Tests
 			node.GetComponent<UINode>().view = panel.gameObject;
 			panel.gameObject.SetActive(false);
 			panel.backButton = Ui<UIMapButton>("back", panel);
+			MissionScene.Add<AutoAtlas>(panel.secondaryIcon.gameObject);
 			stats = Ui<WeaponStatsPanel>("UpgradeStats", panel);
 			panel.upgradeStats = stats;
 			foreach (FieldInfo f in typeof(WeaponStatsPanel).GetFields())

@@ -40,7 +40,7 @@ namespace Tests
 			Button("Restart").SendMessage("OnClick");
 			Assert.True(Engine.StepUntil(() => scene != before && scene.playerManager != null, 300));
 			Engine.Step(5);
-			Assert.Equal(2, Engine.LoadedScenes.Count(n => n == "Harbor"));
+			Assert.Equal(2, Engine.LoadedScenes.Count(n => n == "Harbor_01"));
 			Assert.False(scene.playerManager.paused);
 			Assert.True(scene.player.transform.position.z < walked - 2f);
 

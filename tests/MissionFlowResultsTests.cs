@@ -14,7 +14,7 @@ namespace Tests
 		/// <summary>Plays a mission that pays XP, coins and a box of boosts, and kills both enemies.</summary>
 		private void WinMission()
 		{
-			Play(MissionFlowScene.ResultsScreen, "MissionFlow/Won");
+			Play(MissionFlowScene.ResultsScreen, "Worlds/Harbor/Harbor1");
 			summary = scene.finishedPanel.GetComponent<PanelLevelSummary>();
 			rewards = scene.ui.GetComponentInChildren<RewardsController>(true);
 			MissionFlowScene.Shoot(scene, scene.NextEnemy());
@@ -25,13 +25,12 @@ namespace Tests
 		[Fact]
 		public void WinRanksUpOpensTheBoxesAndGoesBackToTheMap()
 		{
-			UserPreferences.XpCount = 500;
+			UserPreferences.XpCount = 680;
 			float eagles = UserPreferences.HardCurrency;
 			float coins = UserPreferences.SoftCurrency;
-			Resources.Load<GameObject>("MissionFlow/RankIcon").AddComponent<UISprite>().spriteName = "rankIcon";
 			WinMission();
 
-			Assert.Equal(800, UserPreferences.XpCount);
+			Assert.Equal(700, UserPreferences.XpCount);
 			Assert.Equal("statRank 4", summary.currentLevel.text);
 			Assert.Equal(coins + 250 + 10 * ScoreManager.lastResults["HeadshotKillCount"], UserPreferences.SoftCurrency);
 			Assert.Equal(eagles + 10, UserPreferences.HardCurrency);
@@ -50,13 +49,14 @@ namespace Tests
 			Engine.StepSeconds(0.6f);
 			Assert.Equal("1 itemMedkit", rewards.MiddleRewardLabel.text);
 			rewards.CollectButton.gameObject.SendMessage("OnClick");
-			Assert.True(summary.nextButton.activeSelf);
+			Engine.StepSeconds(0.6f);
+			Assert.Equal("AK-47 missionRewardsUnlock", rewards.MiddleRewardLabel.text);
 			rewards.CollectButton.gameObject.SendMessage("OnClick");
-			Assert.False(rewards.gameObject.activeSelf);
-
-			summary.nextButton.SendMessage("OnClick");
+			Assert.True(summary.nextButton.activeSelf);
+			// the last box unlocked a gun: collecting it goes to the menu's armory on the gun's tab
+			rewards.CollectButton.gameObject.SendMessage("OnClick");
 			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("MainMenu"), 300));
-			Assert.Equal("harborIn", UIMap.defaultView);
+			Assert.Equal("assaultRifleTab", UIMap.defaultView);
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -71,7 +71,7 @@ namespace Tests
 
 			Assert.True(scene.ui.FindGameObjectWithNameInChilds("NotEnoughTitle").activeInHierarchy);
 			Assert.Equal(1, DailyChallengeController.GetCurrentEnergy());
-			Assert.Single(Engine.LoadedScenes, "Harbor");
+			Assert.Single(Engine.LoadedScenes, "Harbor_01");
 			Assert.Empty(Engine.Exceptions);
 		}
 	}

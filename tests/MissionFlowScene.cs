@@ -137,7 +137,7 @@ namespace Tests
 		protected MissionScene scene;
 		private Action<MissionScene> configure;
 
-		protected MissionScene Play(Action<MissionScene> configure = null, string missionPath = "Mission/Mission1")
+		protected MissionScene Play(Action<MissionScene> configure = null, string missionPath = "Worlds/Harbor/Harbor1")
 		{
 			this.configure = configure;
 			MissionFlowScene.Loader();
@@ -163,7 +163,7 @@ namespace Tests
 			{
 				return;
 			}
-			new GameObject("PersistentAssets").AddComponent<PersistentAssets>().ranks = Resources.Load<RanksDefinition>("MissionFlow/Ranks");
+			new GameObject("PersistentAssets").AddComponent<PersistentAssets>().ranks = Resources.Load<RanksDefinition>("Ranks");
 			MissionScene next = new MissionScene();
 			next.mission = scene.mission;
 			next.set = scene.set;

@@ -16,7 +16,7 @@ namespace Tests
 		{
 			GameObject go = MissionFlowScene.Inactive("Initializer");
 			Initializer init = go.AddComponent<Initializer>();
-			init.tutorialSet = Resources.Load<ChallengeMissionSet>("MissionFlow/TutorialSet");
+			init.tutorialSet = Resources.Load<ChallengeMissionSet>("Worlds/Tutorial/Tutorial");
 			init.tutorialMission = init.tutorialSet.missions[0];
 			go.SetActive(true);
 		}
@@ -132,7 +132,7 @@ namespace Tests
 		[Fact]
 		public void TutorialMissionRunsToItsEndAndKeepsTheStartingItems()
 		{
-			scene = new MissionScene { missionPath = "MissionFlow/Tutorial", tutorialPassed = false, enemyShoots = false, configure = TutorialLevel };
+			scene = new MissionScene { missionPath = "Worlds/Tutorial/TutorialMission1", tutorialPassed = false, enemyShoots = false, configure = TutorialLevel };
 			scene.BuildPersistent();
 			UserPreferences.SelectedCheckpointName = scene.mission.checkpointName;
 			Initializer();
@@ -181,7 +181,7 @@ namespace Tests
 			PersistentDataAccessors.EquipItemToSlot("pistol", "ak-47");
 			// As the briefing's Play does.
 			UserPreferences.SelectedCheckpointName = null;
-			scene = new MissionScene { missionPath = "MissionFlow/Tutorial2", tutorialPassed = false, configure = m =>
+			scene = new MissionScene { missionPath = "Worlds/Tutorial/TutorialMission2", tutorialPassed = false, configure = m =>
 			{
 				TipStartsFirst(m);
 				// The mission opens at its first fight, where the tip waits for the player.
@@ -217,7 +217,7 @@ namespace Tests
 		public void PlayerWhoGotPastTheFirstMissionKeepsHisCoins()
 		{
 			UserPreferences.SoftCurrency = 1234;
-			Resources.Load<ChallengeMission>("MissionFlow/Tutorial2").Locked = false;
+			Resources.Load<ChallengeMission>("Worlds/Tutorial/TutorialMission2").Locked = false;
 			Initializer();
 			MonoSingleton<TutorialManager>.instance.InitMachine();
 			Engine.Step();

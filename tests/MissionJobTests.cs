@@ -28,8 +28,8 @@ namespace Tests
 			Assert.False(m.hud.activeSelf);
 			// main reward 250 and the headshot bonus for the one headshot kill
 			Assert.Equal(250 + DailyChallengeController.headshotBonus, (int)UserPreferences.SoftCurrency);
-			Assert.False(Resources.Load<ChallengeMission>("Mission/Mission2").Locked);
-			Assert.True(Resources.Load<ChallengeMission>("Mission/MissionBoss").Locked);
+			Assert.False(Resources.Load<ChallengeMission>("Worlds/Harbor/Harbor2").Locked);
+			Assert.True(Resources.Load<ChallengeMission>("Worlds/Harbor/HarborBoss").Locked);
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -50,7 +50,7 @@ namespace Tests
 			Assert.True(m.killedPanel.activeSelf);
 			Assert.False(m.finishedPanel.activeSelf);
 			Assert.Equal(0, (int)UserPreferences.SoftCurrency);
-			Assert.True(Resources.Load<ChallengeMission>("Mission/Mission2").Locked);
+			Assert.True(Resources.Load<ChallengeMission>("Worlds/Harbor/Harbor2").Locked);
 			Assert.Empty(Engine.Exceptions);
 		}
 
@@ -68,13 +68,13 @@ namespace Tests
 			// a full clip is not reloaded: the fire button still fires at once
 			m.reloadButton.SendMessage("OnClick");
 			Assert.True(m.weapon.ShootStart());
-			Engine.StepUntil(() => m.weapon.CurrentWeaponBulletsLeft == 0, 100);
+			Engine.StepUntil(() => m.weapon.CurrentWeaponBulletsLeft == 0, 300);
 			m.weapon.ShootStop();
 			// the empty clip reloads by itself; pressing fire meanwhile shoots nothing
 			Assert.False(m.weapon.ShootStart());
 			Assert.Equal(0, m.weapon.CurrentWeaponBulletsLeft);
-			Engine.StepSeconds(1.2f);
-			Assert.Equal(3, m.weapon.CurrentWeaponBulletsLeft);
+			Engine.StepSeconds(2.2f);
+			Assert.Equal(30, m.weapon.CurrentWeaponBulletsLeft);
 
 			m.zoomButton.SendMessage("OnClick");
 			Assert.True(m.weapon.IsInZoomMode);

@@ -13,6 +13,8 @@ namespace Tests
 			{
 				ObscuredPrefs.SetInt(key, 1);
 			}
+			// a player who has reached Harbor's third mission, from which the boost buttons show
+			Resources.Load<ChallengeMissionSet>("Worlds/Harbor/Harbor").missions.ForEach(mission => mission.Locked = false);
 			MissionScene m = new MissionScene().Build();
 			Engine.Step();
 			m.Go();

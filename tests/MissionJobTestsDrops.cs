@@ -26,7 +26,9 @@ namespace Tests
 				new[] { DroppableItemEnum.medikit, DroppableItemEnum.AK_47 },
 				new[] { DroppableItemEnum.coin },
 			};
-			MissionScene m = new MissionScene { missionPath = "Mission/MissionDrops", stops = 3 };
+			// the spec op tuned down to the glock's power, as the remote game config may set it
+			Resources.Load<ChallengeMission>("Worlds/Harbor/HarborSpec1").RecommendedWeaponPower = 10;
+			MissionScene m = new MissionScene { missionPath = "Worlds/Harbor/HarborSpec1", stops = 3 };
 			m.configureEnemy = (i, prefab) => MissionScene.Add<DropItemComponent>(prefab).items =
 				drops[i].Select(d => new DroppableItem { item = d, probability = 100f }).ToArray();
 			m.Build();

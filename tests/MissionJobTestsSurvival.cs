@@ -10,9 +10,9 @@ namespace Tests
 		[Fact]
 		public void MissionPlaySurvival_DrawRouletteAndPayPerKill()
 		{
-			ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "harbor_1", true);
+			ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
 			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
-			ChallengeMissionSet set = Resources.Load<ChallengeMissionSet>("Mission/MissionSet");
+			ChallengeMissionSet set = Resources.Load<ChallengeMissionSet>("Worlds/Harbor/Harbor");
 			// each survival mission comes once a round, in any order, before one repeats
 			ChallengeMission first = set.GetSurvivalMission();
 			ChallengeMission second = set.GetSurvivalMission();
@@ -21,7 +21,7 @@ namespace Tests
 			Assert.False(first.Locked);
 
 			UserPreferences.HardCurrency = 1;
-			MissionScene m = new MissionScene { missionPath = "Mission/" + first.name, survivalBriefing = true };
+			MissionScene m = new MissionScene { missionPath = "Worlds/Harbor/" + first.name, survivalBriefing = true };
 			m.Build();
 			Engine.Step();
 			m.briefing.SetActive(true);
@@ -35,7 +35,7 @@ namespace Tests
 			m.briefing.SendMessage("SetRandomItem");
 			m.briefing.SendMessage("UnlockChangeWeaponButton");
 			Assert.NotEqual(rolled, m.trialBriefing.weaponNameLabel.text);
-			Assert.Equal("icon_" + (rolled == "Glock" ? "ak-47" : "glock"), m.trialBriefing.weaponIcon.spriteName);
+			Assert.Equal(rolled == "Glock" ? "ak-47_jungle_sprite" : "icon_glock", m.trialBriefing.weaponIcon.spriteName);
 
 			m.Go();
 			Assert.Equal(rolled == "Glock" ? "ak-47" : "glock", ObscuredPrefs.GetString("weapon"));
@@ -51,7 +51,9 @@ namespace Tests
 		[Fact]
 		public void MissionPlaySurvival_TheBossKeepsItsWoundsWhenItComesBack()
 		{
-			MissionScene m = new MissionScene { missionPath = "Mission/MissionBoss", enemyBoss = true, leaveAfter = 3f };
+			// the boss tuned down to the glock's power, as the remote game config may set it
+			Resources.Load<ChallengeMission>("Worlds/Harbor/HarborBoss").RecommendedWeaponPower = 10;
+			MissionScene m = new MissionScene { missionPath = "Worlds/Harbor/HarborBoss", enemyBoss = true, leaveAfter = 3f };
 			m.configureEnemy = (i, prefab) => prefab.GetComponent<Enemy>().customBalanceHPMultiplier = 3f;
 			m.Build();
 			Engine.Step();
@@ -64,13 +66,14 @@ namespace Tests
 			Engine.Step();
 			m.weapon.ShootStop();
 			Engine.StepSeconds(0.5f);
-			Assert.Equal(50f, boss.currentHp);
+			float hurt = boss.currentHp;
+			Assert.InRange(hurt, 1f, 59f);
 
 			// it leaves, and at the next stop it comes back as hurt as it left
 			Engine.StepUntil(() => !boss.alive, 300);
 			Enemy again = m.NextEnemy();
 			Assert.NotSame(boss, again);
-			Assert.Equal(50f, again.currentHp);
+			Assert.Equal(hurt, again.currentHp);
 			Assert.Equal(0, ScoreManager.Instance.KillCount);
 			Assert.Empty(Engine.Exceptions);
 		}

@@ -26,7 +26,7 @@ namespace Tests
 	/// </summary>
 	public class MissionScene
 	{
-		public string missionPath = "Mission/Mission1";
+		public string missionPath = "Worlds/Harbor/Harbor1";
 		public int stops = 2;
 		public bool enemyShoots = true;
 		public bool enemyBoss = false;
@@ -132,19 +132,19 @@ namespace Tests
 				CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(TutorialManager.TUTORIAL_STEP, (int)TutorialManager.TutorialState.stateTutorialCompleted);
 			}
 			mission = Load<ChallengeMission>(missionPath);
-			set = Load<ChallengeMissionSet>("Mission/MissionSet");
+			set = Load<ChallengeMissionSet>("Worlds/Harbor/Harbor");
 
 			GameObject assets = Obj("PersistentAssets", null);
 			assets.SetActive(false);
 			PersistentAssets pa = Add<PersistentAssets>(assets);
-			pa.ranks = Load<RanksDefinition>("Mission/Ranks");
+			pa.ranks = Load<RanksDefinition>("Ranks");
 			assets.SetActive(true);
 
 			GameObject eq = Obj("EquipmentManager", null);
 			eq.SetActive(false);
 			equipment = Add<EquipmentManager>(eq);
-			equipment.allAvailableInGameWeapons = Load<GearItemCollection>("Mission/Weapons");
-			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Mission/Powerups");
+			equipment.allAvailableInGameWeapons = Load<GearItemCollection>("Weapons/AllWeapons");
+			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Gear/Powerups");
 			equipment.weaponSlotName = "weapon";
 			equipment.handsSlotName = "hands";
 			equipment.armorSlotName = "armor";
@@ -182,7 +182,7 @@ namespace Tests
 		{
 			sharedRoot = Obj("SharedScene", null);
 			sharedRoot.SetActive(false);
-			PlayerSoundSet sounds = Load<PlayerSoundSet>("Mission/PlayerSounds");
+			PlayerSoundSet sounds = Load<PlayerSoundSet>("Sounds/PlayerSounds");
 			sounds.walkSounds = new AudioClip[] { new AudioClip("walk", 1f) };
 			sounds.climbSounds = new AudioClip[] { new AudioClip("climb", 1f) };
 
@@ -207,7 +207,7 @@ namespace Tests
 			CameraZoomController zoom = Add<CameraZoomController>(playerCamera);
 			playerBody = Obj("Player_model", player, typeof(AnimationStateController));
 			Obj("hand", playerBody);
-			foreach (GearItem item in Load<GearItemCollection>("Mission/Weapons").items)
+			foreach (GearItem item in Load<GearItemCollection>("Weapons/AllWeapons").items)
 			{
 				GameObject w = Obj(item.itemKey, playerBody);
 				w.tag = "weapon";
@@ -280,10 +280,10 @@ namespace Tests
 			drops = Add<DroppedItemPool>(dropPool);
 			drops.droppedItemPrefabs = new DroppedItem[]
 			{
-				DropPrefab("DropMagnet", DroppableItemEnum.coin_vacuum, "Mission/Magnet", false),
-				DropPrefab("DropCoin", DroppableItemEnum.coin, "Mission/Coin", true),
-				DropPrefab("DropAk47", DroppableItemEnum.AK_47, "Mission/WeaponAk47", false),
-				DropPrefab("DropMedkit", DroppableItemEnum.medikit, "Mission/Medkit", false),
+				DropPrefab("DropMagnet", DroppableItemEnum.coin_vacuum, "Gear/coin_vacuum", false),
+				DropPrefab("DropCoin", DroppableItemEnum.coin, "Gear/coin", true),
+				DropPrefab("DropAk47", DroppableItemEnum.AK_47, "Weapons/ak-47", false),
+				DropPrefab("DropMedkit", DroppableItemEnum.medikit, "Gear/medkit", false),
 			};
 			Add<CoinVacuumSettings>(player);
 
@@ -312,9 +312,9 @@ namespace Tests
 			// Boosts: grenade, medkit and adrenaline buttons, and the powerup button with its choice popup.
 			GameObject boostGo = Obj("BoostItems", boostsRoot);
 			boostItems = Add<BoostItemDisplay>(boostGo);
-			boostItems.grenadeItem = Load<GearItem>("Mission/Grenade");
-			boostItems.medkitItem = Load<GearItem>("Mission/Medkit");
-			boostItems.adrenilneItem = Load<GearItem>("Mission/Adrenaline");
+			boostItems.grenadeItem = Load<GearItem>("Gear/grenade");
+			boostItems.medkitItem = Load<GearItem>("Gear/medkit");
+			boostItems.adrenilneItem = Load<GearItem>("Gear/adrenaline");
 			foreach (string b in new[] { "grenade", "medkit", "adrenaline" })
 			{
 				GameObject button = Obj(b + "Button", boostGo, typeof(BoxCollider));
@@ -338,10 +338,10 @@ namespace Tests
 				Set(powerupButton, icon, Add<UISprite>(Obj(icon, powerupGo)));
 			}
 			powerupButton.powerupPopup = Obj("PowerupPopup", hud);
-			foreach (string key in new[] { "DieHard", "SlowMotion", "MegaClip", "AwesomeAmmo" })
+			foreach (string[] key in new[] { new[] { "DieHard", "die_hard" }, new[] { "SlowMotion", "slowMotion" }, new[] { "MegaClip", "mega_clip" }, new[] { "AwesomeAmmo", "awesome_ammo" } })
 			{
-				GearItem item = Load<GearItem>("Mission/" + key);
-				UIButton choice = Add<UIButton>(Obj(key, powerupButton.powerupPopup, typeof(BoxCollider)));
+				GearItem item = Load<GearItem>("Gear/" + key[1]);
+				UIButton choice = Add<UIButton>(Obj(key[0], powerupButton.powerupPopup, typeof(BoxCollider)));
 				GameObject popup = powerupButton.powerupPopup;
 				choice.onClick.Add(new EventDelegate(() => { powerupButton.UsePowerup(item); popup.SetActive(false); }));
 			}
@@ -399,7 +399,7 @@ namespace Tests
 				GameObject roulette = Obj("InGameWeaponTrialBriefing", ui, typeof(Animator));
 				roulette.SetActive(false);
 				trialBriefing = Add<InGameWeaponTrialBriefing>(roulette);
-				trialBriefing.survivalWeapons = new GearItem[] { Load<GearItem>("Mission/WeaponGlock"), Load<GearItem>("Mission/WeaponAk47") };
+				trialBriefing.survivalWeapons = new GearItem[] { Load<GearItem>("Weapons/glock"), Load<GearItem>("Weapons/ak-47") };
 				trialBriefing.weaponChanceMultiplier = new int[] { 1, 1 };
 				trialBriefing.playButton = Add<UIButtonDelegate>(Obj("Play", roulette, typeof(BoxCollider)));
 				trialBriefing.changeWeaponButton = Add<UIButtonDelegate>(Obj("Change", roulette, typeof(BoxCollider)));
@@ -407,7 +407,7 @@ namespace Tests
 				atlas.spriteList = new List<UISpriteData>
 				{
 					new UISpriteData { name = "icon_glock", width = 200, height = 100 },
-					new UISpriteData { name = "icon_ak-47", width = 400, height = 100 },
+					new UISpriteData { name = "ak-47_jungle_sprite", width = 400, height = 100 },
 				};
 				GameObject icon = Obj("WeaponIcon", roulette);
 				trialBriefing.weaponIcon = Add<UISprite>(icon);
@@ -470,7 +470,7 @@ namespace Tests
 			slot.ammoCounter = Add<UILabelExt>(Obj("Ammo", go));
 			slot.weaponIcons = Obj("Icons", go);
 			List<GameObject> icons = new List<GameObject>();
-			foreach (GearItem item in Load<GearItemCollection>("Mission/Weapons").items)
+			foreach (GearItem item in Load<GearItemCollection>("Weapons/AllWeapons").items)
 			{
 				icons.Add(Obj(item.itemKey, slot.weaponIcons, typeof(UISprite)));
 			}
@@ -481,7 +481,7 @@ namespace Tests
 		/// <summary>A prefab (src/Resources/Mission/Prefabs/name.prefab, not in the scene) filled with its components.</summary>
 		public static GameObject Template(string name, params Type[] components)
 		{
-			GameObject go = Load<GameObject>("Mission/Prefabs/" + name);
+			GameObject go = Load<GameObject>("Prefabs/Mission/" + name);
 			foreach (Type t in components)
 			{
 				if (go.GetComponent(t) == null)

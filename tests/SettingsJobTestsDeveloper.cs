@@ -22,7 +22,7 @@ namespace Tests
 		/// <summary>The credits screen with its three buttons, the top bar's developer button, and the developer menu wired to MainMenuLogic.</summary>
 		static Dev Scene()
 		{
-			MonoSingleton<PersistentAssets>.instance.allWorldsMissions = Resources.Load<AllChallengeMissions>("Menu/Missions/AllMissions");
+			MonoSingleton<PersistentAssets>.instance.allWorldsMissions = Resources.Load<AllChallengeMissions>("Worlds/AllWorlds");
 			Dev d = new Dev();
 			GameObject credits = Inactive("Credits");
 			d.options = credits.AddComponent<DeveloperOptions>();
@@ -81,10 +81,10 @@ namespace Tests
 			Assert.True(GameAnalytics.IsEngageURLDebug());
 			Assert.True(TutorialManager.TutorialPassed());
 			Assert.Equal(1000000f, UserPreferences.HardCurrency);
-			ChallengeMissionSet harbor = Resources.Load<ChallengeMissionSet>("Menu/Missions/Harbor");
+			ChallengeMissionSet harbor = Resources.Load<ChallengeMissionSet>("Worlds/Harbor/Harbor");
 			Assert.All(harbor.missions, m => Assert.True(!m.Locked && m.HasAlreadyFinishedMission));
 			Assert.False(harbor.boss[0].Locked);
-			Assert.True(Resources.Load<ChallengeMissionSet>("Menu/Missions/Metro").missions[0].Locked);
+			Assert.True(Resources.Load<ChallengeMissionSet>("Worlds/Metro/Metro").missions[0].Locked);
 			Assert.Equal(7, ObscuredPrefs.GetInt("ak-47_damage"));
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -151,7 +151,7 @@ namespace Tests
 
 			GameObject root = Inactive("MenuGuideManager");
 			g.manager = root.AddComponent<MenuGuideManager>();
-			g.manager.missionSet = Resources.Load<ChallengeMissionSet>("Menu/Missions/Harbor");
+			g.manager.missionSet = Resources.Load<ChallengeMissionSet>("Worlds/Harbor/Harbor");
 			g.manager.guideInstruction = Child(root, "Instruction");
 			g.label = Child<UILabel>(g.manager.guideInstruction, "Label");
 			g.label.gameObject.AddComponent<UIExtendedLocalize>();

@@ -12,7 +12,7 @@ namespace Tests
 		static GameAnalytics Start(out AndroidHost.MUtils host)
 		{
 			host = Host();
-			MonoSingleton<PersistentAssets>.instance.allWorldsMissions = Resources.Load<AllChallengeMissions>("Menu/Missions/AllMissions");
+			MonoSingleton<PersistentAssets>.instance.allWorldsMissions = Resources.Load<AllChallengeMissions>("Worlds/AllWorlds");
 			GameAnalytics analytics = MonoSingleton<GameAnalytics>.instance;
 			Engine.Step();
 			return analytics;
@@ -26,7 +26,7 @@ namespace Tests
 
 		static ChallengeMission Mission(string name)
 		{
-			return Resources.Load<ChallengeMission>("Menu/Missions/" + name);
+			return Resources.Load<ChallengeMission>("Worlds/" + name);
 		}
 
 		[Fact]
@@ -50,10 +50,10 @@ namespace Tests
 			Assert.Contains("sendEvent(" + Sys_WeaponUpgrade.UpgradeBtn + ", weaponName, ak-47)", host.calls);
 
 			Restart();
-			Assert.Equal(400, Mission("Harbor2").MainReward);
-			Assert.Equal(250, Mission("Harbor1").MainReward);
-			Assert.Equal(30, Mission("Harbor1").XPReward);
-			Assert.Equal(30, Mission("Metro2").XPReward);
+			Assert.Equal(400, Mission("Harbor/Harbor2").MainReward);
+			Assert.Equal(250, Mission("Harbor/Harbor1").MainReward);
+			Assert.Equal(30, Mission("Harbor/Harbor1").XPReward);
+			Assert.Equal(30, Mission("Metro/Metro2").XPReward);
 			Assert.Equal(0.8f, PlayerPrefs.GetFloat(ChallengeMission.MISSION_AIMING_TIME_FACTOR_KEY + "HarborSpec1", 1f));
 			Assert.Equal(20, DailyChallengeController.oneEnergyRefillTimeInMinutes);
 			Assert.Equal(25, DailyChallengeController.refillPrice);
@@ -71,8 +71,8 @@ namespace Tests
 			}));
 
 			Restart();
-			Assert.Equal(250, Mission("Harbor1").MainReward);
-			Assert.Equal(20, Mission("Harbor1").XPReward);
+			Assert.Equal(250, Mission("Harbor/Harbor1").MainReward);
+			Assert.Equal(20, Mission("Harbor/Harbor1").XPReward);
 			Assert.Equal(15, DailyChallengeController.oneEnergyRefillTimeInMinutes);
 			Assert.Equal(40, DailyChallengeController.refillPrice);
 		}
@@ -89,7 +89,7 @@ namespace Tests
 		[Fact]
 		public void MissionSoundsFollowTheMenuTheGameAndTheResult()
 		{
-			MonoSingleton<ChallengeBalance>.instance.currentSet = Resources.Load<ChallengeMissionSet>("Menu/Missions/Harbor");
+			MonoSingleton<ChallengeBalance>.instance.currentSet = Resources.Load<ChallengeMissionSet>("Worlds/Harbor/Harbor");
 			GameObject player = Inactive("Player");
 			AmbientSoundManager sound = player.AddComponent<AmbientSoundManager>();
 			sound.additionsSource = player.AddComponent<AudioSource>();

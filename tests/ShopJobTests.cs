@@ -332,7 +332,7 @@ namespace Tests
 			DailyChallengeController.UseAllEnergy();
 			UserPreferences.HardCurrency = 10;
 
-			ChallengeMissionSlot.PlayMission(Resources.Load<ChallengeMission>("Menu/Missions/Harbor1"), null, true, false);
+			ChallengeMissionSlot.PlayMission(Resources.Load<ChallengeMission>("Worlds/Harbor/Harbor1"), null, true, false);
 			Assert.True(popup.notEnoughTitle.activeInHierarchy);
 			Assert.False(popup.buyEnergyTitle.activeInHierarchy);
 			Tap(popup.refillForEaglesButton);
@@ -698,7 +698,7 @@ namespace Tests
 			// The product button offers no restore of its own.
 			Assert.False(pack.restoreButton.activeSelf);
 			GameObject restore = Make("Restore purchases", typeof(ButtonRestorePurchases));
-			GearItem vest = Resources.Load<GearItem>("Shop/ArmorVest");
+			GearItem vest = Resources.Load<GearItem>("Gear/armor_vest");
 			Assert.False(PersistentDataAccessors.ItemIsBought(vest));
 
 			// Only a test's own call records a payment in the store.
@@ -780,7 +780,7 @@ namespace Tests
 			ConfirmMonit info = Monit<ConfirmMonit>("info");
 			PromotionController banner = Banner(info);
 			SpecialOfferPopup offer = Offer(info, Monit<SimpleMonit>("progress"));
-			GearItem vest = Resources.Load<GearItem>("Shop/ArmorVest");
+			GearItem vest = Resources.Load<GearItem>("Gear/armor_vest");
 			Engine.Step();
 			Assert.Equal(Localization.Get("topBarPromotionGenericHeader"), BannerName(banner));
 
@@ -875,7 +875,7 @@ namespace Tests
 			Tap(giveUp.confirmButton);
 			Engine.StepSeconds(1);
 			Assert.False(promo.confirmButtonGO.activeSelf);
-			Assert.False(PersistentDataAccessors.ItemIsBought(Resources.Load<GearItem>("Shop/GoldenAk")));
+			Assert.False(PersistentDataAccessors.ItemIsBought(Resources.Load<GearItem>("Weapons/golden_ak")));
 			Assert.Equal(100f, Eagles);
 			Assert.Empty(Engine.Exceptions);
 		}
@@ -972,7 +972,7 @@ namespace Tests
 		public void Job22_MysteryBoxesOpenOneAfterAnotherUntilNoneIsLeft()
 		{
 			Host();
-			MysteryBoxItem box = Resources.Load<MysteryBoxItem>("Shop/MysteryBox");
+			MysteryBoxItem box = Resources.Load<MysteryBoxItem>("Gear/mystery_box");
 			PersistentDataAccessors.AddItemFree(box, 2);
 			GameObject holder = new GameObject("prefabs");
 			holder.SetActive(false);

@@ -72,7 +72,7 @@ namespace Tests
 
 			Assert.Equal(new[] { "MiniSplashScene", "SplashScene", "TutorialMission1", "SharedScene" }, Engine.LoadedScenes);
 			Assert.Empty(Engine.Exceptions);
-			Assert.Same(Resources.Load<ChallengeMission>("Start/TutorialMission1"), ChallengeBalance.instance.currentMission);
+			Assert.Same(Resources.Load<ChallengeMission>("Worlds/Tutorial/TutorialMission1"), ChallengeBalance.instance.currentMission);
 			Assert.Equal("TutorialMission1", UserPreferences.ChallengeMissionLevelName);
 			Assert.Equal(4000, (int)UserPreferences.SoftCurrency);
 			Assert.Equal("glock", ObscuredPrefs.GetString("weapon"));
@@ -195,7 +195,7 @@ namespace Tests
 			BundleDownloadManager manager = Make("BundleDownloadManager", typeof(BundleDownloadManager)).GetComponent<BundleDownloadManager>();
 			manager.StartCoroutine(manager.Initialize());
 			Assert.True(Engine.StepUntil(() => AssetBundleManager.Initialized, 600));
-			ChallengeMissionSet world = Resources.Load<ChallengeMissionSet>("Start/Harbor");
+			ChallengeMissionSet world = Resources.Load<ChallengeMissionSet>("Worlds/Tutorial/Tutorial");
 			int asked = BundleRequests;
 
 			manager.PreloadWorld(world);

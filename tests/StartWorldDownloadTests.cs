@@ -23,7 +23,7 @@ namespace Tests
 			// Static flag the confirm of an earlier test's popup left set; a new process starts without it.
 			DownloadProgressBar.showDownloader = false;
 			ObscuredPrefs.SetInt(TutorialManager.TUTORIAL_STEP, (int)TutorialManager.TutorialState.stateTutorialCompleted);
-			desert = Resources.Load<ChallengeMissionSet>("Download/Desert");
+			desert = Resources.Load<ChallengeMissionSet>("Worlds/Desert/Desert");
 			desert.Locked = false;
 		}
 
@@ -41,13 +41,13 @@ namespace Tests
 			Manager();
 			Make("AndroidInfo", typeof(AndroidInfo));
 			PersistentAssets assets = Inactive<PersistentAssets>("PersistentAssets");
-			assets.allWorldsMissions = Resources.Load<AllChallengeMissions>("Menu/Missions/AllMissions");
-			assets.weaponsToBuy = Resources.Load<GearItemCollection>("Menu/Weapons/AllWeapons");
+			assets.allWorldsMissions = Resources.Load<AllChallengeMissions>("Worlds/AllWorlds");
+			assets.weaponsToBuy = Resources.Load<GearItemCollection>("Weapons/AllWeapons");
 			assets.gameObject.AddComponent<PersistentObject>();
 			assets.gameObject.SetActive(true);
 			EquipmentManager equipment = Inactive<EquipmentManager>("EquipmentManager");
 			equipment.allAvailableInGameWeapons = equipment.shopWeapons = assets.weaponsToBuy;
-			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Menu/Gear/Powerups");
+			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Gear/Powerups");
 			equipment.weaponSlotName = "weapon";
 			equipment.handsSlotName = "hands";
 			equipment.armorSlotName = "armor";
