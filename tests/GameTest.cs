@@ -19,6 +19,11 @@ namespace Tests
 			Engine.SetPersistentDataPath(dataPath);
 			PlayerPrefs.DeleteAll();
 			FreshEvents();
+			// NGUI's Localization table is static too: no table is loaded until a test's scene loads it.
+			Localization.mDictionary.Clear();
+			Localization.knownLanguages = null;
+			Localization.localizationHasBeenSet = false;
+			Localization.language = null;
 			for (int i = 0; i < processStatics.Length; i++)
 			{
 				processStatics[i].SetValue(null, processStartValues[i]);

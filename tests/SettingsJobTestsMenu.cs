@@ -9,14 +9,6 @@ namespace Tests
 	/// <summary>Job 24: change language.</summary>
 	public class SettingsLanguageTests : SettingsTest
 	{
-		public SettingsLanguageTests()
-		{
-			Localization.mDictionary.Clear();
-			Localization.knownLanguages = null;
-			Localization.localizationHasBeenSet = false;
-			Localization.language = null;
-		}
-
 		/// <summary>The first scene's LocalizationManager, a localized hint, and the settings' language list (hidden until opened).</summary>
 		static GameObject Menu(out UILabel hint, out UIPopupList list)
 		{
@@ -43,7 +35,7 @@ namespace Tests
 
 			settings.SetActive(true);
 			Engine.Step();
-			Assert.Equal(new List<string> { "English", "Polish" }, list.items);
+			Assert.Equal(new List<string> { "English", "Polish", "Thai", "Spanish", "Portuguese", "Russian", "French", "Arabic" }, list.items);
 			// The list starts at its first language and moves on each second, wrapping round.
 			Assert.Equal("Upgrade your weapons in the armory.", hint.text);
 			Engine.StepSeconds(1f);
