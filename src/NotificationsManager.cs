@@ -132,9 +132,11 @@ public class NotificationsManager : MonoBehaviour
 		// Saved immediately, so CancelAllNotifications can find the ID after a restart.
 		ObscuredPrefs.SetString(scheduledNotificationsIds, ObscuredPrefs.GetString(scheduledNotificationsIds, string.Empty)+id+";");
 		ObscuredPrefs.Save();
+		LocalNotifications.Schedule(id, title, msg, delayInSecounds);
     }
     
     private void CancelNotification(string id)
     {
+        LocalNotifications.Cancel(int.Parse(id));
     }
 }

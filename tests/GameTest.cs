@@ -18,6 +18,7 @@ namespace Tests
 			Directory.CreateDirectory(dataPath);
 			Engine.SetPersistentDataPath(dataPath);
 			PlayerPrefs.DeleteAll();
+			LocalNotifications.Scheduled.Clear();
 			FreshEvents();
 			for (int i = 0; i < processStatics.Length; i++)
 			{
@@ -27,8 +28,9 @@ namespace Tests
 
 		/// <summary>
 		/// Game statics that keep a value for the rest of the process: the instant-delivery price per minute,
-		/// cached at its first read, and the boost price and cooldown, which only the mission scene's load
-		/// (ChallengeBalance.OnLevelWasLoaded) clears. Each test starts with them as a new process does.
+		/// cached at its first read, the boost price and cooldown, which only the mission scene's load
+		/// (ChallengeBalance.OnLevelWasLoaded) clears, and the developer panel's start balance multiplier.
+		/// Each test starts with them as a new process does.
 		/// </summary>
 		private static readonly System.Reflection.FieldInfo[] processStatics =
 		{
@@ -36,6 +38,7 @@ namespace Tests
 			typeof(DailyChallengeController).GetField("numEaglesForUpgradeDeliveryMinuteAssigned", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
 			typeof(PowerupButton).GetField("boostUsePrice"),
 			typeof(PowerupButton).GetField("boostCooldownLeft"),
+			typeof(DeveloperModeUi).GetField("startBalanceMultiplier"),
 		};
 		private static readonly object[] processStartValues = Array.ConvertAll(processStatics, field => field.GetValue(null));
 

@@ -101,6 +101,32 @@ namespace Tests
 			Assert.False(TutorialManager.TutorialPassed());
 			Assert.False(Engine.QuitRequested);
 		}
+
+		[Fact]
+		public void ThePanelsSliderSetsTheEnemyBalanceMultiplierAndHideHidesIt()
+		{
+			DeveloperOptions.DevelopersOptionsUnlocked = true;
+			GameObject briefing = Inactive("InGameBriefing");
+			briefing.AddComponent<InGameBriefing>().okButton = Child(briefing, "Ok");
+			briefing.SetActive(true);
+			DeveloperModeUi ui = Make("DeveloperModeUi", typeof(DeveloperModeUi)).GetComponent<DeveloperModeUi>();
+			ui.mainCamera = Make("MainCamera", typeof(Camera)).GetComponent<Camera>();
+			ui.mainOutlineCamera = Make("OutlineCamera", typeof(Camera)).GetComponent<Camera>();
+
+			// At 1280x720 the start balance slider spans x 233-1167, y 281-341 from the top; the Hide button y 90-150.
+			Input.mousePosition = new Vector3(700f, 720f - 300f);
+			Input.SetMouseButton(0, true);
+			Engine.Step();
+			Assert.Equal(1.05f, DeveloperModeUi.startBalanceMultiplier, 3);
+			Assert.True(ui.show);
+
+			Input.SetMouseButton(0, false);
+			Input.mousePosition = new Vector3(300f, 720f - 120f);
+			Input.SetMouseButton(0, true);
+			Engine.Step();
+			Assert.False(ui.show);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 
 	/// <summary>Job 30: menu guides and tutorial popups.</summary>

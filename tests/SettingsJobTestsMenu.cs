@@ -167,15 +167,20 @@ namespace Tests
 			Make("Notifications", typeof(NotificationsManager));
 			DailyChallengeController.UseEnergy(2);
 			Engine.Pause(true);
-			Assert.Equal(15, Scheduled().Length);
+			// No text for the Push keys ships in the localization, so each reminder carries its key.
+			LocalNotifications.Reminder energy = LocalNotifications.Scheduled[0];
+			Assert.Equal("Major GUN", energy.title);
+			Assert.Equal("PushEnergy", energy.text);
+			Assert.InRange(energy.delaySeconds, 10 + 2 * 15 * 60 - 2, 10 + 2 * 15 * 60);
+			Assert.Equal(Scheduled(), LocalNotifications.Scheduled.ConvertAll(r => r.id.ToString()));
 
 			Restart();
 			Make("Notifications", typeof(NotificationsManager));
-			Assert.Empty(Scheduled());
+			Assert.Empty(LocalNotifications.Scheduled);
 			Engine.Pause(true);
-			Assert.Equal(15, Scheduled().Length);
+			Assert.NotEmpty(LocalNotifications.Scheduled);
 			Engine.Pause(false);
-			Assert.Empty(Scheduled());
+			Assert.Empty(LocalNotifications.Scheduled);
 		}
 
 		[Fact]

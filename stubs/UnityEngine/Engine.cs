@@ -110,6 +110,7 @@ namespace UnityEngine
 				RunInvokes();
 				RunCoroutines(false);
 				CallOnStarted("LateUpdate");
+				CallOnStarted("OnGUI");
 				RunTimedDestroys();
 				RunCoroutines(true);
 				ProcessDestroyQueue();

@@ -500,26 +500,26 @@ namespace UnityEngine
 		}
 	}
 
-	/// Immediate-mode GUI: nothing is drawn; buttons are never pressed, sliders keep their value.
+	/// Immediate-mode GUI: nothing is drawn; a button and a slider answer the mouse in Input (GUI space: y from the top).
 	public static class GUI
 	{
-		public static Color color = Color.white;
-		public static bool enabled = true;
-		public static int depth;
-
 		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Box(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+		public static bool Button(Rect position, string text)
+		{
+			return Input.GetMouseButtonDown(0) && position.Contains(MouseInGui());
+		}
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
 		{
+			if (!Input.GetMouseButton(0) || !position.Contains(MouseInGui()))
+				return value;
 			float lo = Mathf.Min(leftValue, rightValue), hi = Mathf.Max(leftValue, rightValue);
-			return Mathf.Clamp(value, lo, hi);
+			return Mathf.Clamp(leftValue + (rightValue - leftValue) * (MouseInGui().x - position.x) / position.width, lo, hi);
 		}
-		public static bool Toggle(Rect position, bool value, string text) { return value; }
-		public static string TextField(Rect position, string text) { return text; }
-		public static void DrawTexture(Rect position, Texture image) { }
+		static Vector2 MouseInGui()
+		{
+			return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+		}
 	}
 
 	public enum FogMode
