@@ -18,6 +18,7 @@ namespace Tests
 			Directory.CreateDirectory(dataPath);
 			Engine.SetPersistentDataPath(dataPath);
 			PlayerPrefs.DeleteAll();
+			LocalNotifications.Scheduled.Clear();
 			FreshEvents();
 			// NGUI's Localization table is static too: no table is loaded until a test's scene loads it.
 			Localization.mDictionary.Clear();
@@ -32,8 +33,9 @@ namespace Tests
 
 		/// <summary>
 		/// Game statics that keep a value for the rest of the process: the instant-delivery price per minute,
-		/// cached at its first read, and the boost price and cooldown, which only the mission scene's load
-		/// (ChallengeBalance.OnLevelWasLoaded) clears. Each test starts with them as a new process does.
+		/// cached at its first read, the boost price and cooldown, which only the mission scene's load
+		/// (ChallengeBalance.OnLevelWasLoaded) clears, and the developer panel's start balance multiplier.
+		/// Each test starts with them as a new process does.
 		/// </summary>
 		private static readonly System.Reflection.FieldInfo[] processStatics =
 		{
@@ -41,6 +43,7 @@ namespace Tests
 			typeof(DailyChallengeController).GetField("numEaglesForUpgradeDeliveryMinuteAssigned", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
 			typeof(PowerupButton).GetField("boostUsePrice"),
 			typeof(PowerupButton).GetField("boostCooldownLeft"),
+			typeof(DeveloperModeUi).GetField("startBalanceMultiplier"),
 		};
 		private static readonly object[] processStartValues = Array.ConvertAll(processStatics, field => field.GetValue(null));
 
