@@ -313,13 +313,6 @@ namespace Tests
 			SkinPanel skins = Ui<SkinPanel>("SkinPanel", map, "purchasePopup");
 			skins.gearPanel = rifles;
 			GameObject slots = Child(skins, "skins");
-			// Each skin's slot prefab: the slot and its tappable picture.
-			foreach (WeaponSkin skin in Weapon("ak-47").availableSkins)
-			{
-				GameObject slot = Resources.Load<GameObject>(SkinPanel.pathToSkins + skin.uniqueKey);
-				slot.AddComponent<SkinSlot>();
-				Child(slot, "picture", typeof(SwitchToThis));
-			}
 			SwitchNavigatorFree navigator = skins.GetComponent<SwitchNavigatorFree>();
 			navigator.navigatePointsInOrder = new[] { Child(skins, "left").transform, Child(skins, "centre").transform, Child(skins, "offscreen").transform };
 			navigator.offScreenTransform1 = navigator.navigatePointsInOrder[2];
