@@ -354,7 +354,10 @@ public class ChallengeMissionSlot : MonoBehaviour
                         if (mission.missionIndex == 3 || mission.missionIndex == 4 || mission.missionIndex == 5)
                         {
                             PersistentDataAccessors.EquipItemToSlot("weapon", EquipmentManager.GetBestWeapon().itemKey);
-                            PersistentDataAccessors.EquipItemToSlot("pistol", EquipmentManager.GetSecondBestWeapon().itemKey);
+                            if (EquipmentManager.GetSecondBestWeapon() != null)
+                            {
+                                PersistentDataAccessors.EquipItemToSlot("pistol", EquipmentManager.GetSecondBestWeapon().itemKey);
+                            }
                         }
                     }
                     Evt<ChallengeMission>.Dispatch("GameAnalytics.MissionSelected", mission);

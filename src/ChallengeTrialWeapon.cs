@@ -36,10 +36,12 @@ public class ChallengeTrialWeapon : MonoBehaviour {
             DontDestroyOnLoad(gameObject);
             instance = this;
             // A stored old weapon key means the app closed during a trial, so the old weapon is
-            // re-equipped on start.
+            // re-equipped on start, once.
             oldWeaponKey = ObscuredPrefs.GetString("trialweapon_oldweapon", string.Empty);
             if (oldWeaponKey != string.Empty) {
                 PersistentDataAccessors.EquipItemToSlot("weapon", oldWeaponKey);
+                ObscuredPrefs.SetString("trialweapon_oldweapon", string.Empty);
+                ObscuredPrefs.Save();
             }
         }
     }

@@ -302,9 +302,9 @@ public static class DailyChallengeController
         {
             return false;
         }
-        // Number of upgrades already done for that stat, used as the index of the next step; out
-        // of range means no step left.
-        count = PersistentDataAccessors.IsItemUpgraded(upGear, upEnd);
+        // Index of the step being delivered: one past the upgrades already done, as index 0 is the
+        // base level; out of range means no step left.
+        count = PersistentDataAccessors.IsItemUpgraded(upGear, upEnd) + 1;
         switch (upEnd)
         {
         case "accuracy":

@@ -315,6 +315,8 @@ public class GearCategory : MonoBehaviour
 		// refresh event rebuilds the list only once.
 		EvtBase<EvtDelegate>.Unregister(REFRESH_WEAPON_VIEW, OnEnable);
 		EvtBase<EvtDelegate>.Register(REFRESH_WEAPON_VIEW, OnEnable);
+		EvtBase<EvtDelegate<GearItem>>.Unregister("UserBuyItem", OnUserBuyItem);
+		EvtBase<EvtDelegate<GearItem>>.Register("UserBuyItem", OnUserBuyItem);
 
 		if(gameObject.name.Contains("Get"))
 		{
@@ -329,7 +331,13 @@ public class GearCategory : MonoBehaviour
 	private void OnDisable()
 	{
 		EvtBase<EvtDelegate>.Unregister(REFRESH_WEAPON_VIEW, OnEnable);
+		EvtBase<EvtDelegate<GearItem>>.Unregister("UserBuyItem", OnUserBuyItem);
 	}	
+
+	private void OnUserBuyItem(GearItem item)
+	{
+		buyComplete.SetActive(true);
+	}
 
 	private void Update()
 	{

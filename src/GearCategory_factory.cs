@@ -222,6 +222,7 @@ public class GearCategory_factory : MonoBehaviour
 
 	private void OnEnable()
 	{
+		EvtBase<EvtDelegate<GearItem>>.Register("UserBuyItem", OnUserBuyItem);
 	}
 
 	private void OnDisable()
@@ -234,7 +235,13 @@ public class GearCategory_factory : MonoBehaviour
 			scheduledAllowed.Abort();
 			scheduledAllowed = null;
 		}
+		EvtBase<EvtDelegate<GearItem>>.Unregister("UserBuyItem", OnUserBuyItem);
 	}	
+
+	private void OnUserBuyItem(GearItem item)
+	{
+		buyComplete.SetActive(true);
+	}
 
 	private void Update()
 	{

@@ -18,7 +18,7 @@ public class PrefsUpdater : MonoBehaviour
     public static void UpdatePrefs()
     {
         // Only installs that already hold "buildDateInSeconds" are migrated; a first launch
-        // without it keeps the default version 1 in memory and writes no "AppPrefsVersion".
+        // without it writes the current version, so its progress is never migrated later.
         if (PlayerPrefs.HasKey("buildDateInSeconds"))
         {
             if (PlayerPrefs.HasKey("AppPrefsVersion"))
@@ -33,6 +33,10 @@ public class PrefsUpdater : MonoBehaviour
             }
             
             CascadeUpdate();
+        }
+        else
+        {
+            SetPrefsVersion(appPrefsVersion);
         }
     }
 

@@ -166,12 +166,15 @@ public class WeaponBuyEquip : MonoBehaviour {
 								// Sends the weapon event with code 20 and the weapon name.
 								GameEventCollection.EventSend_weapon(20, weapon.gearName);
 								// Both slot outcomes redraw this entry. Only the first one also
-								// updates the gear category's current item.
+								// updates the gear category's current item, when the entry has one
+								// (a GearCategory_factory list sets none).
 								slotSelectionPopup.Show(_weapon, delegate() 
 								                        {
 									Show(item);
-									Debug.Log("weishenmeguale!!!!!!!@@@@@@@@@@@@@!!" + gear.gameObject.name);
-									gear.UpdateCurrentItem(false);
+									if (gear != null) {
+										Debug.Log("weishenmeguale!!!!!!!@@@@@@@@@@@@@!!" + gear.gameObject.name);
+										gear.UpdateCurrentItem(false);
+									}
 								},
 								delegate() 
 								                        {

@@ -406,6 +406,37 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// Job 8: a first play of mission 3 puts the best and second-best weapons in the slots; with
+		// only the starting glock owned the mission still starts.
+		[Fact]
+		public void FirstPlayOfMissionThreeStartsWithOnlyTheGlock()
+		{
+			var (warning, _) = PlayScene();
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "HarborSpec1", true);
+			map.bossbriefing.missionSlot.weaponPowerPopup = warning;
+			Tap(buttons[2].clickButton);
+			Tap(map.bossbriefing.missionSlot.playOnlyButton);
+			Tap(warning.playButton);
+			Engine.StepSeconds(4);
+			Assert.Equal(new[] { "Harbor_03", "SharedScene" }, Engine.LoadedScenes);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Job 8 in a menu opened without the start scene's loading screen: the delayed start throws
+		// once, and its energy is spent once.
+		[Fact]
+		public void AStartThatThrowsRunsOnce()
+		{
+			var (warning, _) = PlayScene();
+			SceneLoader.Instance = null;
+			Tap(spec.clickButton);
+			Tap(map.briefing.missionSlot.playOnlyButton);
+			Tap(warning.playButton);
+			Engine.StepSeconds(4);
+			Assert.Equal(6, DailyChallengeController.GetCurrentEnergy());
+			Assert.Single(Engine.Exceptions);
+		}
+
 		// Job 8 with too little energy: the energy popup opens and nothing is spent or loaded.
 		[Fact]
 		public void TooLittleEnergyOpensTheEnergyPopup()

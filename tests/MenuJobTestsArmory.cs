@@ -42,7 +42,7 @@ namespace Tests
 		protected GearCategory WeaponTab(string node, string view, GearItem.GearItemCategory? category = null)
 		{
 			GameObject holder = Child(map, node, typeof(UINode));
-			GearCategory tab = Ui<GearCategory>(view, holder.transform, "buyComplete", "itemSlot");
+			GearCategory tab = Ui<GearCategory>(view, holder.transform, "itemSlot");
 			holder.GetComponent<UINode>().view = tab.gameObject;
 			tab.gameObject.SetActive(false);
 			tab.container.AddComponent<UIPanel>();
@@ -63,7 +63,7 @@ namespace Tests
 			return tab;
 		}
 
-		protected static WeaponBuyEquip Entry(GearCategory tab, string itemKey)
+		protected static WeaponBuyEquip Entry(Component tab, string itemKey)
 		{
 			foreach (WeaponBuyEquip entry in tab.GetComponentsInChildren<WeaponBuyEquip>())
 			{
@@ -187,6 +187,54 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// Job 9: a buy shows the BuyComplete banner, which sweeps across and hides again.
+		[Fact]
+		public void ABuyShowsTheBuyCompleteBanner()
+		{
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
+			ArmoryScene();
+			GearCategory shop = WeaponTab("weaponsTab", "Weapons");
+			shop.buyComplete = Child(map, "BuyComplete", typeof(BuyComplete));
+			Child(shop.buyComplete, "sprite", typeof(UISprite));
+			shop.buyComplete.SetActive(false);
+			map.defaultDefaultView = "weaponsTab";
+			Activate(map);
+			Engine.Step();
+
+			Tap(Entry(shop, "ak-47").buyButton);
+			Confirm();
+			Assert.True(shop.buyComplete.activeSelf);
+			Engine.StepSeconds(1);
+			Assert.False(shop.buyComplete.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// Job 9 from a factory list: the bought weapon goes into the picked slot and the slot popup
+		// closes.
+		[Fact]
+		public void BuyFromAFactoryList()
+		{
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
+			ArmoryScene();
+			GearCategory_factory list = Ui<GearCategory_factory>("WeaponsGet", map, "itemSlot", "next", "previous");
+			Child(list, "List", typeof(UIGrid));
+			list.collection = Weapons;
+			list.gearsAvailableOnlyWhenBought = new GearItem[0];
+			list.lockedItemImages = Weapons.items.ConvertAll(item => Child(list, item.itemKey + " image", typeof(UISprite)));
+			list.prefabsButton = weaponButton;
+			list.slotPopup = slots;
+			Activate(map);
+			Engine.Step();
+
+			Tap(Entry(list, "ak-47").buyButton);
+			Confirm();
+			Tap(Get<WeaponSlotButton[]>(slots, "Slots")[0]);
+			Engine.StepSeconds(0.5f);
+			Assert.Equal("ak-47", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			Assert.False(slots.gameObject.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		// Job 10: an owned rifle goes into the second slot through the slot popup, its entry then
 		// shows it equipped (no equip button), and the overview's switch swaps the two slots.
 		[Fact]
@@ -278,7 +326,7 @@ namespace Tests
 		}
 
 		// Job 13 when the game is closed during the trial mission: the next start gives the old
-		// weapon back.
+		// weapon back, once; the weapon the player equips afterwards stays at later starts.
 		[Fact]
 		public void ClosingTheGameDuringATrialGivesTheOldWeaponBack()
 		{
@@ -290,6 +338,11 @@ namespace Tests
 			PlayerPrefs.Reload();
 			Activate(Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon"));
 			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
+			PersistentDataAccessors.EquipItemToSlot("weapon", "ak-47");
+			Engine.Reset();
+			PlayerPrefs.Reload();
+			Activate(Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon"));
+			Assert.Equal("ak-47", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 		}
 	}
 }

@@ -64,10 +64,13 @@ namespace Tests
 		}
 
 		// Job 11: an upgrade bought for coins is delivered after its 30 seconds, counting down on
-		// the delivery button, and then raises the weapon's power.
+		// the delivery button, and then raises the weapon's power; the delivery's event (which
+		// analytics reads) carries the step that was delivered.
 		[Fact]
 		public void UpgradeArrivesWhenItsTimeHasPassed()
 		{
+			GearItemUpgrade delivered = null;
+			Evt<GearItem, string, GearItemUpgrade, int>.Register("UserUpgradeItem", (item, stat, step, level) => delivered = step);
 			UpgradeScene();
 			StartGlockUpgrade();
 			UpgradeDeliveryButton delivery = stats.upgradeDeliveryAccuracyPanel.GetComponent<UpgradeDeliveryButton>();
@@ -77,6 +80,7 @@ namespace Tests
 			Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
 			Assert.False(PersistentDataAccessors.IsWaitingForUpgradeDelivery(Weapon("glock"), "accuracy"));
 			Assert.Equal("14", Text(stats.totalPowerValue));
+			Assert.Same(Asset<GearItemUpgrade>("Upgrades/Acc1"), delivered);
 			Assert.Empty(Engine.Exceptions);
 		}
 

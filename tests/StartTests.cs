@@ -94,6 +94,21 @@ namespace Tests
 			Assert.Contains(Advisor.Instance.textField.text, new[] { "Upgrade your weapons in the armory.", "Boosts help when a mission gets hard." });
 		}
 
+		// A new install's first session, then a second launch with the build date that the first
+		// session's manifest download saved: the prefs updater keeps the progress.
+		[Fact]
+		public void ANewInstallKeepsItsProgressAtTheSecondLaunch()
+		{
+			Make("PrefsUpdater", typeof(PrefsUpdater));
+			ObscuredPrefs.SetInt(ChallengeMission.MISSION_STARS_KEY + "Mission2", 3);
+			PlayerPrefs.SetInt("buildDateInSeconds", DDebug.GetSecondsFrom1970ToBuildDate());
+			PlayerPrefs.Save();
+			Engine.Reset();
+			PlayerPrefs.Reload();
+			Make("PrefsUpdater", typeof(PrefsUpdater));
+			Assert.Equal(3, ObscuredPrefs.GetInt(ChallengeMission.MISSION_STARS_KEY + "Mission2"));
+		}
+
 		[Fact]
 		public void LowRamWaitsForThePopupThenLoadsInLowQuality()
 		{

@@ -48,10 +48,18 @@ namespace UnityHelpers
 					continue;
 				}
 				int run = action.run;
-				// An action restarted from its own callback keeps running.
-				if (action.Tick(Time.deltaTime, Time.unscaledDeltaTime) >= 0 && action.run == run)
+				float rest = 0;
+				try
 				{
-					running.Remove(action);
+					rest = action.Tick(Time.deltaTime, Time.unscaledDeltaTime);
+				}
+				finally
+				{
+					// An action restarted from its own callback keeps running; one whose step threw ends.
+					if (rest >= 0 && action.run == run)
+					{
+						running.Remove(action);
+					}
 				}
 			}
 		}
