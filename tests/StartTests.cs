@@ -99,13 +99,14 @@ namespace Tests
 		[Fact]
 		public void ANewInstallKeepsItsProgressAtTheSecondLaunch()
 		{
-			Make("PrefsUpdater", typeof(PrefsUpdater));
+			Boot("SharedScene");
 			ObscuredPrefs.SetInt(ChallengeMission.MISSION_STARS_KEY + "Mission2", 3);
 			PlayerPrefs.SetInt("buildDateInSeconds", DDebug.GetSecondsFrom1970ToBuildDate());
 			PlayerPrefs.Save();
 			Engine.Reset();
 			PlayerPrefs.Reload();
-			Make("PrefsUpdater", typeof(PrefsUpdater));
+			Boot("SharedScene");
+			Assert.Empty(Engine.Exceptions);
 			Assert.Equal(3, ObscuredPrefs.GetInt(ChallengeMission.MISSION_STARS_KEY + "Mission2"));
 		}
 
