@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>Job 38: the tutorial mission and the in-mission guides.</summary>
-	public class MissionFlowTutorialTests : GameTest
+	public class MissionFlowTutorialTests : StartTest
 	{
 		private MissionScene scene;
 		private GuideTip tip;
@@ -129,19 +129,20 @@ namespace Tests
 			MissionFlowScene.Shoot(scene, enemy);
 		}
 
+		/// <summary>The program's first run, from its start as the example plays it, through the tutorial mission to its end.</summary>
 		[Fact]
-		public void TutorialMissionRunsToItsEndAndKeepsTheStartingItems()
+		public void FirstRunPlaysTheTutorialMissionFromTheStartToItsEnd()
 		{
-			scene = new MissionScene { missionPath = "Worlds/Tutorial/TutorialMission1", tutorialPassed = false, enemyShoots = false, configure = TutorialLevel };
-			scene.BuildPersistent();
-			UserPreferences.SelectedCheckpointName = scene.mission.checkpointName;
-			Initializer();
-			// As the loading screen does when it takes a new player into the tutorial mission.
-			MonoSingleton<TutorialManager>.instance.InitMachine();
+			Example.StartScenes.Attach();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Example.StartScenes.FirstScene);
+			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("SharedScene"), 3000));
+			Example.StartScenes.Detach();
 			Assert.Equal(4000f, UserPreferences.SoftCurrency);
 			Assert.Equal(100f, UserPreferences.HardCurrency);
 			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 
+			// The loaded mission scene's and SharedScene's objects, as their scene files hold them.
+			scene = new MissionScene { mission = ChallengeBalance.instance.currentMission, set = ChallengeBalance.instance.currentSet, tutorialPassed = false, enemyShoots = false, configure = TutorialLevel };
 			scene.Build();
 			Engine.Step(5);
 			scene.Go();
