@@ -335,7 +335,8 @@ namespace Tests
 			Assert.True(buttons[0].FinishedIcon.activeSelf);
 			Assert.True(buttons[1].UnlockIcon.activeSelf);
 			Assert.True(buttons[2].LockIcon.activeSelf);
-			Assert.False(buttons[3].transform.parent.gameObject.activeSelf);
+			Assert.True(buttons[3].LockIcon.activeSelf);
+			Assert.False(buttons[4].transform.parent.gameObject.activeSelf);
 			BriefingPanel briefing = map.briefing;
 			Assert.True(briefing.gameObject.activeSelf);
 			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor2"), briefing.missionSlot.mission);
@@ -343,7 +344,7 @@ namespace Tests
 			Assert.False(briefing.missionLockedButton.activeSelf);
 			Assert.Equal("300", Text(briefing.missionSlot.rewardCounter));
 			Assert.Equal("2", Text(briefing.missionSlot.energyRequired));
-			Assert.EndsWith("2 OF 3", Text(briefing.missionCounter));
+			Assert.EndsWith("2 OF 4", Text(briefing.missionCounter));
 			Assert.Equal(PredefinedColor.GetColor(PredefinedColor.COLOR.RED), briefing.missionSlot.weaponRecommendedPowerBg.color);
 
 			// A finished mission pays a tenth on replay and no XP.
@@ -359,7 +360,7 @@ namespace Tests
 			Assert.True(briefing.previousButton.activeSelf);
 
 			// The last mission of the world is its boss: locked until the spec ops are done.
-			Tap(buttons[2].clickButton);
+			Tap(buttons[3].clickButton);
 			Assert.False(briefing.gameObject.activeSelf);
 			Assert.True(map.bossbriefing.missionLockedButton.activeSelf);
 			Assert.False(map.bossbriefing.missionStartButton.activeSelf);
@@ -414,7 +415,7 @@ namespace Tests
 			var (warning, _) = PlayScene();
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "HarborSpec1", true);
 			map.bossbriefing.missionSlot.weaponPowerPopup = warning;
-			Tap(buttons[2].clickButton);
+			Tap(buttons[3].clickButton);
 			Tap(map.bossbriefing.missionSlot.playOnlyButton);
 			Tap(warning.playButton);
 			Engine.StepSeconds(4);

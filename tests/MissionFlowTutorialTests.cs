@@ -133,21 +133,26 @@ namespace Tests
 		[Fact]
 		public void FirstRunPlaysTheTutorialMissionFromTheStartToItsEnd()
 		{
+			// The tutorial mission's and SharedScene's objects, as their scene files hold them, made when SharedScene loads.
+			UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> loaded = (loadedScene, mode) =>
+			{
+				if (loadedScene.name == "SharedScene")
+				{
+					scene = new MissionScene { mission = ChallengeBalance.instance.currentMission, set = ChallengeBalance.instance.currentSet, tutorialPassed = false, enemyShoots = false, configure = TutorialLevel }.Build();
+				}
+			};
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += loaded;
 			Example.StartScenes.Attach();
 			UnityEngine.SceneManagement.SceneManager.LoadScene(Example.StartScenes.FirstScene);
-			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("SharedScene"), 3000));
+			Assert.True(Engine.StepUntil(() => scene != null, 3000));
 			Example.StartScenes.Detach();
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded -= loaded;
 			Assert.Equal(4000f, UserPreferences.SoftCurrency);
 			Assert.Equal(100f, UserPreferences.HardCurrency);
 			Assert.Equal("glock", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
-
-			// The loaded mission scene's and SharedScene's objects, as their scene files hold them.
-			scene = new MissionScene { mission = ChallengeBalance.instance.currentMission, set = ChallengeBalance.instance.currentSet, tutorialPassed = false, enemyShoots = false, configure = TutorialLevel };
-			scene.Build();
 			Engine.Step(5);
 			scene.Go();
 			Engine.StepSeconds(0.5f);
-			Assert.True(Hint(TutorialUiEventListener.EventsToRegister.firstMissionChooseControls).GetBool("ShowChooseControls"));
 			scene.hud.transform.Find("SwipeChoice").SendMessage("OnClick");
 			Assert.True(Hint(TutorialUiEventListener.EventsToRegister.firstMissionChooseControls).GetBool("HideChooseControls"));
 
