@@ -146,12 +146,7 @@ namespace Tests
 			iaps.purchaseFailedEvent = null;
 			SceneManager.LoadScene("MainMenu");
 			Engine.Step();
-			GameObject storeGo = Scene("PMPurchaseController");
-			PMPurchaseController store = storeGo.AddComponent<PMPurchaseController>();
-			PMProductInfo coinPack = new PMProductInfo { consumable = true, softValue = 1000 };
-			Set(coinPack, "productIDForAndroid", "foundation.coins");
-			store.Products = new List<PMProductInfo> { coinPack };
-			storeGo.SetActive(true);
+			Store();
 			SimpleMonit progress = Monit<SimpleMonit>("OperationInProgressPopup", "Operation In Progress");
 			ConfirmMonit info = Monit<ConfirmMonit>("InfoPanelPopup", "InfoPanel");
 			info.confirmButton = Under(info.gameObject, "ok", typeof(UISprite));
@@ -168,7 +163,7 @@ namespace Tests
 			Assert.False(info.gameObject.activeSelf);
 
 			// Only a test's own call records a paid product; the restore then credits it once.
-			iaps.AddPurchasedProduct("foundation.coins");
+			iaps.AddPurchasedProduct("coin1");
 			Tap(button);
 			Assert.Equal("POPUPRESTOREHEADER", info.title.text);
 			Assert.Equal(coins + 1000, UserPreferences.SoftCurrency);

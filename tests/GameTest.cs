@@ -143,6 +143,19 @@ namespace Tests
 			return host;
 		}
 
+		/// <summary>The store as the first scene holds it: the copy of its prefab in src/Resources, switched on
+		/// once setup (the scene's button prefab for the products) is done.</summary>
+		public static PMPurchaseController Store(Action<PMPurchaseController> setup = null)
+		{
+			PMPurchaseController store = Example.StartScenes.Prefab("Prefabs/PMPurchaseController").GetComponent<PMPurchaseController>();
+			if (setup != null)
+			{
+				setup(store);
+			}
+			store.gameObject.SetActive(true);
+			return store;
+		}
+
 		/// <summary>Sets a field by name, private or inherited, as the scene file sets a serialized field.</summary>
 		public static void Set(object target, string field, object value)
 		{

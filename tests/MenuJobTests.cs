@@ -65,14 +65,6 @@ namespace Tests
 			return equipment;
 		}
 
-		/// <summary>The store as the first scene holds it, with the given products.</summary>
-		protected static PMPurchaseController Store(params PMProductInfo[] products)
-		{
-			PMPurchaseController store = Ui<PMPurchaseController>("PMPurchaseController");
-			store.Products = new System.Collections.Generic.List<PMProductInfo>(products);
-			return Activate(store);
-		}
-
 		/// <summary>The persistent loading screen with its advisor.</summary>
 		protected static SceneLoader Loader()
 		{

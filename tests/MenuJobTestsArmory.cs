@@ -73,10 +73,10 @@ namespace Tests
 			return null;
 		}
 
-		/// <summary>The insufficient-balance popup with one coin pack from the store.</summary>
+		/// <summary>The insufficient-balance popup with the store's coin packs.</summary>
 		protected static PurchasePopup InsufficientBalance()
 		{
-			Store(new PMProductInfo { tabType = PMPurchaseController.TabType.Coins, itemName = "coin1", softValue = 1000 });
+			Store();
 			PurchasePopup offer = Ui<PurchasePopup>("Popup - InsufficientBalance", (Component)null, "simplePanel", "confirmPanel", "survivalTip");
 			offer.content.AddComponent<UIGrid>();
 			GameObject prefabs = Child(offer, "prefabs");

@@ -17,7 +17,7 @@ namespace Tests
 		{
 			ArmoryScene();
 			Activate(Ui<RestoreUpgradesDelivery>("RestoreUpgradesDelivery"));
-			Store(new PMProductInfo { tabType = PMPurchaseController.TabType.oneKeyFullUpgrade, itemName = "onekey", name = "FULL UPGRADE" });
+			Store();
 			UIWeaponUpgradeMapButton upgrade = weaponButton.GetComponent<WeaponBuyEquip>().upgradeButton.AddComponent<UIWeaponUpgradeMapButton>();
 			upgrade.viewName = "upgradeBackToOverview";
 			pistols = WeaponTab("pistolTab_get", "PistolsGet", GearItem.GearItemCategory.PISTOL);

@@ -26,18 +26,11 @@ namespace Tests
 		}
 
 		/// <summary>The kept objects of the first scene that take the player in and out of missions:
-		/// the scene loader with its advisor, the trial weapon and the store with its revive product.</summary>
+		/// the scene loader with its advisor, the trial weapon and the store with its products.</summary>
 		public static void Loader()
 		{
 			new GameObject("ChallengeTrialWeapon").AddComponent<ChallengeTrialWeapon>();
-			PMProductInfo revive = new PMProductInfo();
-			revive.tabType = PMPurchaseController.TabType.revive;
-			revive.itemName = "revive";
-			Set(revive, "productIDForAndroid", "revive");
-			revive.gears = new PMProductGear[0];
-			GameObject store = Inactive("PMPurchaseController");
-			store.AddComponent<PMPurchaseController>().Products = new System.Collections.Generic.List<PMProductInfo> { revive };
-			store.SetActive(true);
+			Store();
 
 			GameObject advisorGo = Inactive("Advisor");
 			Advisor advisor = advisorGo.AddComponent<Advisor>();

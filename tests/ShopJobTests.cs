@@ -8,21 +8,6 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// The shop's data as the scene files hold it on PMPurchaseController and the reward popups;
-	/// src/Resources/Shop/*.asset fill it.
-	/// </summary>
-	public class ShopData : ScriptableObject
-	{
-		public List<PMProductInfo> products;
-		public List<RewardSlotSet> daily;
-		public RewardSlot dailyDefault;
-		public List<RewardSlot> nextDay;
-		public List<RewardSlotDay> days;
-		public List<RewardSlot> firstPay;
-		public List<RewardSlot> czGift;
-	}
-
-	/// <summary>
 	/// Jobs 15-22: energy, daily reward, login gifts, packs for real money, restore, promotions,
 	/// rewarded ads and mystery boxes, each from the object the engine or NGUI calls first.
 	/// </summary>
@@ -83,11 +68,6 @@ namespace Tests
 			// A request already on its way may carry the earlier clock: ask once more.
 			GetTimeStamp.instance.Refresh();
 			Assert.True(Engine.StepUntil(() => GetTimeStamp.instance.IsSync, 3000));
-		}
-
-		static ShopData Data(string name)
-		{
-			return Resources.Load<ShopData>("Shop/" + name);
 		}
 
 		static float Eagles { get { return UserPreferences.HardCurrency; } }
@@ -160,14 +140,9 @@ namespace Tests
 			return go.GetComponent<UISprite>();
 		}
 
-		/// <summary>PMPurchaseController as the first scene holds it, with the products of Shop/Products.</summary>
+		/// <summary>PMPurchaseController as the first scene holds it, its products shown with the scene's button prefab.</summary>
 		static PMPurchaseController Store(GameObject buttonPrefab = null)
 		{
-			List<PMProductInfo> products = Data("Products").products;
-			foreach (PMProductInfo p in products)
-			{
-				p.buttonPrefab = buttonPrefab;
-			}
 			// The app's one store manager outlives a test's objects: it starts without the
 			// listeners of earlier tests' controllers.
 			IAPsManager iaps = IAPsManagerEditor.GetInstance();
@@ -175,7 +150,7 @@ namespace Tests
 			{
 				f.SetValue(iaps, null);
 			}
-			return Build<PMPurchaseController>("PMPurchaseController", (c, go) => c.Products = products);
+			return GameTest.Store(c => c.Products.ForEach(p => p.buttonPrefab = buttonPrefab));
 		}
 
 		/// <summary>An object whose fields are set before it wakes, as a scene file loads it.</summary>
@@ -187,6 +162,17 @@ namespace Tests
 			fields(component, go);
 			go.SetActive(true);
 			return component;
+		}
+
+		/// <summary>A popup from its prefab in src/Resources/Prefabs/GUI, which holds its reward lists; the
+		/// scene's widgets are set before it wakes.</summary>
+		static T Popup<T>(string name, Action<T, GameObject> fields) where T : Component
+		{
+			GameObject go = Example.StartScenes.Prefab("Prefabs/GUI/" + name);
+			T popup = go.GetComponent<T>();
+			fields(popup, go);
+			go.SetActive(true);
+			return popup;
 		}
 
 		static UIButtonDelegate Button(GameObject parent, string name)
@@ -235,9 +221,9 @@ namespace Tests
 		}
 
 		/// <summary>A login gift popup (next day, first pay or CZ gift) with one RewardItem per reward.</summary>
-		static T GiftPopup<T>(string name, List<RewardSlot> rewards) where T : AbstractPopup
+		static T GiftPopup<T>(string name) where T : AbstractPopup
 		{
-			return Build<T>(name, (p, go) =>
+			return Popup<T>(name, (p, go) =>
 			{
 				Set(p, "backButton", Button(go, "back"));
 				Set(p, "collectButton", Button(go, "collect"));
@@ -246,14 +232,13 @@ namespace Tests
 				{
 					Set(p, "collectTomorrowButton", Child(go, "tomorrow"));
 				}
-				Set(p, "rewards", rewards);
 				List<RewardItem> items = new List<RewardItem>();
-				for (int i = 0; i < rewards.Count; i++)
+				for (int i = 0; i < Get<List<RewardSlot>>(p, "rewards").Count; i++)
 				{
 					items.Add(Slot<RewardItem>(go, "reward " + i));
 				}
 				Set(p, "rewardItems", items);
-			}, typeof(UIPanel));
+			});
 		}
 
 		// ---- 15. energy ----
@@ -359,17 +344,14 @@ namespace Tests
 
 		internal static DailyRewardPopup DailyPopup()
 		{
-			ShopData rewards = Data("Rewards");
-			return Build<DailyRewardPopup>("Popup - Daily reward", (p, go) =>
+			return Popup<DailyRewardPopup>("Popup - Daily reward", (p, go) =>
 			{
-				p.defaultItem = rewards.dailyDefault;
-				p.rewardSlotList = rewards.daily;
 				Set(p, "clickableOverlay", Child(go, "overlay"));
 				for (int i = 0; i < 5; i++)
 				{
 					p.fields.Add(Slot<DailyRewardField>(go, "day " + (i + 1)));
 				}
-			}, typeof(UIPanel));
+			});
 		}
 
 		void OpenDaily(TopControl top, ActivitiesMainPopup activities)
@@ -454,20 +436,18 @@ namespace Tests
 			ServerTimeAt(0);
 			PastTutorial();
 			Host();
-			ShopData rewards = Data("Rewards");
 			TopControl top = Top();
 			ActivitiesMainPopup activities = Activities();
-			ActivityMain_NextDayPopup nextDay = GiftPopup<ActivityMain_NextDayPopup>("Popup - ActivityMain_NextDay", rewards.nextDay);
-			ActivityMain_FirstPayGiftPopup firstPay = GiftPopup<ActivityMain_FirstPayGiftPopup>("Popup - FirstPayGiftPopup", rewards.firstPay);
-			ActivityMain_daysRewardPopup days = Build<ActivityMain_daysRewardPopup>("Popup - ActivityMain_daysReward", (p, go) =>
+			ActivityMain_NextDayPopup nextDay = GiftPopup<ActivityMain_NextDayPopup>("Popup - ActivityMain_NextDay");
+			ActivityMain_FirstPayGiftPopup firstPay = GiftPopup<ActivityMain_FirstPayGiftPopup>("Popup - FirstPayGiftPopup");
+			ActivityMain_daysRewardPopup days = Popup<ActivityMain_daysRewardPopup>("Popup - ActivityMain_daysReward", (p, go) =>
 			{
 				p.backButton = Button(go, "back");
-				p.rewards = rewards.days;
-				for (int i = 0; i < rewards.days.Count; i++)
+				for (int i = 0; i < p.rewards.Count; i++)
 				{
 					p.rewardItems.Add(Slot<RewardItem>(go, "day reward " + i));
 				}
-			}, typeof(UIPanel));
+			});
 			Engine.StepSeconds(2);
 
 			// The first day: the next-day gift waits for tomorrow, the first-pay gift for a payment.
@@ -630,14 +610,13 @@ namespace Tests
 			AndroidHost.MUtils host = Host();
 			Store();
 			PastTutorial();
-			ShopData rewards = Data("Rewards");
 			TopControl top = Top();
 			ActivitiesMainPopup activities = Activities();
 			ConfirmMonit confirm = Monit<ConfirmMonit>("confirm");
-			ActivityMain_CZGiftPopup cz = GiftPopup<ActivityMain_CZGiftPopup>("Popup - CZGiftPopup", rewards.czGift);
+			ActivityMain_CZGiftPopup cz = GiftPopup<ActivityMain_CZGiftPopup>("Popup - CZGiftPopup");
 			cz.confirmPanel = confirm;
 			cz.restoreButton = Child(cz.gameObject, "restore");
-			ActivityMain_FirstPayGiftPopup firstPay = GiftPopup<ActivityMain_FirstPayGiftPopup>("Popup - FirstPayGiftPopup", rewards.firstPay);
+			ActivityMain_FirstPayGiftPopup firstPay = GiftPopup<ActivityMain_FirstPayGiftPopup>("Popup - FirstPayGiftPopup");
 			Engine.Step();
 
 			Tap(top.m_buttonActivity);

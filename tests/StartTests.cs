@@ -78,6 +78,9 @@ namespace Tests
 			Assert.Equal("glock", ObscuredPrefs.GetString("weapon"));
 			Assert.Contains(Advisor.Instance.textField.text, new[] { "Swipe to aim, tap to shoot.", "Aim for the head to deal more damage." });
 			Assert.True(DailyChallengeController.isSync);
+			// The first scene's store holds its products; analytics listened from the first scene on.
+			Assert.Contains(PMPurchaseController.Instance.curProducts, p => p.tabType == PMPurchaseController.TabType.revive);
+			Assert.Equal("MiniSplashScene", GameAnalytics.instance.GetCurrScreen());
 		}
 
 		[Fact]
