@@ -169,6 +169,12 @@ public class ChallengeMissionButton : UISelectBase {
         {
             _missionState = MissionState.Finished;
         }
+        // The first time the mission shows unlocked, its popup is queued.
+        if (_mission.IsItFirstUnlock && _mission.popupOnFirstUnlock != MenuTutorialPopup.MenuTutorialPopupType.NO_POPUP)
+        {
+            _mission.IsItFirstUnlock = false;
+            PopupsHelper.MenuTutorialPopupsQueue.showPopup(_mission.popupOnFirstUnlock);
+        }
 
         if (LockIcon)
             LockIcon.SetActive(_missionState == MissionState.Lock);

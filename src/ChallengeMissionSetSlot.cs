@@ -415,6 +415,10 @@ public class ChallengeMissionSetSlot : MonoBehaviour
             {
                 worldUnlockedTrigger.Trigger();
             }
+            if (currentSet.popupOnFirstUnlock != MenuTutorialPopup.MenuTutorialPopupType.NO_POPUP)
+            {
+                PopupsHelper.MenuTutorialPopupsQueue.showPopup(currentSet.popupOnFirstUnlock);
+            }
 
             // The flag is set after the trigger so the world-unlocked animation plays once per
             // set.

@@ -30,10 +30,6 @@ public class LanguageSelection : MonoBehaviour
 		}
 
 		EventDelegate.Add(mList.onChange, OnChange);
-
-		// Cycles the language once per second, wrapping at the end of the list, and also overrides
-		// picks made from the list.
-		StartCoroutine(ChangeLanguage());
 	}
 
 	private IEnumerator ChangeLanguage()

@@ -72,6 +72,8 @@ public class MysteryBoxScreen : MonoBehaviour
             if (c != null)
             {
                 c.enabled = true;
+                // A tap on the box sends the event this screen now waits for.
+                t.gameObject.SafeComponent<UIButtonDelegate>().onClickHandler = () => Evt.Dispatch("openMysteryBox");
             }
         }
     }

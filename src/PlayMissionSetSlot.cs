@@ -776,6 +776,10 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		}
 		if (!currentSet.IsWorldUncovered && !missionSet.missions[0].Locked)
 		{
+			if (currentSet.popupOnFirstUnlock != MenuTutorialPopup.MenuTutorialPopupType.NO_POPUP)
+			{
+				PopupsHelper.MenuTutorialPopupsQueue.showPopup(currentSet.popupOnFirstUnlock);
+			}
 			currentSet.IsWorldUncovered = true;
 		}
 	}

@@ -194,7 +194,10 @@ public class PlayerWeapon : MonoBehaviour
 	public void OnEnable() {
  		_state = PlayerWeapon.State.None;
 		_actionsQueue = new Queue<PlayerWeapon.State>();
-        SetCurrWeaponIndex(_weaponry.CurrWeaponIndex);
+		// The slots are read again here, so a weapon equipped after Awake (the survival roll) is the
+		// one in hand when the run starts.
+		_equippedWeapons = new List<int>(){ EquipmentManager.Instance.GetSecondaryWeaponIndex(), EquipmentManager.Instance.GetPrimaryWeaponIndex() };
+        SetCurrWeaponIndex(_equippedWeapons[CURR_WEAPON_INDEX]);
 		UpdateMuzzleFlash();
 		ShowCurrWeapon();
 

@@ -370,6 +370,27 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// Job 30: a mission shown unlocked on the map for the first time brings up its popup, once.
+		[Fact]
+		public void AMissionFirstShownUnlockedBringsUpItsPopupOnce()
+		{
+			// The saved progress comes before the world's data loads, as in the game.
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
+			Harbor.specOps[0].popupOnFirstUnlock = MenuTutorialPopup.MenuTutorialPopupType.firstSpecOps;
+			MenuTutorialPopup popup = Ui<MenuTutorialPopup>("MenuTutorialPopup");
+			popup.okButton.AddComponent<UISprite>();
+			Activate(popup);
+			MapScene();
+			Assert.True(popup.gameObject.activeSelf);
+			Tap(popup.okButton);
+			Engine.StepSeconds(0.5f);
+			Assert.False(popup.gameObject.activeSelf);
+			map.gameObject.SetActive(false);
+			map.gameObject.SetActive(true);
+			Assert.False(popup.gameObject.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		// Job 8: the briefing's play button spends the mission's energy, loads its balance and, after
 		// the loading screen, the mission scene with the shared scene on top.
 		[Fact]

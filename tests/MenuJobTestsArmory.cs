@@ -311,6 +311,7 @@ namespace Tests
 			GearCategory rifles = WeaponTab("assaultRifleTab_get", "RiflesGet", GearItem.GearItemCategory.ASSAULT_RIFLE);
 			SwipeDetect swipes = rifles.gameObject.AddComponent<SwipeDetect>();
 			SkinPanel skins = Ui<SkinPanel>("SkinPanel", map, "purchasePopup");
+			skins.gameObject.AddComponent<SwipeDetect>();
 			skins.gearPanel = rifles;
 			GameObject slots = Child(skins, "skins");
 			// Each skin's slot prefab: the slot and its tappable picture.
@@ -348,7 +349,12 @@ namespace Tests
 			Engine.StepSeconds(1.5f);
 			Assert.Equal(1f, skins.GetComponent<UIPanel>().alpha);
 
-			skins.SendMessage("SwipeUpDetected");
+			// A finger drawn up the screen.
+			Input.mousePosition = new Vector3(600f, 200f, 0f);
+			Input.SetMouseButton(0, true);
+			Engine.Step();
+			Input.mousePosition = new Vector3(610f, 400f, 0f);
+			Input.SetMouseButton(0, false);
 			Engine.StepSeconds(0.5f);
 			Assert.Equal("ak-47_jungle_sprite", picture.spriteName);
 			// The tiger slot is two places behind the front one.

@@ -21,6 +21,8 @@ namespace Tests
 			Assert.False(first.Locked);
 
 			UserPreferences.HardCurrency = 1;
+			// a draw that ends on the ak-47, not the glock in hand
+			Random.InitState(3);
 			MissionScene m = new MissionScene { missionPath = "Mission/" + first.name, survivalBriefing = true };
 			m.Build();
 			Engine.Step();
@@ -38,7 +40,8 @@ namespace Tests
 			Assert.Equal("icon_" + (rolled == "Glock" ? "ak-47" : "glock"), m.trialBriefing.weaponIcon.spriteName);
 
 			m.Go();
-			Assert.Equal(rolled == "Glock" ? "ak-47" : "glock", ObscuredPrefs.GetString("weapon"));
+			// the run starts with the rolled weapon in hand
+			Assert.Equal(rolled == "Glock" ? "ak-47" : "glock", m.weapon.CurrentWeapon.itemKey);
 			m.KillNextEnemy();
 			Assert.False(m.finishedPanel.activeSelf);
 			Engine.StepSeconds(8f);

@@ -551,6 +551,8 @@ namespace Tests
 			start.container = path;
 			start.SetValues(Vector3.zero, 0f);
 			start.startingPoint = true;
+			// the mission's own checkpoint: the player's weapon waits for the briefing's Go
+			start.checkpointName = mission.checkpointName;
 			start.velocityToNext = 5f;
 			path.PlayerPoints.Add(start);
 

@@ -44,11 +44,10 @@ namespace Tests
 			settings.SetActive(true);
 			Engine.Step();
 			Assert.Equal(new List<string> { "English", "Polish" }, list.items);
-			// The list starts at its first language and moves on each second, wrapping round.
-			Assert.Equal("Upgrade your weapons in the armory.", hint.text);
-			Engine.StepSeconds(1f);
-			Assert.Equal("Ulepszaj broń w zbrojowni.", hint.text);
+			// The list opens on the language in use, and a pick from it stays.
+			Assert.Equal("Polish", list.value);
 			list.value = "English";
+			Engine.StepSeconds(1.5f);
 			Assert.Equal("English", Localization.language);
 			Assert.Equal("Upgrade your weapons in the armory.", hint.text);
 			Assert.Empty(Engine.Exceptions);

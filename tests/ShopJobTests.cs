@@ -977,7 +977,7 @@ namespace Tests
 			GameObject holder = new GameObject("prefabs");
 			holder.SetActive(false);
 			GameObject content = Child(holder, "MysteryBoxContent");
-			Child(Child(Child(content, "object"), "model"), "Bone002");
+			Child(Child(Child(content, "object", typeof(BoxCollider)), "model"), "Bone002");
 			GameObject menu = Make("Menu UI");
 			MysteryBoxScreen screen = Build<MysteryBoxScreen>("Mystery box screen", (m, go) =>
 			{
@@ -998,15 +998,15 @@ namespace Tests
 				Engine.Step();
 				Assert.False(menu.activeSelf);
 				Assert.NotNull(screen.transform.Find("MysteryBoxContent(Clone)"));
+				Transform boxTap = screen.transform.Find("MysteryBoxContent(Clone)/object");
 
-				// A tap on the box reaches the screen as the game event "openMysteryBox" (its sender
-				// sat on the box prefab, not among the scripts). A tap while it spins in is not taken.
-				Evt.Dispatch("openMysteryBox");
+				// A tap on the box opens it; a tap while it spins in is not taken.
+				Tap(boxTap);
 				Assert.Equal(2, PersistentDataAccessors.AmountOfItem(box));
 				for (int opened = 1; opened <= 2; opened++)
 				{
 					Engine.StepSeconds(1.5f);
-					Evt.Dispatch("openMysteryBox");
+					Tap(boxTap);
 					Assert.Equal(2 - opened, PersistentDataAccessors.AmountOfItem(box));
 					Assert.StartsWith("you got ", screen.transform.Find("you got").GetComponent<UIText>().text);
 					Engine.StepSeconds(3.2f);
