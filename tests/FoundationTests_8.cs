@@ -31,7 +31,7 @@ namespace Tests
 			equipment.handsSlotName = "hands";
 			equipment.armorSlotName = "armor";
 			services.SetActive(true);
-			ChallengeBalance.instance.currentMission = Resources.Load<ChallengeMission>("Worlds/Tutorial/TutorialMission1");
+			ChallengeBalance.instance.currentMission = Resources.Load<ChallengeMission>("Worlds/Harbor/TutorialMission1");
 			GameObject shared = Scene("SharedScene");
 			GuideManager guides = Under(shared, "GuideManager", typeof(GuideManager)).GetComponent<GuideManager>();
 			GuideTip tip = Under(shared, "GuideTip", typeof(GuideTip)).GetComponent<GuideTip>();

@@ -265,7 +265,7 @@ namespace Tests
 	public class MenuMissionTests : MenuTest
 	{
 		ChallengeMissionSetControler map;
-		ChallengeMissionButton[] buttons = new ChallengeMissionButton[5];
+		ChallengeMissionButton[] buttons = new ChallengeMissionButton[10];
 		ChallengeMissionButton spec;
 
 		ChallengeMissionButton MissionButton(Component root, string name)
@@ -279,17 +279,22 @@ namespace Tests
 		void MapScene()
 		{
 			TutorialPassed();
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
+			// A player who has played Harbor's three tutorial missions and Harbor1, each unlocking the next.
+			foreach (string mission in new[] { "StartTutorialAllInOne", "Start_666", "Start_m1wh", "Harbor1", "Harbor2" })
+			{
+				if (mission != "Harbor2")
+					CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + mission, true);
+				CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_LOCK_KEY + mission, false);
+			}
 			MenuServices();
 			ChallengeMissionsScreen worlds = Ui<ChallengeMissionsScreen>("missionsSetSelection");
 			worlds.allMissions = Asset<AllChallengeMissions>("Worlds/AllWorlds");
 			Activate(worlds);
 			map = Ui<ChallengeMissionSetControler>("harborIn");
 			map.missionSet = Harbor;
-			GameObject chapter = Child(map, "chapter0");
-			for (int i = 0; i < 5; i++)
-				buttons[i] = MissionButton(chapter.transform, (i + 1).ToString());
-			map.mapRoot_primary = new[] { chapter };
+			map.mapRoot_primary = new[] { Child(map, "chapter0"), Child(map, "chapter1") };
+			for (int i = 0; i < 10; i++)
+				buttons[i] = MissionButton(map.mapRoot_primary[i / 5].transform, (i % 5 + 1).ToString());
 			spec = MissionButton(map.mapRoot_spec.transform, "0");
 			MissionButton(map.mapRoot_survival.transform, "0");
 			map.briefing = Briefing("Briefing", map);
@@ -324,11 +329,9 @@ namespace Tests
 		public void ChapterMapBriefsTheSelectedMission()
 		{
 			MapScene();
-			Assert.True(buttons[0].FinishedIcon.activeSelf);
-			Assert.True(buttons[1].UnlockIcon.activeSelf);
-			Assert.True(buttons[2].LockIcon.activeSelf);
-			Assert.True(buttons[3].LockIcon.activeSelf);
-			Assert.False(buttons[4].transform.parent.gameObject.activeSelf);
+			Assert.True(buttons[3].FinishedIcon.activeSelf);
+			Assert.True(buttons[4].UnlockIcon.activeSelf);
+			Assert.False(map.mapRoot_primary[1].activeSelf);
 			BriefingPanel briefing = map.briefing;
 			Assert.True(briefing.gameObject.activeSelf);
 			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor2"), briefing.missionSlot.mission);
@@ -336,27 +339,29 @@ namespace Tests
 			Assert.False(briefing.missionLockedButton.activeSelf);
 			Assert.Equal("300", Text(briefing.missionSlot.rewardCounter));
 			Assert.Equal("2", Text(briefing.missionSlot.energyRequired));
-			Assert.EndsWith("2 OF 4", Text(briefing.missionCounter));
+			Assert.EndsWith("5 OF 6", Text(briefing.missionCounter));
 			Assert.Equal(PredefinedColor.GetColor(PredefinedColor.COLOR.RED), briefing.missionSlot.weaponRecommendedPowerBg.color);
 
 			// A finished mission pays a tenth on replay and no XP.
-			Tap(buttons[0].clickButton);
-			Assert.True(buttons[0].SelectIcon.activeSelf);
-			Assert.False(buttons[1].SelectIcon.activeSelf);
+			Tap(buttons[3].clickButton);
+			Assert.True(buttons[3].SelectIcon.activeSelf);
+			Assert.False(buttons[4].SelectIcon.activeSelf);
 			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor1"), briefing.missionSlot.mission);
 			Assert.Equal("25", Text(briefing.missionSlot.rewardCounter));
 			Assert.Equal("0 XP", briefing.missionSlot.xpCounterLabel.text);
-			Assert.False(briefing.previousButton.activeSelf);
 			Tap(briefing.nextButton);
 			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor2"), briefing.missionSlot.mission);
 			Assert.True(briefing.previousButton.activeSelf);
 
-			// The last mission of the world is its boss: locked until the spec ops are done.
-			Tap(buttons[3].clickButton);
+			// The last mission of the world, on the next page of the map, is its boss: locked until the spec ops are done.
+			Tap(map.nextButton);
+			Assert.True(buttons[5].LockIcon.activeSelf);
+			Tap(buttons[5].clickButton);
 			Assert.False(briefing.gameObject.activeSelf);
 			Assert.True(map.bossbriefing.missionLockedButton.activeSelf);
 			Assert.False(map.bossbriefing.missionStartButton.activeSelf);
 
+			Tap(map.previousButton);
 			Tap(spec.clickButton);
 			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/HarborSpec1"), briefing.missionSlot.mission);
 			Assert.True(briefing.missionStartButton.activeSelf);
@@ -428,7 +433,8 @@ namespace Tests
 			var (warning, _) = PlayScene();
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "HarborSpec1", true);
 			map.bossbriefing.missionSlot.weaponPowerPopup = warning;
-			Tap(buttons[3].clickButton);
+			Tap(map.nextButton);
+			Tap(buttons[5].clickButton);
 			Tap(map.bossbriefing.missionSlot.playOnlyButton);
 			Tap(warning.playButton);
 			Engine.StepSeconds(4);

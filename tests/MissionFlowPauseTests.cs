@@ -24,7 +24,7 @@ namespace Tests
 			Play(PauseScreen);
 			Button("PauseButton").SendMessage("OnClick");
 			Assert.True(scene.pauseMenu.activeSelf);
-			Assert.Equal("LevelNamePrimary 1", Button("Title").GetComponent<UIText>().text);
+			Assert.Equal("LevelNamePrimary 4", Button("Title").GetComponent<UIText>().text);
 			float z = scene.player.transform.position.z;
 			Engine.StepSeconds(1f);
 			Assert.Equal(z, scene.player.transform.position.z);

@@ -16,7 +16,7 @@ namespace Tests
 		{
 			GameObject go = MissionFlowScene.Inactive("Initializer");
 			Initializer init = go.AddComponent<Initializer>();
-			init.tutorialSet = Resources.Load<ChallengeMissionSet>("Worlds/Tutorial/Tutorial");
+			init.tutorialSet = Resources.Load<ChallengeMissionSet>("Worlds/Harbor/Harbor");
 			init.tutorialMission = init.tutorialSet.missions[0];
 			go.SetActive(true);
 		}
@@ -187,7 +187,7 @@ namespace Tests
 			PersistentDataAccessors.EquipItemToSlot("pistol", "ak-47");
 			// As the briefing's Play does.
 			UserPreferences.SelectedCheckpointName = null;
-			scene = new MissionScene { missionPath = "Worlds/Tutorial/TutorialMission2", tutorialPassed = false, configure = m =>
+			scene = new MissionScene { missionPath = "Worlds/Harbor/TutorialMission2", tutorialPassed = false, configure = m =>
 			{
 				TipStartsFirst(m);
 				// The mission opens at its first fight, where the tip waits for the player.
@@ -223,7 +223,7 @@ namespace Tests
 		public void PlayerWhoGotPastTheFirstMissionKeepsHisCoins()
 		{
 			UserPreferences.SoftCurrency = 1234;
-			Resources.Load<ChallengeMission>("Worlds/Tutorial/TutorialMission2").Locked = false;
+			Resources.Load<ChallengeMission>("Worlds/Harbor/TutorialMission2").Locked = false;
 			Initializer();
 			MonoSingleton<TutorialManager>.instance.InitMachine();
 			Engine.Step();

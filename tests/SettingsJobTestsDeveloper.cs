@@ -193,7 +193,7 @@ namespace Tests
 		[Fact]
 		public void TheUpgradeGuideLeadsStepByStepAndUnlocksTheMenuOnce()
 		{
-			ObscuredPrefs.SetBool(ChallengeMission.MISSION_LOCK_KEY + "Harbor2", false);
+			ObscuredPrefs.SetBool(ChallengeMission.MISSION_LOCK_KEY + "Start_666", false);
 			Guide g = GuideScene();
 			Assert.False(g.specOps.GetComponent<BoxCollider>().enabled);
 

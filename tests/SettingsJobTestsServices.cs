@@ -50,7 +50,7 @@ namespace Tests
 			Assert.Contains("sendEvent(" + Sys_WeaponUpgrade.UpgradeBtn + ", weaponName, ak-47)", host.calls);
 
 			Restart();
-			Assert.Equal(400, Mission("Harbor/Harbor2").MainReward);
+			Assert.Equal(400, Mission("Harbor/TutorialMission2").MainReward);
 			Assert.Equal(250, Mission("Harbor/Harbor1").MainReward);
 			Assert.Equal(30, Mission("Harbor/Harbor1").XPReward);
 			Assert.Equal(30, Mission("Metro/Metro2").XPReward);

@@ -72,7 +72,7 @@ namespace Tests
 
 			Assert.Equal(new[] { "MiniSplashScene", "SplashScene", "TutorialMission1", "SharedScene" }, Engine.LoadedScenes);
 			Assert.Empty(Engine.Exceptions);
-			Assert.Same(Resources.Load<ChallengeMission>("Worlds/Tutorial/TutorialMission1"), ChallengeBalance.instance.currentMission);
+			Assert.Same(Resources.Load<ChallengeMission>("Worlds/Harbor/TutorialMission1"), ChallengeBalance.instance.currentMission);
 			Assert.Equal("TutorialMission1", UserPreferences.ChallengeMissionLevelName);
 			Assert.Equal(4000, (int)UserPreferences.SoftCurrency);
 			Assert.Equal("glock", ObscuredPrefs.GetString("weapon"));
@@ -214,14 +214,14 @@ namespace Tests
 			BundleDownloadManager manager = Make("BundleDownloadManager", typeof(BundleDownloadManager)).GetComponent<BundleDownloadManager>();
 			manager.StartCoroutine(manager.Initialize());
 			Assert.True(Engine.StepUntil(() => AssetBundleManager.Initialized, 600));
-			ChallengeMissionSet world = Resources.Load<ChallengeMissionSet>("Worlds/Tutorial/Tutorial");
+			ChallengeMissionSet world = Resources.Load<ChallengeMissionSet>("Worlds/Desert/Desert");
 			int asked = BundleRequests;
 
 			manager.PreloadWorld(world);
 			Assert.True(Engine.StepUntil(() => !manager.preloadingWorld && AssetBundleManager.CheckProgress() == -1, 600));
 
-			Assert.Equal(3, manager.preloadingWorldCountDownloaded);
-			Assert.Equal(3, BundleRequests - asked);
+			Assert.Equal(2, manager.preloadingWorldCountDownloaded);
+			Assert.Equal(2, BundleRequests - asked);
 			foreach (ChallengeMission mission in world.GetAllMissions())
 			{
 				Assert.True(AssetBundleManager.IsBundleCached(mission.sceneName.ToLower()));
@@ -229,8 +229,8 @@ namespace Tests
 
 			manager.PreloadWorld(world);
 			Assert.True(Engine.StepUntil(() => !manager.preloadingWorld, 600));
-			Assert.Equal(3, manager.preloadingWorldCountDownloaded);
-			Assert.Equal(3, BundleRequests - asked);
+			Assert.Equal(2, manager.preloadingWorldCountDownloaded);
+			Assert.Equal(2, BundleRequests - asked);
 		}
 	}
 }
