@@ -34,7 +34,8 @@ namespace Tests
 		/// <summary>
 		/// Game statics that keep a value for the rest of the process: the instant-delivery price per minute,
 		/// cached at its first read, the boost price and cooldown, which only the mission scene's load
-		/// (ChallengeBalance.OnLevelWasLoaded) clears, and the developer panel's start balance multiplier.
+		/// (ChallengeBalance.OnLevelWasLoaded) clears, the developer panel's start balance multiplier, and the
+		/// menu tutorial popups' "one is showing" flag.
 		/// Each test starts with them as a new process does.
 		/// </summary>
 		private static readonly System.Reflection.FieldInfo[] processStatics =
@@ -44,6 +45,7 @@ namespace Tests
 			typeof(PowerupButton).GetField("boostUsePrice"),
 			typeof(PowerupButton).GetField("boostCooldownLeft"),
 			typeof(DeveloperModeUi).GetField("startBalanceMultiplier"),
+			typeof(PopupsHelper.MenuTutorialPopupsQueue).GetField("_isAnyPopupShown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
 		};
 		private static readonly object[] processStartValues = Array.ConvertAll(processStatics, field => field.GetValue(null));
 

@@ -266,6 +266,7 @@ namespace Tests
 	{
 		ChallengeMissionSetControler map;
 		ChallengeMissionButton[] buttons = new ChallengeMissionButton[10];
+		MenuTutorialPopup tutorialPopup;
 		ChallengeMissionButton spec;
 
 		ChallengeMissionButton MissionButton(Component root, string name)
@@ -287,6 +288,9 @@ namespace Tests
 				CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_LOCK_KEY + mission, false);
 			}
 			MenuServices();
+			tutorialPopup = Ui<MenuTutorialPopup>("MenuTutorialPopup");
+			tutorialPopup.okButton.AddComponent<UISprite>();
+			Activate(tutorialPopup);
 			ChallengeMissionsScreen worlds = Ui<ChallengeMissionsScreen>("missionsSetSelection");
 			worlds.allMissions = Asset<AllChallengeMissions>("Worlds/AllWorlds");
 			Activate(worlds);
@@ -372,20 +376,15 @@ namespace Tests
 		[Fact]
 		public void AMissionFirstShownUnlockedBringsUpItsPopupOnce()
 		{
-			// The saved progress comes before the world's data loads, as in the game.
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor1", true);
-			Harbor.specOps[0].popupOnFirstUnlock = MenuTutorialPopup.MenuTutorialPopupType.firstSpecOps;
-			MenuTutorialPopup popup = Ui<MenuTutorialPopup>("MenuTutorialPopup");
-			popup.okButton.AddComponent<UISprite>();
-			Activate(popup);
+			// The spec op opened by Harbor1 brings up its first-unlock popup.
 			MapScene();
-			Assert.True(popup.gameObject.activeSelf);
-			Tap(popup.okButton);
+			Assert.True(tutorialPopup.gameObject.activeSelf);
+			Tap(tutorialPopup.okButton);
 			Engine.StepSeconds(0.5f);
-			Assert.False(popup.gameObject.activeSelf);
+			Assert.False(tutorialPopup.gameObject.activeSelf);
 			map.gameObject.SetActive(false);
 			map.gameObject.SetActive(true);
-			Assert.False(popup.gameObject.activeSelf);
+			Assert.False(tutorialPopup.gameObject.activeSelf);
 			Assert.Empty(Engine.Exceptions);
 		}
 
