@@ -22,7 +22,7 @@ namespace UnityEngine
 		static bool s_QuitPending;
 
 		/// <summary>Unscaled length of one frame in seconds (default 1/30 s).</summary>
-		public static float FrameDeltaTime = 1f / 30f;
+		const float FrameDeltaTime = 1f / 30f;
 
 		/// <summary>True after Application.Quit() was called.</summary>
 		public static bool QuitRequested { get; internal set; }
@@ -40,16 +40,6 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by game code that the engine called (messages, coroutines,
 		/// Invoke, SendMessage). They are logged and the frame goes on, as in the engine.</summary>
 		public static readonly List<Exception> Exceptions = new List<Exception>();
-
-		/// <summary>When true, an exception thrown by game code that the engine called is rethrown
-		/// out of Step (or out of the call that ran the message) instead of only being logged.</summary>
-		public static bool RethrowExceptions;
-
-		/// <summary>Whether a frame is running right now.</summary>
-		public static bool InFrame
-		{
-			get { return s_InFrame; }
-		}
 
 		/// <summary>Points Application.persistentDataPath (and the PlayerPrefs file) at another folder;
 		/// PlayerPrefs are read again from there.</summary>
@@ -187,8 +177,6 @@ namespace UnityEngine
 		{
 			Exceptions.Add(e);
 			Debug.LogException(e);
-			if (RethrowExceptions)
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
 		}
 
 		internal static void CallMessage(Object target, string message)
@@ -205,12 +193,6 @@ namespace UnityEngine
 			if (paused)
 				PlayerPrefs.Save();
 			SendToAll("OnApplicationPause", paused);
-		}
-
-		/// <summary>Sends OnApplicationFocus(focused) to every active behaviour.</summary>
-		public static void Focus(bool focused)
-		{
-			SendToAll("OnApplicationFocus", focused);
 		}
 
 		internal static void SendToAll(string message, object value)
