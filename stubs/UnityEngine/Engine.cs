@@ -594,43 +594,34 @@ namespace UnityEngine
 		{
 			bool wasInFrame = s_InFrame;
 			s_InFrame = false;
-			bool rethrow = RethrowExceptions;
-			RethrowExceptions = false;
-			try
+			for (int pass = 0; pass < 3; pass++)
 			{
-				for (int pass = 0; pass < 3; pass++)
+				GameObject[] all = LiveGameObjects();
+				if (all.Length == 0)
+					break;
+				foreach (GameObject go in all)
 				{
-					GameObject[] all = LiveGameObjects();
-					if (all.Length == 0)
-						break;
-					foreach (GameObject go in all)
+					if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
 					{
-						if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
+						try
 						{
-							try
-							{
-								DestroyGameObject(go);
-							}
-							catch (Exception e)
-							{
-								Debug.LogException(e);
-							}
+							DestroyGameObject(go);
+						}
+						catch (Exception e)
+						{
+							Debug.LogException(e);
 						}
 					}
 				}
-				foreach (GameObject go in s_GameObjects)
-				{
-					foreach (Component c in go.m_Components)
-						c.m_Destroyed = true;
-					go.m_Destroyed = true;
-				}
-				foreach (ScriptableObject so in s_ScriptableObjects)
-					so.m_Destroyed = true;
 			}
-			finally
+			foreach (GameObject go in s_GameObjects)
 			{
-				RethrowExceptions = rethrow;
+				foreach (Component c in go.m_Components)
+					c.m_Destroyed = true;
+				go.m_Destroyed = true;
 			}
+			foreach (ScriptableObject so in s_ScriptableObjects)
+				so.m_Destroyed = true;
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_ScriptableObjects.Clear();
