@@ -36,11 +36,6 @@ public class AnimationStateController : MonoBehaviour
 	/// </summary>
 	public string currentAnimation { get; private set; }
 
-	/// <summary>
-	/// The weapons whose animations are kept; null while none were unloaded.
-	/// </summary>
-	public string[] loadedWeapons { get; private set; }
-
 	public string stateKind { get { return kind; } set { Change(ref kind, value); } }
 	public string stateWeapon { get { return weapon; } set { Change(ref weapon, value); } }
 	public string statePosture { get { return posture; } set { Change(ref posture, value); } }
@@ -194,11 +189,10 @@ public class AnimationStateController : MonoBehaviour
 
 	/// <summary>
 	/// Only the given weapons' animations are needed from now on. Clips take no memory here, so
-	/// this records which weapons they are.
+	/// there is nothing to unload.
 	/// </summary>
 	public void UnloadAnimationsExceptWeapons(string[] weapons)
 	{
-		loadedWeapons = weapons;
 	}
 
 	private void SetPlayingSpeed(float stateSpeed)

@@ -4,7 +4,8 @@ public enum CameraBehavior
 	/// NotSet is 0, so an unassigned CameraBehavior reads as NotSet.
 	/// </summary>
 	NotSet,
-	None = NotSet, Detect = NotSet, // older names of NotSet that callers still use
+	None = NotSet,
+	Detect = NotSet,
     RequirementsNotMet,
     EditorMouse,
     AndroidCompass,

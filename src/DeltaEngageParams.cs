@@ -12,6 +12,13 @@ public class DeltaEngageParams
 	{
 		value = parameters ?? new Dictionary<string, object>();
 		this.areCached = areCached;
+		engageShowPopup = MenuTutorialPopup.MenuTutorialPopupType.NO_POPUP;
+		promoPercentage = -1;
+		oneEnergyRefillTimeInMins = -1;
+		energyRefillPrice = -1;
+		playerHealth = -1f;
+		headshotBonus = -1;
+		numEaglesForUpgradeDeliveryMinute = -1f;
 		object action;
 		if (value.TryGetValue("engageAction", out action))
 		{
@@ -29,7 +36,7 @@ public class DeltaEngageParams
 
 	public string statusCode { get; set; }
 	public string engageAction { get; set; }
-	public MenuTutorialPopup.MenuTutorialPopupType engageShowPopup { get; set; } = MenuTutorialPopup.MenuTutorialPopupType.NO_POPUP;
+	public MenuTutorialPopup.MenuTutorialPopupType engageShowPopup { get; set; }
 
 	public string messageHead { get; set; }
 	public string messageBody { get; set; }
@@ -46,10 +53,10 @@ public class DeltaEngageParams
 	public int currencyAmount { get; set; }
 	public int duration { get; set; }
 
-	public int promoPercentage { get; set; } = -1;
-	public int oneEnergyRefillTimeInMins { get; set; } = -1;
-	public int energyRefillPrice { get; set; } = -1;
-	public float playerHealth { get; set; } = -1f;
-	public int headshotBonus { get; set; } = -1;
-	public float numEaglesForUpgradeDeliveryMinute { get; set; } = -1f;
+	public int promoPercentage { get; set; }
+	public int oneEnergyRefillTimeInMins { get; set; }
+	public int energyRefillPrice { get; set; }
+	public float playerHealth { get; set; }
+	public int headshotBonus { get; set; }
+	public float numEaglesForUpgradeDeliveryMinute { get; set; }
 }

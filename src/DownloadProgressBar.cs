@@ -1,7 +1,6 @@
 using AssetBundles;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using DoubleLabel = UIDoubleLabel;
 
 
 // Display downloading bundles information

@@ -13,19 +13,49 @@ public class Evt : EvtBase<EvtDelegate>
     }
 
     // The typed forms called on Evt go to the table of their own delegate shape, as Evt<T...> does.
-    public static void Register<T1>(string eventName, EvtDelegate<T1> listener) { EvtBase<EvtDelegate<T1>>.Register(eventName, listener); }
-    public static void Unregister<T1>(string eventName, EvtDelegate<T1> listener) { EvtBase<EvtDelegate<T1>>.Unregister(eventName, listener); }
-    public static void Register<T1, T2, T3, T4>(string eventName, EvtDelegate<T1, T2, T3, T4> listener) { EvtBase<EvtDelegate<T1, T2, T3, T4>>.Register(eventName, listener); }
-    public static void Unregister<T1, T2, T3, T4>(string eventName, EvtDelegate<T1, T2, T3, T4> listener) { EvtBase<EvtDelegate<T1, T2, T3, T4>>.Unregister(eventName, listener); }
-    public static void Dispatch<T1>(string eventName, T1 arg) { Evt<T1>.Dispatch(eventName, arg); }
-    public static void Dispatch<T1, T2>(string eventName, T1 arg1, T2 arg2) { Evt<T1, T2>.Dispatch(eventName, arg1, arg2); }
+    public static void Register<T1>(string eventName, EvtDelegate<T1> listener)
+    {
+        EvtBase<EvtDelegate<T1>>.Register(eventName, listener);
+    }
+
+    public static void Unregister<T1>(string eventName, EvtDelegate<T1> listener)
+    {
+        EvtBase<EvtDelegate<T1>>.Unregister(eventName, listener);
+    }
+
+    public static void Register<T1, T2, T3, T4>(string eventName, EvtDelegate<T1, T2, T3, T4> listener)
+    {
+        EvtBase<EvtDelegate<T1, T2, T3, T4>>.Register(eventName, listener);
+    }
+
+    public static void Unregister<T1, T2, T3, T4>(string eventName, EvtDelegate<T1, T2, T3, T4> listener)
+    {
+        EvtBase<EvtDelegate<T1, T2, T3, T4>>.Unregister(eventName, listener);
+    }
+
+    public static void Dispatch<T1>(string eventName, T1 arg)
+    {
+        Evt<T1>.Dispatch(eventName, arg);
+    }
+
+    public static void Dispatch<T1, T2>(string eventName, T1 arg1, T2 arg2)
+    {
+        Evt<T1, T2>.Dispatch(eventName, arg1, arg2);
+    }
 }
 
 public class Evt<T1> : EvtBase<EvtDelegate<T1>>
 {
     // A listener of type T1 itself (Evt<EvtDelegate>.Register(name, method)) goes to T1's own table.
-    public static void Register(string eventName, T1 listener) { EvtBase<T1>.Register(eventName, listener); }
-    public static void Unregister(string eventName, T1 listener) { EvtBase<T1>.Unregister(eventName, listener); }
+    public static void Register(string eventName, T1 listener)
+    {
+        EvtBase<T1>.Register(eventName, listener);
+    }
+
+    public static void Unregister(string eventName, T1 listener)
+    {
+        EvtBase<T1>.Unregister(eventName, listener);
+    }
 
     public static void Dispatch(string eventName, T1 arg)
     {

@@ -7,8 +7,12 @@ public class GameEventCollection
     // Event indices of the purchases made from a level (sent with EventSend_level).
     public static class GECLevels
     {
-        public const int purchase_progressreset_1_eagles = 26, purchase_progressreset_10_eagles = 27, purchase_progressreset_50_eagles = 28;
-        public const int PurchaseEnergy_1_eagles = 29, PurchaseEnergy_10_eagles = 30, PurchaseEnergy_50_eagles = 31;
+        public const int purchase_progressreset_1_eagles = 26;
+        public const int purchase_progressreset_10_eagles = 27;
+        public const int purchase_progressreset_50_eagles = 28;
+        public const int PurchaseEnergy_1_eagles = 29;
+        public const int PurchaseEnergy_10_eagles = 30;
+        public const int PurchaseEnergy_50_eagles = 31;
     }
 
     public GameEventCollection()

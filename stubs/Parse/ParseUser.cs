@@ -3,11 +3,8 @@ namespace Parse
 {
 	public class ParseUser
 	{
-		private static ParseUser currentUser;
-
 		public static void LogOut()
 		{
-			currentUser = null;
 		}
 	}
 }
