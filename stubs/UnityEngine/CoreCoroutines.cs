@@ -54,10 +54,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -77,51 +73,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_WaitUntil;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			m_WaitUntil = Time.realtimeSinceStartup + time;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return Time.realtimeSinceStartup < m_WaitUntil; }
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			m_Predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !m_Predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			m_Predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return m_Predicate(); }
-		}
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_IsDone;
@@ -138,15 +89,11 @@ namespace UnityEngine
 			get { return m_Progress; }
 		}
 
-		public int priority { get; set; }
-
 		public bool allowSceneActivation
 		{
 			get { return m_AllowSceneActivation; }
 			set { m_AllowSceneActivation = value; }
 		}
-
-		public event Action<AsyncOperation> completed;
 
 		internal void Complete()
 		{
@@ -154,8 +101,6 @@ namespace UnityEngine
 				return;
 			m_IsDone = true;
 			m_Progress = 1f;
-			if (completed != null)
-				completed(this);
 		}
 	}
 
