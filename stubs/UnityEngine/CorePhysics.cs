@@ -1,16 +1,9 @@
-// Stand-in for the Unity engine: Physics queries (Raycast, RaycastAll, OverlapSphere) against box, sphere and mesh-bounds colliders.
+// Stand-in for the Unity engine: Physics queries (Raycast, OverlapSphere) against box, sphere and mesh-bounds colliders.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction
-	{
-		UseGlobal = 0,
-		Ignore = 1,
-		Collide = 2
-	}
-
 	public struct Ray
 	{
 		Vector3 m_Origin;
@@ -25,13 +18,11 @@ namespace UnityEngine
 		public Vector3 origin
 		{
 			get { return m_Origin; }
-			set { m_Origin = value; }
 		}
 
 		public Vector3 direction
 		{
 			get { return m_Direction; }
-			set { m_Direction = value.normalized; }
 		}
 
 		public Vector3 GetPoint(float distance)
@@ -52,31 +43,20 @@ namespace UnityEngine
 		internal float m_Distance;
 		internal Collider m_Collider;
 
-		public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+		public Vector3 point { get { return m_Point; } }
+		public Vector3 normal { get { return m_Normal; } }
+		public float distance { get { return m_Distance; } }
 		public Collider collider { get { return m_Collider; } }
-		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 	}
 
 	public class Collider : Component
 	{
 		internal bool m_Enabled = true;
-		public bool isTrigger;
-		public PhysicMaterial sharedMaterial;
-		public PhysicMaterial material;
-		public float contactOffset = 0.01f;
 
 		public bool enabled
 		{
 			get { return m_Enabled; }
 			set { m_Enabled = value; }
-		}
-
-		public Rigidbody attachedRigidbody
-		{
-			get { return m_GameObject != null ? m_GameObject.GetComponentInParent<Rigidbody>() : null; }
 		}
 
 		// The collider's shape in its own space as a box (center, half extents); null if it has none.
@@ -103,13 +83,6 @@ namespace UnityEngine
 				}
 				return b;
 			}
-		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 position)
-		{
-			Bounds b = bounds;
-			Vector3 min = b.min, max = b.max;
-			return new Vector3(Mathf.Clamp(position.x, min.x, max.x), Mathf.Clamp(position.y, min.y, max.y), Mathf.Clamp(position.z, min.z, max.z));
 		}
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -282,27 +255,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		public float height = 2f;
-		public int direction = 1;
-
-		internal override bool LocalBox(out Vector3 c, out Vector3 extents)
-		{
-			c = center;
-			float h = Math.Max(height * 0.5f, radius);
-			extents = new Vector3(direction == 0 ? h : radius, direction == 1 ? h : radius, direction == 2 ? h : radius);
-			return true;
-		}
-	}
-
 	/// <summary>Hit-tested as the box of its mesh's vertices.</summary>
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 
 		internal override bool LocalBox(out Vector3 c, out Vector3 extents)
 		{
@@ -325,25 +281,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class PhysicMaterial : Object
-	{
-		public float bounciness;
-		public float dynamicFriction = 0.6f;
-		public float staticFriction = 0.6f;
-	}
-
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-		public static bool queriesHitTriggers { get; set; } = true;
-
-		static List<Collider> Colliders(int layerMask, QueryTriggerInteraction q)
+		static List<Collider> Colliders(int layerMask)
 		{
-			bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
 			List<Collider> list = new List<Collider>();
 			foreach (GameObject go in Engine.LiveGameObjects())
 			{
@@ -352,39 +295,23 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 				{
 					Collider col = c as Collider;
-					if (col != null && !col.m_Destroyed && col.m_Enabled && (triggers || !col.isTrigger))
+					if (col != null && !col.m_Destroyed && col.m_Enabled)
 						list.Add(col);
 				}
 			}
 			return list;
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			List<RaycastHit> hits = new List<RaycastHit>();
-			if (ray.direction.sqrMagnitude < 1e-12f)
-				return hits.ToArray();
-			foreach (Collider c in Colliders(layerMask, queryTriggerInteraction))
-			{
-				RaycastHit h;
-				if (c.Raycast(ray, out h, maxDistance))
-					hits.Add(h);
-			}
-			return hits.ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			hitInfo = default(RaycastHit);
 			bool found = false;
-			foreach (RaycastHit h in RaycastAll(ray, maxDistance, layerMask, queryTriggerInteraction))
+			if (ray.direction.sqrMagnitude < 1e-12f)
+				return false;
+			foreach (Collider c in Colliders(layerMask))
 			{
-				if (!found || h.m_Distance < hitInfo.m_Distance)
+				RaycastHit h;
+				if (c.Raycast(ray, out h, maxDistance) && (!found || h.m_Distance < hitInfo.m_Distance))
 				{
 					hitInfo = h;
 					found = true;
@@ -393,57 +320,15 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			RaycastHit h;
-			return Raycast(ray, out h, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			RaycastHit h;
-			return Raycast(new Ray(origin, direction), out h, maxDistance, layerMask, queryTriggerInteraction);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit h;
-			return Linecast(start, end, out h, layerMask);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-		{
-			Vector3 d = end - start;
-			return Raycast(new Ray(start, d), out hitInfo, d.magnitude, layerMask);
-		}
-
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
 		{
 			List<Collider> list = new List<Collider>();
-			foreach (Collider c in Colliders(layerMask, queryTriggerInteraction))
+			foreach (Collider c in Colliders(layerMask))
 			{
 				if (c.OverlapsSphere(position, radius))
 					list.Add(c);
 			}
 			return list.ToArray();
-		}
-
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
-		{
-			return OverlapSphere(position, radius, layerMask).Length > 0;
-		}
-
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-		{
-		}
-
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-		{
 		}
 	}
 }
