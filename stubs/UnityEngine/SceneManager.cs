@@ -5,10 +5,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 }
 
 namespace UnityEngine.SceneManagement
@@ -33,70 +30,9 @@ namespace UnityEngine.SceneManagement
 			get { return SceneManager.DataFor(m_Handle); }
 		}
 
-		public int handle
-		{
-			get { return m_Handle; }
-		}
-
 		public string name
 		{
 			get { SceneManager.SceneData d = Data; return d != null ? d.Name : null; }
-		}
-
-		public string path
-		{
-			get { SceneManager.SceneData d = Data; return d != null ? "Assets/Scenes/" + d.Name + ".unity" : null; }
-		}
-
-		public int buildIndex
-		{
-			get { SceneManager.SceneData d = Data; return d != null ? d.BuildIndex : -1; }
-		}
-
-		public bool isLoaded
-		{
-			get { SceneManager.SceneData d = Data; return d != null && d.Loaded; }
-		}
-
-		public bool IsValid()
-		{
-			return Data != null;
-		}
-
-		public int rootCount
-		{
-			get { return GetRootGameObjects().Length; }
-		}
-
-		public GameObject[] GetRootGameObjects()
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.LiveGameObjects())
-			{
-				if (go.m_Transform.m_Parent == null && go.m_SceneHandle == m_Handle && !go.m_DontDestroyOnLoad)
-					list.Add(go);
-			}
-			return list.ToArray();
-		}
-
-		public static bool operator ==(Scene a, Scene b)
-		{
-			return a.m_Handle == b.m_Handle;
-		}
-
-		public static bool operator !=(Scene a, Scene b)
-		{
-			return a.m_Handle != b.m_Handle;
-		}
-
-		public override bool Equals(object other)
-		{
-			return other is Scene && ((Scene)other).m_Handle == m_Handle;
-		}
-
-		public override int GetHashCode()
-		{
-			return m_Handle;
 		}
 	}
 
@@ -113,7 +49,6 @@ namespace UnityEngine.SceneManagement
 			internal int Handle;
 			internal string Name;
 			internal int BuildIndex;
-			internal bool Loaded;
 		}
 
 		sealed class PendingLoad
@@ -133,8 +68,6 @@ namespace UnityEngine.SceneManagement
 		static readonly List<string> s_AutoAdded = new List<string>();
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
 		static SceneManager()
 		{
@@ -157,11 +90,6 @@ namespace UnityEngine.SceneManagement
 			get { return s_LoadingHandle != 0 ? s_LoadingHandle : (s_Active != null ? s_Active.Handle : 0); }
 		}
 
-		internal static bool HasPendingLoads
-		{
-			get { return s_Pending.Count > 0; }
-		}
-
 		static SceneData NewScene(string name)
 		{
 			SceneData d = new SceneData();
@@ -175,7 +103,6 @@ namespace UnityEngine.SceneManagement
 				index = Engine.BuildScenes.Count - 1;
 			}
 			d.BuildIndex = index;
-			d.Loaded = true;
 			s_All[d.Handle] = d;
 			return d;
 		}
@@ -193,7 +120,6 @@ namespace UnityEngine.SceneManagement
 			first.Handle = s_NextHandle++;
 			first.Name = "";
 			first.BuildIndex = -1;
-			first.Loaded = true;
 			s_All[first.Handle] = first;
 			s_Loaded.Add(first);
 			s_Active = first;
@@ -204,50 +130,9 @@ namespace UnityEngine.SceneManagement
 			get { return s_Loaded.Count; }
 		}
 
-		public static int sceneCountInBuildSettings
-		{
-			get { return Engine.BuildScenes.Count; }
-		}
-
 		public static Scene GetActiveScene()
 		{
 			return new Scene(s_Active.Handle);
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			SceneData d = DataFor(scene.m_Handle);
-			if (d == null || !d.Loaded)
-				return false;
-			Scene old = GetActiveScene();
-			s_Active = d;
-			if (activeSceneChanged != null)
-				activeSceneChanged(old, scene);
-			return true;
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			if (index < 0 || index >= s_Loaded.Count)
-				throw new ArgumentException("Invalid scene index");
-			return new Scene(s_Loaded[index].Handle);
-		}
-
-		public static Scene GetSceneByName(string name)
-		{
-			foreach (SceneData d in s_Loaded)
-			{
-				if (d.Name == name)
-					return new Scene(d.Handle);
-			}
-			return new Scene(0);
-		}
-
-		static string NameForIndex(int index)
-		{
-			if (index < 0 || index >= Engine.BuildScenes.Count)
-				throw new ArgumentException("Scene with build index " + index + " is not in the build settings (Engine.BuildScenes).");
-			return Engine.BuildScenes[index];
 		}
 
 		public static void LoadScene(string sceneName)
@@ -264,16 +149,6 @@ namespace UnityEngine.SceneManagement
 			s_Pending.Add(p);
 		}
 
-		public static void LoadScene(int sceneBuildIndex)
-		{
-			LoadScene(NameForIndex(sceneBuildIndex), LoadSceneMode.Single);
-		}
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			LoadScene(NameForIndex(sceneBuildIndex), mode);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{
 			return LoadSceneAsync(sceneName, LoadSceneMode.Single);
@@ -288,55 +163,6 @@ namespace UnityEngine.SceneManagement
 			p.RequestFrame = Time.frameCount;
 			s_Pending.Add(p);
 			return p.Operation;
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-		{
-			return LoadSceneAsync(NameForIndex(sceneBuildIndex), LoadSceneMode.Single);
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			return LoadSceneAsync(NameForIndex(sceneBuildIndex), mode);
-		}
-
-		public static bool UnloadScene(string sceneName)
-		{
-			SceneData d = null;
-			foreach (SceneData s in s_Loaded)
-			{
-				if (s.Name == sceneName)
-					d = s;
-			}
-			if (d == null || s_Loaded.Count < 2)
-				return false;
-			Unload(d);
-			return true;
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			AsyncOperation op = new AsyncOperation();
-			if (UnloadScene(sceneName))
-				op.Complete();
-			else
-				return null;
-			return op;
-		}
-
-		static void Unload(SceneData d)
-		{
-			foreach (GameObject go in Engine.LiveGameObjects())
-			{
-				if (go.m_Transform.m_Parent == null && go.m_SceneHandle == d.Handle && !go.m_DontDestroyOnLoad)
-					Engine.DestroyNow(go);
-			}
-			d.Loaded = false;
-			s_Loaded.Remove(d);
-			if (ReferenceEquals(s_Active, d) && s_Loaded.Count > 0)
-				s_Active = s_Loaded[0];
-			if (sceneUnloaded != null)
-				sceneUnloaded(new Scene(d.Handle));
 		}
 
 		// Loads requested with LoadScene: at the frame's end (atFrameStart false) or, for requests made
@@ -388,24 +214,15 @@ namespace UnityEngine.SceneManagement
 					if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad)
 						Engine.DestroyNow(go);
 				}
-				foreach (SceneData old in s_Loaded.ToArray())
-				{
-					old.Loaded = false;
-					s_Loaded.Remove(old);
-					if (sceneUnloaded != null)
-						sceneUnloaded(new Scene(old.Handle));
-				}
+				s_Loaded.Clear();
 			}
 			SceneData d = NewScene(name);
 			s_Loaded.Add(d);
 			Scene scene = new Scene(d.Handle);
 			if (mode == LoadSceneMode.Single)
 			{
-				SceneData old = s_Active;
 				s_Active = d;
 				Time.LevelLoaded();
-				if (activeSceneChanged != null && old != null)
-					activeSceneChanged(new Scene(old.Handle), scene);
 			}
 			Engine.LoadedScenes.Add(name);
 			int saved = s_LoadingHandle;
