@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	/// <summary>Calls go to the public method of the same name on the wrapped host object by
 	/// reflection (a registered System.Type means its static methods).</summary>
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		internal object m_Host;
 		internal string m_ClassName;
@@ -30,16 +30,6 @@ namespace UnityEngine
 			m_ClassName = className;
 		}
 
-		/// <summary>Makes the Java object of the named class: the registered host of that class, when the
-		/// host is a System.Type, is constructed with the arguments; else the host itself is used.</summary>
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			m_ClassName = className;
-			object host = AndroidJavaClass.HostFor(className);
-			Type t = host as Type;
-			m_Host = t != null ? Activator.CreateInstance(t, args ?? new object[0]) : host;
-		}
-
 		public void Call(string methodName, params object[] args)
 		{
 			CallOn(m_Host, methodName, args);
@@ -50,28 +40,9 @@ namespace UnityEngine
 			return Wrap<ReturnType>(CallOn(m_Host, methodName, args));
 		}
 
-		public void CallStatic(string methodName, params object[] args)
-		{
-			CallOn(m_Host, methodName, args);
-		}
-
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
 			return Wrap<ReturnType>(CallOn(m_Host, methodName, args));
-		}
-
-		public FieldType Get<FieldType>(string fieldName)
-		{
-			return Wrap<FieldType>(GetMember(m_Host, fieldName));
-		}
-
-		public FieldType GetStatic<FieldType>(string fieldName)
-		{
-			return Wrap<FieldType>(GetMember(m_Host, fieldName));
-		}
-
-		public void Dispose()
-		{
 		}
 
 		object CallOn(object host, string methodName, object[] args)
@@ -105,20 +76,6 @@ namespace UnityEngine
 				}
 			}
 			throw new AndroidJavaException("java.lang.NoSuchMethodError: no method " + methodName + " with " + args.Length + " arguments in " + m_ClassName);
-		}
-
-		static object GetMember(object host, string name)
-		{
-			Type t = host as Type ?? host.GetType();
-			object target = host is Type ? null : host;
-			BindingFlags flags = BindingFlags.Public | BindingFlags.Static | (target != null ? BindingFlags.Instance : 0);
-			FieldInfo f = t.GetField(name, flags);
-			if (f != null)
-				return f.GetValue(f.IsStatic ? null : target);
-			PropertyInfo p = t.GetProperty(name, flags);
-			if (p != null)
-				return p.GetValue(target);
-			throw new AndroidJavaException("java.lang.NoSuchFieldError: " + name);
 		}
 
 		static bool TryConvert(object value, Type to, out object result)
