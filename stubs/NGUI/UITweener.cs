@@ -38,13 +38,6 @@ public abstract class UITweener : MonoBehaviour
 		get { return (duration > 0f ? 1f / duration : 1000f) * mDirection; }
 	}
 
-	/// <summary>Progress of the run, 0 to 1.</summary>
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
 	protected virtual void Update()
 	{
 		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
@@ -114,11 +107,6 @@ public abstract class UITweener : MonoBehaviour
 		EventDelegate.Set(onFinished, del);
 	}
 
-	public void AddOnFinished(EventDelegate.Callback del)
-	{
-		EventDelegate.Add(onFinished, del);
-	}
-
 	public void Sample(float factor, bool isFinished)
 	{
 		float v = Mathf.Clamp01(factor);
@@ -129,11 +117,6 @@ public abstract class UITweener : MonoBehaviour
 	public void PlayForward()
 	{
 		Play(true);
-	}
-
-	public void PlayReverse()
-	{
-		Play(false);
 	}
 
 	/// <summary>Plays from where it stands toward the end (forward) or the start.</summary>
