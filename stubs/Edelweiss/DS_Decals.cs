@@ -1,4 +1,4 @@
-// Stand-in for the Edelweiss decal system: DS_Decals, the decals object with its UV rectangles; it keeps the last mesh handed to it and draws nothing.
+// Stand-in for the Edelweiss decal system: DS_Decals, the decals object with its UV rectangles; it draws nothing.
 using UnityEngine;
 
 namespace Edelweiss.DecalSystem
@@ -8,8 +8,6 @@ namespace Edelweiss.DecalSystem
 		[SerializeField]
 		private UVRectangle[] uvRectangles = new UVRectangle[0];
 
-		public DecalsMesh lastDecalsMesh;
-
 		public UVRectangle[] CurrentUvRectangles
 		{
 			get { return uvRectangles; }
@@ -17,7 +15,6 @@ namespace Edelweiss.DecalSystem
 
 		public void UpdateDecalsMeshes(DecalsMesh decalsMesh)
 		{
-			lastDecalsMesh = decalsMesh;
 		}
 	}
 
@@ -25,6 +22,5 @@ namespace Edelweiss.DecalSystem
 	public class UVRectangle
 	{
 		public string name;
-		public Rect rectangle;
 	}
 }
