@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		int m_Samples;
-		int m_Channels = 1;
 		int m_Frequency = 44100;
 
 		public AudioClip() { }
@@ -23,22 +22,14 @@ namespace UnityEngine
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.m_Samples = lengthSamples;
-			clip.m_Channels = channels;
 			clip.m_Frequency = frequency;
 			return clip;
 		}
 
 		public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
-		public int samples { get { return m_Samples; } }
-		public int channels { get { return m_Channels; } }
-		public int frequency { get { return m_Frequency; } }
 	}
 
-	public class AudioBehaviour : Behaviour
-	{
-	}
-
-	public class AudioListener : AudioBehaviour
+	public class AudioListener : Behaviour
 	{
 		public static float volume = 1f;
 		public static bool pause;
@@ -46,20 +37,14 @@ namespace UnityEngine
 
 	/// Play starts the clip at Time.unscaledTime (audio ignores timeScale); it stops being played once its length (scaled by pitch) has
 	/// passed unless it loops. PlayOneShot keeps isPlaying true for the shot's length.
-	public class AudioSource : AudioBehaviour
+	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
 		public bool mute;
-		public bool playOnAwake = true;
 		public bool ignoreListenerVolume;
-		public bool ignoreListenerPause;
-		public float spatialBlend;
-		public float minDistance = 1f;
-		public float maxDistance = 500f;
-		public int priority = 128;
 
 		bool m_Playing;
 		bool m_Paused;
@@ -127,17 +112,6 @@ namespace UnityEngine
 			m_PendingStart = 0f;
 		}
 
-		public void Play(ulong delay)
-		{
-			Play();
-		}
-
-		public void PlayDelayed(float delay)
-		{
-			Play();
-			m_StartClock += delay;
-		}
-
 		public void PlayOneShot(AudioClip clip)
 		{
 			PlayOneShot(clip, 1f);
@@ -163,21 +137,6 @@ namespace UnityEngine
 			if (!m_Playing || m_Paused) return;
 			m_PausedPosition = Position;
 			m_Paused = true;
-		}
-
-		public void UnPause()
-		{
-			if (!m_Paused) return;
-			m_Paused = false;
-			m_StartClock = Time.unscaledTime - (Rate > 0f ? m_PausedPosition / Rate : 0f);
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
-		{
 		}
 	}
 }
