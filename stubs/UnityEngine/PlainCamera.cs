@@ -20,13 +20,6 @@ namespace UnityEngine
 		Area = 3
 	}
 
-	public enum LightShadows
-	{
-		None = 0,
-		Hard = 1,
-		Soft = 2
-	}
-
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
@@ -41,8 +34,6 @@ namespace UnityEngine
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public Shader replacementShader;
 		public string replacementTag;
-		public int eventMask = -1;
-		public bool useOcclusionCulling = true;
 		float m_Aspect = -1f;
 
 		/// The first enabled camera tagged "MainCamera" on an active object.
@@ -74,8 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static int allCamerasCount { get { return allCameras.Length; } }
-
 		public float aspect
 		{
 			get
@@ -86,8 +75,6 @@ namespace UnityEngine
 			}
 			set { m_Aspect = value; }
 		}
-
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
@@ -102,12 +89,6 @@ namespace UnityEngine
 			this.replacementTag = replacementTag;
 		}
 
-		public void ResetReplacementShader()
-		{
-			replacementShader = null;
-			replacementTag = null;
-		}
-
 		Vector3 CamPosition { get { return transform != null ? transform.position : Vector3.zero; } }
 		Quaternion CamRotation { get { return transform != null ? transform.rotation : Quaternion.identity; } }
 
@@ -116,8 +97,6 @@ namespace UnityEngine
 		{
 			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(CamPosition, CamRotation, Vector3.one).inverse; }
 		}
-
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
 		public Matrix4x4 projectionMatrix
 		{
@@ -182,20 +161,6 @@ namespace UnityEngine
 
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			if (orthographic)
-			{
-				Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-				return new Ray(origin, CamRotation * Vector3.forward);
-			}
-			Vector3 p = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			Vector3 dir = (p - CamPosition).normalized;
-			return new Ray(p, dir);
-		}
-
-		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 	}
 
 	public class Light : Behaviour
@@ -204,21 +169,11 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public float intensity = 1f;
 		public float range = 10f;
-		public float spotAngle = 30f;
-		public float shadowStrength = 1f;
-		public LightShadows shadows = LightShadows.None;
 		public int cullingMask = -1;
 	}
 
 	public class Projector : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.1f;
-		public float farClipPlane = 100f;
-		public float aspectRatio = 1f;
-		public bool orthographic;
-		public float orthographicSize = 10f;
-		public int ignoreLayers;
-		public Material material;
 	}
 }
