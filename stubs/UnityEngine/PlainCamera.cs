@@ -6,18 +6,13 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		Depth = 3
 	}
 
 	public enum LightType
 	{
-		Spot = 0,
 		Directional = 1,
-		Point = 2,
-		Area = 3
+		Point = 2
 	}
 
 	public class Camera : Behaviour
@@ -169,7 +164,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public float intensity = 1f;
 		public float range = 10f;
-		public int cullingMask = -1;
 	}
 
 	public class Projector : Behaviour
