@@ -18,7 +18,6 @@ namespace UnityEngine
 	{
 		/// Length in seconds (settable so that whoever plays the engine's part can make clips).
 		public float length { get; set; }
-		public float frameRate = 60f;
 		public WrapMode wrapMode = WrapMode.Default;
 		public bool legacy = true;
 
@@ -90,12 +89,6 @@ namespace UnityEngine
 			set { m_Time = value; m_Anchor = Time.time; }
 		}
 
-		public float normalizedTime
-		{
-			get { float l = length; return l > 0f ? time / l : 0f; }
-			set { time = value * length; }
-		}
-
 		public float speed
 		{
 			get { return m_Speed; }
@@ -119,9 +112,7 @@ namespace UnityEngine
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		AnimationClip m_Clip;
 
-		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool animatePhysics;
 
 		public AnimationClip clip
 		{
@@ -152,25 +143,6 @@ namespace UnityEngine
 			st.name = newName;
 			m_States.Add(st);
 		}
-
-		public void RemoveClip(string clipName)
-		{
-			AnimationState st = this[clipName];
-			if (st != null) m_States.Remove(st);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			m_States.RemoveAll(s => s.clip == clip);
-		}
-
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState st = this[name];
-			return st != null ? st.clip : null;
-		}
-
-		public int GetClipCount() { return m_States.Count; }
 
 		public bool isPlaying
 		{
@@ -257,17 +229,6 @@ namespace UnityEngine
 			st.time = 0f;
 		}
 
-		public void Rewind()
-		{
-			foreach (AnimationState s in m_States) s.time = 0f;
-		}
-
-		public void Rewind(string name)
-		{
-			AnimationState st = this[name];
-			if (st != null) st.time = 0f;
-		}
-
 		public void Sample()
 		{
 		}
@@ -278,19 +239,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class RuntimeAnimatorController : Object
-	{
-		public AnimationClip[] animationClips = new AnimationClip[0];
-	}
-
 	/// Remembers parameters by their hash; triggers are bools that stay set until reset.
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
 
 		public float speed = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController;
-		public bool applyRootMotion;
 
 		/// Name of the last state given to Play/CrossFade.
 		public string lastPlayedState;
@@ -326,25 +280,13 @@ namespace UnityEngine
 		public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
 		public float GetFloat(int id) { return Get<float>(id); }
 
-		public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
-		public void SetInteger(int id, int value) { m_Params[id] = value; }
-		public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
-		public int GetInteger(int id) { return Get<int>(id); }
-
 		public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
 		public void SetTrigger(int id) { m_Params[id] = true; }
-		public void ResetTrigger(string name) { m_Params[StringToHash(name)] = false; }
-		public void ResetTrigger(int id) { m_Params[id] = false; }
 
 		public void Play(string stateName) { lastPlayedState = stateName; }
 		public void Play(string stateName, int layer) { lastPlayedState = stateName; }
 		public void Play(string stateName, int layer, float normalizedTime) { lastPlayedState = stateName; }
 		public void CrossFade(string stateName, float transitionDuration) { lastPlayedState = stateName; }
 		public void CrossFade(string stateName, float transitionDuration, int layer) { lastPlayedState = stateName; }
-
-		public void Rebind()
-		{
-			m_Params.Clear();
-		}
 	}
 }
