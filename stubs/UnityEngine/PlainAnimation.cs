@@ -19,9 +19,6 @@ namespace UnityEngine
 		/// Length in seconds (settable so that whoever plays the engine's part can make clips).
 		public float length { get; set; }
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool legacy = true;
-
-		public AnimationClip() { }
 
 		public AnimationClip(string name, float length)
 		{
@@ -45,9 +42,7 @@ namespace UnityEngine
 
 		public AnimationClip clip { get; internal set; }
 		public string name { get; set; }
-		public float weight = 1f;
 		public WrapMode wrapMode = WrapMode.Default;
-		public int layer;
 
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
@@ -165,11 +160,6 @@ namespace UnityEngine
 			return Play(m_Clip.name);
 		}
 
-		public bool Play(PlayMode mode)
-		{
-			return Play();
-		}
-
 		public bool Play(string animation)
 		{
 			AnimationState st = this[animation];
@@ -190,11 +180,6 @@ namespace UnityEngine
 			}
 			st.enabled = true;
 			return true;
-		}
-
-		public bool Play(string animation, PlayMode mode)
-		{
-			return Play(animation);
 		}
 
 		public void CrossFade(string animation)
@@ -221,18 +206,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop(string name)
-		{
-			AnimationState st = this[name];
-			if (st == null) return;
-			st.enabled = false;
-			st.time = 0f;
-		}
-
-		public void Sample()
-		{
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return new List<AnimationState>(m_States).GetEnumerator();
@@ -243,8 +216,6 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
-
-		public float speed = 1f;
 
 		/// Name of the last state given to Play/CrossFade.
 		public string lastPlayedState;
@@ -272,20 +243,12 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { m_Params[id] = value; }
 		public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
-		public bool GetBool(int id) { return Get<bool>(id); }
 
 		public void SetFloat(string name, float value) { m_Params[StringToHash(name)] = value; }
-		public void SetFloat(int id, float value) { m_Params[id] = value; }
-		public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-		public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
-		public float GetFloat(int id) { return Get<float>(id); }
 
 		public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
 		public void SetTrigger(int id) { m_Params[id] = true; }
 
-		public void Play(string stateName) { lastPlayedState = stateName; }
-		public void Play(string stateName, int layer) { lastPlayedState = stateName; }
-		public void Play(string stateName, int layer, float normalizedTime) { lastPlayedState = stateName; }
 		public void CrossFade(string stateName, float transitionDuration) { lastPlayedState = stateName; }
 		public void CrossFade(string stateName, float transitionDuration, int layer) { lastPlayedState = stateName; }
 	}
