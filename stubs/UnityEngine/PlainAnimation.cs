@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum PlayMode
-	{
-		StopSameLayer = 0,
-		StopAll = 4
-	}
-
 	public class Motion : Object
 	{
 	}
@@ -182,17 +176,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
 		public void CrossFade(string animation, float fadeLength)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength, PlayMode mode)
 		{
 			Play(animation);
 		}
@@ -212,13 +196,10 @@ namespace UnityEngine
 		}
 	}
 
-	/// Remembers parameters by their hash; triggers are bools that stay set until reset.
+	/// Remembers parameters by their hash; triggers are bools that stay set.
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
-
-		/// Name of the last state given to Play/CrossFade.
-		public string lastPlayedState;
 
 		public static int StringToHash(string name)
 		{
@@ -248,8 +229,5 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
 		public void SetTrigger(int id) { m_Params[id] = true; }
-
-		public void CrossFade(string stateName, float transitionDuration) { lastPlayedState = stateName; }
-		public void CrossFade(string stateName, float transitionDuration, int layer) { lastPlayedState = stateName; }
 	}
 }
