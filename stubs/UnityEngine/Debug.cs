@@ -14,11 +14,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
-
 		static void Write(LogType type, string message, string stackTrace)
 		{
 			string line;
@@ -49,16 +44,10 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, Text(message), ""); }
 		public static void Log(object message, Object context) { Write(LogType.Log, Text(message), ""); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
-		public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
 		public static void LogWarning(object message) { Write(LogType.Warning, Text(message), ""); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message), ""); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), ""); }
-		public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), ""); }
 		public static void LogError(object message) { Write(LogType.Error, Text(message), ""); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, Text(message), ""); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
-		public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
 
 		public static void LogException(Exception exception)
 		{
@@ -90,18 +79,6 @@ namespace UnityEngine
 				Write(LogType.Assert, message, Environment.StackTrace);
 		}
 
-		public static void AssertFormat(bool condition, string format, params object[] args)
-		{
-			if (!condition)
-				Write(LogType.Assert, string.Format(format, args), Environment.StackTrace);
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void Break() { }
 	}
 }

@@ -53,30 +53,6 @@ namespace UnityEngine
 		public int length { get { return m_Keys.Length; } }
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
 
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Length; i++) if (m_Keys[i].time == key.time) return -1;
-			List<Keyframe> list = new List<Keyframe>(m_Keys);
-			list.Add(key);
-			list.Sort((a, b) => a.time.CompareTo(b.time));
-			m_Keys = list.ToArray();
-			return list.IndexOf(key);
-		}
-
-		public int MoveKey(int index, Keyframe key)
-		{
-			RemoveKey(index);
-			return AddKey(key);
-		}
-
-		public void RemoveKey(int index)
-		{
-			List<Keyframe> list = new List<Keyframe>(m_Keys);
-			list.RemoveAt(index);
-			m_Keys = list.ToArray();
-		}
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Length;
@@ -114,16 +90,6 @@ namespace UnityEngine
 		{
 			float tangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
-
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
 		}
 	}
 }

@@ -4,21 +4,13 @@ namespace UnityEngine
 	public class Gyroscope
 	{
 		public bool enabled;
-		public float updateInterval = 0.0167f;
 		public Quaternion attitude = Quaternion.identity;
-		public Vector3 rotationRate;
-		public Vector3 rotationRateUnbiased;
 		public Vector3 gravity = new Vector3(0f, -1f, 0f);
-		public Vector3 userAcceleration;
 	}
 
 	public class Compass
 	{
 		public bool enabled;
-		public float magneticHeading;
-		public float trueHeading;
-		public float headingAccuracy;
-		public Vector3 rawVector;
 		public double timestamp;
 	}
 
@@ -42,7 +34,6 @@ namespace UnityEngine
 		public static int cleanCacheCount;
 		public static bool enabled = true;
 		public static bool ready = true;
-		public static long maximumAvailableDiskSpace = long.MaxValue;
 		public static long spaceOccupied;
 
 		public static bool CleanCache()

@@ -46,15 +46,12 @@ namespace UnityEngine
 		public Vector3 angularVelocity;
 		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
 		public bool freezeRotation;
 		public bool detectCollisions = true;
-		public RigidbodyConstraints constraints;
 		public RigidbodyInterpolation interpolation;
 		public CollisionDetectionMode collisionDetectionMode;
-		public float maxAngularVelocity = 7f;
 		bool m_Sleeping;
 
 		public Vector3 position
@@ -68,9 +65,6 @@ namespace UnityEngine
 			get { return transform != null ? transform.rotation : Quaternion.identity; }
 			set { if (transform != null) transform.rotation = value; }
 		}
-
-		public void MovePosition(Vector3 position) { this.position = position; }
-		public void MoveRotation(Quaternion rot) { rotation = rot; }
 
 		Vector3 Change(Vector3 amount, ForceMode mode)
 		{
@@ -92,8 +86,6 @@ namespace UnityEngine
 			m_Sleeping = false;
 		}
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddRelativeForce(Vector3 force) { AddForce(rotation * force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(rotation * force, mode); }
 
 		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
 		public void AddTorque(Vector3 torque, ForceMode mode)
@@ -103,7 +95,6 @@ namespace UnityEngine
 			m_Sleeping = false;
 		}
 		public void AddTorque(float x, float y, float z) { AddTorque(new Vector3(x, y, z)); }
-		public void AddRelativeTorque(Vector3 torque) { AddTorque(rotation * torque); }
 
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
 		{
@@ -127,15 +118,11 @@ namespace UnityEngine
 		}
 
 		public void Sleep() { m_Sleeping = true; }
-		public void WakeUp() { m_Sleeping = false; }
-		public bool IsSleeping() { return m_Sleeping; }
 	}
 
 	public class ConstantForce : Behaviour
 	{
 		public Vector3 force;
-		public Vector3 relativeForce;
 		public Vector3 torque;
-		public Vector3 relativeTorque;
 	}
 }
