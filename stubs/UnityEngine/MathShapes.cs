@@ -175,21 +175,6 @@ namespace UnityEngine
 	{
 		int m_Mask;
 
-		static readonly string[] s_LayerNames = CreateNames();
-
-		static string[] CreateNames()
-		{
-			string[] names = new string[32];
-			names[0] = "Default";
-			names[1] = "TransparentFX";
-			names[2] = "Ignore Raycast";
-			names[4] = "Water";
-			names[5] = "UI";
-			return names;
-		}
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 	}
