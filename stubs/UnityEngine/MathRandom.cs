@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Random (seedable xorshift128 generator).
+// Stand-in for the Unity engine: Random (xorshift128 generator).
 namespace UnityEngine
 {
 	public sealed class Random
@@ -9,31 +9,15 @@ namespace UnityEngine
 		}
 
 		static State s_State = Seeded(System.Environment.TickCount);
-		static int s_Seed;
 
 		static State Seeded(int seed)
 		{
-			s_Seed = seed;
 			State st;
 			st.s0 = (uint)seed;
 			st.s1 = st.s0 * 1812433253u + 1u;
 			st.s2 = st.s1 * 1812433253u + 1u;
 			st.s3 = st.s2 * 1812433253u + 1u;
 			return st;
-		}
-
-		public static void InitState(int seed) { s_State = Seeded(seed); }
-
-		public static int seed
-		{
-			get { return s_Seed; }
-			set { InitState(value); }
-		}
-
-		public static State state
-		{
-			get { return s_State; }
-			set { s_State = value; }
 		}
 
 		static uint NextUInt()
@@ -106,13 +90,6 @@ namespace UnityEngine
 				double a = System.Math.Sqrt(1.0 - u1), b = System.Math.Sqrt(u1);
 				return new Quaternion((float)(a * System.Math.Sin(u2)), (float)(a * System.Math.Cos(u2)), (float)(b * System.Math.Sin(u3)), (float)(b * System.Math.Cos(u3)));
 			}
-		}
-
-		public static Quaternion rotationUniform { get { return rotation; } }
-
-		public static Color ColorHSV()
-		{
-			return Color.HSVToRGB(value, value, value);
 		}
 	}
 }
