@@ -97,11 +97,6 @@ namespace UnityEngine
 					Engine.SyncComponent(this);
 			}
 		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
-		}
 	}
 
 	public enum SendMessageOptions

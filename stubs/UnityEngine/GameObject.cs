@@ -467,31 +467,6 @@ namespace UnityEngine
 			}
 			return list.ToArray();
 		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			switch (type)
-			{
-				case PrimitiveType.Sphere:
-					go.AddComponent<SphereCollider>();
-					break;
-				case PrimitiveType.Cube:
-					go.AddComponent<BoxCollider>();
-					break;
-			}
-			return go;
-		}
-	}
-
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5
 	}
 
 	// Calls methods by name on the MonoBehaviours of an object, private ones included.

@@ -7,16 +7,8 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		[NonSerialized] bool m_UseGUILayout = true;
-
 		public MonoBehaviour()
 		{
-		}
-
-		public bool useGUILayout
-		{
-			get { return m_UseGUILayout; }
-			set { m_UseGUILayout = value; }
 		}
 
 		public static void print(object message)
@@ -58,11 +50,6 @@ namespace UnityEngine
 			if (routine == null)
 				return null;
 			return Engine.StartCoroutine(this, routine, methodName);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
 		}
 
 		public void StopCoroutine(Coroutine routine)

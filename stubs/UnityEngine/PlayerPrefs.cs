@@ -7,13 +7,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error)
-		{
-		}
-	}
-
 	/// <summary>Values live in memory and are written to PlayerPrefs.json in persistentDataPath by
 	/// Save(), by Application.Quit() and by Engine.Pause(true), as the engine does on a device.
 	/// Reload() drops what is in memory and reads the file again (a restart).</summary>

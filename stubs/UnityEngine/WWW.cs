@@ -19,7 +19,6 @@ namespace UnityEngine
 		readonly System.Threading.Tasks.Task m_Task;
 		byte[] m_Bytes;
 		string m_Error;
-		Dictionary<string, string> m_Headers = new Dictionary<string, string>();
 		bool m_Disposed;
 
 		public WWW(string url) : this(url, null, null)
@@ -72,13 +71,6 @@ namespace UnityEngine
 					using (HttpResponseMessage resp = await s_Client.SendAsync(req).ConfigureAwait(false))
 					{
 						byte[] body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-						Dictionary<string, string> hs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Headers)
-							hs[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-						foreach (KeyValuePair<string, IEnumerable<string>> h in resp.Content.Headers)
-							hs[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-						hs["STATUS"] = "HTTP/1.1 " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-						m_Headers = hs;
 						m_Bytes = body;
 						if (!resp.IsSuccessStatusCode)
 							m_Error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
@@ -116,16 +108,6 @@ namespace UnityEngine
 			get { return isDone ? 1f : 0f; }
 		}
 
-		public float uploadProgress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
-
-		public int bytesDownloaded
-		{
-			get { return isDone && m_Bytes != null ? m_Bytes.Length : 0; }
-		}
-
 		public string error
 		{
 			get { return isDone ? m_Error : null; }
@@ -144,21 +126,6 @@ namespace UnityEngine
 				int start = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
 				return Encoding.UTF8.GetString(b, start, b.Length - start);
 			}
-		}
-
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return isDone ? m_Headers : new Dictionary<string, string>(); }
-		}
-
-		public static string EscapeURL(string s)
-		{
-			return Uri.EscapeDataString(s ?? "");
-		}
-
-		public static string UnEscapeURL(string s)
-		{
-			return Uri.UnescapeDataString(s ?? "");
 		}
 
 		public void Dispose()
