@@ -148,11 +148,8 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type rt in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					if (rt != null && GetComponent(rt) == null)
-						AddComponent(rt);
-				}
+				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
+					AddComponent(req.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
