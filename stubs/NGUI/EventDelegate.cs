@@ -82,14 +82,6 @@ public class EventDelegate
 		}
 	}
 
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list == null) return false;
-		foreach (var del in list)
-			if (del != null && del.isValid) return true;
-		return false;
-	}
-
 	/// <summary>Replaces the whole list with this one callback.</summary>
 	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
 	{

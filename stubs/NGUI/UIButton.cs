@@ -39,22 +39,6 @@ public class UIButtonColor : UIWidgetContainer
 		set { SetState(value, false); }
 	}
 
-	/// <summary>The target's colour in the normal state (read from the target the first time).</summary>
-	public Color defaultColor
-	{
-		get
-		{
-			if (!mInitDone) OnInit();
-			return mDefaultColor;
-		}
-		set
-		{
-			if (!mInitDone) OnInit();
-			mDefaultColor = value;
-			if (mState == State.Normal) UpdateColor(true);
-		}
-	}
-
 	/// <summary>Enabled, and its collider (if it has one) enabled.</summary>
 	public virtual bool isEnabled
 	{

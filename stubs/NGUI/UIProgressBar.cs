@@ -33,12 +33,6 @@ public class UIProgressBar : UIWidgetContainer
 		}
 	}
 
-	public UIWidget backgroundWidget
-	{
-		get { return mBG; }
-		set { mBG = value; }
-	}
-
 	public float value
 	{
 		get

@@ -30,11 +30,6 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	public bool isDragging
-	{
-		get { return mPressed; }
-	}
-
 	/// <summary>Moves the panel by the offset and its clip offset the other way, so the visible window stays put and the content scrolls.</summary>
 	public void MoveRelative(Vector3 relative)
 	{

@@ -59,16 +59,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-	/// <summary>The widget's alpha times its panel's.</summary>
-	public float finalAlpha
-	{
-		get
-		{
-			var p = panel;
-			return p != null ? mColor.a * p.alpha : mColor.a;
-		}
-	}
-
 	public int depth
 	{
 		get { return mDepth; }
