@@ -148,11 +148,8 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type rt in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					if (rt != null && GetComponent(rt) == null)
-						AddComponent(rt);
-				}
+				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
+					AddComponent(req.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
@@ -467,31 +464,6 @@ namespace UnityEngine
 			}
 			return list.ToArray();
 		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			switch (type)
-			{
-				case PrimitiveType.Sphere:
-					go.AddComponent<SphereCollider>();
-					break;
-				case PrimitiveType.Cube:
-					go.AddComponent<BoxCollider>();
-					break;
-			}
-			return go;
-		}
-	}
-
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5
 	}
 
 	// Calls methods by name on the MonoBehaviours of an object, private ones included.

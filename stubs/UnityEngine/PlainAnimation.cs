@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum PlayMode
-	{
-		StopSameLayer = 0,
-		StopAll = 4
-	}
-
 	public class Motion : Object
 	{
 	}
@@ -18,11 +12,7 @@ namespace UnityEngine
 	{
 		/// Length in seconds (settable so that whoever plays the engine's part can make clips).
 		public float length { get; set; }
-		public float frameRate = 60f;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool legacy = true;
-
-		public AnimationClip() { }
 
 		public AnimationClip(string name, float length)
 		{
@@ -46,9 +36,7 @@ namespace UnityEngine
 
 		public AnimationClip clip { get; internal set; }
 		public string name { get; set; }
-		public float weight = 1f;
 		public WrapMode wrapMode = WrapMode.Default;
-		public int layer;
 
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
@@ -90,12 +78,6 @@ namespace UnityEngine
 			set { m_Time = value; m_Anchor = Time.time; }
 		}
 
-		public float normalizedTime
-		{
-			get { float l = length; return l > 0f ? time / l : 0f; }
-			set { time = value * length; }
-		}
-
 		public float speed
 		{
 			get { return m_Speed; }
@@ -119,9 +101,7 @@ namespace UnityEngine
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		AnimationClip m_Clip;
 
-		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool animatePhysics;
 
 		public AnimationClip clip
 		{
@@ -153,25 +133,6 @@ namespace UnityEngine
 			m_States.Add(st);
 		}
 
-		public void RemoveClip(string clipName)
-		{
-			AnimationState st = this[clipName];
-			if (st != null) m_States.Remove(st);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			m_States.RemoveAll(s => s.clip == clip);
-		}
-
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState st = this[name];
-			return st != null ? st.clip : null;
-		}
-
-		public int GetClipCount() { return m_States.Count; }
-
 		public bool isPlaying
 		{
 			get
@@ -191,11 +152,6 @@ namespace UnityEngine
 		{
 			if (m_Clip == null) return false;
 			return Play(m_Clip.name);
-		}
-
-		public bool Play(PlayMode mode)
-		{
-			return Play();
 		}
 
 		public bool Play(string animation)
@@ -220,22 +176,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		public bool Play(string animation, PlayMode mode)
-		{
-			return Play(animation);
-		}
-
-		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
 		public void CrossFade(string animation, float fadeLength)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength, PlayMode mode)
 		{
 			Play(animation);
 		}
@@ -249,51 +190,16 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop(string name)
-		{
-			AnimationState st = this[name];
-			if (st == null) return;
-			st.enabled = false;
-			st.time = 0f;
-		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState s in m_States) s.time = 0f;
-		}
-
-		public void Rewind(string name)
-		{
-			AnimationState st = this[name];
-			if (st != null) st.time = 0f;
-		}
-
-		public void Sample()
-		{
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return new List<AnimationState>(m_States).GetEnumerator();
 		}
 	}
 
-	public class RuntimeAnimatorController : Object
-	{
-		public AnimationClip[] animationClips = new AnimationClip[0];
-	}
-
-	/// Remembers parameters by their hash; triggers are bools that stay set until reset.
+	/// Remembers parameters by their hash; triggers are bools that stay set.
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
-
-		public float speed = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController;
-		public bool applyRootMotion;
-
-		/// Name of the last state given to Play/CrossFade.
-		public string lastPlayedState;
 
 		public static int StringToHash(string name)
 		{
@@ -318,33 +224,10 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { m_Params[id] = value; }
 		public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
-		public bool GetBool(int id) { return Get<bool>(id); }
 
 		public void SetFloat(string name, float value) { m_Params[StringToHash(name)] = value; }
-		public void SetFloat(int id, float value) { m_Params[id] = value; }
-		public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-		public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
-		public float GetFloat(int id) { return Get<float>(id); }
-
-		public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
-		public void SetInteger(int id, int value) { m_Params[id] = value; }
-		public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
-		public int GetInteger(int id) { return Get<int>(id); }
 
 		public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
 		public void SetTrigger(int id) { m_Params[id] = true; }
-		public void ResetTrigger(string name) { m_Params[StringToHash(name)] = false; }
-		public void ResetTrigger(int id) { m_Params[id] = false; }
-
-		public void Play(string stateName) { lastPlayedState = stateName; }
-		public void Play(string stateName, int layer) { lastPlayedState = stateName; }
-		public void Play(string stateName, int layer, float normalizedTime) { lastPlayedState = stateName; }
-		public void CrossFade(string stateName, float transitionDuration) { lastPlayedState = stateName; }
-		public void CrossFade(string stateName, float transitionDuration, int layer) { lastPlayedState = stateName; }
-
-		public void Rebind()
-		{
-			m_Params.Clear();
-		}
 	}
 }
