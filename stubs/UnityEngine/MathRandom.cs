@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Random (xorshift128 generator).
+// Stand-in for the Unity engine: Random (seedable xorshift128 generator).
 namespace UnityEngine
 {
 	public sealed class Random
@@ -19,6 +19,8 @@ namespace UnityEngine
 			st.s3 = st.s2 * 1812433253u + 1u;
 			return st;
 		}
+
+		public static void InitState(int seed) { s_State = Seeded(seed); }
 
 		static uint NextUInt()
 		{
