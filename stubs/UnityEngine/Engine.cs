@@ -21,7 +21,7 @@ namespace UnityEngine
 		static bool s_InFrame;
 		static bool s_QuitPending;
 
-		/// <summary>Unscaled length of one frame in seconds (default 1/30 s).</summary>
+		/// <summary>Unscaled length of one frame in seconds.</summary>
 		const float FrameDeltaTime = 1f / 30f;
 
 		/// <summary>True after Application.Quit() was called.</summary>
@@ -248,20 +248,6 @@ namespace UnityEngine
 					list.Add(go);
 			}
 			return list.ToArray();
-		}
-
-		internal static int RootIndex(Transform t)
-		{
-			int i = 0;
-			foreach (GameObject go in s_GameObjects)
-			{
-				if (go.m_Destroyed || go.m_Transform.m_Parent != null)
-					continue;
-				if (ReferenceEquals(go.m_Transform, t))
-					return i;
-				i++;
-			}
-			return 0;
 		}
 
 		// The array's runtime type is the asked type, so that "FindObjectsOfType(typeof(Light)) as Light[]" works.
