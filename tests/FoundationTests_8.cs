@@ -24,6 +24,7 @@ namespace Tests
 			AndroidHost.MUtils.Register();
 			Make("AndroidInfo", typeof(AndroidInfo));
 			GameObject services = Scene("services");
+			Under(services, "LocalizationManager", typeof(UILabel), typeof(LocalizationManager));
 			EquipmentManager equipment = Under(services, "EquipmentManager", typeof(EquipmentManager)).GetComponent<EquipmentManager>();
 			equipment.allAvailableInGameWeapons = Resources.Load<GearItemCollection>("Weapons/AllWeapons");
 			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Gear/Powerups");
@@ -72,7 +73,7 @@ namespace Tests
 			Assert.Equal("stateTapToShoot", StateOf(tutorial));
 			Assert.Same(head.transform, Get<Transform>(camera, "lockOnTarget"));
 			Assert.True(tip.gameObject.activeSelf);
-			Assert.Equal("tutorialtaptoshoot", tip.m_textLabel.text);
+			Assert.Equal("Tap to shoot!", tip.m_textLabel.text);
 			tip.closeTipBtn.gameObject.SendMessage("OnClick");
 			Assert.False(tip.gameObject.activeSelf);
 			Assert.Equal(new[] { "DisableShooting", "DisableShooting", "EnableShooting", "TutorialShowTapToShootEvent" }, heard);
@@ -98,7 +99,7 @@ namespace Tests
 			Evt.Dispatch("TutorialEnemyOnScene");
 			Assert.Equal("stateSelectEnemy", StateOf(tutorial));
 			Assert.Equal(new[] { "TutorialHideTapToShootEvent", "EnableShooting", "ArrowToggle1stEnemy", "DisableShooting" }, heard);
-			Assert.Equal("tutorialaim", tip.m_textLabel.text);
+			Assert.Equal("Swipe to aim at the enemy.", tip.m_textLabel.text);
 			EnemyWave later = ScriptableObject.CreateInstance<EnemyWave>();
 			later.maxEnemiesAtOnce = 1;
 			later.Start();

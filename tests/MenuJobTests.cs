@@ -372,6 +372,22 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// Job 7 with Harbor's sixth main mission current: the map opens on the second page, where its
+		// slot is numbered 6 and selected.
+		[Fact]
+		public void TheCurrentMissionOpensThePageThatHoldsIt()
+		{
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_FINISHED_KEY + "Harbor2", true);
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool(ChallengeMission.MISSION_LOCK_KEY + "Harbor3", false);
+			MapScene();
+			Assert.False(map.mapRoot_primary[0].activeSelf);
+			Assert.True(map.mapRoot_primary[1].activeSelf);
+			Assert.Equal("6", Text(buttons[5].missionIndexLabel));
+			Assert.True(buttons[5].SelectIcon.activeSelf);
+			Assert.Same(Asset<ChallengeMission>("Worlds/Harbor/Harbor3"), map.bossbriefing.missionSlot.mission);
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		// Job 30: a mission shown unlocked on the map for the first time brings up its popup, once.
 		[Fact]
 		public void AMissionFirstShownUnlockedBringsUpItsPopupOnce()

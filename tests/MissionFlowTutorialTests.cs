@@ -157,14 +157,14 @@ namespace Tests
 			Assert.True(Hint(TutorialUiEventListener.EventsToRegister.firstMissionChooseControls).GetBool("HideChooseControls"));
 
 			Assert.True(Engine.StepUntil(() => tip.gameObject.activeSelf, 300));
-			Assert.Equal("tutorialtaptoshoot", tip.m_textLabel.text);
+			Assert.Equal("Tap to shoot!", tip.m_textLabel.text);
 			CloseTip();
 			Assert.False(tip.gameObject.activeSelf);
 			Assert.True(Hint(TutorialUiEventListener.EventsToRegister.firstMissionTapToShoot).GetBool("ShowTapToShoot"));
 			Shoot(scene.Enemies()[0]);
 
 			Assert.True(Engine.StepUntil(() => tip.gameObject.activeSelf, 300));
-			Assert.Equal("tutorialaim", tip.m_textLabel.text);
+			Assert.Equal("Swipe to aim at the enemy.", tip.m_textLabel.text);
 			CloseTip();
 			foreach (string arrow in new[] { "ArrowToggle1stEnemy", "ArrowToggle2ndEnemy" })
 			{

@@ -183,8 +183,6 @@ namespace Tests
 			sharedRoot = Obj("SharedScene", null);
 			sharedRoot.SetActive(false);
 			PlayerSoundSet sounds = Load<PlayerSoundSet>("Sounds/PlayerSounds");
-			sounds.walkSounds = new AudioClip[] { new AudioClip("walk", 1f) };
-			sounds.climbSounds = new AudioClip[] { new AudioClip("climb", 1f) };
 
 			Obj("2D - UI", sharedRoot, typeof(AudioSource));
 			playerContainer = Obj("Player container", sharedRoot, typeof(AudioSource), typeof(SetCameraControllerOwner), typeof(EnemySwapPrefabs));
