@@ -35,7 +35,7 @@ namespace Tests
 		/// Game statics that keep a value for the rest of the process: the instant-delivery price per minute,
 		/// cached at its first read, the boost price and cooldown, which only the mission scene's load
 		/// (ChallengeBalance.OnLevelWasLoaded) clears, the developer panel's start balance multiplier, and the
-		/// menu tutorial popups' "one is showing" flag.
+		/// menu tutorial popups' "one is showing" flag, and the loading screen advisor's shuffled hint orders.
 		/// Each test starts with them as a new process does.
 		/// </summary>
 		private static readonly System.Reflection.FieldInfo[] processStatics =
@@ -46,6 +46,8 @@ namespace Tests
 			typeof(PowerupButton).GetField("boostCooldownLeft"),
 			typeof(DeveloperModeUi).GetField("startBalanceMultiplier"),
 			typeof(PopupsHelper.MenuTutorialPopupsQueue).GetField("_isAnyPopupShown", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
+			typeof(Advisor).GetField("hintsToShowIndices", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
+			typeof(Advisor).GetField("advisorsToShowIndices", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic),
 		};
 		private static readonly object[] processStartValues = Array.ConvertAll(processStatics, field => field.GetValue(null));
 
@@ -200,6 +202,20 @@ namespace Tests
 			}
 		}
 		private static Servers.TimeServer timeServer;
+
+		/// <summary>The bundle server stand-in on the port of the game's bundle address, serving the start's folder, one for the test run.</summary>
+		protected static Servers.BundleServer BundleServer
+		{
+			get
+			{
+				if (bundleServer == null)
+				{
+					bundleServer = new Servers.BundleServer(Example.StartScenes.BundlePort, Example.StartScenes.BundleFolder);
+				}
+				return bundleServer;
+			}
+		}
+		private static Servers.BundleServer bundleServer;
 
 		/// <summary>Syncs the game's clock with the time server, as Initializer and GetTimeStamp do at start.</summary>
 		protected static void SyncServerTime()

@@ -53,7 +53,6 @@ namespace Tests
 			Activate(assets);
 			EquipmentManager equipment = Ui<EquipmentManager>("EquipmentManager");
 			equipment.allAvailableInGameWeapons = Weapons;
-			equipment.shopWeapons = Weapons;
 			equipment.allAvailableInGamePowerups = Asset<GearItemCollection>("Gear/Powerups");
 			equipment.weaponSlotName = "weapon";
 			equipment.handsSlotName = "hands";
@@ -63,6 +62,22 @@ namespace Tests
 			guides.missionSet = Harbor;
 			Activate(guides);
 			return equipment;
+		}
+
+		/// <summary>The menu's persistent objects as the start makes them: the game started from its first
+		/// scene (example/StartScenes) up to MainMenu, with the menu scene's guide manager.</summary>
+		protected static void StartToMainMenu()
+		{
+			host = AndroidHost.MUtils.Register();
+			TimeServer.answering = true;
+			_ = BundleServer;
+			Example.StartScenes.Attach();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Example.StartScenes.FirstScene);
+			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("MainMenu"), 3000));
+			Example.StartScenes.Detach();
+			MenuGuideManager guides = Ui<MenuGuideManager>("MenuGuideManager");
+			guides.missionSet = Harbor;
+			Activate(guides);
 		}
 
 		/// <summary>The persistent loading screen with its advisor.</summary>

@@ -17,11 +17,15 @@ namespace Tests
 			return Asset<WeaponItem>("Weapons/" + key);
 		}
 
-		/// <summary>The map, the popups and the weapon button prefab of the menu scene.</summary>
-		protected void ArmoryScene()
+		/// <summary>The map, the popups and the weapon button prefab of the menu scene, over the menu's
+		/// services or, fromStart, over the objects the start makes.</summary>
+		protected void ArmoryScene(bool fromStart = false)
 		{
 			TutorialPassed();
-			MenuServices();
+			if (fromStart)
+				StartToMainMenu();
+			else
+				MenuServices();
 			map = Ui<UIMap>("UI Root");
 			confirmation = Ui<ConfirmationPopup>("ConfirmationPopup", map);
 			foreach (Transform child in confirmation.transform)
@@ -289,12 +293,7 @@ namespace Tests
 
 		void TrialScene()
 		{
-			ArmoryScene();
-			Loader();
-			ChallengeTrialWeapon trial = Ui<ChallengeTrialWeapon>("ChallengeTrialWeapon");
-			trial.missionSet = Harbor;
-			trial.mission = Asset<ChallengeMission>("Worlds/Harbor/Harbor2");
-			Activate(trial);
+			ArmoryScene(fromStart: true);
 			// The SPAS-12 is a gift weapon, offered to try.
 			shotguns = WeaponTab("shotgunTab", "Shotguns", GearItem.GearItemCategory.SHOTGUN);
 			map.defaultDefaultView = "shotgunTab";
@@ -314,7 +313,7 @@ namespace Tests
 			Tap(spas.trialButton);
 			Assert.Equal("spas-12", PersistentDataAccessors.GetEquippedItemInSlot("weapon"));
 			Engine.StepSeconds(3);
-			Assert.Equal(new[] { "Harbor_02", "SharedScene" }, Engine.LoadedScenes);
+			Assert.Equal(new[] { "Harbor_01", "SharedScene" }, Engine.LoadedScenes.GetRange(Engine.LoadedScenes.Count - 2, 2));
 
 			Tap(Child(new GameObject("PauseMenu"), "Exit", typeof(ExitToMainMenuButton)));
 			Engine.StepSeconds(3);

@@ -11,13 +11,12 @@ namespace Tests
 		WeaponStatsPanel stats;
 		GearCategory pistols;
 
-		/// <summary>The armory with the pistol tab open and the upgrade screen that its entries' upgrade
-		/// buttons lead to, with the delivery restorer of the menu scene.</summary>
+		/// <summary>The armory over the objects the start makes, with the pistol tab open and the upgrade
+		/// screen that its entries' upgrade buttons lead to, with the delivery restorer of the menu scene.</summary>
 		void UpgradeScene()
 		{
-			ArmoryScene();
+			ArmoryScene(fromStart: true);
 			Activate(Ui<RestoreUpgradesDelivery>("RestoreUpgradesDelivery"));
-			Store();
 			UIWeaponUpgradeMapButton upgrade = weaponButton.GetComponent<WeaponBuyEquip>().upgradeButton.AddComponent<UIWeaponUpgradeMapButton>();
 			upgrade.viewName = "upgradeBackToOverview";
 			pistols = WeaponTab("pistolTab_get", "PistolsGet", GearItem.GearItemCategory.PISTOL);
@@ -152,7 +151,6 @@ namespace Tests
 		[Fact]
 		public void DeliveryDueAfterARestartArrivesAtStart()
 		{
-			SyncServerTime();
 			UpgradeScene();
 			StartGlockUpgrade();
 			Engine.Reset();
@@ -160,8 +158,7 @@ namespace Tests
 			try
 			{
 				TimeServer.offsetSeconds = 120;
-				SyncServerTime();
-				MenuServices();
+				StartToMainMenu();
 				Activate(Ui<RestoreUpgradesDelivery>("RestoreUpgradesDelivery"));
 				Engine.Step();
 				Assert.Equal(1, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));

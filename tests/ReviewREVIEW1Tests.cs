@@ -97,7 +97,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 11 across a time-server outage, in the menu with its delivery restorer.</summary>
+	/// <summary>Job 11 across a time-server outage, in the menu with its delivery restorer, over the objects the start makes.</summary>
 	public class ReviewUpgradeDeliveryTests : MenuTest
 	{
 		public override void Dispose()
@@ -112,9 +112,8 @@ namespace Tests
 		[Fact]
 		public void ADeliveryStartedOfflineWaitsItsTimeOnceOnlineAgain()
 		{
-			SyncServerTime();
 			TutorialPassed();
-			MenuServices();
+			StartToMainMenu();
 			Activate(Ui<RestoreUpgradesDelivery>("RestoreUpgradesDelivery"));
 			Engine.Step();
 			WeaponItem glock = Asset<WeaponItem>("Weapons/glock");

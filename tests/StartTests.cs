@@ -12,36 +12,17 @@ namespace Tests
 	/// <summary>The stand-in servers and host the start needs, as the example starts them.</summary>
 	public abstract class StartTest : GameTest
 	{
-		private static Servers.BundleServer bundleServer;
-
 		protected readonly AndroidHost.MUtils host = AndroidHost.MUtils.Register();
 
 		protected StartTest()
 		{
-			ForgetHintOrder();
 			TimeServer.answering = true;
-			if (bundleServer == null)
-			{
-				bundleServer = new Servers.BundleServer(StartScenes.BundlePort, StartScenes.BundleFolder);
-			}
-		}
-
-		public override void Dispose()
-		{
-			base.Dispose();
-			ForgetHintOrder();
-		}
-
-		/// <summary>Advisor keeps its shuffled hint orders (hints, tutorial hints) in static lists, as for one process; each test is a new one.</summary>
-		private static void ForgetHintOrder()
-		{
-			typeof(Advisor).GetField("hintsToShowIndices", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-			typeof(Advisor).GetField("advisorsToShowIndices", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+			_ = BundleServer;
 		}
 
 		protected static int BundleRequests
 		{
-			get { return bundleServer.requests; }
+			get { return BundleServer.requests; }
 		}
 	}
 

@@ -46,7 +46,7 @@ namespace Tests
 			assets.gameObject.AddComponent<PersistentObject>();
 			assets.gameObject.SetActive(true);
 			EquipmentManager equipment = Inactive<EquipmentManager>("EquipmentManager");
-			equipment.allAvailableInGameWeapons = equipment.shopWeapons = assets.weaponsToBuy;
+			equipment.allAvailableInGameWeapons = assets.weaponsToBuy;
 			equipment.allAvailableInGamePowerups = Resources.Load<GearItemCollection>("Gear/Powerups");
 			equipment.weaponSlotName = "weapon";
 			equipment.handsSlotName = "hands";
