@@ -113,13 +113,7 @@ namespace Tests
 		/// <summary>An object put under parent before it gets its components: under an inactive parent they wake with it.</summary>
 		protected static GameObject Under(GameObject parent, string name, params Type[] components)
 		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			foreach (Type type in components)
-			{
-				go.AddComponent(type);
-			}
-			return go;
+			return Example.StartScenes.Child(parent, name, components);
 		}
 
 		/// <summary>A child with one component, put under parent first as Under does.</summary>
@@ -216,6 +210,18 @@ namespace Tests
 			}
 		}
 		private static Servers.BundleServer bundleServer;
+
+		/// <summary>Starts the game from its first scene as the example does: the servers up, StartScenes
+		/// building the scenes the game loads, frames run until reached.</summary>
+		protected static void StartGame(Func<bool> reached)
+		{
+			TimeServer.answering = true;
+			_ = BundleServer;
+			Example.StartScenes.Attach();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Example.StartScenes.FirstScene);
+			Xunit.Assert.True(Engine.StepUntil(reached, 3000), string.Join(",", Engine.LoadedScenes));
+			Example.StartScenes.Detach();
+		}
 
 		/// <summary>Syncs the game's clock with the time server, as Initializer and GetTimeStamp do at start.</summary>
 		protected static void SyncServerTime()

@@ -69,12 +69,7 @@ namespace Tests
 		protected static void StartToMainMenu()
 		{
 			host = AndroidHost.MUtils.Register();
-			TimeServer.answering = true;
-			_ = BundleServer;
-			Example.StartScenes.Attach();
-			UnityEngine.SceneManagement.SceneManager.LoadScene(Example.StartScenes.FirstScene);
-			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("MainMenu"), 3000));
-			Example.StartScenes.Detach();
+			StartGame(() => Engine.LoadedScenes.Contains("MainMenu"));
 			MenuGuideManager guides = Ui<MenuGuideManager>("MenuGuideManager");
 			guides.missionSet = Harbor;
 			Activate(guides);

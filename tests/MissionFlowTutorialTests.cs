@@ -142,10 +142,7 @@ namespace Tests
 				}
 			};
 			UnityEngine.SceneManagement.SceneManager.sceneLoaded += loaded;
-			Example.StartScenes.Attach();
-			UnityEngine.SceneManagement.SceneManager.LoadScene(Example.StartScenes.FirstScene);
-			Assert.True(Engine.StepUntil(() => scene != null, 3000));
-			Example.StartScenes.Detach();
+			StartGame(() => scene != null);
 			UnityEngine.SceneManagement.SceneManager.sceneLoaded -= loaded;
 			Assert.Equal(4000f, UserPreferences.SoftCurrency);
 			Assert.Equal(100f, UserPreferences.HardCurrency);

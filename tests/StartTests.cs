@@ -4,7 +4,6 @@ using AssetBundles;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Example;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -29,21 +28,9 @@ namespace Tests
 	/// <summary>Job 1: the start, through the same scene objects as the example.</summary>
 	public class StartGameTests : StartTest
 	{
-		public StartGameTests()
-		{
-			StartScenes.Attach();
-		}
-
-		public override void Dispose()
-		{
-			StartScenes.Detach();
-			base.Dispose();
-		}
-
 		private static void Boot(string lastScene)
 		{
-			SceneManager.LoadScene(StartScenes.FirstScene);
-			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains(lastScene), 3000), string.Join(",", Engine.LoadedScenes));
+			StartGame(() => Engine.LoadedScenes.Contains(lastScene));
 		}
 
 		[Fact]
@@ -101,8 +88,7 @@ namespace Tests
 			SystemInfo.systemMemorySize = 256;
 			SystemInfo.graphicsMemorySize = 128;
 
-			SceneManager.LoadScene(StartScenes.FirstScene);
-			Assert.True(Engine.StepUntil(() => Engine.LoadedScenes.Contains("SplashScene"), 3000));
+			Boot("SplashScene");
 			Engine.StepSeconds(2f);
 
 			LowRamPopup popup = UnityEngine.Object.FindObjectOfType<LowRamPopup>();
