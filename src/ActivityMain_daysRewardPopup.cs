@@ -32,9 +32,7 @@ public class ActivityMain_daysRewardPopup : AbstractPopup
 			{
 				return ActivityMain_daysRewardPopup.instance;
 			}
-			// This looks up the same object name as the next-day popup. GetComponent returns null
-			// unless that object also carries this component.
-			GameObject gameObject = GameObject.Find("Popup - ActivityMain_NextDay");
+			GameObject gameObject = GameObject.Find("Popup - ActivityMain_daysReward");
 			if (gameObject != null)
 			{
 				ActivityMain_daysRewardPopup.instance = gameObject.GetComponent<ActivityMain_daysRewardPopup>();
