@@ -63,7 +63,7 @@ public class AdvertsUpgradeWweaponButton : MonoBehaviour
 
     public void ResetUpgrade(GearItem item, string stateName)
     {
-        string key = item + "_" + stateName + WATCH_ADVERT_UPGRADE;
+        string key = item.itemKey + "_" + stateName + WATCH_ADVERT_UPGRADE;
         ObscuredPrefs.SetBool(key , false);
     }
 
