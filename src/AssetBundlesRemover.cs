@@ -64,7 +64,7 @@ public static class AssetBundlesRemover
         // Walks the whole persistent data tree, depth first, so the cost grows with the number of
         // files.
         string bundlePath = FindDirectory(Application.persistentDataPath, uniqueSceneNameFromBundle);
-        if (bundlePath != null)
+        if (bundlePath != null && bundlePath != Application.persistentDataPath)
         {
             // Deletes the whole folder holding the first matching file, including any other
             // bundles stored there.
