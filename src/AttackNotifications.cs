@@ -178,10 +178,12 @@ public class AttackNotifications : MonoBehaviour
 			};
 			notification.onTargetDestroy = delegate(AttackNotificationWidget widget) 
 			{
-				RemoveNotificationForEnemyGameObject(widget.Target, true);
+				_notifications.Remove(gameObject);
+				widget.Hide();
 			};
 			
 			notification.SetCamera(this.PlayerCamera);
+			notification.timeToDisappear = timeToDisappear;
 			notification.centerOffset = centerOffset;
 			notification.Target = gameObject;			
 			notification.Show();
@@ -369,8 +371,7 @@ public class AttackNotifications : MonoBehaviour
 			hitNotificationInstance.gameObject.SetActive(false);
 			hitNotificationsPool.Add(hitNotificationInstance);
 
-			// Two hit markers per prefab. Creating one also adds it to _hitNotifications, so
-			// pooled markers count against the on-screen limit.
+			// Two hit markers per prefab; pooled markers are not on the on-screen list.
 			hitNotificationInstance = CreateHitNotificationWithPrefab(HitNotificationPrefabs[i]);
 			hitNotificationInstance.gameObject.SetActive(false);
 			hitNotificationsPool.Add(hitNotificationInstance);
@@ -418,13 +419,13 @@ public class AttackNotifications : MonoBehaviour
 		HitNotificationWidget notification = null;
 		if(hitNotificationsPool.Count > 0)
 		{
-			// Casting truncates, so the last pooled marker is picked only when Random.value is
-			// exactly 1. The widget stays in the pool and may be handed out again.
-			notification = hitNotificationsPool[(int)(Random.value * (hitNotificationsPool.Count - 1))];			
+			// Any pooled marker may be picked; it is taken out of the pool.
+			notification = hitNotificationsPool[Random.Range(0, hitNotificationsPool.Count)];			
+			hitNotificationsPool.Remove(notification);
 		}
 		else
 		{
-			notification = CreateHitNotificationWithPrefab(HitNotificationPrefabs[(int)(Random.value * (HitNotificationPrefabs.Length - 1))]);
+			notification = CreateHitNotificationWithPrefab(HitNotificationPrefabs[Random.Range(0, HitNotificationPrefabs.Length)]);
 		}
 
 		notification.hitSourcePosition = position;
@@ -471,7 +472,6 @@ public class AttackNotifications : MonoBehaviour
 		hitNotificationGo.transform.localScale = prefab.transform.localScale;
 
 		hitNotificationGo.SetActive(true);
-		_hitNotifications.Add(widget);
 
 		return widget;
 	}
