@@ -38,6 +38,12 @@ public class BundleDownloader : MonoBehaviour
         progressBar.value = 0;
     }
 
+    private void OnDisable()
+    {
+        // Disabling stops running coroutines, so a check in flight never reaches its end.
+        isChecking = false;
+    }
+
     void OnClick()
     {
         switch (currentDownloadState)
@@ -76,7 +82,7 @@ public class BundleDownloader : MonoBehaviour
         if (!isChecking)
         {
             isChecking = true;
-            yield return StartCoroutine(BundleDownloadManager.instance.Initialize());
+            yield return BundleDownloadManager.instance.StartCoroutine(BundleDownloadManager.instance.Initialize());
             Debug.Log("Getting asset bundle: " + bundleName);
             SetDownloadState(DownloadState.IN_PROGRESS);
             AssetBundleManager.PreLoadAssetBundle(bundleName);
