@@ -46,6 +46,9 @@ public class CameraAnimations : MonoBehaviour
 	{
 		// The clone starts at the gameplay camera pose so the tween departs from what the player
 		// was seeing.
+		if (movieCamera != null) {
+			Destroy (movieCamera);
+		}
 		movieCamera = (GameObject)Instantiate (cameraPrefab);
 		movieCamera.transform.position = originalCamera.transform.position;
 		movieCamera.transform.rotation = originalCamera.transform.rotation;
@@ -133,6 +136,8 @@ public class CameraAnimations : MonoBehaviour
 		if (waitingForExitTimeScale) {
 			waitingForExitTimeScale = false;
 			ActionManager.AbortTarget (movieCamera);
+			TimeScale.scale = 1;
+			OnExitTimeScale ();
 		}
 
 		if (!anyIsPlaying && !enemy.isHostage && enemy.forceKillAnimation && !char_has_helmet) {
