@@ -531,7 +531,7 @@ public class CameraController : MonoBehaviour {
 						
 					// Stores the starting yaw so the camera does not jump to the raw device
 					// heading on the first gyro frame.
-					angleOffset = ConvertRotation(referanceRotation * GetGyroQuaternion()).eulerAngles.y;
+					angleOffset = -ConvertRotation(referanceRotation * GetGyroQuaternion()).eulerAngles.y;
 					
 					DDebug.Log("startingAngleOffset " + angleOffset, LogTags.CAMERA_CONTROLLER);
 					
