@@ -109,6 +109,9 @@ public class ChallengeMission : ScriptableObject {
 	[System.NonSerialized]
 	public bool enemiesBalancesFirstChange = true;			// as for whether this is the first time to set enemiesBalance and throwersBalance
 
+	[System.NonSerialized]
+	private float _appliedAimingTimeFactor = 1.0f;			// factor currently applied to enemiesBalance and throwersBalance
+
 	/// <summary>
 	/// Caches HasKey after the first read, so a finished flag written to prefs elsewhere is not
 	/// seen until this asset reloads.
@@ -199,9 +202,12 @@ public class ChallengeMission : ScriptableObject {
 			}
 		}
 
-		// Factors compound because each call multiplies the already scaled values. Factors of 2
-		// then 1.5 leave the times at 3x the asset values, and the shared asset data changes at
-		// runtime.
+		// Each call scales by the ratio of the stored factor to the one already applied. Factors
+		// of 2 then 1.5 leave the times at 1.5x the asset values, and the shared asset data
+		// changes at runtime.
+		float appliedFactor = _appliedAimingTimeFactor;
+		_appliedAimingTimeFactor = enemiesTimeFactor;
+		enemiesTimeFactor /= appliedFactor;
 		enemiesBalance.prop_startHitMin[0]._value *= enemiesTimeFactor;
 		enemiesBalance.prop_startHitMax[0]._value *= enemiesTimeFactor;
 		enemiesBalance.prop_continueHitMin[0]._value *= enemiesTimeFactor;
