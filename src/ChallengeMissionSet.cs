@@ -216,9 +216,9 @@ public class ChallengeMissionSet : ScriptableObject
 	                Debug.Log("missionSetName name = " + missionSetName);
 	                return true;
 	            }
-	            // The default compares against lowercase "harbor", which cannot match once the
-	            // check above passed, so a missing pref reads as locked.
-	            return ObscuredPrefs.GetBool(MISSION_SET_LOCK_KEY + UniqueKey, missionSetName.Equals("harbor") ? false : true);
+	            // The default compares against the same "HARBOR" name as the check above, so a
+	            // missing pref reads as unlocked.
+	            return ObscuredPrefs.GetBool(MISSION_SET_LOCK_KEY + UniqueKey, missionSetName.Equals("HARBOR") ? false : true);
 	        }
 	        set
 	        {
@@ -370,8 +370,9 @@ public class ChallengeMissionSet : ScriptableObject
 				if(completed == ChallengeBalance.instance.currentMission)
 				{
 					int currentMissionIndex = GetCurrentMissionIndex(completed, missions);
-					// The last mission in the list is never unlocked here, e.g. with 10 missions
-					// completing index 7 opens index 8 but completing index 8 opens nothing.
+					// The last mission in the list, the boss, is never unlocked here: it opens once
+					// the spec ops are done. E.g. with 10 missions completing index 7 opens index 8
+					// but completing index 8 opens nothing.
 					if(missions.Count - 1 > currentMissionIndex + 1)
 					{
 						missions[currentMissionIndex + 1].Locked = false;
