@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
@@ -77,11 +78,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			if (key == 0)
 				key = cryptoKey;
 			
-			// Each component goes through the ObscuredDouble routine with the same key. Decrypt
-			// and InternalDecrypt must read them back through the matching ObscuredDouble.Decrypt.
-			value.x = ObscuredDouble.Encrypt((double)value.x, (long)key);
-			value.y = ObscuredDouble.Encrypt((double)value.y, (long)key);
-			value.z = ObscuredDouble.Encrypt((double)value.z, (long)key);
+			// Each component's bits are mixed with the same key. Decrypt and InternalDecrypt must
+			// read them back through the matching XorBits.
+			value.x = XorBits(value.x, key);
+			value.y = XorBits(value.y, key);
+			value.z = XorBits(value.z, key);
 	
 			return value;
 		}
@@ -107,9 +108,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			if(key == 0) 
 				key = cryptoKey;
 			
-			value.x = (float)ObscuredDouble.Decrypt((long)value.x, (long)key);
-			value.y = (float)ObscuredDouble.Decrypt((long)value.y, (long)key);
-			value.z = (float)ObscuredDouble.Decrypt((long)value.z, (long)key);
+			value.x = XorBits(value.x, key);
+			value.y = XorBits(value.y, key);
+			value.z = XorBits(value.z, key);
 			
 			return value;
 		}
@@ -126,10 +127,16 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 				usedKey = currentCryptoKey;
 
 			Vector3 result;
-			result.x = (float)ObscuredDouble.Decrypt((long)hiddenValue.x, usedKey);
-			result.y = (float)ObscuredDouble.Decrypt((long)hiddenValue.y, usedKey);
-			result.z = (float)ObscuredDouble.Decrypt((long)hiddenValue.z, usedKey);
+			result.x = XorBits(hiddenValue.x, usedKey);
+			result.y = XorBits(hiddenValue.y, usedKey);
+			result.z = XorBits(hiddenValue.z, usedKey);
 			return result;
+		}
+
+		private static float XorBits(float value, int key)
+		{
+			int bits = BitConverter.ToInt32(BitConverter.GetBytes(value), 0) ^ key;
+			return BitConverter.ToSingle(BitConverter.GetBytes(bits), 0);
 		}
 
 		/// <summary>
