@@ -59,7 +59,7 @@ public class ConfirmationPopup : AbstractPopup
 	{
 		// For weapon purchases, the gear name gets the localized new-weapon text in front of it.
 		if(item as WeaponItem != null)
-			Show(item.price, item.currencyTypeIsSoft, Localization.Get("confirmationDscNewWeapon") + " " + item.gearName, string.Empty, onSuccess);
+			Show(item.price, item.currencyTypeIsSoft, Localization.Get("confirmationDscNewWeapon") + " " + item.gearName, string.Empty, onSuccess, onReject);
 		else
 			Show(item.price, item.currencyTypeIsSoft, item.gearName, string.Empty, onSuccess, onReject);
 	}
@@ -144,6 +144,8 @@ public class ConfirmationPopup : AbstractPopup
 			blink.SetAnimationParams(cancelButton, 0, 0, false);
 			blink.Play();
 		};
+
+		confirmButton.SafeComponent<UIButtonDelegate>().onClickHandler = delegate() {};
 
 		clipAnim.OnFinished = delegate {
 			confirmButton.SafeComponent<UIButtonDelegate>().onClickHandler = delegate()
