@@ -32,13 +32,23 @@ public class CurrencyListener : MonoBehaviour
 			originalIconPosition = icon.transform.localPosition;
 		}
 
+		string value;
 		if(soft)
 		{
-			text.text = Mathf.RoundToInt(UserPreferences.SoftCurrency).ToString();
+			value = Mathf.RoundToInt(UserPreferences.SoftCurrency).ToString();
 		}
 		else
 		{
-			text.text = Mathf.RoundToInt(UserPreferences.HardCurrency).ToString();
+			value = Mathf.RoundToInt(UserPreferences.HardCurrency).ToString();
+		}
+
+		if(label == null)
+		{
+			text.text = value;
+		}
+		else
+		{
+			label.text = value;
 		}
 
 		// With a customEvent the value arrives through the event. With an empty name the coroutine
