@@ -213,6 +213,7 @@ public class DroppedItem : MonoBehaviour
         {
             if (isVisible)
             {
+                autoHideTimer += Time.deltaTime;
                 if (autoHideTimer >= autoHideLenght)
                 {
                     autoHideTimer = 0;
