@@ -680,7 +680,7 @@ public class Enemy : MonoBehaviour {
 
     private void CheckEndlessShooting()
     {
-        if(enemyShooting && !enemyShooting.endlessShooting && lastStartShootingTime > lastStopShootingTime)
+        if(enemyShooting && !enemyShooting.endlessShooting && shootingStarted)
         {
             // Passing -1 records a stop that has no duration.
             enemyShooting.AddShootingActions(-1); //additional stop to prevent endless shooting start
@@ -741,7 +741,6 @@ public class Enemy : MonoBehaviour {
                 RemoveFromWave();
             }
         }
-		StartDrowning();
         foreach (EnemyCommand command in commands)
         {
             if (command)
@@ -758,6 +757,7 @@ public class Enemy : MonoBehaviour {
         currentCommand = null;
 
         LeanTween.cancel(gameObject);
+		StartDrowning();
 
         // Despawn is timed to come after the sink tween, which lasts DrownAfterDeathTime.
         Delayed.Call(destroyDelay + DrownAfterDeathTime,
