@@ -45,7 +45,7 @@ public class EnemyDecorationController : MonoBehaviour
 			visible = false;
 			Debug.Log("Hide()...................");
 		}
-		else
+		else if(decoration == null)
 		{
 			Debug.Log("Show()...................");
 			StartCoroutine(Show(header, dsc));
@@ -106,7 +106,7 @@ public class EnemyDecorationController : MonoBehaviour
 		enemyCamera.cullingMask = enemyCameraOutline.cullingMask = enemy;
 		enemyCamera.depth = enemyCameraDepth;
 		// The outline camera sits just below the enemy camera in depth, so it renders first.
-		enemyCameraOutline.depth = enemyCamera.depth - Mathf.Epsilon;
+		enemyCameraOutline.depth = NextBelow(enemyCamera.depth);
 		enemyCamera.farClipPlane = enemyCameraOutline.farClipPlane = enemyCameraFar;
 		// Clearing only depth draws the enemy layer over the existing image.
 		enemyCamera.clearFlags = enemyCameraOutline.clearFlags = CameraClearFlags.Depth;
@@ -130,5 +130,16 @@ public class EnemyDecorationController : MonoBehaviour
 		
 		// The overlay hides itself 1.5 s after it appears.
 		Invoke("Hide", 1.5f);
+	}
+	
+	private static float NextBelow(float value)
+	{
+		if(value == 0f)
+		{
+			return -Mathf.Epsilon;
+		}
+		int bits = System.BitConverter.ToInt32(System.BitConverter.GetBytes(value), 0);
+		bits += value > 0f ? -1 : 1;
+		return System.BitConverter.ToSingle(System.BitConverter.GetBytes(bits), 0);
 	}
 }
