@@ -246,11 +246,10 @@ public class EquipmentManager : MonoBehaviour
             if (item.consumable || PersistentDataAccessors.ItemIsBought(item))
             {
                 WeaponItem weapon = item as WeaponItem;
-                // The comparison uses WeaponPower while the stored maximum is weaponBasePower, so
-                // the two values can differ between checks.
+                // The comparison and the stored maximum both use WeaponPower, so upgrades count.
                 if (weapon.tier == tier && weapon.WeaponPower > maxPower)
                 {
-                    maxPower = weapon.weaponBasePower;
+                    maxPower = weapon.WeaponPower;
                     resultItem = weapon;
                 }
             }
@@ -287,9 +286,9 @@ public class EquipmentManager : MonoBehaviour
 
     public string GetTabNameForFirstLockedItem()
     {
-        // GetFirstNotUnlockedWeapon returns null once every weapon is owned, which makes this
-        // lookup throw.
-        GearItem gearItem = Instance.GetFirstNotUnlockedWeapon();
+        // GetFirstNotUnlockedWeapon returns null once every weapon is owned; the first shop entry
+        // is then the fallback.
+        GearItem gearItem = Instance.GetFirstNotUnlockedWeapon() ?? shopWeapons.items[0];
         return categoryMapNames[(int)gearItem.category];
     }
 
