@@ -88,23 +88,27 @@ public class EvtBase<DT>
     }
 
     /// <summary>
-    /// The counter goes back down only if the caller walks the whole sequence; stopping early
-    /// leaves queued changes pending.
+    /// The counter goes back down when the caller finishes or disposes the sequence, including
+    /// when it stops early or a listener throws.
     /// </summary>
     protected static IEnumerable<DT> Enumerate(string eventName)
     {
         ++duringEnumerate;
-
-        List<DT> list;
-        if (listeners.TryGetValue(eventName, out list))
+        try
         {
-            // Walks backward, so the listener registered last runs first.
-            for (int i = list.Count - 1; i >= 0; --i)
+            List<DT> list;
+            if (listeners.TryGetValue(eventName, out list))
             {
-                yield return list[i];
+                // Walks backward, so the listener registered last runs first.
+                for (int i = list.Count - 1; i >= 0; --i)
+                {
+                    yield return list[i];
+                }
             }
         }
-
-        --duringEnumerate;
+        finally
+        {
+            --duringEnumerate;
+        }
     }
 }
