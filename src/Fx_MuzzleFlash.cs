@@ -74,9 +74,9 @@ public class Fx_MuzzleFlash : MonoBehaviour
         _muzzleFlash = GetChildGameObject("muzzle");
 
         _muzzleSideL = GetChildGameObject("muzzleSideL");
-        // Each lookup overwrites _isActivate, so it ends up reflecting the muzzleSideR search
-        // alone.
+        // Each lookup overwrites _isActivate, so it is set from all three results below.
         _muzzleSideR = GetChildGameObject("muzzleSideR");
+        _isActivate = _muzzleFlash != null && _muzzleSideL != null && _muzzleSideR != null;
     }
 
     GameObject GetChildGameObject(string name)
