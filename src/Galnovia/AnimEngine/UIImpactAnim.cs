@@ -107,6 +107,8 @@ namespace Galnovia.AnimEngine
 		public override void Kill()
 		{
 			base.Kill();
+			if (tween == null)
+				return;
 			tween.cancel();
 			animationTarget.transform.localScale = scaleBeforeTween;
 			animationTarget.transform.localPosition = new Vector3(
