@@ -27,17 +27,18 @@ namespace Galnovia.AnimEngine
 
 		IEnumerator ChangeAlphaCor()
 		{
-			// About 100 steps of 0.01 alpha each, every step waiting animTime/100. With 0.2 s that
-			// is about 0.2 s in total, limited by the frame rate.
+			// Alpha drops once per frame by the share of animTime that passed, so the fade takes
+			// about animTime in total whatever the frame rate.
 			float alfa = 1;
 			// The coroutine never calls OnAnimFinished, so isPlaying stays true after the fade and
 			// later Play calls do nothing.
 			while(alfa >=0)
 			{
 				sprite.color = new Color(sprite.color.r,sprite.color.g,sprite.color.b, alfa);
-				yield return new WaitForSeconds(animTime/100);
-				alfa-=0.01f;
+				yield return null;
+				alfa-=Time.deltaTime/animTime;
 			}
+			sprite.color = new Color(sprite.color.r,sprite.color.g,sprite.color.b, 0);
 		}
 
 		public void ResetColor()
