@@ -168,7 +168,7 @@ public class GearCategory_factory : MonoBehaviour
 					itemImages.Insert(0, removedGears[i].preview);
 					lockedItemImages.Insert(0, removedGears[i].previewLocked);
 					removedGears.RemoveAt(i);
-					// Adds a full new set of buttons without clearing the old ones first.
+					// Clears the old buttons and adds a full new set.
 					ResetNavigator();
 					UpdateCurrentItem();
 					break;
@@ -190,16 +190,21 @@ public class GearCategory_factory : MonoBehaviour
 		list.transform.localRotation=Quaternion.identity;
 		list.transform.localScale=Vector3.one;
 		list.layer = container.layer;
+		if (isStarted)
+		{
+			for (int c = list.transform.childCount - 1; c >= 0; c--)
+				NGUITools.Destroy(list.transform.GetChild(c).gameObject);
+		}
 		
 
 		int i = 0;
-		// Every item in the list gets a button, bought or not. i keeps lockedItemImages in step
+		// Every item in the list gets a button, bought or not. i keeps itemImages and lockedItemImages in step
 		// with items.
 		foreach (GearItem item in items)
 		{
 			WeaponItem weapon=item as WeaponItem;
 
-			GameObject lockedItemImage = lockedItemImages[i];
+			GameObject lockedItemImage = itemImages[i];
 			if (weapon!=null&&PersistentDataAccessors.IsWeaponLocked(weapon))
 			{
 				lockedItemImage = lockedItemImages[i];

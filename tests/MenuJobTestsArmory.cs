@@ -224,7 +224,8 @@ namespace Tests
 			Child(list, "List", typeof(UIGrid));
 			list.collection = Weapons;
 			list.gearsAvailableOnlyWhenBought = new GearItem[0];
-			list.lockedItemImages = Weapons.items.ConvertAll(item => Child(list, item.itemKey + " image", typeof(UISprite)));
+			list.itemImages = Weapons.items.ConvertAll(item => Child(list, item.itemKey + " image", typeof(UISprite)));
+			list.lockedItemImages = Weapons.items.ConvertAll(item => Child(list, item.itemKey + " locked image", typeof(UISprite)));
 			list.prefabsButton = weaponButton;
 			list.slotPopup = slots;
 			Activate(map);
