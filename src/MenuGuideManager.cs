@@ -61,6 +61,8 @@ public class MenuGuideManager : UnityHelpers.MonoSingleton<MenuGuideManager> {
         guideInstruction.SetActive(false);
         arrow.SetActive(false);
 
+        m_curData = null;
+
         if (missionSet.missions[m_weaponUpgrade_mission].Locked)
             return;
         
@@ -76,7 +78,7 @@ public class MenuGuideManager : UnityHelpers.MonoSingleton<MenuGuideManager> {
             SetGuidekey(GuideType_Mainmenu.GuideMissionSet_Survival, survivalSetDatas.Count);
 
         // All three handlers listen to the same event. Each one filters on the node name and its
-        // own unlock condition, so several can start on one "harborIn".
+        // own unlock condition, and only the first that starts runs on one "harborIn".
         if (!GuideFinish_WeapinUpgrade())
             Evt.Register<string>("UIMapShowNodeAfterIntro", StartGuide_WeaponUpgrade);
 
@@ -341,7 +343,7 @@ public class MenuGuideManager : UnityHelpers.MonoSingleton<MenuGuideManager> {
 
     void StartGuide_WeaponUpgrade(string name)
     {
-        if (name != "harborIn")
+        if (name != "harborIn" || m_curData != null)
             return;
 
         
@@ -351,7 +353,7 @@ public class MenuGuideManager : UnityHelpers.MonoSingleton<MenuGuideManager> {
 
     void StartGuide_MissionSet(string name)
     {
-        if (name != "harborIn")
+        if (name != "harborIn" || m_curData != null)
             return;
 
         // specOps[0] is the unlock gate for the mission-set guide.
@@ -364,7 +366,7 @@ public class MenuGuideManager : UnityHelpers.MonoSingleton<MenuGuideManager> {
 
     void StartGuide_MissionSetSurvival(string name)
     {
-        if (name != "harborIn")
+        if (name != "harborIn" || m_curData != null)
             return;
 
         if (missionSet.GetSurvivalMission().Locked)
