@@ -445,6 +445,12 @@ public class MenuTutorialPopup : AbstractSingletonPopup<MenuTutorialPopup>
 
     public void Hide(float delay = 0f)
     {
+        if (delay > 0f)
+        {
+            StartCoroutine(HideAfterDelay(delay));
+            return;
+        }
+
         var clipAnim = this.gameObject.SafeComponent<UIClipAnimation>();
         clipAnim.SetAnimationParams(animationClip, this.gameObject, 0, 1.2f, false);
         // The object is deactivated before callbacks run, so handlers see the popup as closed. The
@@ -461,6 +467,14 @@ public class MenuTutorialPopup : AbstractSingletonPopup<MenuTutorialPopup>
             this.OnOutroFinish();
         };
         clipAnim.Play();
+    }
+
+    private System.Collections.IEnumerator HideAfterDelay(float delay)
+    {
+        float end = Time.realtimeSinceStartup + delay;
+        while (Time.realtimeSinceStartup < end)
+            yield return null;
+        Hide();
     }
 
     /// <summary>
