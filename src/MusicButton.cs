@@ -77,8 +77,9 @@ public class MusicButton : MonoBehaviour
             musicSource.mute = !musicSource.mute;
         if(gameMusicSource)
             gameMusicSource.mute = !gameMusicSource.mute;
-        // The saved value follows the menu source, so if musicSource is null this line throws.
-        ObscuredPrefs.SetInt(MUSIC_MUTE_KEY, musicSource.mute ? 1 : 0);
+        // The saved value follows the menu source; without one the saved flag is flipped.
+        bool muted = musicSource ? musicSource.mute : ObscuredPrefs.GetInt(MUSIC_MUTE_KEY, 0) != 1;
+        ObscuredPrefs.SetInt(MUSIC_MUTE_KEY, muted ? 1 : 0);
         UpdateToggle();
     }
 
