@@ -406,6 +406,15 @@ public class MysteryBoxScreen : MonoBehaviour
             if (go2 == null)
             {
                 HideBox();
+                Delayed.Call(3.0f, () =>
+                {
+                    if (reward != null)
+                    {
+                        Destroy(reward);
+                        reward = null;
+                    }
+                    Show(onHide);
+                }, null);
             }
             else
             {
@@ -427,7 +436,7 @@ public class MysteryBoxScreen : MonoBehaviour
 
                 // Here reward still holds the instance from this opening, but it is stale or null
                 // if the prefab failed to load.
-                if(reward.GetComponent<UIPanel>() == null)
+                if(reward != null && reward.GetComponent<UIPanel>() == null)
                 {
                     ActionInterval action1 = new ScaleBy(Vector3.one * 3, 0.4f);
                     action1.Start(reward);
@@ -441,7 +450,7 @@ public class MysteryBoxScreen : MonoBehaviour
                     ActionInterval action3 = new EaseExponentialOut(new RotateBy(Vector3.up * 360 * 1, 2.0f));
                     action3.Start(reward);
                 }
-                else
+                else if (reward != null)
                 {
                     reward.transform.localScale = Vector3.zero;
                     ActionInterval action01 = new ScaleTo(Vector3.one, 1.0f);
