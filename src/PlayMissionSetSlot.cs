@@ -244,9 +244,8 @@ public class PlayMissionSetSlot : MonoBehaviour {
 			component3.text = string.Empty + (currentIndex - currentNum + num + 1);
 			MissionBackgroundText[i].UpdateNGUIText();
 			MissionButton[i].SetActive(true);
-			// Slots past the end of missionsArray are hidden; in next() the loop also returns
-			// here, so later slots keep their previous state and the CreateMissionSetView check
-			// below is skipped for them.
+			// Slots past the end of missionsArray are hidden and the loop moves on to the next
+			// slot, so the CreateMissionSetView check and the toggle below are skipped for them.
 			if ((bool)MissionButton[i] && currentIndex - currentNum + num < missionsArray.Count)
 			{
 				GameObject gameObject3 = MissionButton[i].FindGameObjectWithNameInChilds("Complete");
@@ -296,7 +295,7 @@ public class PlayMissionSetSlot : MonoBehaviour {
 			else
 			{
 				MissionButton[i].SetActive(false);
-				return;
+				continue;
 			}
 			// When paging lands back on the chapter holding the current mission, the view is
 			// rebuilt so that mission's briefing and highlight are restored; this runs once for
@@ -694,12 +693,12 @@ public class PlayMissionSetSlot : MonoBehaviour {
 			int currentMainMissionIndex = missionSet.GetCurrentMainMissionIndex();
 			ChallengeMission challengeMission2 = null;
 			// At index 0 (no main mission yet), challengeMission2 stays null, and the tutorial
-			// branch below would dereference it.
+			// branch below skips it.
 			if (currentMainMissionIndex > 0)
 			{
 				challengeMission2 = missionsArray[currentMainMissionIndex - 1];
 			}
-			if (!TutorialManager.TutorialPassed())
+			if (!TutorialManager.TutorialPassed() && challengeMission2 != null)
 			{
 				challengeMission2.AnimatedOnComplete = true;
 			}
