@@ -135,26 +135,28 @@ public class PlayerPoint : ScriptableObject
 	/// </summary>
 	public PlayerPoint Copy()
 	{
-		return new PlayerPoint()
-		{
-			position = position,
-			rotation = rotation,
-			ease = ease,
-			rotationEase = rotationEase,
-			rotationEnabled = rotationEnabled,
-			shootingEnabled = shootingEnabled,
-			moveToNextPoint = moveToNextPoint,
-			waitForPreviousWave = waitForPreviousWave,
-			removePreviousWave = removePreviousWave,
-			reloadingEnabled = reloadingEnabled,
-			startingPoint = startingPoint,
-			velocityToNext = velocityToNext,
-			nativeSpeed = nativeSpeed,
-			cutScene = cutScene,
-			waveStartSound = waveStartSound,
-			container = container,
-			enemyWave = enemyWave,
-			enemyWaveSet = enemyWaveSet,
-		};
+		PlayerPoint copy = CreateInstance<PlayerPoint>();
+		copy.position = position;
+		copy.rotation = rotation;
+		copy.ease = ease;
+		copy.rotationEase = rotationEase;
+		copy.rotationEnabled = rotationEnabled;
+		copy.shootingEnabled = shootingEnabled;
+		copy.moveToNextPoint = moveToNextPoint;
+		copy.waitForPreviousWave = waitForPreviousWave;
+		copy.removePreviousWave = removePreviousWave;
+		copy.reloadingEnabled = reloadingEnabled;
+		copy.startingPoint = startingPoint;
+		copy.velocityToNext = velocityToNext;
+		copy.nativeSpeed = nativeSpeed;
+		copy.cutScene = cutScene;
+		copy.noBump = noBump;
+		copy.dontLimitRotationSpeed = dontLimitRotationSpeed;
+		copy.checkpointName = checkpointName;
+		copy.waveStartSound = waveStartSound;
+		copy.container = container;
+		copy.enemyWave = enemyWave;
+		copy.enemyWaveSet = enemyWaveSet;
+		return copy;
 	}
 }
