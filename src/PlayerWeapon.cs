@@ -759,6 +759,9 @@ public class PlayerWeapon : MonoBehaviour
 		if (_equippedWeapons.Count < 2)
 			return false;
 
+		if (!SwitchTo(_equippedWeapons[1]))
+			return false;
+
 		// The persistent "weapon" and "pistol" slot contents are swapped so the saved loadout
 		// follows the in-game switch.
 		var pistol = PersistentDataAccessors.GetEquippedItemInSlot("weapon");
@@ -767,7 +770,7 @@ public class PlayerWeapon : MonoBehaviour
 		PersistentDataAccessors.EquipItemToSlot("weapon", primary);
 		PersistentDataAccessors.EquipItemToSlot("pistol", pistol);
 
-		return SwitchTo(_equippedWeapons[1]);
+		return true;
 	}
 
 	/// <summary>
@@ -898,9 +901,10 @@ public class PlayerWeapon : MonoBehaviour
     }
 
     bool SwitchTo(int index) {
-	    // The target is stored before any checks, so a queued Switching entry later switches to
-	    // the latest requested index.
-	    _switchingToIndex = index;
+	    // Unless a switch is already running, the target is stored before the other checks, so a
+	    // queued Switching entry later switches to the latest requested index.
+	    if (!IsState(PlayerWeapon.State.Switching))
+		    _switchingToIndex = index;
 
 	    if (!_switchingEnabled) {
 		    return false;
