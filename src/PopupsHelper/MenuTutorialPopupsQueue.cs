@@ -33,12 +33,12 @@ namespace PopupsHelper {
 				return;
 			}
 			
-			// The hide callback is passed only while more entries remain after this dequeue. The
-			// last one is shown without it, so the shown flag stays true until reset.
+			// The hide callback is passed for every dequeued entry, including the last one, so the
+			// shown flag clears again when that popup hides.
 			if (_popupsQueue.Count > 1) {
 				AbstractSingletonPopup<MenuTutorialPopup>.instance.Show( _popupsQueue.Dequeue(), onLastPopupHide);
 			}else {
-				AbstractSingletonPopup<MenuTutorialPopup>.instance.Show( _popupsQueue.Dequeue());
+				AbstractSingletonPopup<MenuTutorialPopup>.instance.Show( _popupsQueue.Dequeue(), onLastPopupHide);
 			}
 			
 			_isAnyPopupShown = true;
