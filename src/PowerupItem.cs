@@ -32,7 +32,7 @@ public class PowerupItem : GearItem {
 	{
 		get{
 			int value = GetDurationUpgradeIndex ();
-			return baseUsePrice + Mathf.FloorToInt(Mathf.Clamp(value, 0, upgradesDuration.Length - 1))*UsePricePerLevelIncrease; }
+			return baseUsePrice + Mathf.FloorToInt(Mathf.Clamp(value, 0, Mathf.Max(0, upgradesDuration.Length - 1)))*UsePricePerLevelIncrease; }
 	}
 	public float duration = 10;	
 	
