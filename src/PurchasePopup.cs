@@ -289,7 +289,7 @@ public class PurchasePopup : AbstractPopup
 
 		if (_availableProducts == null || _availableProducts.Count == 0)
 		{
-			gameObject.SetActive(false);
+			Hide();
 
 			return;
 		}
