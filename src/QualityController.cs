@@ -150,6 +150,10 @@ public class QualityController
                 float scale = normalDPI / screenDPI;
                 Screen.SetResolution(Mathf.RoundToInt(width * scale), Mathf.RoundToInt(height * scale), true);
             }
+            else
+            {
+                Screen.SetResolution(width, height, true);
+            }
         }
         else if (quality == QualityLevel.LOW)
         {
