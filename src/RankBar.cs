@@ -18,7 +18,7 @@ public class RankBar : MonoBehaviour {
 			int itemRank = rd.GetRank ((int)xp);
 			float startXp = rd.GetXpForRankIndex (itemRank);
 			float endXp = rd.GetXpForRankIndex (itemRank + 1);
-			float progress = (xp - startXp) / (endXp - startXp);
+			float progress = endXp > startXp ? (xp - startXp) / (endXp - startXp) : 1f;
 
 			xpProgressBar.value = progress;
 
