@@ -44,6 +44,9 @@ public class RanksScreenController : MonoBehaviour {
 
 		rankRatioText.text = ((int)coinCount) + " / " + ((int)nextXp);
         
+        if (_rankCurrentGO != null) Destroy(_rankCurrentGO);
+        if (_rankNextGO != null) Destroy(_rankNextGO);
+        _rankNextGO = null;
         _rankCurrentGO = setRankIcon(rankIconCurrentContainerT, rankInfo.GetRankIconPrefab(currentRank));
         
         if(!wasMaximumRank)
@@ -51,15 +54,15 @@ public class RanksScreenController : MonoBehaviour {
             _rankNextGO = setRankIcon(rankIconNextContainerT, rankInfo.GetRankIconPrefab(currentRank + 1));
         }
         
-        float progress = (coinCount - minXp) / (nextXp - minXp);
+        float progress = nextXp > minXp ? (coinCount - minXp) / (nextXp - minXp) : 1f;
         rankProgressBar.value = progress;
         if (!m_progress.Equals(progress))
         {
-            m_progress = progress;
             var maxWidth = rankProgressBar.foregroundWidget.drawingDimensions.z;
             Debug.Log("holly fuck!%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%!!!!!!!" + maxWidth);
-            splash.leftAnchor.Set(splash.leftAnchor.relative, splash.leftAnchor.absolute - 192f* (1 - progress));
-            splash.rightAnchor.Set(splash.rightAnchor.relative, splash.rightAnchor.absolute - 192f * (1 - progress));
+            splash.leftAnchor.Set(splash.leftAnchor.relative, splash.leftAnchor.absolute + 192f * (progress - m_progress));
+            splash.rightAnchor.Set(splash.rightAnchor.relative, splash.rightAnchor.absolute + 192f * (progress - m_progress));
+            m_progress = progress;
             splash.UpdateAnchors();
         }
     }
