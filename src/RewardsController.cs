@@ -314,6 +314,8 @@ public class RewardsController : AbstractSingletonPopup<RewardsController>
 		if (middle != null)
 		{
 			this.middle = middle;
+			MiddleRewardIcon.alpha = 1;
+			MiddleRewardLabel.alpha = 1;
 			if(middle.RewardSprite)
 			{
 				MiddleRewardIcon.atlas = middle.RewardSprite.atlas;
@@ -337,6 +339,8 @@ public class RewardsController : AbstractSingletonPopup<RewardsController>
 		if (left != null)
 		{
 			this.left = left;
+			LeftRewardIcon.alpha = 1;
+			LeftRewardLabel.alpha = 1;
 			if(left.RewardSprite)
 			{
 				LeftRewardIcon.atlas = left.RewardSprite.atlas;
@@ -353,6 +357,8 @@ public class RewardsController : AbstractSingletonPopup<RewardsController>
 		if (right != null)
 		{
 			this.right = right;
+			RightRewardIcon.alpha = 1;
+			RightRewardLabel.alpha = 1;
 			if(right.RewardSprite)
 			{
 				RightRewardIcon.atlas = right.RewardSprite.atlas;
