@@ -69,7 +69,8 @@ public class SceneLoader : MonoBehaviour
     private void OnDisable()
     {
         // Leaves the overlay invisible if the object is disabled in the middle of a fade.
-        this.panel.alpha = 0f;
+        if (this.panel != null)
+            this.panel.alpha = 0f;
         particle.SetActive(false);
     }
 
