@@ -33,7 +33,7 @@ public class TopBarChange : UISelectBase
         // If no hover sprite is set, the plain sprite for the state is used.
         if (_selected)
         {
-            if (hoverHighlight != null)
+            if (isOver && hoverHighlight != null)
                 hoverHighlight.enabled = true;
             else if (highlight != null)
                 highlight.enabled = true;
@@ -41,7 +41,7 @@ public class TopBarChange : UISelectBase
         }
         else
         {
-            if (hoverNormal != null)
+            if (isOver && hoverNormal != null)
                 hoverNormal.enabled = true;
             else if (normal != null)
                 normal.enabled = true;
