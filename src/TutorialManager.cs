@@ -100,12 +100,13 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 		initialized = true;
 		machine = new StateMachine();
 
-		// Leaving to the main menu tears the machine down. InitMachine then returns at once,
-		// because initialized is already true.
+		// Leaving to the main menu tears the machine down. InitMachine then builds it again,
+		// because initialized is cleared first.
 		EvtDelegate exitTutorial = delegate
 		{
 			machine.Exit();
 			machine = null;
+			initialized = false;
 			InitMachine();
 		};
 		machine.onEnter += delegate
@@ -286,7 +287,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 
 		// Any stored step other than start or completed is treated as finished here.
 		// FinishTutorial nulls machine before the later state and transition setup runs, which
-		// then fails on machine.Enter.
+		// then skips machine.Enter.
 		if (GetCurrentState() == TutorialState.startTutorial)
 		{
 			skipDailyReward = true;
@@ -471,7 +472,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 		#endregion Transition Rules
 
 		#region Machine Control
-		machine.Enter();
+		if (machine != null) machine.Enter();
 		#endregion
 
 		
