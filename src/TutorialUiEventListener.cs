@@ -133,6 +133,11 @@ public class TutorialUiEventListener : MonoBehaviour
                 Evt.Unregister(showTapToShootNoFadeEvent, OnShowTapToShootNoFadeEvent);
                 Evt.Unregister(hideTapToShootEvent, OnHideTapToShootEvent);
                 break;
+            case EventsToRegister.firstMissionChooseControls:
+                Evt.Unregister(showChooseControlsEvent, OnShowChooseControlsEvent);
+                Evt.Unregister("TutorialSwipeSelected", OnHideChooseControlsEvent);
+                Evt.Unregister("TutorialGyroSelected", OnHideChooseControlsEvent);
+                break;
             case EventsToRegister.firstMissionAimingTutorialSwipe:
             case EventsToRegister.firstMissionAimingTutorialGyro:
                 Evt.Unregister(showAimingTutorialEvent, OnShowAimingTutorialEvent);
