@@ -63,7 +63,7 @@ public class UIClipAnimation : UIAnimation
 
 	void PrepareAniamtion()
 	{
-		if (GetComponent<Animation>() == null)
+		if (animationTarget.GetComponent<Animation>() == null)
 		{
 			animationTarget.SafeComponent<Animation>();
 		}
@@ -138,14 +138,12 @@ public class UIClipAnimation : UIAnimation
 	IEnumerator LoopAnimation()
 	{
 		base.Play();
-		// i rises while numLoops falls, so the loop runs about half the set count. For example, 4
-		// loops play twice. The field also keeps the reduced value afterwards.
+		// The clip plays once per loop, numLoops times in all. The field keeps its value.
 		for ( int i = 0; i < numLoops; i++)
 		{
 			PrepareAniamtion();
 			animationTarget.GetComponent<Animation>().Play( clipToPlay.name );
 			yield return new WaitForSeconds(clipToPlay.length);
-			numLoops--;
 		}
 		OnAnimFinished();
 	}
@@ -153,7 +151,7 @@ public class UIClipAnimation : UIAnimation
 	IEnumerator WaitTillAnimFinish( )
 	{
 		// The extra 0.1 s lets the clip end before the first frame is sampled again.
-		yield return new WaitForSeconds( animationTarget.GetComponent<Animation>()[ clipToPlay.name ].length + 0.1f );
+		yield return new WaitForSeconds( animationTarget.GetComponent<Animation>()[ clipToPlay.name ].length / Mathf.Abs( speed ) + 0.1f );
 		OnAnimFinished();
 	}
 }
