@@ -88,7 +88,7 @@ public class UIMap : MonoSingleton<UIMap> {
     public static void GoBack() {
         if(instance.history.Count > 0) {
             var node = instance.history.Pop();
-            instance.ShowNode(node, node.parent, false, null, false, false);
+            instance.ShowNode(node, null, false, null, false, false);
         } else {
             instance.ShowObject("harborIn");
         }
