@@ -8,9 +8,8 @@ public class UISelectableButtonColor : UIButtonColor, IUISelectable<UISelectable
         }
         set {
             _selected = value;
-            // Calls the override while _selected is already set, so selecting true is swallowed.
-            // Only false reaches the base OnPress.
-            OnPress(value);
+            // Calls the base OnPress directly so both true and false update the color.
+            base.OnPress(value);
         }
     }
     protected override void OnDragOut() {        
