@@ -50,11 +50,12 @@ namespace UnityHelpers
 		{
 			if (self == null)
 			{
-				// A second instance never replaces self, but Init still runs on the first instance
-				// again.
+				// A second instance never replaces self, and Init runs only on the instance held in
+				// self.
 				self = this as T;
 			}
-			self.Init();
+			if (self == this)
+				self.Init();
 		}
 
         /// <summary>
