@@ -87,8 +87,8 @@ namespace UnityHelpers
         /// </summary>
         public void AttachMaterials()
         {
-            // Always attaches full-quality materials, whatever the screen scale.
-            AttachMaterialsHQ();
+            // Attaches full-quality or low-quality materials depending on the screen scale.
+            ProvideMaterialsWithProperQuality();
         }
     }
 }
