@@ -51,9 +51,9 @@ public class WeaponIconLoader : MonoBehaviour
                     if (texture != null)
                     {
                         Debug.Log("!!!!!" + texture.name);
-                        // Add throws if two skins share an icon name, and that would end the
-                        // coroutine before Loaded is set.
-                        textures.Add(skin.iconTextureName, texture);
+                        // Two skins may share an icon name, so the entry is set rather than added,
+                        // and the coroutine still runs on until Loaded is set.
+                        textures[skin.iconTextureName] = texture;
                     }
                 }
             }
