@@ -81,10 +81,10 @@ public class WeaponUpgradePanel : MonoBehaviour
                         secondaryIcon.spriteName = skinShopItemSpriteName;
                         secondaryIcon.GetComponent<AutoAtlas>().Refresh();
                         secondaryIcon.MakePixelPerfect();
-                        // The halving is applied after MakePixelPerfect, so the icon shows at half
-                        // its sprite's pixel size.
-                        secondaryIcon.gameObject.transform.localScale = new Vector3(1f / 2f,
-                            1f / 2f,
+                        // The scaling is applied after MakePixelPerfect, so the icon shows at its
+                        // sprite's pixel size divided by secondaryIconSize.
+                        secondaryIcon.gameObject.transform.localScale = new Vector3(1f / secondaryIconSize,
+                            1f / secondaryIconSize,
                             1);
                     }
                     break;
