@@ -199,12 +199,12 @@ public class GearCategory : MonoBehaviour
 		
 		int i = 0;
 		// i must advance on every path, including skipped items, because it indexes
-		// lockedItemImages in step with items.
+		// itemImages and lockedItemImages in step with items.
 		foreach (GearItem item in items)
 		{
 			WeaponItem weapon=item as WeaponItem;
 
-			GameObject lockedItemImage = lockedItemImages[i];
+			GameObject lockedItemImage = itemImages[i];
 			// This view lists only items that are not bought yet. Owned ones are skipped.
 			if(PersistentDataAccessors.ItemIsBought(item))
 			{
@@ -218,7 +218,7 @@ public class GearCategory : MonoBehaviour
 
 			if (item!=null)
 			{
-				// The locked preview image is always used in this view.
+				// A locked weapon shows its locked preview image, any other item its preview.
 				GameObject prefab=NGUITools.AddChild(list,prefabsButton);
 				prefab.name=item.itemKey;
 				WeaponBuyEquip weaponPrefab=prefab.GetComponent<WeaponBuyEquip>();
@@ -271,7 +271,7 @@ public class GearCategory : MonoBehaviour
 		{
 			WeaponItem weapon=item as WeaponItem;
 			
-			GameObject lockedItemImage = lockedItemImages[i];
+			GameObject lockedItemImage = itemImages[i];
 			// This view lists only bought items.
 			if(!PersistentDataAccessors.ItemIsBought(item))
 			{
