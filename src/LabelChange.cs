@@ -34,11 +34,16 @@ public class LabelChange : UISelectBase
 	}
 	
 	/// <summary>
-	/// isOver is not read; any hover event shows the hover sprite for the current state, falling
-	/// back to the plain one.
+	/// Entering shows the hover sprite for the current state, falling back to the plain one;
+	/// leaving puts the plain state back.
 	/// </summary>
 	public void OnHover(bool isOver)
 	{
+		if(!isOver)
+		{
+			selected = _selected;
+			return;
+		}
 		if(_selected)
 		{
 			if(hoverHighlight != null)

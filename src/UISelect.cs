@@ -29,22 +29,22 @@ public class UISelectSprite : UISelectBase {
     }
     protected bool _selected;
     /// <summary>
-    /// Hover state is ignored. Both enter and exit show the hover variant, falling back to the
-    /// plain sprite.
+    /// Entering shows the hover variant, falling back to the plain sprite; leaving shows the plain
+    /// sprite.
     /// </summary>
     public void OnHover(bool isOver)
     {
         DisableAll();
         if (_selected)
         {
-            if (hoverHighlight != null)
+            if (isOver && hoverHighlight != null)
                 hoverHighlight.enabled = true;
             else if (highlight != null)
                 highlight.enabled = true;
         }
         else
         {
-            if (hoverNormal != null)
+            if (isOver && hoverNormal != null)
                 hoverNormal.enabled = true;
             else if (normal != null)
                 normal.enabled = true;
