@@ -61,18 +61,19 @@ public class SwapWeapons : MonoBehaviour
 
     void OnClick()
     {
-        playerWeapon.Switch();
-        HandleWeaponSwitch();
+        if (playerWeapon.Switch())
+            HandleWeaponSwitch();
     }
 
     public void ChangeWeapon()
     {
-        playerWeapon.Switch();
-        HandleWeaponSwitch();
+        if (playerWeapon.Switch())
+            HandleWeaponSwitch();
     }
 
     /// <summary>
-    /// currentSlotIsTop must follow every Switch call, or the ammo display goes to the wrong slot.
+    /// currentSlotIsTop must follow every Switch that goes through, or the ammo display goes to the
+    /// wrong slot.
     /// </summary>
     private void HandleWeaponSwitch()
     {
