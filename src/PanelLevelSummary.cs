@@ -89,7 +89,7 @@ public class PanelLevelSummary : MonoBehaviour
         else                                // no rank up
         {
             currentLevel.text = Localization.Get("statRank", true) + " " + (currentRank+1);
-            xpProgressBar.value = (previousXp - min) / (max - min);
+            xpProgressBar.value = (max == min) ? 1f : (previousXp - min) / (max - min);
         }
 
         if (anim)
