@@ -101,5 +101,17 @@ namespace Tests
 			Evt.Dispatch(name);
 			Assert.Empty(calls);
 		}
+
+		[Fact]
+		public void Dispatch_AListenerThatThrowsLeavesLaterRegistersApplied()
+		{
+			Evt.Register("Foundation.throws", (EvtDelegate)(() => throw new InvalidOperationException()));
+			Assert.Throws<InvalidOperationException>(() => Evt.Dispatch("Foundation.throws"));
+
+			bool heard = false;
+			Evt.Register("Foundation.after", (EvtDelegate)(() => heard = true));
+			Evt.Dispatch("Foundation.after");
+			Assert.True(heard);
+		}
 	}
 }

@@ -58,6 +58,27 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
+		// Shown again after a cancel: a confirm tap during the new intro runs neither buy.
+		[Fact]
+		public void ConfirmTapDuringTheNextIntroRunsNoEarlierBuy()
+		{
+			GameObject root = Scene("menu");
+			ConfirmationPopup popup = ConfirmationPopup(root);
+			root.SetActive(true);
+			GearItem kevlar = Resources.Load<GearItem>("Gear/kevlar");
+			List<string> outcome = new List<string>();
+
+			global::ConfirmationPopup.Instance.Show(kevlar, () => outcome.Add("first bought"), () => outcome.Add("first rejected"));
+			Engine.StepSeconds(1);
+			Tap(popup.cancelButton);
+			Engine.StepSeconds(1);
+			global::ConfirmationPopup.Instance.Show(kevlar, () => outcome.Add("second bought"), () => outcome.Add("second rejected"));
+			Tap(popup.confirmButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(new[] { "first rejected" }, outcome);
+			Assert.Empty(Engine.Exceptions);
+		}
+
 		[Fact]
 		public void APopupShownWhileAnotherIsOpen_IsQueuedAndShownWhenTheFirstCloses()
 		{

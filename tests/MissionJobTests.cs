@@ -96,5 +96,29 @@ namespace Tests
 			Assert.False(m.weapon.knifeRenderer.activeSelf);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		// While a switch runs, a second tap on the swap button and a pick-up of a weapon that is not
+		// equipped are refused: the switch ends on the other weapon, which shoots, and the saved
+		// slots and the HUD's slot follow it.
+		[Fact]
+		public void MissionPlay_ASwitchInProgressRefusesAnotherSwitch()
+		{
+			PersistentDataAccessors.EquipItemToSlot("weapon", "glock");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "ak-47");
+			MissionScene m = new MissionScene().Build();
+			Engine.Step();
+			m.Go();
+
+			m.swapButton.SendMessage("OnClick");
+			m.swapButton.SendMessage("OnClick");
+			m.weapon.SwitchTo("m16");
+			Engine.StepSeconds(2f);
+			Assert.Equal("ak-47", m.weapon.CurrentWeapon.itemKey);
+			Assert.True(m.weapon.ShootStart());
+			Assert.Equal("ak-47", ObscuredPrefs.GetString("weapon"));
+			Assert.Equal("glock", ObscuredPrefs.GetString("pistol"));
+			Assert.False(Get<bool>(m.swapButton.GetComponent<SwapWeapons>(), "currentSlotIsTop"));
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }

@@ -68,6 +68,19 @@ namespace Tests
 		// The entry through the briefing: play asks first, the confirm downloads the whole world with
 		// the bar filling, and play then loads the mission from its bundle. An old version of a
 		// bundle left in the cache is removed when the manager starts.
+		// The one-time purge of old cached bundles, with such a file left straight in the save folder
+		// by an older install: the save folder itself is kept.
+		[Fact]
+		public void TheOldBundlePurgeKeepsTheSave()
+		{
+			PlayerPrefs.Save();
+			File.WriteAllText(Path.Combine(dataPath, "harborMission328475"), "old");
+			Manager();
+			Assert.True(File.Exists(PlayerPrefs.FilePath));
+			PlayerPrefs.Reload();
+			Assert.Equal((int)TutorialManager.TutorialState.stateTutorialCompleted, ObscuredPrefs.GetInt(TutorialManager.TUTORIAL_STEP));
+		}
+
 		[Fact]
 		public void PlayOnAStreamedMissionDownloadsItsWorldThenLoadsItFromTheBundle()
 		{
