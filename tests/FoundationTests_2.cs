@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Shared scene helpers of the Foundation tests (issues 2-9).</summary>
+	/// <summary>Shared scene helpers of the Foundation tests.</summary>
 	public abstract class FoundationTest : GameTest
 	{
 		/// <summary>An inactive root: objects built under it wake (Awake) when it is activated, after their fields are set, as a scene file loads them.</summary>
@@ -44,7 +44,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Issue 2: the game's MonoSingleton and its event tables (Evt/EvtBase).</summary>
+	/// <summary>The game's MonoSingleton and its event tables (Evt/EvtBase).</summary>
 	public class FoundationSingletonAndEventTests : FoundationTest
 	{
 		[Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 3: a job through NGUI: the game's table loaded into Localization and its labels following a language tap.</summary>
+	/// <summary>A job through NGUI: the game's table loaded into Localization and its labels following a language tap.</summary>
 	public class FoundationLocalizationTests : FoundationTest
 	{
 		[Fact]

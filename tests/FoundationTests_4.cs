@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 4: the game's stored state rests on ObscuredPrefs over the PlayerPrefs file. (The JsonFx
+	/// The game's stored state rests on ObscuredPrefs over the PlayerPrefs file. (The JsonFx
 	/// shapes LocalizationExtension casts to are exercised by FoundationLocalizationTests.)
 	/// </summary>
 	public class FoundationStoredStateTests : FoundationTest

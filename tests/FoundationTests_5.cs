@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 5: the game's timing and UI motion through the UnityHelpers actions.</summary>
+	/// <summary>The game's timing and UI motion through the UnityHelpers actions.</summary>
 	public class FoundationActionTests : FoundationTest
 	{
 		[Fact]

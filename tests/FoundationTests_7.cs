@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Issue 7: taps on UIButtonDelegate reaching the game's popups, and the popup queue of AbstractPopup.</summary>
+	/// <summary>Taps on UIButtonDelegate reaching the game's popups, and the popup queue of AbstractPopup.</summary>
 	public class FoundationPopupTests : FoundationTest
 	{
 		static ConfirmationPopup ConfirmationPopup(GameObject root)

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 8: the tutorial's state machine and the restore of purchases. (ChallengeBalance ending a
+	/// The tutorial's state machine and the restore of purchases. (ChallengeBalance ending a
 	/// mission once its TaskKill is done is MissionPlayTests' win; the whole tutorial mission is
 	/// MissionFlowTutorialTests'.)
 	/// </summary>

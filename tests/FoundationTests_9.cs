@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 9: the event forms reaching the game's listeners. Evt&lt;EvtDelegate&gt;.Register is taken
+	/// The event forms reaching the game's listeners. Evt&lt;EvtDelegate&gt;.Register is taken
 	/// here; Evt.Register&lt;…&gt; is taken by TaskKill (MissionPlayTests) and WeaponStatsPanel
 	/// (MenuUpgradeTests), Evt.Register(name, EvtDelegate&lt;…&gt;) by FoundationTutorialTests.
 	/// </summary>

@@ -187,7 +187,7 @@ namespace Tests
 			return node;
 		}
 
-		// Job 6: the map shows the start view, a map button opens a screen, a tab inside a screen
+		// The map shows the start view, a map button opens a screen, a tab inside a screen
 		// hides its parent, the back button (tap or Escape) walks the history, and the world button
 		// opens the saved world.
 		[Fact]
@@ -257,7 +257,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 6, MainMenuLogic's panel stack: going back hides the top panel and hands back the one
+		// MainMenuLogic's panel stack: going back hides the top panel and hands back the one
 		// under it.
 		[Fact]
 		public void PanelStackHandsBackThePreviousPanel()
@@ -337,7 +337,7 @@ namespace Tests
 			return (warning, energy);
 		}
 
-		// Job 7: the chapter map marks finished, open and locked missions; the selected mission's
+		// The chapter map marks finished, open and locked missions; the selected mission's
 		// briefing shows its reward, energy and position, and tapping another mission re-briefs.
 		[Fact]
 		public void ChapterMapBriefsTheSelectedMission()
@@ -382,7 +382,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 7 with Harbor's sixth main mission current: the map opens on the second page, where its
+		// With Harbor's sixth main mission current: the map opens on the second page, where its
 		// slot is numbered 6 and selected.
 		[Fact]
 		public void TheCurrentMissionOpensThePageThatHoldsIt()
@@ -398,7 +398,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 30: a mission shown unlocked on the map for the first time brings up its popup, once.
+		// A mission shown unlocked on the map for the first time brings up its popup, once.
 		[Fact]
 		public void AMissionFirstShownUnlockedBringsUpItsPopupOnce()
 		{
@@ -414,7 +414,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 8: the briefing's play button spends the mission's energy, loads its balance and, after
+		// The briefing's play button spends the mission's energy, loads its balance and, after
 		// the loading screen, the mission scene with the shared scene on top.
 		[Fact]
 		public void PlayLoadsTheMissionWithTheSharedScene()
@@ -430,7 +430,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 8: a mission asking for much more power than the equipped weapon has warns first; its
+		// A mission asking for much more power than the equipped weapon has warns first; its
 		// play button still starts the mission.
 		[Fact]
 		public void LowPowerWarnsBeforeTheMissionStarts()
@@ -450,7 +450,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 8: a first play of mission 3 puts the best and second-best weapons in the slots; with
+		// A first play of mission 3 puts the best and second-best weapons in the slots; with
 		// only the starting glock owned the mission still starts.
 		[Fact]
 		public void FirstPlayOfMissionThreeStartsWithOnlyTheGlock()
@@ -467,7 +467,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 8 in a menu opened without the start scene's loading screen: the delayed start throws
+		// In a menu opened without the start scene's loading screen: the delayed start throws
 		// once, and its energy is spent once.
 		[Fact]
 		public void AStartThatThrowsRunsOnce()
@@ -482,7 +482,7 @@ namespace Tests
 			Assert.Single(Engine.Exceptions);
 		}
 
-		// Job 8 with too little energy: the energy popup opens and nothing is spent or loaded.
+		// With too little energy: the energy popup opens and nothing is spent or loaded.
 		[Fact]
 		public void TooLittleEnergyOpensTheEnergyPopup()
 		{

@@ -113,7 +113,7 @@ namespace Tests
 
 	public class MenuArmoryTests : MenuArmoryTest
 	{
-		// Job 9: the arsenal button opens the owned-weapons tab of the equipped weapon; in the shop
+		// The arsenal button opens the owned-weapons tab of the equipped weapon; in the shop
 		// tab the AK-47 is bought for coins and the MK11 for eagles, each after the confirmation, and
 		// put into the slot the player picks.
 		[Fact]
@@ -167,7 +167,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 9 short of coins: the buy button opens the insufficient-balance popup offering coins,
+		// Short of coins: the buy button opens the insufficient-balance popup offering coins,
 		// and nothing is bought or charged.
 		[Fact]
 		public void TooFewCoinsOpensTheCoinOffer()
@@ -191,7 +191,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 9: a buy shows the BuyComplete banner, which sweeps across and hides again.
+		// A buy shows the BuyComplete banner, which sweeps across and hides again.
 		[Fact]
 		public void ABuyShowsTheBuyCompleteBanner()
 		{
@@ -213,7 +213,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 9 from a factory list: the bought weapon goes into the picked slot and the slot popup
+		// From a factory list: the bought weapon goes into the picked slot and the slot popup
 		// closes.
 		[Fact]
 		public void BuyFromAFactoryList()
@@ -240,7 +240,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 10: an owned rifle goes into the second slot through the slot popup, its entry then
+		// An owned rifle goes into the second slot through the slot popup, its entry then
 		// shows it equipped (no equip button), and the overview's switch swaps the two slots.
 		[Fact]
 		public void EquipAnOwnedWeaponAndSwapTheSlots()
@@ -302,7 +302,7 @@ namespace Tests
 			Engine.Step();
 		}
 
-		// Job 13: the trial button puts the SPAS-12 into the weapon slot for one mission and starts it;
+		// The trial button puts the SPAS-12 into the weapon slot for one mission and starts it;
 		// leaving the mission gives the old weapon back and returns to the world map.
 		[Fact]
 		public void TryAWeaponForOneMission()
@@ -325,7 +325,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 13 when the game is closed during the trial mission: the next start gives the old
+		// When the game is closed during the trial mission: the next start gives the old
 		// weapon back, once; the weapon the player equips afterwards stays at later starts.
 		[Fact]
 		public void ClosingTheGameDuringATrialGivesTheOldWeaponBack()
@@ -351,7 +351,7 @@ namespace Tests
 {
 	public class MenuSkinTests : MenuArmoryTest
 	{
-		// Job 14: the skins button opens the skin panel over the owned rifles: it fades in with a
+		// The skins button opens the skin panel over the owned rifles: it fades in with a
 		// copy of the weapon's picture showing the equipped skin, one slot per skin, and stops the
 		// list's swipes; a swipe and a tap on a slot show other skins; a swipe right after reopening
 		// is ignored; closing gives the list its swipes back and refreshes it.

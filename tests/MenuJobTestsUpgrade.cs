@@ -63,7 +63,7 @@ namespace Tests
 			Assert.Equal(0, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
 		}
 
-		// Job 11: an upgrade bought for coins is delivered after its 30 seconds, counting down on
+		// An upgrade bought for coins is delivered after its 30 seconds, counting down on
 		// the delivery button, and then raises the weapon's power; the delivery's event (which
 		// analytics reads) carries the step that was delivered.
 		[Fact]
@@ -84,7 +84,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 11: eagles finish a pending delivery at once.
+		// Eagles finish a pending delivery at once.
 		[Fact]
 		public void EaglesFinishTheDeliveryAtOnce()
 		{
@@ -101,7 +101,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 11 short of eagles: finishing now opens the eagle offer and the delivery goes on.
+		// Short of eagles: finishing now opens the eagle offer and the delivery goes on.
 		[Fact]
 		public void TooFewEaglesKeepsTheDeliveryWaiting()
 		{
@@ -117,7 +117,7 @@ namespace Tests
 			Assert.Equal(0, PersistentDataAccessors.IsItemUpgraded(Weapon("glock"), "accuracy"));
 		}
 
-		// Job 11, one-key full upgrade: the store's product is paid through the Android side; unpaid
+		// One-key full upgrade: the store's product is paid through the Android side; unpaid
 		// it changes nothing, paid (a test's own call) it maxes every stat.
 		[Fact]
 		public void OneKeyUpgradeMaxesTheWeaponOnlyWhenPaid()
@@ -146,7 +146,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 11 across a restart: a delivery whose server time has passed while the game was closed
+		// Across a restart: a delivery whose server time has passed while the game was closed
 		// arrives when the menu's RestoreUpgradesDelivery starts.
 		[Fact]
 		public void DeliveryDueAfterARestartArrivesAtStart()
@@ -185,7 +185,7 @@ namespace Tests
 			return upgrade;
 		}
 
-		// Job 12: the slow motion's duration and the kevlar's armor are each upgraded one step for
+		// The slow motion's duration and the kevlar's armor are each upgraded one step for
 		// coins after the confirmation; the panels then show the new values and the next prices.
 		[Fact]
 		public void UpgradeAPowerupsDurationAndTheKevlar()
@@ -217,7 +217,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// Job 12 short of coins: the upgrade opens the coin offer instead of the confirmation.
+		// Short of coins: the upgrade opens the coin offer instead of the confirmation.
 		[Fact]
 		public void TooFewCoinsForTheKevlarOpensTheCoinOffer()
 		{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 35: pause, restart and quit a mission.</summary>
+	/// <summary>Pause, restart and quit a mission.</summary>
 	public class MissionFlowPauseTests : MissionFlowTest
 	{
 		private static void PauseScreen(MissionScene m)

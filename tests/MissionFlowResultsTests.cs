@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 36: the results screen after a won mission.</summary>
+	/// <summary>The results screen after a won mission.</summary>
 	public class MissionFlowResultsTests : MissionFlowTest
 	{
 		private PanelLevelSummary summary;

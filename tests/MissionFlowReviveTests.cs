@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 37: the revive offer after the player dies.</summary>
+	/// <summary>The revive offer after the player dies.</summary>
 	public class MissionFlowReviveTests : MissionFlowTest
 	{
 		private AndroidHost.MUtils host;

@@ -8,7 +8,7 @@ using static Tests.GameTest;
 namespace Tests
 {
 	/// <summary>
-	/// Builds the objects that jobs 35-38 need around a mission, as the first scene and the mission
+	/// Builds the objects that the pause, results, revive and tutorial tests need around a mission, as the first scene and the mission
 	/// scene hold them; the data comes from src/Resources/MissionFlow.
 	/// </summary>
 	public static class MissionFlowScene

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 38: the tutorial mission and the in-mission guides.</summary>
+	/// <summary>The tutorial mission and the in-mission guides.</summary>
 	public class MissionFlowTutorialTests : StartTest
 	{
 		private MissionScene scene;

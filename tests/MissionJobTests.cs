@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 31: play a mission, from the briefing's Go to the mission won or lost.</summary>
+	/// <summary>Play a mission, from the briefing's Go to the mission won or lost.</summary>
 	public class MissionPlayTests : GameTest
 	{
 		[Fact]

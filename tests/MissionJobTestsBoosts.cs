@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 32: boosts in a mission, from the HUD's boost buttons to their effect.</summary>
+	/// <summary>Boosts in a mission, from the HUD's boost buttons to their effect.</summary>
 	public class MissionPlayBoostTests : GameTest
 	{
 		static MissionScene StartMission(params string[] owned)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 33: what killed enemies drop (DropItemComponent on their prefab) and picking it up.</summary>
+	/// <summary>What killed enemies drop (DropItemComponent on their prefab) and picking it up.</summary>
 	public class MissionPlayDropTests : GameTest
 	{
 		static DroppedItem Dropped(DroppableItemEnum type)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 34: survival missions with the weapon roulette, and the boss whose health stays between its visits.</summary>
+	/// <summary>Survival missions with the weapon roulette, and the boss whose health stays between its visits.</summary>
 	public class MissionPlaySurvivalTests : GameTest
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 1: the loading screen's advisor, one new Advisor per loading screen as each scene holds it.</summary>
+	/// <summary>The loading screen's advisor, one new Advisor per loading screen as each scene holds it.</summary>
 	public class ReviewAdvisorTests : GameTest
 	{
 		public ReviewAdvisorTests()
@@ -55,10 +55,10 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 16 in the second set of five days, from the activities button as in the menu.</summary>
+	/// <summary>The daily reward in the second set of five days, from the activities button as in the menu.</summary>
 	public class ReviewDailyRewardTests : GameTest
 	{
-		/// <summary>A tap, then a second for the popups' fades (the scene is ShopJobTests' job 16 scene).</summary>
+		/// <summary>A tap, then a second for the popups' fades (the scene is ShopJobTests' daily reward scene).</summary>
 		static new void Tap(GameObject button)
 		{
 			button.SendMessage("OnClick");
@@ -97,7 +97,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 11 across a time-server outage, in the menu with its delivery restorer, over the objects the start makes.</summary>
+	/// <summary>An upgrade delivery across a time-server outage, in the menu with its delivery restorer, over the objects the start makes.</summary>
 	public class ReviewUpgradeDeliveryTests : MenuTest
 	{
 		public override void Dispose()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 38 with 35: the hostage tip leads to the knife tip; the game waits on the knife, and pause works after.</summary>
+	/// <summary>The hostage tip leads to the knife tip; the game waits on the knife, and pause works after.</summary>
 	public class Review2GuideTests : GameTest
 	{
 		[Fact]
@@ -31,7 +31,7 @@ namespace Tests
 			Assert.Empty(Engine.Exceptions);
 		}
 	}
-	/// <summary>Job 31: an enemy that taunts before it shoots; the hit warning over it keeps filling as the shots begin.</summary>
+	/// <summary>An enemy that taunts before it shoots; the hit warning over it keeps filling as the shots begin.</summary>
 	public class Review2EnemyTauntTests : GameTest
 	{
 		[Fact]
@@ -63,7 +63,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 31: a mission of two levels; the second starts at a point of its own before its stop.</summary>
+	/// <summary>A mission of two levels; the second starts at a point of its own before its stop.</summary>
 	public class Review2TwoLevelTests : GameTest
 	{
 		[Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 31: a stop that waits for the previous wave starts its own wave once that one is cleared.</summary>
+	/// <summary>A stop that waits for the previous wave starts its own wave once that one is cleared.</summary>
 	public class Review3WaveTests : GameTest
 	{
 		[Fact]
@@ -24,7 +24,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 32: after a powerup from the popup, a boost is still bought with just its price in eagles.</summary>
+	/// <summary>After a powerup from the popup, a boost is still bought with just its price in eagles.</summary>
 	public class Review3BoostBuyTests : GameTest
 	{
 		[Fact]
@@ -53,7 +53,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 31: a weapon that spins up (as the minigun) plays its warm-up clip so that it ends at full speed.</summary>
+	/// <summary>A weapon that spins up (as the minigun) plays its warm-up clip so that it ends at full speed.</summary>
 	public class Review3MinigunTests : GameTest
 	{
 		[Fact]

@@ -6,7 +6,7 @@ namespace Tests
 	/// <summary>Slips found in review, each through the job that shows it.</summary>
 	public class ReviewTopBarTests : MenuTest
 	{
-		// Job 6: a top-bar tab left for another screen goes back to its normal icon (TopBarChange
+		// A top-bar tab left for another screen goes back to its normal icon (TopBarChange
 		// deselected by UIMap.ShowNode).
 		[Fact]
 		public void TopBarTabLeftShowsItsNormalIconAgain()

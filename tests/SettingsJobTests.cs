@@ -5,7 +5,7 @@ using static Tests.SettingsScene;
 
 namespace Tests
 {
-	/// <summary>Job 23: the settings popup, kept across a restart.</summary>
+	/// <summary>The settings popup, kept across a restart.</summary>
 	public class SettingsPopupTests : SettingsTest
 	{
 		class Popup

@@ -7,7 +7,7 @@ using static Tests.SettingsScene;
 
 namespace Tests
 {
-	/// <summary>Job 29: developer mode.</summary>
+	/// <summary>Developer mode.</summary>
 	public class SettingsDeveloperTests : SettingsTest
 	{
 		class Dev
@@ -129,7 +129,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 30: menu guides and tutorial popups.</summary>
+	/// <summary>Menu guides and tutorial popups.</summary>
 	public class SettingsGuideTests : SettingsTest
 	{
 		public SettingsGuideTests()

@@ -6,7 +6,7 @@ using static Tests.SettingsScene;
 
 namespace Tests
 {
-	/// <summary>Job 24: change language.</summary>
+	/// <summary>Change language.</summary>
 	public class SettingsLanguageTests : SettingsTest
 	{
 		/// <summary>The first scene's LocalizationManager, a localized hint, and the settings' language list (hidden until opened).</summary>
@@ -57,7 +57,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 25: share for eagles once a day.</summary>
+	/// <summary>Share for eagles once a day.</summary>
 	public class SettingsShareTests : SettingsTest
 	{
 		static FacebookShare Scene(out ConfirmMonit popup)
@@ -122,7 +122,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Jobs 26-28: achievements, reminders, about/more games/quit.</summary>
+	/// <summary>Achievements, reminders, about/more games/quit.</summary>
 	public class SettingsServicesTests : SettingsTest
 	{
 		[Fact]

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Tests
 {
 	/// <summary>
-	/// A test of jobs 3, 5, 23-30: besides the empty world of GameTest, the statics these jobs read
+	/// A settings test: besides the empty world of GameTest, the statics these jobs read
 	/// start as in a new process (Evt's tables, cached quality, the gyro check).
 	/// </summary>
 	public abstract class SettingsTest : GameTest

@@ -6,7 +6,7 @@ using static Tests.SettingsScene;
 
 namespace Tests
 {
-	/// <summary>Job 3: analytics and remote tuning.</summary>
+	/// <summary>Analytics and remote tuning.</summary>
 	public class SettingsAnalyticsTests : SettingsTest
 	{
 		static GameAnalytics Start(out AndroidHost.MUtils host)
@@ -78,7 +78,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 5: music and sound, quality helpers.</summary>
+	/// <summary>Music and sound, quality helpers.</summary>
 	public class SettingsSoundAndQualityTests : SettingsTest
 	{
 		static AudioClip Clip(string name, float seconds)

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Jobs 15-22: energy, daily reward, login gifts, packs for real money, restore, promotions,
+	/// Energy, daily reward, login gifts, packs for real money, restore, promotions,
 	/// rewarded ads and mystery boxes, each from the object the engine or NGUI calls first.
 	/// </summary>
 	public class ShopJobTests : GameTest
@@ -270,7 +270,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job15_EnergySpentRefillsOverServerTimeAndIsBoughtForEagles()
+		public void EnergySpentRefillsOverServerTimeAndIsBoughtForEagles()
 		{
 			ServerTimeAt(0);
 			PastTutorial();
@@ -305,7 +305,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job15_NotEnoughEnergyForAMissionAndNotEnoughEaglesToRefill()
+		public void NotEnoughEnergyForAMissionAndNotEnoughEaglesToRefill()
 		{
 			ServerTimeAt(0);
 			PastTutorial();
@@ -365,7 +365,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job16_DailyRewardDayAfterDayAndBackToDayOneAfterAMissedDay()
+		public void DailyRewardDayAfterDayAndBackToDayOneAfterAMissedDay()
 		{
 			ServerTimeAt(0);
 			PastTutorial();
@@ -431,7 +431,7 @@ namespace Tests
 		// ---- 17. login gifts ----
 
 		[Fact]
-		public void Job17_LoginGiftsOnTheSecondDayAndFirstPayGiftLockedUntilAPayment()
+		public void LoginGiftsOnTheSecondDayAndFirstPayGiftLockedUntilAPayment()
 		{
 			ServerTimeAt(0);
 			PastTutorial();
@@ -542,7 +542,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job18_ShopPackFailsUnpaidAndArrivesOncePaid()
+		public void ShopPackFailsUnpaidAndArrivesOncePaid()
 		{
 			AndroidHost.MUtils host = Host();
 			Store(ButtonPrefab());
@@ -573,7 +573,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job18_ShortOfEaglesThePopupSellsAPackAndTheEnergyRefillFollows()
+		public void ShortOfEaglesThePopupSellsAPackAndTheEnergyRefillFollows()
 		{
 			AndroidHost.MUtils host = Host();
 			GameObject button = ButtonPrefab();
@@ -605,7 +605,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job18_CzGiftFailsUnpaidThenPaidOnceGrantsItsRewardsAndTheFirstPayGift()
+		public void CzGiftFailsUnpaidThenPaidOnceGrantsItsRewardsAndTheFirstPayGift()
 		{
 			AndroidHost.MUtils host = Host();
 			Store();
@@ -661,7 +661,7 @@ namespace Tests
 		// ---- 19. restore purchases ----
 
 		[Fact]
-		public void Job19_RestoreButtonBringsBackAPaidPackWhileTheShopListIsOpen()
+		public void RestoreButtonBringsBackAPaidPackWhileTheShopListIsOpen()
 		{
 			UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
 			Engine.Step();
@@ -752,7 +752,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job20_SpecialOfferPackOnTheBannerFailsUnpaidAndOncePaidIsNotOfferedAgain()
+		public void SpecialOfferPackOnTheBannerFailsUnpaidAndOncePaidIsNotOfferedAgain()
 		{
 			AndroidHost.MUtils host = Host();
 			Store();
@@ -802,7 +802,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job20_AnAk47PromoOpensThePromotionPopupWhichFailsUnpaidAndCanBeGivenUp()
+		public void AnAk47PromoOpensThePromotionPopupWhichFailsUnpaidAndCanBeGivenUp()
 		{
 			AndroidHost.MUtils host = Host();
 			Store();
@@ -860,7 +860,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job20_CurrencyBonusWaitsForTheOpenOfferAndPaysOnConfirm()
+		public void CurrencyBonusWaitsForTheOpenOfferAndPaysOnConfirm()
 		{
 			Host();
 			Store();
@@ -900,7 +900,7 @@ namespace Tests
 		// ---- 21. rewarded ads ----
 
 		[Fact]
-		public void Job21_NoAdIsOfferedOrWatchedSoNoEaglesArrive()
+		public void NoAdIsOfferedOrWatchedSoNoEaglesArrive()
 		{
 			Host();
 			Store();
@@ -948,7 +948,7 @@ namespace Tests
 		// ---- 22. mystery boxes ----
 
 		[Fact]
-		public void Job22_MysteryBoxesOpenOneAfterAnotherUntilNoneIsLeft()
+		public void MysteryBoxesOpenOneAfterAnotherUntilNoneIsLeft()
 		{
 			Host();
 			MysteryBoxItem box = Resources.Load<MysteryBoxItem>("Gear/mystery_box");

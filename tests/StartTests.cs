@@ -25,7 +25,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 1: the start, through the same scene objects as the example.</summary>
+	/// <summary>The start, through the same scene objects as the example.</summary>
 	public class StartGameTests : StartTest
 	{
 		private static void Boot(string lastScene)
@@ -102,7 +102,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Job 2: the server's time reaches DailyChallengeController; a server that does not answer is asked again.</summary>
+	/// <summary>The server's time reaches DailyChallengeController; a server that does not answer is asked again.</summary>
 	public class StartServerTimeTests : StartTest
 	{
 		[Fact]

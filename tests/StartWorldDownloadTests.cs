@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Job 4: a streamed world (Desert, src/Resources/Download; its bundles beside the start's on the
+	/// A streamed world (Desert, src/Resources/Download; its bundles beside the start's on the
 	/// bundle server stand-in) is downloaded from the briefing's play button or the world slot's
 	/// BundleDownloader, with the progress bar shown meanwhile.
 	/// </summary>
