@@ -3,8 +3,8 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Slips found in review, each through the job that shows it.</summary>
-	public class ReviewTopBarTests : MenuTest
+	/// <summary>The top bar's tabs as the map shows its screens.</summary>
+	public class TopBarTests : MenuTest
 	{
 		// A top-bar tab left for another screen goes back to its normal icon (TopBarChange
 		// deselected by UIMap.ShowNode).

@@ -7,9 +7,9 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The loading screen's advisor, one new Advisor per loading screen as each scene holds it.</summary>
-	public class ReviewAdvisorTests : GameTest
+	public class LoadingAdvisorTests : GameTest
 	{
-		public ReviewAdvisorTests()
+		public LoadingAdvisorTests()
 		{
 			ForgetHintOrders();
 		}
@@ -56,7 +56,7 @@ namespace Tests
 	}
 
 	/// <summary>The daily reward in the second set of five days, from the activities button as in the menu.</summary>
-	public class ReviewDailyRewardTests : GameTest
+	public class DailyRewardSecondSetTests : GameTest
 	{
 		/// <summary>A tap, then a second for the popups' fades (the scene is ShopJobTests' daily reward scene).</summary>
 		static new void Tap(GameObject button)
@@ -98,7 +98,7 @@ namespace Tests
 	}
 
 	/// <summary>An upgrade delivery across a time-server outage, in the menu with its delivery restorer, over the objects the start makes.</summary>
-	public class ReviewUpgradeDeliveryTests : MenuTest
+	public class UpgradeDeliveryOutageTests : MenuTest
 	{
 		public override void Dispose()
 		{

@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>The hostage tip leads to the knife tip; the game waits on the knife, and pause works after.</summary>
-	public class Review2GuideTests : GameTest
+	public class HostageKnifeGuideTests : GameTest
 	{
 		[Fact]
 		public void KnifeTipHoldsTheGameUntilTheKnifeAndPauseStillWorksAfter()
@@ -32,7 +32,7 @@ namespace Tests
 		}
 	}
 	/// <summary>An enemy that taunts before it shoots; the hit warning over it keeps filling as the shots begin.</summary>
-	public class Review2EnemyTauntTests : GameTest
+	public class EnemyTauntTests : GameTest
 	{
 		[Fact]
 		public void HitWarningKeepsFillingWhenATauntingEnemyStartsShooting()
@@ -64,7 +64,7 @@ namespace Tests
 	}
 
 	/// <summary>A mission of two levels; the second starts at a point of its own before its stop.</summary>
-	public class Review2TwoLevelTests : GameTest
+	public class TwoLevelMissionTests : GameTest
 	{
 		[Fact]
 		public void PlayerWalksOnThroughTheSecondLevelAndNeverBack()

@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>A stop that waits for the previous wave starts its own wave once that one is cleared.</summary>
-	public class Review3WaveTests : GameTest
+	public class WaitingWaveTests : GameTest
 	{
 		[Fact]
 		public void StopWaitingForThePreviousWaveStartsItsOwnWaveWhenThatOneIsCleared()
@@ -25,7 +25,7 @@ namespace Tests
 	}
 
 	/// <summary>After a powerup from the popup, a boost is still bought with just its price in eagles.</summary>
-	public class Review3BoostBuyTests : GameTest
+	public class BoostBuyAfterPowerupTests : GameTest
 	{
 		[Fact]
 		public void BoostIsBoughtWithExactlyItsPriceAfterAPowerupWasUsed()
@@ -54,7 +54,7 @@ namespace Tests
 	}
 
 	/// <summary>A weapon that spins up (as the minigun) plays its warm-up clip so that it ends at full speed.</summary>
-	public class Review3MinigunTests : GameTest
+	public class MinigunWarmUpTests : GameTest
 	{
 		[Fact]
 		public void WarmUpClipEndsWhenTheBarrelReachesFullSpeed()
