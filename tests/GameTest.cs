@@ -53,9 +53,8 @@ namespace Tests
 
 		/// <summary>
 		/// Evt's listener tables are static: each test starts with them as a new process would, without
-		/// the listeners of earlier tests' objects and without a dispatch that a throwing listener left open
-		/// (which queues every later register for ever). The tables are every EvtBase of a delegate shape
-		/// that the game or the tests name.
+		/// the listeners of earlier tests' objects or the changes they left queued. The tables are every
+		/// EvtBase of a delegate shape that the game or the tests name.
 		/// </summary>
 		private static void FreshEvents()
 		{
