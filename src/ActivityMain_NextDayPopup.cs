@@ -98,37 +98,37 @@ public class ActivityMain_NextDayPopup : AbstractPopup
 		{
 			this.Hide();
 		};
-		bool @bool = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("next_day_login_reward", false);
+		bool rewardClaimed = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("next_day_login_reward", false);
 		// A login count of 0 or 1 means it is still the first day, so only the tomorrow button
 		// shows. From count 2 on, the claim state decides between collect and collected.
-		bool flag = DailyChallengeController.LogindaysCount() <= 1;
-		bool flag2 = !flag && @bool;
-		bool flag3 = !flag && !@bool;
-		this.collectTomorrowButton.SetActive(flag);
-		this.collectButton.gameObject.SetActive(flag3);
-		this.collectedButton.SetActive(flag2);
-		int num = 0;
+		bool showTomorrow = DailyChallengeController.LogindaysCount() <= 1;
+		bool showCollected = !showTomorrow && rewardClaimed;
+		bool showCollect = !showTomorrow && !rewardClaimed;
+		this.collectTomorrowButton.SetActive(showTomorrow);
+		this.collectButton.gameObject.SetActive(showCollect);
+		this.collectedButton.SetActive(showCollected);
+		int slotIndex = 0;
 		using (List<RewardItem>.Enumerator enumerator = this.rewardItems.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				RewardItem current = enumerator.Current;
 				// Requires rewards.Count >= rewardItems.Count, with slots matched by index.
-				RewardSlot rs = this.rewards[num];
-				current.SetValueAndState(rs, flag2, flag3, flag);
-				num++;
+				RewardSlot rs = this.rewards[slotIndex];
+				current.SetValueAndState(rs, showCollected, showCollect, showTomorrow);
+				slotIndex++;
 			}
 		}
 		this.collectButton.onClickHandler = delegate
 		{
 			// The flag is written before Collect, so reopening the popup shows collected.
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetBool("next_day_login_reward", true);
-			using (List<RewardItem>.Enumerator enumerator2 = this.rewardItems.GetEnumerator())
+			using (List<RewardItem>.Enumerator itemEnumerator = this.rewardItems.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (itemEnumerator.MoveNext())
 				{
-					RewardItem current2 = enumerator2.Current;
-					current2.Collect();
+					RewardItem item = itemEnumerator.Current;
+					item.Collect();
 				}
 			}
 

@@ -104,29 +104,29 @@ public class ActivityMain_daysRewardPopup : AbstractPopup
 		{
 			this.Hide();
 		};
-		int num = DailyChallengeController.LogindaysCount();
+		int loginDays = DailyChallengeController.LogindaysCount();
 		// The stored value is the index of the next slot to claim, starting at 0.
 		this.curDaysRewardDay = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(ActivityMain_daysRewardPopup.DAYS_REWARD_DAY, 0);
-		int num2 = 0;
+		int slotIndex = 0;
 		using (List<RewardItem>.Enumerator enumerator = this.rewardItems.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				RewardItem current = enumerator.Current;
-				RewardSlotDay rewardSlotDay = this.rewards[num2];
+				RewardSlotDay rewardSlotDay = this.rewards[slotIndex];
 				// A slot before the stored index is claimed. Only the slot at the index can be
 				// collected, and only when the login count equals its configured day. For example,
 				// stored 1 with login count 3 and slot 1 day 3 makes slot 1 collectable.
-				bool flag = this.curDaysRewardDay > num2;
-				bool flag2 = this.curDaysRewardDay == num2 && num == rewardSlotDay.day;
-				bool isNextState = !flag && !flag2;
-				current.SetValueAndState(rewardSlotDay.reward, flag, flag2, isNextState);
-				num2++;
+				bool collected = this.curDaysRewardDay > slotIndex;
+				bool collectNow = this.curDaysRewardDay == slotIndex && loginDays == rewardSlotDay.day;
+				bool isNextState = !collected && !collectNow;
+				current.SetValueAndState(rewardSlotDay.reward, collected, collectNow, isNextState);
+				slotIndex++;
 				// curDaysRewardDay is moved past the collectable slot in memory only. It is
 				// persisted by SetDaysRewardDay when an item is collected.
-				if (flag2)
+				if (collectNow)
 				{
-					this.curDaysRewardDay = num2;
+					this.curDaysRewardDay = slotIndex;
 				}
 			}
 		}

@@ -187,7 +187,7 @@ public class CameraAnimations : MonoBehaviour
 			TimeScale.scale = startTimeScale * (1 - timeRate) + destTimeScale * timeRate;
 		}));
 
-		ActionInterval a = new Simultaneity (MoveInterval, UpdateInterval, TimeScaleInterval);
+		ActionInterval approachInterval = new Simultaneity (MoveInterval, UpdateInterval, TimeScaleInterval);
 
 		// Forward push length is 1 unit, so its duration is the per-unit time used here.
 		float time1 = time * .5f / direction.magnitude;
@@ -195,7 +195,7 @@ public class CameraAnimations : MonoBehaviour
 		ActionInterval UpdateToBackOneInterval = new UnityHelpers.UpdateValue (0, 1, time1, delegate(float timeRate) {
 			movieCamera.transform.LookAt (pelvis.transform.position + Vector3.up * 0);
 		});
-		ActionInterval b1 = new Simultaneity (MoveToBackOneInterval, UpdateToBackOneInterval);
+		ActionInterval moveBackOneInterval = new Simultaneity (MoveToBackOneInterval, UpdateToBackOneInterval);
 
 		float dieTimeScale = .4f;
 		UnityHelpers.Action setTimeScaleAction = new Call (delegate() {
@@ -210,7 +210,7 @@ public class CameraAnimations : MonoBehaviour
 
 		float time2 = .7f * dieTimeScale;
 	
-		ActionInstant b2d5 = new Call (delegate {
+		ActionInstant showSwipeHudAction = new Call (delegate {
 			UIManager.Instance.ShowSwipeHUDControls();
 		});
 		
@@ -242,7 +242,7 @@ public class CameraAnimations : MonoBehaviour
 
 		// Order matters: OnExit must restore cameras before the time-scale ramp, and
 		// OnExitTimeScale clears bullet-time only at the end.
-		UnityHelpers.Action action = new Sequence (a, b1, setTimeScaleAction, dieInterval, backToStartInterval, b2d5, backToStartInterval4, exitDieerInterval, restoreTimeScaleInterval, exitTimeScaleAction);
+		UnityHelpers.Action action = new Sequence (approachInterval, moveBackOneInterval, setTimeScaleAction, dieInterval, backToStartInterval, showSwipeHudAction, backToStartInterval4, exitDieerInterval, restoreTimeScaleInterval, exitTimeScaleAction);
 
 		action.Start (movieCamera);
 	}

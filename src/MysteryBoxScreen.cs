@@ -228,18 +228,18 @@ public class MysteryBoxScreen : MonoBehaviour
             // The lever bone is reset, because the last opening left it bent by 80 degrees.
             if (originalBoneRotationSaved)
             {
-                GameObject go4 = model.FindGameObjectWithNameInChilds("Bone002");
-                go4.transform.localRotation = originalBoneRotation;
+                GameObject leverBone = model.FindGameObjectWithNameInChilds("Bone002");
+                leverBone.transform.localRotation = originalBoneRotation;
             }
 
             model.transform.localRotation = Quaternion.identity;
             model.transform.localScale = Vector3.one;
 
-            ActionInterval a1 = new RotateQuaternionSpherically(originalRotation, t, true);
-            ActionInterval rotate = new EaseExponentialOut(a1);
+            ActionInterval spinIn = new RotateQuaternionSpherically(originalRotation, t, true);
+            ActionInterval rotate = new EaseExponentialOut(spinIn);
 
-            ActionInterval a2 = new ScaleTo(Vector3.one * 300, t);
-            ActionInterval scale = new EaseExponentialOut(a2);
+            ActionInterval growIn = new ScaleTo(Vector3.one * 300, t);
+            ActionInterval scale = new EaseExponentialOut(growIn);
 
             rotate.Start(model);
             scale.Start(model);
@@ -401,9 +401,9 @@ public class MysteryBoxScreen : MonoBehaviour
                 }
             }
 
-            GameObject go2 = model.FindGameObjectWithNameInChilds("Bone002");
+            GameObject leverBone = model.FindGameObjectWithNameInChilds("Bone002");
             
-            if (go2 == null)
+            if (leverBone == null)
             {
                 HideBox();
                 Delayed.Call(3.0f, () =>
@@ -423,15 +423,15 @@ public class MysteryBoxScreen : MonoBehaviour
                 if (!originalBoneRotationSaved)
                 {
                     originalBoneRotationSaved = true;
-                    originalBoneRotation = go2.transform.localRotation;
+                    originalBoneRotation = leverBone.transform.localRotation;
                 }
 
                 // The lever swings 40 then 80 degrees around X, 0.2 s each way. The hide starts at
                 // 0.22 s, just after the first swing.
-                ActionInterval i01 = new EaseSine01Concave(new RotateLocalTo(originalBoneRotation.eulerAngles + Vector3.right * 40, 0.2f));
-                ActionInterval i02 = new EaseSine01Convex(new RotateLocalTo(originalBoneRotation.eulerAngles + Vector3.right * 80, 0.2f));
-                Sequence leverAction01 = new Sequence(i01, i02);
-                leverAction01.Start(go2);
+                ActionInterval leverSwing40 = new EaseSine01Concave(new RotateLocalTo(originalBoneRotation.eulerAngles + Vector3.right * 40, 0.2f));
+                ActionInterval leverSwing80 = new EaseSine01Convex(new RotateLocalTo(originalBoneRotation.eulerAngles + Vector3.right * 80, 0.2f));
+                Sequence leverAction01 = new Sequence(leverSwing40, leverSwing80);
+                leverAction01.Start(leverBone);
                 Delayed.Call(0.22f, () => { HideBox(); }, this.obj);
 
                 // Here reward still holds the instance from this opening, but it is stale or null

@@ -81,13 +81,13 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		// in that case.
 		if (mapRoot_primary == null)
 		{
-			int num = 0;
+			int slot = 0;
 			GameObject[] missionButton = MissionButton;
 			foreach (GameObject gameObject in missionButton)
 			{
-				MissionSelection[num] = gameObject.FindGameObjectWithNameInChilds("Selection");
-				MissionBackgroundText[num] = gameObject.FindGameObjectWithNameInChilds("name").GetComponent<UILabelExt>();
-				num++;
+				MissionSelection[slot] = gameObject.FindGameObjectWithNameInChilds("Selection");
+				MissionBackgroundText[slot] = gameObject.FindGameObjectWithNameInChilds("name").GetComponent<UILabelExt>();
+				slot++;
 			}
 			return;
 		}
@@ -104,13 +104,13 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		{
 			MissionButton[l - 1] = mapRoot.FindGameObjectWithNameInChilds(l.ToString()).FindGameObjectWithNameInChilds("button_label");
 		}
-		int num2 = 0;
+		int slotIndex = 0;
 		GameObject[] missionButton2 = MissionButton;
-		foreach (GameObject gameObject2 in missionButton2)
+		foreach (GameObject button in missionButton2)
 		{
-			MissionSelection[num2] = gameObject2.FindGameObjectWithNameInChilds("Selection");
-			MissionBackgroundText[num2] = gameObject2.FindGameObjectWithNameInChilds("name").GetComponent<UILabelExt>();
-			num2++;
+			MissionSelection[slotIndex] = button.FindGameObjectWithNameInChilds("Selection");
+			MissionBackgroundText[slotIndex] = button.FindGameObjectWithNameInChilds("name").GetComponent<UILabelExt>();
+			slotIndex++;
 		}
 		// Spec and survival references are cleared before the search so a chapter with no matching
 		// child leaves them null, and callers test them before use.
@@ -120,35 +120,35 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		specBackgroundText = null;
 		for (int m = 0; m < mapRoot_spec.transform.childCount; m++)
 		{
-			GameObject gameObject3 = mapRoot_spec.transform.GetChild(m).gameObject;
+			GameObject specRoot = mapRoot_spec.transform.GetChild(m).gameObject;
 			// Spec and survival children are matched by a name equal to the chapter number.
-			if (gameObject3.name.Equals(mapIndex.ToString()))
+			if (specRoot.name.Equals(mapIndex.ToString()))
 			{
-				gameObject3.SetActive(true);
-				specButton = gameObject3.FindGameObjectWithNameInChilds("button_label");
+				specRoot.SetActive(true);
+				specButton = specRoot.FindGameObjectWithNameInChilds("button_label");
 				specSelection = specButton.FindGameObjectWithNameInChilds("Selection");
 				specLock = specButton.FindGameObjectWithNameInChilds("lock");
 				specBackgroundText = specButton.FindGameObjectWithNameInChilds("name").GetComponent<UILabelExt>();
 				continue;
 			}
-			gameObject3.SetActive(false);
+			specRoot.SetActive(false);
 		}
 		survivalButton = null;
 		survivalSelection = null;
 		survivalBackgroundText = null;
 		for (int o = 0; o < mapRoot_survival.transform.childCount; o++)
 		{
-			GameObject gameObject4 = mapRoot_survival.transform.GetChild(o).gameObject;
-			if (gameObject4.name.Equals(mapIndex.ToString()))
+			GameObject survivalRoot = mapRoot_survival.transform.GetChild(o).gameObject;
+			if (survivalRoot.name.Equals(mapIndex.ToString()))
 			{
-				gameObject4.SetActive(true);
-				survivalButton = gameObject4.FindGameObjectWithNameInChilds("button_label");
+				survivalRoot.SetActive(true);
+				survivalButton = survivalRoot.FindGameObjectWithNameInChilds("button_label");
 				survivalSelection = survivalButton.FindGameObjectWithNameInChilds("Selection");
 				survivalBackgroundText = survivalButton.FindGameObjectWithNameInChilds("name").GetComponent<UILabelExt>();
 			}
 			else
 			{
-				gameObject4.SetActive(false);
+				survivalRoot.SetActive(false);
 			}
 		}
 	}
@@ -213,12 +213,12 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		}
 		if ((bool)survivalButton)
 		{
-			UIText component2 = survivalButton.FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
-			component2.text = "生存";
+			UIText survivalLabel = survivalButton.FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
+			survivalLabel.text = "生存";
 			survivalBackgroundText.UpdateNGUIText();
 			ChallengeMission curSurvivalMission = missionSet.GetSurvivalMission();
-			GameObject gameObject2 = survivalButton.FindGameObjectWithNameInChilds("Complete");
-			gameObject2.SetActive(!curSurvivalMission.Locked);
+			GameObject survivalCompleteMark = survivalButton.FindGameObjectWithNameInChilds("Complete");
+			survivalCompleteMark.SetActive(!curSurvivalMission.Locked);
 			survivalButton.SafeComponent<UIButtonDelegate>().onClickHandler = delegate
 			{
 				if (briefing != null)
@@ -238,39 +238,39 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		{
 			// Copied into a fresh local so each click handler captures its own slot; capturing i
 			// directly would leave every handler seeing 5 once the loop ends.
-			int num = i;
-			UIText component3 = MissionButton[i].FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
+			int slot = i;
+			UIText missionLabel = MissionButton[i].FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
 			// Button captions are 1-based mission numbers; the first button of chapter 1 shows 6.
-			component3.text = string.Empty + (currentIndex - currentNum + num + 1);
+			missionLabel.text = string.Empty + (currentIndex - currentNum + slot + 1);
 			MissionBackgroundText[i].UpdateNGUIText();
 			MissionButton[i].SetActive(true);
 			// Slots past the end of missionsArray are hidden and the loop moves on to the next
 			// slot, so the CreateMissionSetView check and the toggle below are skipped for them.
-			if ((bool)MissionButton[i] && currentIndex - currentNum + num < missionsArray.Count)
+			if ((bool)MissionButton[i] && currentIndex - currentNum + slot < missionsArray.Count)
 			{
-				GameObject gameObject3 = MissionButton[i].FindGameObjectWithNameInChilds("Complete");
-				gameObject3.SetActive(!missionsArray[currentIndex - currentNum + num].Locked);
+				GameObject completeMark = MissionButton[i].FindGameObjectWithNameInChilds("Complete");
+				completeMark.SetActive(!missionsArray[currentIndex - currentNum + slot].Locked);
 				MissionButton[i].SafeComponent<UIButtonDelegate>().onClickHandler = delegate
 				{
 					if (briefing != null)
 					{
 						// Read at click time, not when the handler is assigned, so it uses
 						// whatever currentIndex and currentNum hold when the button is pressed.
-						ChallengeMission challengeMission = missionsArray[currentIndex - currentNum + num];
+						ChallengeMission challengeMission = missionsArray[currentIndex - currentNum + slot];
 						if (challengeMission.missionType == ChallengeMission.Type.boss)
 						{
 							briefing.gameObject.SetActive(false);
 							bossbriefing.gameObject.SetActive(true);
-							bossbriefing.Show(missionsArray[currentIndex - currentNum + num], currentSet, missionsArray, false, false, false, false, false);
+							bossbriefing.Show(missionsArray[currentIndex - currentNum + slot], currentSet, missionsArray, false, false, false, false, false);
 						}
 						else
 						{
 							briefing.gameObject.SetActive(true);
 							bossbriefing.gameObject.SetActive(false);
-							briefing.Show(missionsArray[currentIndex - currentNum + num], currentSet, missionsArray, false, false, false, false, false);
+							briefing.Show(missionsArray[currentIndex - currentNum + slot], currentSet, missionsArray, false, false, false, false, false);
 						}
 						Buttons button = Buttons.inactive;
-						switch (num + 1)
+						switch (slot + 1)
 						{
 						case 1:
 							button = Buttons.Button1;
@@ -359,12 +359,12 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		}
 		if ((bool)survivalButton)
 		{
-			UIText component2 = survivalButton.FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
-			component2.text = "生存";
+			UIText survivalLabel = survivalButton.FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
+			survivalLabel.text = "生存";
 			survivalBackgroundText.UpdateNGUIText();
 			ChallengeMission curSurvivalMission = missionSet.GetSurvivalMission();
-			GameObject gameObject2 = survivalButton.FindGameObjectWithNameInChilds("Complete");
-			gameObject2.SetActive(!curSurvivalMission.Locked);
+			GameObject survivalCompleteMark = survivalButton.FindGameObjectWithNameInChilds("Complete");
+			survivalCompleteMark.SetActive(!curSurvivalMission.Locked);
 			survivalButton.SafeComponent<UIButtonDelegate>().onClickHandler = delegate
 			{
 				if (briefing != null)
@@ -380,34 +380,34 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			int num = i;
-			UIText component3 = MissionButton[i].FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
-			component3.text = string.Empty + (currentIndex - currentNum + num + 1);
+			int slot = i;
+			UIText missionLabel = MissionButton[i].FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
+			missionLabel.text = string.Empty + (currentIndex - currentNum + slot + 1);
 			MissionBackgroundText[i].UpdateNGUIText();
 			MissionButton[i].SetActive(true);
-			if ((bool)MissionButton[i] && currentIndex - currentNum + num < missionsArray.Count)
+			if ((bool)MissionButton[i] && currentIndex - currentNum + slot < missionsArray.Count)
 			{
-				GameObject gameObject3 = MissionButton[i].FindGameObjectWithNameInChilds("Complete");
-				gameObject3.SetActive(!missionsArray[currentIndex - currentNum + num].Locked);
+				GameObject completeMark = MissionButton[i].FindGameObjectWithNameInChilds("Complete");
+				completeMark.SetActive(!missionsArray[currentIndex - currentNum + slot].Locked);
 				MissionButton[i].SafeComponent<UIButtonDelegate>().onClickHandler = delegate
 				{
 					if (briefing != null)
 					{
-						ChallengeMission challengeMission = missionsArray[currentIndex - currentNum + num];
+						ChallengeMission challengeMission = missionsArray[currentIndex - currentNum + slot];
 						if (challengeMission.missionType == ChallengeMission.Type.boss)
 						{
 							briefing.gameObject.SetActive(false);
 							bossbriefing.gameObject.SetActive(true);
-							bossbriefing.Show(missionsArray[currentIndex - currentNum + num], currentSet, missionsArray, false, false, false, false, false);
+							bossbriefing.Show(missionsArray[currentIndex - currentNum + slot], currentSet, missionsArray, false, false, false, false, false);
 						}
 						else
 						{
 							briefing.gameObject.SetActive(true);
 							bossbriefing.gameObject.SetActive(false);
-							briefing.Show(missionsArray[currentIndex - currentNum + num], currentSet, missionsArray, false, false, false, false, false);
+							briefing.Show(missionsArray[currentIndex - currentNum + slot], currentSet, missionsArray, false, false, false, false, false);
 						}
 						Buttons button = Buttons.inactive;
-						switch (num + 1)
+						switch (slot + 1)
 						{
 						case 1:
 							button = Buttons.Button1;
@@ -444,12 +444,12 @@ public class PlayMissionSetSlot : MonoBehaviour {
 	/// </summary>
 	private void SetButtonActive(Buttons button)
 	{
-		int num = 0;
+		int slotIndex = 0;
 		GameObject[] missionButton = MissionButton;
 		foreach (GameObject gameObject in missionButton)
 		{
-			MissionSelection[num].SetActive(false);
-			num++;
+			MissionSelection[slotIndex].SetActive(false);
+			slotIndex++;
 		}
 		if (specSelection != null)
 		{
@@ -574,12 +574,12 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		}
 		if ((bool)survivalButton)
 		{
-			UIText component2 = survivalButton.FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
-			component2.text = "生存";
+			UIText survivalLabel = survivalButton.FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
+			survivalLabel.text = "生存";
 			survivalBackgroundText.UpdateNGUIText();
 			ChallengeMission curSurvivalMission = missionSet.GetSurvivalMission();
-			GameObject gameObject2 = survivalButton.FindGameObjectWithNameInChilds("Complete");
-			gameObject2.SetActive(!curSurvivalMission.Locked);
+			GameObject survivalCompleteMark = survivalButton.FindGameObjectWithNameInChilds("Complete");
+			survivalCompleteMark.SetActive(!curSurvivalMission.Locked);
 			survivalButton.SafeComponent<UIButtonDelegate>().onClickHandler = delegate
 			{
 				if (briefing != null)
@@ -595,34 +595,34 @@ public class PlayMissionSetSlot : MonoBehaviour {
 		}
 		for (int i = 0; i < 5; i++)
 		{
-			int num = i;
-			UIText component3 = MissionButton[i].FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
-			component3.text = string.Empty + (currentIndex - currentNum + num + 1);
+			int slot = i;
+			UIText missionLabel = MissionButton[i].FindGameObjectWithNameInChilds("mission_label").GetComponent<UIText>();
+			missionLabel.text = string.Empty + (currentIndex - currentNum + slot + 1);
 			MissionButton[i].SetActive(true);
 			MissionBackgroundText[i].UpdateNGUIText();
-			if ((bool)MissionButton[i] && currentIndex - currentNum + num < missionsArray.Count)
+			if ((bool)MissionButton[i] && currentIndex - currentNum + slot < missionsArray.Count)
 			{
-				GameObject gameObject3 = MissionButton[i].FindGameObjectWithNameInChilds("Complete");
-				gameObject3.SetActive(!missionsArray[currentIndex - currentNum + num].Locked);
+				GameObject completeMark = MissionButton[i].FindGameObjectWithNameInChilds("Complete");
+				completeMark.SetActive(!missionsArray[currentIndex - currentNum + slot].Locked);
 				MissionButton[i].SafeComponent<UIButtonDelegate>().onClickHandler = delegate
 				{
 					if (briefing != null)
 					{
-						ChallengeMission challengeMission = missionsArray[currentIndex - currentNum + num];
+						ChallengeMission challengeMission = missionsArray[currentIndex - currentNum + slot];
 						if (challengeMission.missionType == ChallengeMission.Type.boss)
 						{
 							briefing.gameObject.SetActive(false);
 							bossbriefing.gameObject.SetActive(true);
-							bossbriefing.Show(missionsArray[currentIndex - currentNum + num], currentSet, missionsArray, false, false, false, false, false);
+							bossbriefing.Show(missionsArray[currentIndex - currentNum + slot], currentSet, missionsArray, false, false, false, false, false);
 						}
 						else
 						{
 							briefing.gameObject.SetActive(true);
 							bossbriefing.gameObject.SetActive(false);
-							briefing.Show(missionsArray[currentIndex - currentNum + num], currentSet, missionsArray, false, false, false, false, false);
+							briefing.Show(missionsArray[currentIndex - currentNum + slot], currentSet, missionsArray, false, false, false, false, false);
 						}
 						Buttons button = Buttons.inactive;
-						switch (num + 1)
+						switch (slot + 1)
 						{
 						case 1:
 							button = Buttons.Button1;

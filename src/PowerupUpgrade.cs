@@ -51,9 +51,9 @@ public class PowerupUpgrade : MonoBehaviour
 			steps.SetUpgradeLevel(durationUpgradeIndex + 1, true, false, animate);
 			// The button is shown only when a tier exists after the current index; at the last
 			// tier the increase label is hidden.
-			bool flag = durationUpgradeIndex < powerup.GetDurationUpgradesCount() - 1;
-			upgradeButton.SetActive(flag);
-			if (!flag)
+			bool hasNextTier = durationUpgradeIndex < powerup.GetDurationUpgradesCount() - 1;
+			upgradeButton.SetActive(hasNextTier);
+			if (!hasNextTier)
 			{
 				statIncrease.gameObject.SetActive(false);
 				return;
@@ -61,13 +61,13 @@ public class PowerupUpgrade : MonoBehaviour
 			GearItemUpgrade gearItemUpgrade = powerup.upgradesDuration[durationUpgradeIndex];
 			GearItemUpgrade nextUpgrade = powerup.upgradesDuration[durationUpgradeIndex + 1];
 			statIncrease.gameObject.SetActive(true);
-			float num = nextUpgrade.theValue - gearItemUpgrade.theValue;
-			string text = num.ToString();
-			if ((num - Mathf.Floor(num)).ToString().Length > 4)
+			float increase = nextUpgrade.theValue - gearItemUpgrade.theValue;
+			string increaseText = increase.ToString();
+			if ((increase - Mathf.Floor(increase)).ToString().Length > 4)
 			{
-				text = num.ToString("0.00");
+				increaseText = increase.ToString("0.00");
 			}
-			statIncrease.text = ((num > 0f) ? ("+" + text) : text);
+			statIncrease.text = ((increase > 0f) ? ("+" + increaseText) : increaseText);
 			priceLabel.text = nextUpgrade.price.ToString();
 			priceIcon.SetSoft(nextUpgrade.currencyTypeIsSoft);
 			// The handler replaces any earlier one and captures this tier. A successful upgrade
@@ -114,9 +114,9 @@ public class PowerupUpgrade : MonoBehaviour
 			statValue.text = kevlar.Health.ToString();
 			// Kevlar steps are offset by 2 where powerup steps are offset by 1.
 			steps.SetUpgradeLevel(upgradeLevel + 2, true, true, animate);
-			bool flag2 = upgradeLevel < kevlar.upgradesHealth.Length - 1;
-			upgradeButton.SetActive(flag2);
-			if (!flag2)
+			bool hasNextTier = upgradeLevel < kevlar.upgradesHealth.Length - 1;
+			upgradeButton.SetActive(hasNextTier);
+			if (!hasNextTier)
 			{
 				statIncrease.gameObject.SetActive(false);
 				return;
