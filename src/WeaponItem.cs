@@ -5,7 +5,7 @@ using UnityHelpers;
 public class WeaponSkin : ScriptableObject {
     public string uniqueKey = string.Empty;
 
-    //for GUI (Update CC-767 later in Popup changed to Shop Manager) 
+    // Shown in the GUI (the shop).
     public string displayName = "a skin";
     public bool currencyTypeIsSoft = true;
     public string shopItemSpriteName = string.Empty;
