@@ -327,10 +327,10 @@ public class ChallengeBalance : MonoSingleton<ChallengeBalance>
 		}
 		else
 		{
-			PowerupButton.boostUsePrice = 2;
+			PowerupButton.boostUsePrice = PowerupButton.boostStaringPrice;
 			PowerupButton.boostCooldownLeft = 0f;
 			MonoSingleton<TutorialManager>.instance.ResetLevel();
-			PowerupButton.boostUsePrice = 2;
+			PowerupButton.boostUsePrice = PowerupButton.boostStaringPrice;
 			PowerupButton.boostCooldownLeft = 0f;
 			MonoSingleton<TutorialManager>.instance.ResetLevel();
 		}

@@ -176,7 +176,7 @@ public class ChallengeMissionSetSlot : MonoBehaviour
     private void CheckSpecOpsUnlockedMissions()
     {
         ChallengeMission lastMission = null;
-        if (!missionSet.missions[7].Locked)
+        if (!missionSet.missions[unlockPrimaryToEnterSpecops].Locked)
         {
             foreach (ChallengeMission mission in missionSet.specOps)
             {

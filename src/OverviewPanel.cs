@@ -86,8 +86,7 @@ public class OverviewPanel : MonoBehaviour
 					if (!string.IsNullOrEmpty(iconTextureName))
 					{
 						Debug.Log("asda");
-						// These sizes match maxIconWidth and maxIconHeight; keep them in step.
-						WeaponIconLoader.ActiveInstance.SetTexture(topIcon, iconTextureName, 512, 330);
+						WeaponIconLoader.ActiveInstance.SetTexture(topIcon, iconTextureName, maxIconWidth, maxIconHeight);
 					}
 					break;
 				}
@@ -108,7 +107,7 @@ public class OverviewPanel : MonoBehaviour
 					string iconTextureName2 = weaponSkin2.iconTextureName;
 					if (!string.IsNullOrEmpty(iconTextureName2))
 					{
-						WeaponIconLoader.ActiveInstance.SetTexture(bottomIcon, iconTextureName2, 512, 330);
+						WeaponIconLoader.ActiveInstance.SetTexture(bottomIcon, iconTextureName2, maxIconWidth, maxIconHeight);
 					}
 					break;
 				}

@@ -32,7 +32,7 @@ public class PowerupButton : MonoBehaviour
 
 	public GameObject powerupPopup;
 
-	public static int boostUsePrice = 2;
+	public static int boostUsePrice = boostStaringPrice;
 
 	private PowerupItem powerup;
 
@@ -70,7 +70,7 @@ public class PowerupButton : MonoBehaviour
 		EnableBuyIcon();
 		usingBoost = false;
 		// The cooldown starts only when the powerup ends, not when it is used.
-		boostCooldownLeft = 10f;
+		boostCooldownLeft = boostCooldown;
 		InvokeRepeating("CoolingDown", 0.02f, 0.02f);
 	}
 
@@ -90,7 +90,7 @@ public class PowerupButton : MonoBehaviour
 			boostCooldownLeft -= Time.deltaTime;
 			// Fill grows from 0 to 1 as the cooldown runs down. For example, 4 s left gives (10 -
 			// 4) / 10 = 0.6.
-			cooldownIcon.fillAmount = (10f - boostCooldownLeft) / 10f;
+			cooldownIcon.fillAmount = (boostCooldown - boostCooldownLeft) / boostCooldown;
 		}
 	}
 
@@ -115,9 +115,9 @@ public class PowerupButton : MonoBehaviour
 		usingBoost = true;
 		EnablePowerupIcon(powerup.itemKey);
 		// Kept at 10 so OnClick stays blocked until PowerupFinished restarts the countdown.
-		boostCooldownLeft = 10f;
+		boostCooldownLeft = boostCooldown;
 		cooldownIcon.fillAmount = 0f;
-		boostUsePrice = Mathf.Min(boostUsePrice * 2, 16);
+		boostUsePrice = Mathf.Min(boostUsePrice * boostPriceIncreaseFactor, maxBoostUsePrice);
 		EvtDelegate<float> evt = UpdateProgress;
 		// These handlers stay registered under this powerup's key until PowerupFinished or
 		// OnDestroy.

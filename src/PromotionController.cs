@@ -188,8 +188,7 @@ private void OnIAPPromoCleared(string promoProductID)
 			{
 				if (rewardGained)
 				{
-					// This literal matches EAGLES_FOR_ADVERT; change both together.
-					UserPreferences.HardCurrency += 5f;
+					UserPreferences.HardCurrency += EAGLES_FOR_ADVERT;
 					OnRewardGranted();
 				}
 				else
