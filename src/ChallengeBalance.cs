@@ -115,11 +115,11 @@ public class ChallengeBalance : MonoSingleton<ChallengeBalance>
 		// 7 gives 2.0, power 9 gives 1.0, power 12 gives 0.5 which is raised to 1.
 		if (_curMission.RecommendedWeaponPower > secondaryWeaponPower + 2)
 		{
-			num = (float)_curMission.RecommendedWeaponPower * 0.2f;
+			num = _curMission.RecommendedWeaponPower * 0.2f;
 		}
 		else
 		{
-			num = ((_curMission.RecommendedWeaponPower <= secondaryWeaponPower) ? ((float)_curMission.RecommendedWeaponPower * 0.05f) : ((float)_curMission.RecommendedWeaponPower * 0.1f));
+			num = ((_curMission.RecommendedWeaponPower <= secondaryWeaponPower) ? (_curMission.RecommendedWeaponPower * 0.05f) : (_curMission.RecommendedWeaponPower * 0.1f));
 		}
 		return num = ((!(num > 1f)) ? 1f : num);
 	}
@@ -256,13 +256,13 @@ public class ChallengeBalance : MonoSingleton<ChallengeBalance>
 		float amount = 0f;
 		if (mainTask != null)
 		{
-			amount += (float)currentMission.GetExpectedReward();
+			amount += currentMission.GetExpectedReward();
 			ForceReward = false;
 			mainTask.OnExit();
 		}
 		// The headshot bonus is truncated to a whole number. For example, 3 headshots with a bonus
 		// of 2.5 gives 7.5, which adds 7.
-		amount += (float)(int)((float)ScoreManager.lastResults["HeadshotKillCount"] * DailyChallengeController.headshotBonus);
+		amount += (int)((float)ScoreManager.lastResults["HeadshotKillCount"] * DailyChallengeController.headshotBonus);
 		UserPreferences.SoftCurrency += amount;
 		FPSCounter.FPSPerformance lastLifetimePerformanceData = FPSCounter.GetLastLifetimePerformanceData();
 		Evt<ChallengeMission, float, float, float, float>.Dispatch("GameAnalytics.MissionCompleted", currentMission, amount, lastLifetimePerformanceData.fps, lastLifetimePerformanceData.frameTime.min, lastLifetimePerformanceData.frameTime.max);

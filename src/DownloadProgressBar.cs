@@ -40,8 +40,8 @@ public class DownloadProgressBar : MonoBehaviour
                     downloadProgressBar.SetActive(true);
                 }
 
-                float downloaded = (float)BundleDownloadManager.instance.preloadingWorldCountDownloaded;
-                float count = (float)BundleDownloadManager.instance.preloadingWorldCountToDownload;
+                float downloaded = BundleDownloadManager.instance.preloadingWorldCountDownloaded;
+                float count = BundleDownloadManager.instance.preloadingWorldCountToDownload;
 
                 // -1 from CheckProgress is treated as no progress on the current bundle.
                 if (downloadProgress == -1.0f)

@@ -87,12 +87,12 @@ public class ScoreManager : MonoBehaviour
 		lastWeapons = new Dictionary<string, string>();
 
 
-		lastResults.Add("CoinsCollectedEnemies", (float)CoinsCollectedEnemies);
-		lastResults.Add("CoinsCollectedHostages", (float)CoinsCollectedHostages);
-		lastResults.Add("CoinsCollected", (float)CoinsCollected);
-		lastResults.Add("KillCount", (float)KillCount);
-		lastResults.Add("HeadshotKillCount", (float)headshotKillCount);
-		lastResults.Add("RescueCount", (float)RescueCount);
+		lastResults.Add("CoinsCollectedEnemies", CoinsCollectedEnemies);
+		lastResults.Add("CoinsCollectedHostages", CoinsCollectedHostages);
+		lastResults.Add("CoinsCollected", CoinsCollected);
+		lastResults.Add("KillCount", KillCount);
+		lastResults.Add("HeadshotKillCount", headshotKillCount);
+		lastResults.Add("RescueCount", RescueCount);
 
 		lastWeapons.Add("PrimaryWeapon", weaponUsed);
 	}

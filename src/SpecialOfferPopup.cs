@@ -630,7 +630,7 @@ public class SpecialOfferPopup : AbstractSingletonPopup<SpecialOfferPopup>
             itemImage.keepAspectRatio = UIWidget.AspectRatioSource.Free;
             itemImage.MakePixelPerfect();
             itemImage.keepAspectRatio = UIWidget.AspectRatioSource.BasedOnWidth;
-            itemImage.width = (int)((float)itemImage.width * 1.2f);
+            itemImage.width = (int)(itemImage.width * 1.2f);
         }
         else
         {

@@ -10,7 +10,7 @@ public class UISpriteFullScreen : MonoBehaviour {
     void OnEnable() {
         var sprite = GetComponent<UISprite>();
         if (sprite != null) {
-            sprite.transform.localScale = new Vector3((float)Screen.width, (float)Screen.height, 1f);
+            sprite.transform.localScale = new Vector3(Screen.width, Screen.height, 1f);
         }
     }
 }
