@@ -27,14 +27,12 @@ public class AutoExplode : MonoBehaviour
 
 	private void RegisterEvents()
 	{
-		EvtDelegate evtDelegate = Explode;
-		EvtBase<EvtDelegate>.Register(eventName, evtDelegate);
+		EvtBase<EvtDelegate>.Register(eventName, Explode);
 	}
 
 	private void UnregisterEvents()
 	{
-		EvtDelegate evtDelegate = Explode;
-		EvtBase<EvtDelegate>.Unregister(eventName, evtDelegate);
+		EvtBase<EvtDelegate>.Unregister(eventName, Explode);
 	}
 
 	private void Explode()

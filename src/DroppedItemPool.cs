@@ -19,8 +19,7 @@ public class DroppedItemPool : MonoSingleton<DroppedItemPool>
 	/// </summary>
 	public float GetDroppedItemDropChanceBonus(DroppableItemEnum type)
 	{
-		DroppedItem[] array = droppedItemPrefabs;
-		foreach (DroppedItem droppedItem in array)
+		foreach (DroppedItem droppedItem in droppedItemPrefabs)
 		{
 			if (droppedItem != null && droppedItem.itemType == type)
 			{
@@ -71,10 +70,9 @@ public class DroppedItemPool : MonoSingleton<DroppedItemPool>
 
 	public void CreateDroppedItem(DroppableItemEnum type, Vector3 position, Enemy owner = null)
 	{
-		DroppedItem[] array = droppedItemPrefabs;
 		// Every prefab that matches the type is spawned, so duplicate entries produce several
 		// items.
-		foreach (DroppedItem droppedItem in array)
+		foreach (DroppedItem droppedItem in droppedItemPrefabs)
 		{
 			if (droppedItem != null && droppedItem.itemType == type)
 			{

@@ -77,8 +77,7 @@ public class OverviewPanel : MonoBehaviour
 		}
 		if (!string.IsNullOrEmpty(text))
 		{
-			WeaponSkin[] array = topWeapon.availableSkins;
-			foreach (WeaponSkin weaponSkin in array)
+			foreach (WeaponSkin weaponSkin in topWeapon.availableSkins)
 			{
 				if (weaponSkin.uniqueKey == text)
 				{
@@ -99,8 +98,7 @@ public class OverviewPanel : MonoBehaviour
 		}
 		if (!string.IsNullOrEmpty(text2))
 		{
-			WeaponSkin[] array2 = bottomWeapon.availableSkins;
-			foreach (WeaponSkin weaponSkin2 in array2)
+			foreach (WeaponSkin weaponSkin2 in bottomWeapon.availableSkins)
 			{
 				if (weaponSkin2.uniqueKey == text2)
 				{

@@ -48,10 +48,8 @@ public class PowerupButton : MonoBehaviour
 	{
 		if (powerup != null)
 		{
-			EvtDelegate<float> evt = UpdateProgress;
-			EvtBase<EvtDelegate<float>>.Unregister(powerup.itemKey + "_timeUpdate", evt);
-			EvtDelegate evt2 = PowerupFinished;
-			EvtBase<EvtDelegate>.Unregister(powerup.itemKey + "_end", evt2);
+			EvtBase<EvtDelegate<float>>.Unregister(powerup.itemKey + "_timeUpdate", UpdateProgress);
+			EvtBase<EvtDelegate>.Unregister(powerup.itemKey + "_end", PowerupFinished);
 		}
 	}
 
@@ -63,10 +61,8 @@ public class PowerupButton : MonoBehaviour
 
 	private void PowerupFinished()
 	{
-		EvtDelegate<float> evt = UpdateProgress;
-		EvtBase<EvtDelegate<float>>.Unregister(powerup.itemKey + "_timeUpdate", evt);
-		EvtDelegate evt2 = PowerupFinished;
-		EvtBase<EvtDelegate>.Unregister(powerup.itemKey + "_end", evt2);
+		EvtBase<EvtDelegate<float>>.Unregister(powerup.itemKey + "_timeUpdate", UpdateProgress);
+		EvtBase<EvtDelegate>.Unregister(powerup.itemKey + "_end", PowerupFinished);
 		EnableBuyIcon();
 		usingBoost = false;
 		// The cooldown starts only when the powerup ends, not when it is used.
@@ -118,12 +114,10 @@ public class PowerupButton : MonoBehaviour
 		boostCooldownLeft = boostCooldown;
 		cooldownIcon.fillAmount = 0f;
 		boostUsePrice = Mathf.Min(boostUsePrice * boostPriceIncreaseFactor, maxBoostUsePrice);
-		EvtDelegate<float> evt = UpdateProgress;
 		// These handlers stay registered under this powerup's key until PowerupFinished or
 		// OnDestroy.
-		EvtBase<EvtDelegate<float>>.Register(powerup.itemKey + "_timeUpdate", evt);
-		EvtDelegate evt2 = PowerupFinished;
-		EvtBase<EvtDelegate>.Register(powerup.itemKey + "_end", evt2);
+		EvtBase<EvtDelegate<float>>.Register(powerup.itemKey + "_timeUpdate", UpdateProgress);
+		EvtBase<EvtDelegate>.Register(powerup.itemKey + "_end", PowerupFinished);
 	}
 
 	private void EnableBuyIcon()

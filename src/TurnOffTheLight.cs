@@ -21,14 +21,12 @@ public class TurnOffTheLight : MonoBehaviour
 
 	private void RegisterEvents()
 	{
-		EvtDelegate evtDelegate = TurnOff;
-		EvtBase<EvtDelegate>.Register(eventNameOff, evtDelegate);
+		EvtBase<EvtDelegate>.Register(eventNameOff, TurnOff);
 	}
 
 	private void UnregisterEvents()
 	{
-		EvtDelegate evtDelegate = TurnOff;
-		EvtBase<EvtDelegate>.Unregister(eventNameOff, evtDelegate);
+		EvtBase<EvtDelegate>.Unregister(eventNameOff, TurnOff);
 	}
 
 	private void TurnOff()
