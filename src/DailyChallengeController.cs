@@ -774,7 +774,7 @@ public static class DailyChallengeController
             // never adds energy.
             if (!ObscuredPrefs.GetBool(enableEnergyAutoRefill, false))
             {
-                return localTime + (oneEnergyRefillTimeInMinutes * 60);
+                return serverTime + (oneEnergyRefillTimeInMinutes * 60);
             }
             return long.Parse(ObscuredPrefs.GetString("nextEnergyTimeServer", "0"));
         }

@@ -229,7 +229,7 @@ public class EnemyWave : ScriptableObject
 
 	/// <summary>
 	/// Every enemy spawn has come, or the wave was force stopped. Spawns that came to nothing, and
-	/// drop items, which a spawn does not place, hold nothing up.
+	/// drop items, hold nothing up.
 	/// </summary>
 	private bool AllSpawned()
 	{

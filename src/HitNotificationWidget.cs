@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityHelpers;
 
 /// <summary>
 /// ExecuteInEditMode runs Start and Update in the editor as well, so SetCamera and the callbacks
@@ -80,6 +81,7 @@ public class HitNotificationWidget : MonoBehaviour
 
         // This maps the direction from -1..1 into 0..1 viewport space, so (1,0) becomes (1,0.5).
         Vector2 v2BoltPosition = new Vector2((local3Dpos.x + 1)*1.0f/2.0f, (local3Dpos.y + 1)*1.0f/2.0f);
+        gameObject.SafeComponent<UIFloatAnchor>().anchor = v2BoltPosition;
 
         Quaternion localRotation;
         localRotation = new Quaternion();

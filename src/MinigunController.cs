@@ -43,7 +43,9 @@ public class MinigunController : MonoBehaviour, SpecialWeaponController
 		get
 		{
 			// Seconds left until max speed. With a max of 200, speed 0 and acceleration 100, this
-			// gives 2.
+			// gives 2; at max speed (an instant spin-up) it is 0.
+			if (_currentSpeed >= _maxSpeed)
+				return 0f;
 			return (_maxSpeed-_currentSpeed)/_currentAcceleration; 
 		}
 	}
@@ -232,10 +234,13 @@ public class MinigunController : MonoBehaviour, SpecialWeaponController
 		betweenShotsSoundsFlag = false;
 
 		_audioSource.Stop();
-		_audioSource.clip = _weaponItem.stopShootingSounds[UnityEngine.Random.Range(0, _weaponItem.stopShootingSounds.Length)];
-		_audioSource.loop = false;
-		_audioSource.time = 0;
-		_audioSource.Play();
+		if (_weaponItem.stopShootingSounds.Length > 0)
+		{
+			_audioSource.clip = _weaponItem.stopShootingSounds[UnityEngine.Random.Range(0, _weaponItem.stopShootingSounds.Length)];
+			_audioSource.loop = false;
+			_audioSource.time = 0;
+			_audioSource.Play();
+		}
 	}
 	private void PlaySoundBetweenSeries()
 	{

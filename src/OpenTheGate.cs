@@ -23,6 +23,8 @@ public class OpenTheGate : MonoBehaviour
     /// </summary>
     void Awake ()
     {
+        c = this.GetComponent<Collider>();
+        c.enabled = false;
         RegisterEvents();
     }
 
@@ -39,16 +41,12 @@ public class OpenTheGate : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        c = this.GetComponent<Collider>();
-        c.enabled = false;
-
         audioSource = this.GetComponent<AudioSource>();
         startPos = this.transform.position.y;
     }
 
     void OpenGate ()
     {
-        // Start must already have run, because c is assigned there.
         c.enabled = true;
         open = true;
     }

@@ -201,10 +201,15 @@ public sealed class Spawn
 		}
 		else if ((bool)prefab && !_wave.forceStopped)
 		{
-			// Only enemies are spawned here; drop items reaching this point are just logged.
+			// A drop item is placed where the path starts, as an enemy would be.
 			if (spawnType == SpawnType.Enemy)
 			{
 				PerformEnemy();
+			}
+			else if (spawnType == SpawnType.DropItem)
+			{
+				droppedItem = DroppedItemPool.instance.CreateDroppedItemFromPrefab(prefab, path.GetComponent<EnemyPath>().Points[0].Position);
+				isSpawned = true;
 			}
 			else
 			{

@@ -64,6 +64,7 @@ public class UIText : MonoBehaviour {
             return _text;
         }
         set {
+            _text = value;
 			if (infinity && infinityObject != null) {
 				// The infinity key shows the object and blanks the labels, while _text keeps the
 				// raw key.
@@ -75,7 +76,6 @@ public class UIText : MonoBehaviour {
 					infinityObject.SetActive (false);
 				}
 			}
-            _text = value;
             if (autoFormatInt) {
                 var formatted = value;
                 try {

@@ -39,5 +39,30 @@ namespace Tests
 			Assert.Equal("Закрыть", ok.GetComponent<UILabel>().text);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		// A text set to its infinity key shows the infinity sign, and keeps it when refreshed.
+		[Fact]
+		public void AnInfinityTextKeepsItsKeyAcrossARefresh()
+		{
+			GameObject root = Scene("menu");
+			GameObject ammo = Under(root, "ammo", typeof(UILabel));
+			GameObject sign = Under(ammo, "infinity");
+			UIText text = ammo.AddComponent<UIText>();
+			text.infinity = true;
+			text.infinityKey = "INF";
+			text.infinityObject = sign;
+			root.SetActive(true);
+
+			text.text = "INF";
+			Assert.True(sign.activeSelf);
+			text.refreshOnUpdate = true;
+			Engine.Step();
+			Assert.Equal("INF", text.text);
+			Assert.True(sign.activeSelf);
+			Assert.Equal("", ammo.GetComponent<UILabel>().text);
+			text.text = "12";
+			Assert.False(sign.activeSelf);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }

@@ -124,5 +124,44 @@ namespace Tests
 			Assert.False(bonus.confirmButtonGO.activeSelf);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		// A blink killed by the popup's animation manager reports the end of its next play, so the
+		// cancel tap after it still closes the popup; a shake reports its end and stops playing.
+		[Fact]
+		public void AnimationsReportTheirEndAfterAKill()
+		{
+			GameObject root = Scene("menu");
+			ConfirmationPopup popup = ConfirmationPopup(root);
+			popup.animManager = popup.gameObject.AddComponent<Galnovia.AnimEngine.BasicUIAnimManager>();
+			Set(popup.animManager, "allAnimations", new List<Galnovia.AnimEngine.UIAnimationData>());
+			root.SetActive(true);
+			List<string> outcome = new List<string>();
+			global::ConfirmationPopup.Instance.Show(Resources.Load<GearItem>("Gear/kevlar"), () => outcome.Add("bought"), () => outcome.Add("rejected"));
+			Engine.StepSeconds(1);
+			Tap(popup.cancelButton);
+			popup.animManager.Kill();
+			Engine.StepSeconds(1);
+			Assert.Empty(outcome);
+			Tap(popup.cancelButton);
+			Engine.StepSeconds(1);
+			Assert.Equal(new[] { "rejected" }, outcome);
+			Assert.False(popup.cancelButton.activeSelf);
+			Assert.False(popup.animManager.IsPlaying());
+
+			GameObject icon = Under(root, "icon");
+			var shake = (Galnovia.AnimEngine.UIAnimation)icon.AddComponent(typeof(Galnovia.AnimEngine.UIAnimation).Assembly.GetType("Galnovia.AnimEngine.UIShakeAnim"));
+			int finished = 0;
+			shake.OnFinished = () => finished++;
+			shake.Play();
+			Engine.StepSeconds(1);
+			Assert.Equal(1, finished);
+			Assert.False(shake.IsPlaying());
+			// A fade, as the energy panel plays on a spent icon, ends too.
+			var fade = (Galnovia.AnimEngine.UIAnimation)Under(root, "energy", typeof(UISprite)).AddComponent(typeof(Galnovia.AnimEngine.UIAnimation).Assembly.GetType("Galnovia.AnimEngine.UISpriteFade"));
+			fade.Play();
+			Engine.StepSeconds(1);
+			Assert.False(fade.IsPlaying());
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }

@@ -120,5 +120,46 @@ namespace Tests
 			Assert.False(Get<bool>(m.swapButton.GetComponent<SwapWeapons>(), "currentSlotIsTop"));
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		// A gate whose object was switched off at load, before its first frame, still opens on its
+		// event: once on again it rises by its distance with its collider on.
+		[Fact]
+		public void MissionPlay_AGateOffSinceLoadOpensOnItsEvent()
+		{
+			GameObject gate = Make("Gate", typeof(BoxCollider), typeof(AudioSource), typeof(OpenTheGate));
+			gate.SetActive(false);
+			Evt.Dispatch("open");
+			gate.SetActive(true);
+			Engine.StepSeconds(3f);
+			Assert.True(gate.GetComponent<Collider>().enabled);
+			Assert.Equal(2f, gate.transform.position.y, 1);
+			Assert.Empty(Engine.Exceptions);
+		}
+
+		// A hit from the player's right shows its marker at the right edge of the HUD.
+		[Fact]
+		public void MissionPlay_AHitMarkerShowsOnTheSideOfTheHit()
+		{
+			GameObject hud = Make("HUD");
+			hud.SetActive(false);
+			AttackNotifications notifications = Under(hud, "AttackNotifications").AddComponent<AttackNotifications>();
+			notifications.PlayerCamera = Make("Camera", typeof(Camera)).GetComponent<Camera>();
+			notifications.NotificationPrefabForShoot = Under(hud, "EnemyMarker", typeof(UIFloatAnchor), typeof(AttackNotificationWidget));
+			notifications.NotificationPrefabForGrenade = Under(hud, "GrenadeMarker", typeof(UIFloatAnchor), typeof(AttackNotificationWidget));
+			GameObject bolt = Under(hud, "HitBolt", typeof(UIWidget), typeof(HitNotificationWidget));
+			bolt.GetComponent<HitNotificationWidget>().alphaTarget = bolt.GetComponent<UIWidget>();
+			notifications.HitNotificationPrefabs = new[] { bolt };
+			// The markers are templates that the scene keeps switched off.
+			foreach (GameObject template in new[] { notifications.NotificationPrefabForShoot, notifications.NotificationPrefabForGrenade, bolt })
+				template.SetActive(false);
+			hud.SetActive(true);
+			Engine.Step();
+
+			AttackNotifications.NotifiHitFromPosition(new Vector3(1000f, 0f, 0f));
+			Engine.Step();
+			HitNotificationWidget shown = System.Array.Find(UnityEngine.Object.FindObjectsOfType<HitNotificationWidget>(), w => w.gameObject.activeSelf);
+			Assert.InRange(shown.transform.localPosition.x, Screen.width * 0.49f, Screen.width * 0.5f);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }

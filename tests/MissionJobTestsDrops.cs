@@ -62,5 +62,32 @@ namespace Tests
 			Assert.False(coin.GetComponent<Collider>().enabled);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		// A wave's spawn set that picks a drop item places it where the spawn's path starts.
+		[Fact]
+		public void MissionPlayDrop_ASpawnSetPickingADropItemPlacesIt()
+		{
+			MissionScene m = new MissionScene { stops = 1 };
+			Spawn spawn = Spawn.InstantiateNew();
+			m.configure = s =>
+			{
+				GameObject set = MissionScene.Obj("CoinSet", null);
+				MissionScene.Add<SpawnSet>(set).Objects = new[] { s.drops.droppedItemPrefabs[1].gameObject };
+				spawn.prefab = set;
+				spawn.spawnType = SpawnType.SpawnSet;
+				spawn.path = s.levels.transform.Find("Level_01/EnemyPath_0").gameObject;
+				s.waves[0].spawns.Add(spawn);
+			};
+			m.Build();
+			Engine.Step();
+			m.Go();
+			m.NextEnemy();
+			DroppedItem coin = Dropped(DroppableItemEnum.coin);
+			Assert.NotNull(coin);
+			Assert.Same(coin, spawn.droppedItem);
+			Assert.True(spawn.isSpawned);
+			Assert.Equal(spawn.path.GetComponent<EnemyPath>().Points[0].Position.x, coin.transform.position.x, 2);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }

@@ -82,5 +82,36 @@ namespace Tests
 			Assert.Equal(1f, minigun.GetComponent<AudioSource>().time, 2);
 			Assert.Empty(Engine.Exceptions);
 		}
+
+		// A weapon that spins up at once (no first-shot delay) still plays its warm-up clip, and
+		// a reload with no cool-down clip stops the sound.
+		[Fact]
+		public void InstantSpinUpPlaysItsWarmUpAndReloadsWithoutACoolDownClip()
+		{
+			PersistentDataAccessors.EquipItemToSlot("weapon", "ak-47");
+			PersistentDataAccessors.EquipItemToSlot("pistol", "glock");
+			MissionScene m = new MissionScene();
+			MinigunController minigun = null;
+			m.configure = s =>
+			{
+				GameObject gun = s.playerBody.transform.Find("ak-47").gameObject;
+				minigun = MissionScene.Add<MinigunController>(gun);
+				minigun.minigunCanon = MissionScene.Obj("barrels", gun).transform;
+				((WeaponItem)s.equipment.GetAllAvailableWeapons().GetByName("ak-47")).startShootingSounds = new[] { new AudioClip("spin up", 3f) };
+			};
+			m.Build();
+			Engine.Step();
+			m.Go();
+			m.NextEnemy();
+			Assert.True(m.weapon.ShootStart());
+			// Already at full speed: the 3 s clip is put at its end.
+			AudioSource sound = minigun.GetComponent<AudioSource>();
+			Assert.Equal(3f, sound.time, 2);
+			Engine.StepSeconds(0.3f);
+			m.weapon.ShootStop();
+			Tap(m.reloadButton);
+			Assert.False(sound.isPlaying);
+			Assert.Empty(Engine.Exceptions);
+		}
 	}
 }

@@ -304,6 +304,31 @@ namespace Tests
 			Assert.Equal(0f, popup.GetComponent<UIPanel>().alpha);
 		}
 
+		// Before the tutorial's end gives auto refill, spent energy stays spent, also on a device
+		// whose clock runs in a time zone behind UTC.
+		[Fact]
+		public void WithoutAutoRefillSpentEnergyStaysSpentBehindUtc()
+		{
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "America/New_York");
+			TimeZoneInfo.ClearCachedData();
+			try
+			{
+				ServerTimeAt(0);
+				EnergyPanel panel = EnergyPanel();
+				Engine.Step(2);
+				DailyChallengeController.UseEnergy(3);
+				Engine.StepSeconds(1);
+				Assert.Equal("5 / 8", panel.energyLabel.text);
+				Assert.Empty(Engine.Exceptions);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+			}
+		}
+
 		[Fact]
 		public void NotEnoughEnergyForAMissionAndNotEnoughEaglesToRefill()
 		{

@@ -24,7 +24,7 @@ namespace Galnovia.AnimEngine
             {
                 shake.OnFinished = () =>
                 {
-                    OnFinished();
+                    OnAnimFinished();
                    
                 };
             }

@@ -26,7 +26,7 @@ namespace Galnovia.AnimEngine
         {
             base.Play();
             // The tween is set up only once per instance. The target colour is the sprite colour
-            // at that first play.
+            // at that first play. The finish handler is wired on every play, since Kill clears it.
             if (tween == null)
             {
                 tween = animationTarget.SafeComponent<TweenColor>();
@@ -41,10 +41,9 @@ namespace Galnovia.AnimEngine
 
                 if (animCurve != null)
                     tween.animationCurve = animCurve;
-
-                tween.onFinished.Clear();
-                tween.SetOnFinished(new EventDelegate.Callback(OnAnimFinished));
             }
+            tween.onFinished.Clear();
+            tween.SetOnFinished(new EventDelegate.Callback(OnAnimFinished));
             if (delay > 0)
                 tween.delay = delay;
 

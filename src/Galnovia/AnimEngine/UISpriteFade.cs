@@ -30,8 +30,6 @@ namespace Galnovia.AnimEngine
 			// Alpha drops once per frame by the share of animTime that passed, so the fade takes
 			// about animTime in total whatever the frame rate.
 			float alfa = 1;
-			// The coroutine never calls OnAnimFinished, so isPlaying stays true after the fade and
-			// later Play calls do nothing.
 			while(alfa >=0)
 			{
 				sprite.color = new Color(sprite.color.r,sprite.color.g,sprite.color.b, alfa);
@@ -39,6 +37,7 @@ namespace Galnovia.AnimEngine
 				alfa-=Time.deltaTime/animTime;
 			}
 			sprite.color = new Color(sprite.color.r,sprite.color.g,sprite.color.b, 0);
+			OnAnimFinished();
 		}
 
 		public void ResetColor()
