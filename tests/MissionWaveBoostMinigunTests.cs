@@ -56,8 +56,9 @@ namespace Tests
 	/// <summary>A weapon that spins up (as the minigun) plays its warm-up clip so that it ends at full speed.</summary>
 	public class MinigunWarmUpTests : GameTest
 	{
-		[Fact]
-		public void WarmUpClipEndsWhenTheBarrelReachesFullSpeed()
+		/// <summary>The ak-47 in hand with the minigun's controller on its model, its item tuned
+		/// first, the player at the first stop with its enemy in place.</summary>
+		static (MissionScene, MinigunController) MinigunAtFirstEnemy(System.Action<WeaponItem> tune)
 		{
 			PersistentDataAccessors.EquipItemToSlot("weapon", "ak-47");
 			PersistentDataAccessors.EquipItemToSlot("pistol", "glock");
@@ -68,41 +69,36 @@ namespace Tests
 				GameObject gun = s.playerBody.transform.Find("ak-47").gameObject;
 				minigun = MissionScene.Add<MinigunController>(gun);
 				minigun.minigunCanon = MissionScene.Obj("barrels", gun).transform;
-				WeaponItem item = (WeaponItem)s.equipment.GetAllAvailableWeapons().GetByName("ak-47");
-				item.firstShootDelay = 2f;
-				item.startShootingSounds = new[] { new AudioClip("spin up", 3f) };
-				item.stopShootingSounds = new[] { new AudioClip("spin down", 1f) };
+				tune((WeaponItem)s.equipment.GetAllAvailableWeapons().GetByName("ak-47"));
 			};
 			m.Build();
 			Engine.Step();
 			m.Go();
 			m.NextEnemy();
+			return (m, minigun);
+		}
+
+		[Fact]
+		public void WarmUpClipEndsWhenTheBarrelReachesFullSpeed()
+		{
+			(MissionScene m, MinigunController minigun) = MinigunAtFirstEnemy(item =>
+			{
+				item.firstShootDelay = 2f;
+				item.startShootingSounds = new[] { new AudioClip("spin up", 3f) };
+				item.stopShootingSounds = new[] { new AudioClip("spin down", 1f) };
+			});
 			Assert.True(m.weapon.ShootStart());
 			// 2 s to full speed: the 3 s clip plays from 1 s in, so it ends as full speed is reached.
 			Assert.Equal(1f, minigun.GetComponent<AudioSource>().time, 2);
 			Assert.Empty(Engine.Exceptions);
 		}
 
-		// A weapon that spins up at once (no first-shot delay) still plays its warm-up clip, and
-		// a reload with no cool-down clip stops the sound.
+		// A weapon that spins up at once (no first-shot delay) puts its warm-up clip at its end,
+		// and a reload with no cool-down clip stops the sound.
 		[Fact]
 		public void InstantSpinUpPlaysItsWarmUpAndReloadsWithoutACoolDownClip()
 		{
-			PersistentDataAccessors.EquipItemToSlot("weapon", "ak-47");
-			PersistentDataAccessors.EquipItemToSlot("pistol", "glock");
-			MissionScene m = new MissionScene();
-			MinigunController minigun = null;
-			m.configure = s =>
-			{
-				GameObject gun = s.playerBody.transform.Find("ak-47").gameObject;
-				minigun = MissionScene.Add<MinigunController>(gun);
-				minigun.minigunCanon = MissionScene.Obj("barrels", gun).transform;
-				((WeaponItem)s.equipment.GetAllAvailableWeapons().GetByName("ak-47")).startShootingSounds = new[] { new AudioClip("spin up", 3f) };
-			};
-			m.Build();
-			Engine.Step();
-			m.Go();
-			m.NextEnemy();
+			(MissionScene m, MinigunController minigun) = MinigunAtFirstEnemy(item => item.startShootingSounds = new[] { new AudioClip("spin up", 3f) });
 			Assert.True(m.weapon.ShootStart());
 			// Already at full speed: the 3 s clip is put at its end.
 			AudioSource sound = minigun.GetComponent<AudioSource>();
